@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class CollectableFrenzy : CollectableBase 
+{
+    public float m_Speed = 1.3f;
+    public float m_EffectTime = 5.0f;
+    /// <summary>
+    /// Speed boost plus frenzy for the same time.
+    /// </summary>
+    protected override void ActionEnter(GameObject player)
+    {
+        string id = App.m_Instance.Get<DialogCharacterSelection>().GetCurrentCharacterID();
+        // m_EffectTime is a field and grows with each pickup, so a reused object keeps adding the
+        // level bonus.
+        m_EffectTime += App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Frenzy);
+
+        App.m_Instance.Get<Sounds>().PlaySoundAt(SoundClips.ShieldPowerUp, player.transform.position);
+        App.m_Instance.Get<Prefabs>().SpawnEffect( PrefabEffect.Default, transform.position,1.0f);
+        player.GetComponent<CustomCharacterMotor>().SetSpeed(m_Speed, m_EffectTime);
+        player.GetComponent<CustomCharacterMotor>().SetFrenzy(true, m_EffectTime);
+    }
+}

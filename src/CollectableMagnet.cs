@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class CollectableMagnet : CollectableBase 
+{
+    public float m_ColliderSize = 9.0f;
+    public float m_EffectTime = 5.0f;
+    /// <summary>
+    /// Widens the player's magnet collider for the effect time.
+    /// </summary>
+    protected override void ActionEnter(GameObject player)
+    {
+        App.m_Instance.Get<Sounds>().PlaySoundAt(SoundClips.MagnetPowerUp, player.transform.position);
+        string id = App.m_Instance.Get<DialogCharacterSelection>().GetCurrentCharacterID();
+        // Adds to the field, so the bonus piles up if this object is picked up again.
+        m_EffectTime += App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Magnet);
+
+        App.m_Instance.Get<Prefabs>().SpawnEffect( PrefabEffect.Default, transform.position,1.0f);
+        player.GetComponent<CustomCharacterMotor>().SetMagnetSize(m_ColliderSize, m_EffectTime);
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Lists the daily tasks that are read from config.
+/// </summary>
+public class DailyTaskConfig
+{
+    public DailyTaskConfigItem[] DailyTaskItems;
+}

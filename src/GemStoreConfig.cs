@@ -1,0 +1,7 @@
+/// <summary>
+/// Gem store packs; ids index this array directly.
+/// </summary>
+public class GemStoreConfig
+{
+    public GemStoreConfigItem[] GemStoreItems;
+}

@@ -1,0 +1,464 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine.UI;
+using UnityEngine;
+
+/// <summary>
+/// Tracks the word to collect, the letter pickups placed on the map, the collected letters and the
+/// HUD slots that show the word.
+/// </summary>
+public class LetterCollecting : MainComponent
+{
+	public GameObject[] 				m_UILetters			= null;
+	public List<CollectableLetter>		m_MapLetters		= new List<CollectableLetter>();
+	public List<char>					m_CollectedLetters	= new List<char>();
+	public CollectablesFlying			m_LastLetter		= null;
+	private int m_CustomLevelId = -1;
+
+	public string m_CollectingWord = string.Empty;
+
+	public override void Init()
+	{
+		base.Init ();
+		FindUILetters ();
+	}
+
+	/// <summary>
+	/// The word is chosen first because everything that follows indexes into it; the endless mode
+	/// skips InitializeLetters here and calls it from AddLastTrigger instead.
+	/// </summary>
+	public override void Reset()
+	{
+		GenerateRandomWord ();
+
+		m_CollectedLetters.Clear ();
+		m_MapLetters.Clear ();
+		m_LastLetter = null;
+		DeactivateLetters ();
+
+		if (!Get<Levels> ().IsPlayingEndless ()) 
+		{
+			InitializeLetters ();
+		}
+	}
+
+	public override void LevelLoaded()
+	{
+
+	}
+
+	/// <summary>
+	/// Hides every HUD slot up to CollectablesFlying.Type.COUNT, so m_UILetters must hold at least
+	/// that many entries.
+	/// </summary>
+	public void DeactivateLetters()
+	{
+		for (int i = 0; i < (int)CollectablesFlying.Type.COUNT; i++)
+		{
+			m_UILetters [i].SetActive(false);
+		}
+	}
+
+	/// <summary>
+	/// The new pickup shows the next letter still missing, so it reads index
+	/// m_CollectedLetters.Count and needs fewer collected letters than the word has.
+	/// </summary>
+	public void AddTriggerEndless(CollectableLetter tl)
+	{
+		m_MapLetters.Add(tl);
+		int lastCollectedLetterId = m_CollectedLetters.Count;
+		// Once all but the last letter are collected, the pickup stays hidden because the flying
+		// pickup carries the final letter.
+		if (lastCollectedLetterId >= m_CollectingWord.Length - 1) 
+		{
+			tl.gameObject.SetActive(false);
+		}
+		char[] letters = m_CollectingWord.ToCharArray();
+		tl.ApplyLetter(letters[m_CollectedLetters.Count]);
+		Debug.Log("CREATED NEW LETTER: " + letters[m_CollectedLetters.Count] + " " + DateTime.Now.TimeOfDay);
+	}
+	public void AddTrigger(CollectableLetter tl)
+	{
+		// With a 5-letter word only 4 map pickups are visible; from the fifth pickup on, each one
+		// is hidden.
+		if (m_MapLetters.Count >= m_CollectingWord.Length - 1) 
+		{
+			tl.gameObject.SetActive(false);
+		}
+		m_MapLetters.Add(tl);
+
+		char[] letters = m_CollectingWord.ToCharArray();
+		int lastCollectedLetterId = m_CollectedLetters.Count;
+		m_MapLetters[m_MapLetters.Count - 1].ApplyLetter(letters[lastCollectedLetterId]);
+
+		Debug.Log("CREATED NEW LETTER: " + letters[lastCollectedLetterId] + " " + (m_LastLetter==null?"there is no fly and deactivate letter ":"activate letter ") +DateTime.Now.TimeOfDay);
+
+		// Until a flying pickup exists the map pickup stays hidden; AddLastTrigger shows them
+		// later.
+		if (m_LastLetter == null) 
+		{
+			tl.gameObject.SetActive(false);
+		}
+
+	}
+
+	/// <summary>
+	/// Called when tl is picked up: sorts the remaining pickups by distance from the player, then
+	/// relabels them in that order with the letters still missing.
+	/// </summary>
+	public void RemoveTrigger(CollectableLetter tl)
+	{
+		int lastCollectedLetterId = m_CollectedLetters.Count;
+		char[] letters = m_CollectingWord.ToCharArray();
+		string oldLetters = string.Empty;
+		foreach(char l in m_CollectedLetters)
+		{
+			oldLetters += l;
+		}
+
+		// This is the same list as m_MapLetters, not a copy, so the sort below reorders
+		// m_MapLetters in place.
+		List<CollectableLetter> tempList = m_MapLetters;
+		Transform player = Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().transform;
+
+		for (int i = 0; i < tempList.Count; ++i) 
+		{
+			GameObject tempObje = tempList[i].gameObject;
+			// Pickups already returned to the object pool, and tl itself, keep their place in the
+			// sort.
+			if(tempList[i] && tempList[i] != tl &&  tempList[i].transform.parent.name!="ObjectPool")
+			{
+				float minDist = Vector3.Distance(player.position, tempList[i].transform.position);
+				int sortId = i;
+				for(int z=i;z<tempList.Count;z++)
+				{
+					float distz = Vector3.Distance(player.position, tempList[z].transform.position);
+					if(distz < minDist)
+					{
+						minDist = distz;
+						sortId = z;
+					}
+				}
+				tempList[i] = tempList[sortId];
+				tempList[sortId]= tempObje.GetComponent<CollectableLetter>();
+			}
+			
+		}
+
+		tl.gameObject.SetActive(false);
+
+		for (int i = 0; i < tempList.Count; ++i) 
+		{
+			if(tempList[i] == tl)
+				continue;
+			 
+			// A pickup is hidden once all but the last letter are taken, or when it lies farther
+			// away than the flying pickup, so the final letter always comes last.
+			if(lastCollectedLetterId >= m_CollectingWord.Length - 1 || (m_LastLetter&&Vector3.Distance(player.position, tempList[i].transform.position) > Vector3.Distance(player.position, m_LastLetter.transform.position)))
+			{
+				if(tempList[i] && tempList[i].gameObject)
+				{
+					tempList[i].gameObject.SetActive(false);
+				}
+				Debug.Log("Deactivate "+ tempList[i].GetLetter() + " lastCollectedLetterId: "+ lastCollectedLetterId+" "+DateTime.Now.TimeOfDay);
+
+			}
+			else
+			{
+				// Nearer pickups get consecutive missing letters, e.g. with 2 collected the
+				// closest gets letters[2] and the next letters[3].
+				Debug.Log("Rename "+ tempList[i].GetLetter() + " to: " +letters[lastCollectedLetterId] + " parentname: "+tempList[i].transform.parent.name+" "+DateTime.Now.TimeOfDay);
+				tempList[i].ApplyLetter(letters[lastCollectedLetterId]);
+				tempList[i].gameObject.SetActive(true);
+				Debug.Log("Distance is: " + Vector3.Distance(player.position, tempList[i].transform.position));
+				lastCollectedLetterId ++;
+			}
+		}
+
+		if (m_LastLetter) 
+		{
+			// Clamped so the flying pickup never reads past the word's last letter.
+			if(lastCollectedLetterId >= m_CollectingWord.Length - 1)
+			{
+				lastCollectedLetterId = m_CollectingWord.Length - 1;
+			}
+			Debug.Log("m_LastLetter.ApplyLetter id: "+ lastCollectedLetterId+" "+DateTime.Now.TimeOfDay);
+			m_LastLetter.ApplyLetter (letters [lastCollectedLetterId]);
+		}
+		else
+		{
+			Debug.Log("THERE IS NO m_LastLetter "+DateTime.Now.TimeOfDay);
+		}
+
+		tl.gameObject.SetActive(false);
+		bool result = m_MapLetters.Remove(tl);
+
+		for (int i = 0; i < tempList.Count; i++) 
+		{
+			Debug.Log(tempList[i].GetLetter());
+		}
+		m_MapLetters = tempList;
+	}
+
+	/// <summary>
+	/// Registers the flying pickup, which always carries the word's last letter; its first child is
+	/// hidden here.
+	/// </summary>
+	public void AddLastTrigger(CollectablesFlying cf)
+	{
+		m_LastLetter = cf;
+		char[] letters = m_CollectingWord.ToCharArray ();
+		int lastCollectedLetterId = m_CollectingWord.Length-1;
+
+		m_LastLetter.transform.GetChild (0).transform.gameObject.SetActive (false);
+		m_LastLetter.ApplyLetter (letters [lastCollectedLetterId]);
+
+		if (Get<Levels> ().IsPlayingEndless ()) 
+		{
+			// In endless mode the flying pickup is only kept when exactly one letter is still
+			// missing; otherwise it goes back to the pool.
+			if(m_CollectedLetters.Count == m_CollectingWord.Length-1)
+			{
+				InitializeLetters();
+			}
+			else
+			{
+				m_LastLetter.Recycle();
+			}
+		}
+		else 
+		{
+			Debug.Log("Activate all letters: " + m_MapLetters.Count + " " +DateTime.Now.TimeOfDay);
+			{
+				
+				// The last letter belongs to the flying pickup, so only the first Length-1 map
+				// pickups are shown.
+				for(int i=0;i<m_CollectingWord.Length-1;++i)
+				{
+					if (i < m_MapLetters.Count)
+						m_MapLetters [i].gameObject.SetActive (true);
+				}
+			}
+		}
+	}
+	
+	/// <summary>
+	/// Records a pickup and lights the first HUD slot that matches it and is not yet glowing, so
+	/// repeated letters fill their slots in order.
+	/// </summary>
+	public void CollectLetter(char letter)
+	{
+		m_CollectedLetters.Add(letter);
+		char[] letters = m_CollectingWord.ToCharArray();
+		string oldLetters = string.Empty;
+		foreach(char l in m_CollectedLetters)
+		{
+			oldLetters += l;
+		}
+		Debug.Log("Collected letters:  " + oldLetters + " " + DateTime.Now.TimeOfDay);
+		for(int i = 0; i < letters.Length; i++)
+		{
+			// collect letter
+			if(letters[i] == letter)
+			{
+				Debug.Log("FOUND: " + !m_UILetters [i].transform.FindChild ("Glow").gameObject.activeSelf + " 2nd: " + (!m_UILetters [i].activeSelf && i == 0));
+				// Slot 0 also counts as free while its slot is inactive, which happens right after
+				// DeactivateLetters.
+				if(!m_UILetters[i].transform.FindChild("Glow").gameObject.activeSelf || (!m_UILetters[i].activeSelf && i == 0))
+				{
+					m_UILetters [i].SetActive (true);
+					m_UILetters [i].transform.FindChild ("Glow").gameObject.SetActive (true);
+					m_UILetters [i].transform.FindChild ("Text").GetComponent<Text> ().color = Color.white;
+					m_UILetters [i].transform.FindChild ("Text").GetComponent<Outline> ().enabled = true;
+					if(i > 0)
+					{
+						// A match past the first slot leaves the other slots as they are; only a
+						// match in slot 0 falls through to reset slots 1 and up to dimmed.
+						return;
+					}
+					break;
+				}
+			}
+		}
+
+		// deactivate other letters
+		for(int i = 1; i < letters.Length; i++)
+		{
+			m_UILetters [i].SetActive (true);
+			m_UILetters [i].transform.FindChild ("Glow").gameObject.SetActive (false);
+			Color colorHUD = Color.white;
+			// Slots not yet collected are drawn at 60% opacity.
+			colorHUD.a = 0.6f;
+			m_UILetters [i].transform.FindChild ("Text").GetComponent<Text> ().color = colorHUD;
+			m_UILetters [i].transform.FindChild ("Text").GetComponent<Outline> ().enabled = false;
+		}
+	}
+
+	public void SetCustomLevelIdForWord(int customLevelId)
+	{
+		m_CustomLevelId = customLevelId;
+	}
+
+	/// <summary>
+	/// A custom level id applies to one word only and goes back to -1 right after it is used.
+	/// </summary>
+	public void GenerateRandomWord()
+	{
+		m_CollectingWord = Get<Defaults>().GetRandomWord (m_CustomLevelId);
+		m_CustomLevelId = -1;
+		Debug.Log ("Word to collect:  " + m_CollectingWord +" "+DateTime.Now.TimeOfDay);
+
+		char[] letters = m_CollectingWord.ToCharArray ();
+
+		for (int i = 0; i < m_UILetters.Length && i < letters.Length; i++) 
+		{
+			// Update all letters
+			m_UILetters [i].transform.Find ("Text").GetComponent<Text> ().text = letters [i] + "";
+		}
+
+		Vector2 pos = m_UILetters [0].GetComponent<RectTransform> ().anchoredPosition;
+		// Hand-tuned x positions centre 3 to 7 slots; any other length keeps the previous layout.
+		switch (m_CollectingWord.Length) 
+		{
+		case 3:
+			pos.x = -167;
+			m_UILetters [0].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = -1;
+			m_UILetters [1].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 168;
+			m_UILetters [2].GetComponent<RectTransform> ().anchoredPosition = pos;
+			break;
+		case 4:
+			pos.x = -250;
+			m_UILetters [0].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = -85;
+			m_UILetters [1].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 85;
+			m_UILetters [2].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 250;
+			m_UILetters [3].GetComponent<RectTransform> ().anchoredPosition = pos;
+			break;
+		case 5:
+			pos.x = -338;
+			m_UILetters [0].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = -173;
+			m_UILetters [1].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = -3;
+			m_UILetters [2].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 162;
+			m_UILetters [3].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 327;
+			m_UILetters [4].GetComponent<RectTransform> ().anchoredPosition = pos;
+			break;
+		case 6:
+			pos.x = -417;
+			m_UILetters [0].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = -252;
+			m_UILetters [1].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = -82;
+			m_UILetters [2].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 83;
+			m_UILetters [3].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 248;
+			m_UILetters [4].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 393;
+			m_UILetters [5].GetComponent<RectTransform> ().anchoredPosition = pos;
+			break;
+		case 7:
+			pos.x = -513;
+			m_UILetters [0].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = -348;
+			m_UILetters [1].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = -178;
+			m_UILetters [2].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = -13;
+			m_UILetters [3].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 152;
+			m_UILetters [4].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 297;
+			m_UILetters [5].GetComponent<RectTransform> ().anchoredPosition = pos;
+			pos.x = 482;
+			m_UILetters [6].GetComponent<RectTransform> ().anchoredPosition = pos;
+			break;
+		}
+	}
+
+	/// <summary>
+	/// True when only the last letter, the flying pickup's, is still missing.
+	/// </summary>
+	public bool ForceFlying()
+	{
+		if (m_CollectedLetters.Count == m_CollectingWord.Length-1) 
+		{
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Every letter of the word must appear in the collected list and the counts must match, so a
+	/// 4-letter word needs exactly 4 collections.
+	/// </summary>
+	public bool IsFullCollected()
+	{
+		char[] letters = m_CollectingWord.ToCharArray();
+		int collectedCount = 0;
+		for(int i = 0; i < letters.Length; i++)
+		{
+			if(m_CollectedLetters.Contains(letters[i]))
+			{
+				collectedCount++;
+			}
+		}
+		return collectedCount == letters.Length && letters.Length == m_CollectedLetters.Count;
+	}
+
+	private void FindUILetters()
+	{
+		// Seven HUD slots are looked up by name under HUD/Letters/0, /1 and so on.
+		m_UILetters = new GameObject[7];
+		for(int i = 0; i < (int)CollectablesFlying.Type.COUNT; i++)
+		{
+			m_UILetters[i] = m_GUI.transform.Find("HUD/Letters/" + i).gameObject;
+		}
+	}
+
+	/// <summary>
+	/// Without a flying pickup, only empty map pickups are recycled and the list is kept; with one,
+	/// the list and the flying pickup are also cleared.
+	/// </summary>
+	private void InitializeLetters()
+	{
+		if (m_LastLetter) 
+		{
+			char[] letters = m_CollectingWord.ToCharArray();
+			m_LastLetter.ApplyLetter (letters[letters.Length-1]);
+		}
+		else
+		{
+			for(int i=0;i<m_MapLetters.Count;++i)
+			{
+				if(!m_MapLetters[i].HasLetter())
+				{
+					m_MapLetters[i].Recycle();
+				}
+			}
+			return;
+		}
+
+		for(int i=0;i<m_MapLetters.Count;++i)
+		{
+			if(!m_MapLetters[i].HasLetter())
+			{
+				m_MapLetters[i].Recycle();
+			}
+		}
+		m_MapLetters.Clear();
+		m_LastLetter = null;
+	}
+
+	private void DeactivateDublicatedLetters()
+	{
+	}
+
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Power-up entries, each with id "charID_PowerUp".
+/// </summary>
+public class PowerUpConfig
+{
+    public PowerUpConfigItems[] PowerUpItems;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Holds the word list that is read from config.
+/// </summary>
+public class RandomWords
+{
+    public string[] Words;
+}
