@@ -607,7 +607,7 @@ public class AppIntroController : MonoBehaviour {
 	public void ShowDialogGemStore(bool value, bool playSounds = true) {
 		
 		//we want to open the dialog only if store available
-		if(StoreService.GetInstance().IsStoreAvailable() != StoreService.StoreAvailableState.AVAILABLE && value == true) {
+		if(StoreService.GetInstance().IsStoreAvailable() != StoreService.PurchaseProductResult.Ok && value == true) {
 			Debug.Log("CAN NOT OPEN STORE: " + StoreService.GetInstance().IsStoreAvailable());
 			ShowDialogNoInternetConnection(true);
 			return;

@@ -271,9 +271,9 @@ public class DialogCollections : DialogSideTransitionComponentBase
 
         Get<Defaults>().SellCollectionPotion(collectionID);
 
-        TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "ItemPurchase", "Gems", null);
-        TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "Level", (Levels.GetMaxUnlockedLevel() + 1).ToString(), null);
-        TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "PurchasedBy", "Collectibles", null);
+        TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "ItemPurchase", "Gems");
+        TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "Level", (Levels.GetMaxUnlockedLevel() + 1).ToString());
+        TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "PurchasedBy", "Collectibles");
 
         ApplyData();
 
@@ -297,9 +297,9 @@ public class DialogCollections : DialogSideTransitionComponentBase
                 string collectionItemColor = m_CollectionItemColors[collectionID];
 
                 // The item letter comes from the slot index: slot 0 is A through slot 3 is D.
-                TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "ItemPurchase", "Collectible" + collectionItemColor + ("ABCD")[itemID].ToString(), null);
-                TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "Level", (Levels.GetMaxUnlockedLevel() + 1).ToString(), null);
-                TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "PurchasedBy", "Coins", null);
+                TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "ItemPurchase", "Collectible" + collectionItemColor + ("ABCD")[itemID].ToString());
+                TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "Level", (Levels.GetMaxUnlockedLevel() + 1).ToString());
+                TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "PurchasedBy", "Coins");
 
                 Defaults.IncreaseItemCount("Collection_" + collectionID + "_Item_" + itemID, 1);
                 ApplyData();

@@ -79,7 +79,7 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
 
         if(value)
         {
-            Get<Notifications>().HideSign(Notification.Tasks);
+            Get<Notifications>().HideSign((int)NavigationButton.Type.DAILY_TASK);
             m_CloseButton.SetActive(true);
         }
         else

@@ -184,11 +184,11 @@ public class DialogFinish : DialogComponentBase
 	{
 		for (int index = 0; index < 3; index++)
 		{
-			// Only the highest earned star plays a sound. This relies on Star1..Star3 being
+			// Only the highest earned star plays a sound. This relies on FinishStar1..FinishStar3 being
 			// consecutive SoundClips values.
 			if (count - 1 == index)
 			{
-				Get<Sounds>().PlaySound ((SoundClips)((int)(SoundClips.Star1) + index), 0.5f);
+				Get<Sounds>().PlaySound ((SoundClips)((int)(SoundClips.FinishStar1) + index), 0.5f);
 			}
 			m_Stars[index].SetActive(true);
 			m_Stars[index].GetComponent<Image>().color = (count > index)?Color.white :new Color (1.0f, 1.0f, 1.0f, 0.2f);

@@ -55,16 +55,16 @@ public class DialogFinishEndless : DialogComponentBase
 
 			Get<Sounds>().PlayMusic(MusicClips.MenuMusic, duration + 1.5f);
 
-			PSDKWrapper.Instance.LogNonTimedEvent("Endless_Level", "Distance", Get<HUD>().GetVisableDistance().ToString());
+			PSDKWrapper.Instance.LogNonTimedEvent("Endless_Level", "Distance", Get<HUD>().GetVisableDistance(Get<Prefabs>().GetMainPlayerId()).ToString());
 			PSDKWrapper.Instance.LogNonTimedEvent("Level_Completed_" + Get<LevelGeneration>().GetLevelName(false), "Stars", "3");
 			// SetRunDistance reads the stored record before overwriting it, so SetRecord below is
 			// handed the value already raised to this run's distance when the run set a new best.
-			SetRunDistance(Get<HUD>().GetVisableDistance());
+			SetRunDistance(Get<HUD>().GetVisableDistance(Get<Prefabs>().GetMainPlayerId()));
 			// The total-coins tween starts from the stored coin count, so it must run before
 			// ChangeCoins adds this run's coins; called after, the total would count them twice.
-			SetTotalCoins(Get<CustomCharacterMotor>().GetCoinCount());
+			SetTotalCoins(Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().GetCoinCount());
 			SetRecord(Get<Defaults>().GetEndlessDistanceRecord());
-			Get<Defaults>().ChangeCoins(Get<CustomCharacterMotor>().GetCoinCount());
+			Get<Defaults>().ChangeCoins(Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().GetCoinCount());
 			SetCollectedCoins(Get<HUD>().GetCollectedCoinCount());
 		}
 	}
@@ -123,14 +123,14 @@ public class DialogFinishEndless : DialogComponentBase
 	{
 		// Displayed total is stored coins plus this run's coins, e.g. 500 stored and 40 collected
 		// shows 540.
-		m_TotalCoins.text = (Get<Defaults>().GetCoinCount() + score).ToString ();
+		m_TotalCoins.text = (Defaults.GetCoinCount() + score).ToString ();
 		
 		TweenTextNumber tweener = m_TotalCoins.GetComponent<TweenTextNumber> ();
 		
 		Get<Sounds>().PlaySound(SoundClips.CoinsBarRising, tweener.delay + 0.7f);
 		
-		tweener.from = Get<Defaults>().GetCoinCount();
-		tweener.to = Get<Defaults>().GetCoinCount() + score;
+		tweener.from = Defaults.GetCoinCount();
+		tweener.to = Defaults.GetCoinCount() + score;
 		tweener.Reset();
 		tweener.enabled = true;
 	}
@@ -176,7 +176,7 @@ public class DialogFinishEndless : DialogComponentBase
 		if(PSDKWrapper.TryShowRV(EndOfRV))
 		{
 			PSDKWrapper.Instance.LogNonTimedEvent("RV_watch_Scene", "Double_the_Prize", Get<LevelGeneration>().GetLevelName(false));
-			PSDKWrapper.Instance.LogNonTimedEvent("RV_watch_Highest_Level", "Double_the_Prize", (Get<Levels>().GetMaxUnlockedLevel() + 1).ToString());
+			PSDKWrapper.Instance.LogNonTimedEvent("RV_watch_Highest_Level", "Double_the_Prize", (Levels.GetMaxUnlockedLevel() + 1).ToString());
 		}
 	}
 
@@ -193,7 +193,7 @@ public class DialogFinishEndless : DialogComponentBase
 			m_CoinText.to = score * 2;
 			m_CoinText.Reset();
 			m_CoinText.enabled = true;
-			m_TotalCoins.text = Get<Defaults>().GetCoinCount().ToString();
+			m_TotalCoins.text = Defaults.GetCoinCount().ToString();
 			m_DoubleRewardButton.gameObject.SetActive(false);
 			m_Doubled = true;
 		}

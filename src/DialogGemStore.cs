@@ -28,7 +28,7 @@ public class DialogGemStore : DialogSideTransitionComponentBase
 	{
 		// When the store is unavailable, opening shows the no-connection dialog instead; closing
 		// is not blocked.
-		if(value && StoreService.GetInstance().IsStoreAvailable() != StoreService.STORE_SUCCESS)
+		if(value && StoreService.GetInstance().IsStoreAvailable() != StoreService.PurchaseProductResult.Ok)
 		{
 			Debug.Log("CAN NOT OPEN STORE: " + StoreService.GetInstance().IsStoreAvailable());
 			Get<DialogNoInternetConnection>().ShowDialog(true);
@@ -78,7 +78,7 @@ public class DialogGemStore : DialogSideTransitionComponentBase
 	{
 		// Unlike the override, this check also runs on close; any pending exit delegate is passed
 		// on so it still fires from the no-connection dialog.
-		if (StoreService.GetInstance ().IsStoreAvailable () != StoreService.STORE_SUCCESS) {
+		if (StoreService.GetInstance ().IsStoreAvailable () != StoreService.PurchaseProductResult.Ok) {
 			Debug.Log ("CAN NOT OPEN STORE: " + StoreService.GetInstance ().IsStoreAvailable ());
 			if (m_ExitDelegate != null) {
 				Get<DialogNoInternetConnection> ().SetExitDelegate (delegate {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;

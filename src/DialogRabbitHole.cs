@@ -64,7 +64,7 @@ public class DialogRabbitHole : DialogComponentBase
 		if (value) {
 			if(IsAbleToPlay())
 			{
-				StartCoroutine(Get<HUD>().EnableEndlessButtonNotification(false));
+				StartCoroutine(Get<HUD>().EnableMultiplayerButtonNotification(false));
 				Play ();
 			} else {
 				Get<DialogLives>().ShowDialog(true, false);
@@ -296,7 +296,7 @@ public class DialogRabbitHole : DialogComponentBase
 	{
 		DateTime now = System.DateTime.Now;
 		TimeSpan timeSincelastPlayed = now.Subtract(Get<Defaults>().GetEndlessLastPlayed());
-		return Get<Defaults>().GetEndlessCooldownTime().Subtract(timeSincelastPlayed);
+		return Defaults.GetEndlessCooldownTime().Subtract(timeSincelastPlayed);
 	}
 
 	public bool IsAbleToPlay()
@@ -323,8 +323,8 @@ public class DialogRabbitHole : DialogComponentBase
 		Get<Sounds>().PlaySound(SoundClips.ButtonClick);
 		// ChangeDiamonds is called with the negated ticket price, and its false result leads to
 		// the gem store; the ticket is granted only on true.
-		if (Get<Defaults>().ChangeDiamonds(-Get<Defaults>().GetItemPrice("TicketToRabbitHole"))){
-			Get<Defaults>().IncreaseItemCount("TicketToRabbitHole", 1);
+		if (Defaults.ChangeDiamonds(-Defaults.GetItemPrice("TicketToRabbitHole"))){
+			Defaults.IncreaseItemCount("TicketToRabbitHole", 1);
 			RefreshAvailability(true);
 		} else {
 			// After the gem store closes this dialog is reopened, which with lives left starts a

@@ -342,8 +342,8 @@ public class DialogWorldSelection : DialogComponentBase
 			if (pinParent != null) pinParent.to =  new Vector3(0, 50f, 0);
 		}
 
-		var boarder = m_Pin.transform.Find("Parent/Boarder").GetComponent<RectTransform>();
-		boarder.localEulerAngles = new Vector3(0, 0, Mathf.MoveTowardsAngle(boarder.localEulerAngles.z, angle, Time.deltaTime * 400f));
+		var pinBoarder = m_Pin.transform.Find("Parent/Boarder").GetComponent<RectTransform>();
+		pinBoarder.localEulerAngles = new Vector3(0, 0, Mathf.MoveTowardsAngle(pinBoarder.localEulerAngles.z, angle, Time.deltaTime * 400f));
 		
 		// The pin can be tapped only as an edge arrow, and the tap starts scrolling back to the
 		// level.
@@ -511,7 +511,7 @@ public class DialogWorldSelection : DialogComponentBase
 				{
 					// With no lives left, the lives dialog is forced open instead of starting the
 					// level.
-					Get<DialogLives>().ShowDialog(true, force:true);
+					Get<DialogLives>().ShowDialog(true, closeOthers:true);
 				}
 			}
 		}

@@ -161,7 +161,7 @@ public class EnemyBase : GenerationObject
                 {
                     // Only this branch can hurt the player; m_ForceAttack is passed through to
                     // decide how.
-                    vPlayer.EnemyHit(this, m_ForceAttack);
+                    vPlayer.EnemyHit(this, m_ForceAttack, false);
                 }
             }
         }

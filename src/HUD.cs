@@ -1240,7 +1240,7 @@ public class HUD : MainComponent
 		Get<Sounds>().PlaySound(SoundClips.ButtonClick);
 		
 		Get<Notifications>().m_Watched = true;
-		Get<Notifications>().HideSign( Defaults.NavigationOrder.Collections );
+		Get<Notifications>().HideSign( (int)NavigationButton.Type.MORE_APPS );
 
 		// The HUD is blocked only if the overlay actually opened; the close callback unblocks it.
 		if ( PSDKWrapper.TryShowMoreApps(EndOfMoreApps) )

@@ -48,12 +48,11 @@ public class LetterCollecting : MainComponent
 	}
 
 	/// <summary>
-	/// Hides every HUD slot up to CollectablesFlying.Type.COUNT, so m_UILetters must hold at least
-	/// that many entries.
+	/// Hides every HUD letter slot in m_UILetters.
 	/// </summary>
 	public void DeactivateLetters()
 	{
-		for (int i = 0; i < (int)CollectablesFlying.Type.COUNT; i++)
+		for (int i = 0; i < m_UILetters.Length; i++)
 		{
 			m_UILetters [i].SetActive(false);
 		}
@@ -417,7 +416,7 @@ public class LetterCollecting : MainComponent
 	{
 		// Seven HUD slots are looked up by name under HUD/Letters/0, /1 and so on.
 		m_UILetters = new GameObject[7];
-		for(int i = 0; i < (int)CollectablesFlying.Type.COUNT; i++)
+		for(int i = 0; i < m_UILetters.Length; i++)
 		{
 			m_UILetters[i] = m_GUI.transform.Find("HUD/Letters/" + i).gameObject;
 		}

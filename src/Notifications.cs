@@ -136,9 +136,9 @@ public class Notifications : MainComponent
 	
 	public bool IsNewPowerUpAvailable()
 	{
-		// Checks every power-up from Magnet to Score for the current character; one that can be
+		// Checks every power-up from Magnet to Size for the current character; one that can be
 		// paid in gold or diamonds and is below its maximum level counts.
-		for(PowerUps p = PowerUps.Magnet; p <= PowerUps.Score; p++)
+		for(PowerUps p = PowerUps.Magnet; p <= PowerUps.Size; p++)
 		{
 			string characterId = Get<DialogCharacterSelection>().GetCurrentCharacterID();
 			if(Defaults.GetUpgradePowerUpGoldPrice(characterId, p) <= Defaults.GetCoinCount() || 

@@ -39,7 +39,7 @@ public class Sounds : MainComponent
         m_MusicSource2 = sources[2];
         if (Defaults.IsLvl1IntroFallToChairDone())
         {
-            PlayMusic(Sounds.MusicClips.MenuMusic);
+            PlayMusic(MusicClips.MenuMusic);
         }  
         
     }
@@ -211,14 +211,14 @@ public class Sounds : MainComponent
 
             float customVolume = m_Volume;            
 
-            if (clip == Sounds.SoundClips.HitHead)
+            if (clip == SoundClips.PlayerGetHit)
             {
                 customVolume = m_Volume * 0.7f;
             }            
 
             // These match on enum names, so renaming a clip changes its volume.
-            if (clip.ToString().Contains("RunsAway") || clip.ToString().Contains("SpecialAnimation") || clip == Sounds.SoundClips.Wow 
-                || clip == Sounds.SoundClips.Nice || clip == Sounds.SoundClips.Fantastic || clip == Sounds.SoundClips.WellDone)
+            if (clip.ToString().Contains("RunsAway") || clip.ToString().Contains("SpecialAnimation") || clip == SoundClips.Wow 
+                || clip == SoundClips.Nice || clip == SoundClips.Fantastic || clip == SoundClips.WellDone)
             {
                 customVolume =  m_Volume * 3.0f;
             } 
@@ -262,13 +262,13 @@ public class Sounds : MainComponent
 
             float customVolume = m_Volume;
 
-            if (clip == Sounds.SoundClips.HitHead)
+            if (clip == SoundClips.PlayerGetHit)
             {
                 customVolume = m_Volume * 0.7f;
             }
 
-            if (clip.ToString().Contains("RunsAway") || clip.ToString().Contains("SpecialAnimation") || clip == Sounds.SoundClips.Wow 
-                || clip == Sounds.SoundClips.Nice || clip == Sounds.SoundClips.Fantastic || clip == Sounds.SoundClips.WellDone)
+            if (clip.ToString().Contains("RunsAway") || clip.ToString().Contains("SpecialAnimation") || clip == SoundClips.Wow 
+                || clip == SoundClips.Nice || clip == SoundClips.Fantastic || clip == SoundClips.WellDone)
             {
                 customVolume =  m_Volume * 3.0f;
             }
@@ -377,16 +377,16 @@ public class Sounds : MainComponent
         {
             motor = Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>();
         }
-        // A multiplier other than 1 selects the CollectMulti clip.
+        // A multiplier other than 1 selects the DoubleCoinSound clip.
         defaultMultiplier = (motor.m_CoinMultiplier == 1);
 
         if (Get<Levels>().isPlayingMultiplayer() && player != App.m_Instance.Get<Prefabs>().GetMainPlayer())
         {
-            PlaySoundAt(defaultMultiplier ? Sounds.SoundClips.Collect : Sounds.SoundClips.CollectMulti, player.transform.position);
+            PlaySoundAt(defaultMultiplier ? SoundClips.PlayerCollect : SoundClips.DoubleCoinSound, player.transform.position);
 				return;
 		}
 
-        AudioClip cclip = Get<Prefabs>().m_SoundClips[defaultMultiplier ? (int)Sounds.SoundClips.Collect : (int)Sounds.SoundClips.CollectMulti];
+        AudioClip cclip = Get<Prefabs>().m_SoundClips[defaultMultiplier ? (int)SoundClips.PlayerCollect : (int)SoundClips.DoubleCoinSound];
 
         if (cclip != null)
         {
@@ -426,13 +426,13 @@ public class Sounds : MainComponent
         if (Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().IsBoostedSize())
         {
             // Range(x, x+1) always gives x, so only one heavy-step clip is used.
-            idx = UnityEngine.Random.Range((int)Sounds.SoundClips.StepsHeavy, (int)Sounds.SoundClips.StepsHeavy+1);
+            idx = UnityEngine.Random.Range((int)SoundClips.PlayerBigStep1, (int)SoundClips.PlayerBigStep1+1);
         }
         else
         {
-            // Picks one of the seven step clips starting at Steps, which must be consecutive in
+            // Picks one of the seven step clips starting at PlaterStep1, which must be consecutive in
             // the enum.
-            idx = UnityEngine.Random.Range((int)Sounds.SoundClips.Steps, (int)Sounds.SoundClips.Steps+7);
+            idx = UnityEngine.Random.Range((int)SoundClips.PlaterStep1, (int)SoundClips.PlaterStep1+7);
         }
 
         AudioClip cclip = Get<Prefabs>().m_SoundClips[idx];
@@ -546,7 +546,7 @@ public class Sounds : MainComponent
         {
             yield break;
         }
-        if (clip == Sounds.SoundClips.CoinsBarRising && App.m_Instance.m_LoadedLevel && !Get<DialogFinish>().IsOpened())
+        if (clip == SoundClips.CoinsBarRising && App.m_Instance.m_LoadedLevel && !Get<DialogFinish>().IsOpened())
         {
             yield break;
         }

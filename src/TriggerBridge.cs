@@ -12,7 +12,7 @@ public class TriggerBridge : CollectableBase
 		transform.GetChild(0).GetComponent<Animation>().Play();
 
 		// Chooses one of the two bridge sounds with equal odds.
-		SoundClips bridgeSound = Random.value < 0.5f ? SoundClips.BridgeCakeChocolate : SoundClips.BridgeJello;
+		SoundClips bridgeSound = Random.value < 0.5f ? SoundClips.WoodenBridge1 : SoundClips.WoodenBridge2;
 		App.m_Instance.Get<Sounds>().PlaySoundAt(bridgeSound, player.transform.position, 0);
 	}
 }
