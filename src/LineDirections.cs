@@ -1,0 +1,7 @@
+/// <summary>
+/// Direction a LineHolder platform runs in.
+/// </summary>
+public enum LineDirections
+{
+    STRAIGHT
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Called once when a GUI rotation has settled.
+/// </summary>
+public delegate void RotationEnd();
