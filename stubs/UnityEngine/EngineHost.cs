@@ -54,17 +54,23 @@ namespace UnityEngine
 				var handlers = t.m_GameObject.m_Components.Where(c => c is IPointerDownHandler && ((Behaviour)c).isActiveAndEnabled).ToList();
 				if (handlers.Count == 0) continue;
 				foreach (Component c in handlers)
-					if (!c.m_Destroyed) { ((IPointerDownHandler)c).OnPointerDown(data); any |= !(c is Selectable); }
+					if (!c.m_Destroyed) { Guard(() => ((IPointerDownHandler)c).OnPointerDown(data)); any |= !(c is Selectable); }
 				break;
 			}
 			for (Transform t = go.transform; t != null; t = t.m_Parent)
 			{
 				Button b = t.m_GameObject.m_Components.OfType<Button>().FirstOrDefault(x => x.isActiveAndEnabled);
 				if (b == null) continue;
-				if (b.interactable && CanvasInteractable(b.transform)) { b.onClick.Invoke(); any = true; }
+				if (b.interactable && CanvasInteractable(b.transform)) { Guard(b.onClick.Invoke); any = true; }
 				break;
 			}
 			return any;
+		}
+		// the event system logs a handler's exception and goes on
+		static void Guard(Action a)
+		{
+			try { a(); }
+			catch (Exception e) { Engine.Report(e); }
 		}
 		static bool CanvasInteractable(Transform t)
 		{

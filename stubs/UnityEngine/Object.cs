@@ -42,7 +42,7 @@ namespace UnityEngine
 			return arr;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object => Engine.LiveObjects(typeof(T)).Cast<T>().ToArray();
-		public static T FindObjectOfType<T>() where T : Object => (T)Engine.LiveObjects(typeof(T)).FirstOrDefault();
+		public static Object FindObjectOfType(Type type) => Engine.LiveObjects(type).FirstOrDefault();
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
