@@ -44,7 +44,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
 		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine);
-		public void StopAllCoroutines() => Engine.StopCoroutines(this);
 		public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
 		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
 	}

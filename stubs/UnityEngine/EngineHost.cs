@@ -59,9 +59,10 @@ namespace UnityEngine
 			}
 			for (Transform t = go.transform; t != null; t = t.m_Parent)
 			{
-				Button b = t.m_GameObject.m_Components.OfType<Button>().FirstOrDefault(x => x.isActiveAndEnabled);
-				if (b == null) continue;
-				if (b.interactable && CanvasInteractable(b.transform)) { Guard(b.onClick.Invoke); any = true; }
+				// the click goes to the nearest enabled click handler: a Button, or an EventTrigger (whose click entries the game never uses)
+				var h = t.m_GameObject.m_Components.FirstOrDefault(x => (x is Button || x is EventTrigger) && ((Behaviour)x).isActiveAndEnabled);
+				if (h == null) continue;
+				if (h is Button b && b.interactable && CanvasInteractable(b.transform)) { Guard(b.onClick.Invoke); any = true; }
 				break;
 			}
 			return any;

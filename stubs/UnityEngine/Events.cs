@@ -17,7 +17,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> m_Calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => m_Calls.Add(call);
-		public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
 		public void Invoke() { foreach (UnityAction a in m_Calls.ToArray()) a(); }
 		internal override void Clear() => m_Calls.Clear();
 	}
@@ -26,7 +25,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_Calls.ToArray()) a(arg0); }
 		internal override void Clear() => m_Calls.Clear();
 	}

@@ -16,7 +16,7 @@ namespace UnityEngine
 		public static float time => (float)Engine.s_Time;
 		public static float unscaledTime => (float)Engine.s_Unscaled;
 		public static float timeSinceLevelLoad => (float)(Engine.s_Time - Engine.s_LevelLoadTime);
-		public static int frameCount => Engine.s_Frame;
+		internal static int frameCount => Engine.s_Frame;
 		public static float timeScale
 		{
 			get => Engine.s_TimeScale;

@@ -50,10 +50,9 @@ namespace UnityEngine
 
 	public sealed class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
 		public bool enableEmission { get; set; } = true;
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	/// <summary>Keeps the parameters set on it; there are no states or transitions.</summary>

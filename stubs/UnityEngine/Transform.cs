@@ -80,7 +80,7 @@ namespace UnityEngine
 			get
 			{
 				var m = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
-				return m_Parent == null ? m : m_Parent.localToWorldMatrix * m;
+				return m_Parent == null ? m : Matrix4x4.Mul(m_Parent.localToWorldMatrix, m);
 			}
 		}
 		public Matrix4x4 worldToLocalMatrix
@@ -88,7 +88,7 @@ namespace UnityEngine
 			get
 			{
 				var m = Matrix4x4.InverseTRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
-				return m_Parent == null ? m : m * m_Parent.worldToLocalMatrix;
+				return m_Parent == null ? m : Matrix4x4.Mul(m, m_Parent.worldToLocalMatrix);
 			}
 		}
 		public void LookAt(Transform target)
