@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Component : Object
+	public abstract class Component : Object
 	{
 		internal GameObject m_GameObject;
 		internal bool m_Awoken, m_EnabledCalled;
@@ -28,7 +28,7 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() => Engine.GetComponentInParent<T>(m_GameObject);
 	}
 
-	public class Behaviour : Component
+	public abstract class Behaviour : Component
 	{
 		internal bool m_Enabled = true;
 		public bool enabled
@@ -39,7 +39,7 @@ namespace UnityEngine
 		public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
 	}
 
-	public class MonoBehaviour : Behaviour
+	public abstract class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }

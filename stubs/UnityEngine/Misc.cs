@@ -30,7 +30,12 @@ namespace UnityEngine
 		public static void Log(object message) { if (EngineHost.LogEnabled) Console.WriteLine(message); }
 		public static void LogWarning(object message) { if (EngineHost.LogEnabled) Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { if (EngineHost.LogEnabled) Console.Error.WriteLine("Error: " + message); }
-		public static void LogException(Exception exception) { if (EngineHost.LogEnabled) Console.Error.WriteLine("Exception: " + exception); }
+		public static void LogException(Exception exception)
+		{
+			if (!EngineHost.LogEnabled) return;
+			string at = exception.StackTrace?.Split('\n')[0].Trim();
+			Console.Error.WriteLine(exception.GetType().Name + ": " + exception.Message + (at != null ? " (" + at + ")" : ""));
+		}
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
@@ -59,10 +64,10 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue) => s_Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
 		public static string GetString(string key) => s_Values.TryGetValue(key, out object v) && v is string s ? s : "";
 		public static bool HasKey(string key) => s_Values.ContainsKey(key);
-		public static void SetInt(string key, int value) { s_Values[key] = value; Save(); }
-		public static void SetString(string key, string value) { s_Values[key] = value ?? ""; Save(); }
-		public static void DeleteAll() { s_Values.Clear(); Save(); }
-		public static void Save()
+		public static void SetInt(string key, int value) { s_Values[key] = value; Write(); }
+		public static void SetString(string key, string value) { s_Values[key] = value ?? ""; Write(); }
+		public static void DeleteAll() { s_Values.Clear(); Write(); }
+		static void Write()
 		{
 			if (s_Path == null) return;
 			string dir = Path.GetDirectoryName(Path.GetFullPath(s_Path));

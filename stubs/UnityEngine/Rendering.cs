@@ -25,7 +25,7 @@ namespace UnityEngine
 		public static Material skybox { get; set; }
 	}
 
-	public class Renderer : Component
+	public abstract class Renderer : Component
 	{
 		Material m_Material;
 		public bool enabled { get; set; } = true;
