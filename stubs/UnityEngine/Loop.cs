@@ -118,16 +118,16 @@ namespace UnityEngine
 		internal static T[] GetComponents<T>(GameObject go) => go.m_Components.OfType<T>().ToArray();
 		internal static T GetComponentInChildren<T>(GameObject go)
 		{
-			T found = default;
+			// active objects only, as in Unity; the implicit add happens only when nothing in the subtree has one
+			object found = null;
 			bool any = false;
 			Walk(go, g =>
 			{
-				if (any) return;
 				foreach (Component c in g.m_Components)
-					if (c is T t) { any = true; if (g.activeInHierarchy) found = t; break; }
+					if (c is T) { any = true; if (found == null && g.activeInHierarchy) found = c; }
 			});
 			if (!any && IsStandIn(typeof(T)) && !go.m_Destroyed) return (T)(object)AddComponent(go, typeof(T));
-			return found;
+			return (T)found;
 		}
 		internal static T[] GetComponentsInChildren<T>(GameObject go)
 		{
