@@ -18,9 +18,9 @@ namespace Unibill
 		public static event Action<bool> onTransactionsRestored;
 		public static event Action<PurchaseFailedEvent> onPurchaseFailed;
 		public static event Action<PurchaseEvent> onPurchaseCompleteEvent;
-#pragma warning disable 67 // deferred purchases (parental approval) never happen here
+#pragma warning disable 67, 414 // deferred purchases (parental approval) never happen here
 		public static event Action<PurchasableItem> onPurchaseDeferred;
-#pragma warning restore 67
+#pragma warning restore 67, 414
 
 		/// <summary>Null until Initialise; then the inventory's items (empty if the file is missing).</summary>
 		public static PurchasableItem[] AllPurchasableItems { get; private set; }
