@@ -14,7 +14,7 @@ namespace TabTale.Plugins.PSDK
 			{
 				if (s_Instance == null)
 				{
-					s_Instance = FindObjectOfType<T>();
+					s_Instance = (T)FindObjectOfType(typeof(T));
 					if (s_Instance == null)
 						s_Instance = new GameObject(typeof(T).Name).AddComponent<T>();
 				}

@@ -74,7 +74,7 @@ public abstract class UITweener : MonoBehaviour
 		if (style == Style.Loop)
 		{
 			if (m_Factor > 1f || m_Factor < 0f)
-				m_Factor -= (float)System.Math.Floor(m_Factor);
+				m_Factor -= Mathf.Floor(m_Factor);
 		}
 		else if (m_Forward ? m_Factor >= 1f : m_Factor <= 0f)
 		{
