@@ -64,7 +64,7 @@ public class MoveTowardsGUI : MonoBehaviour
             m_LastCameraPosition = m_Camera.position;
         }
         if (m_Z < 0)
-            m_Z = cam.WorldToScreenPoint(transform.position).z;
+            m_Z = Vector3.Dot(transform.position - cam.transform.position, cam.transform.forward);
 
         // The HUD canvas is a screen-space overlay, so the panel's position is its screen point.
         Vector3 target = cam.ScreenToWorldPoint(new Vector3(m_Target.position.x, m_Target.position.y, m_Z));

@@ -9,6 +9,6 @@ public class Rotate : MonoBehaviour
 
     void Update()
     {
-        transform.Rotate(0, m_DegreesPerSecond * Time.deltaTime, 0);
+        transform.localRotation = transform.localRotation * Quaternion.Euler(0, m_DegreesPerSecond * Time.deltaTime, 0);
     }
 }
