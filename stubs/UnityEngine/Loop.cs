@@ -535,6 +535,7 @@ namespace UnityEngine
 			RunCoroutines(PhUpdate);
 			RunInvokes();
 			CallAll("LateUpdate");
+			CallAll("OnGUI");
 			RunCoroutines(PhEnd);
 			foreach (var d in s_Destroys.ToArray())
 				if (d.due <= s_Time + 1e-6) { s_Destroys.Remove(d); DestroyNow(d.obj); }
