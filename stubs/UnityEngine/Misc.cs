@@ -169,7 +169,7 @@ namespace UnityEngine
 		public GUIStyleState onHover { get; } = new GUIStyleState();
 		public RectOffset padding { get; } = new RectOffset();
 	}
-	/// <summary>IMGUI is never drawn (OnGUI is not called), so no button is ever pressed.</summary>
+	/// <summary>IMGUI is never drawn: OnGUI is called each frame, but no button is ever pressed.</summary>
 	public static class GUI { public static bool Button(Rect position, string text) => false; }
 	public static class Gizmos
 	{
