@@ -465,7 +465,7 @@ public class AppIntroController : MonoBehaviour {
 		if (pauseStatus) {
 			m_PausedTime = DateTime.Now;
 			// State is saved on every pause, and quit is routed through here too.
-			PlayerPrefs.SetString("Data", JsonMapper.ToJson(Defaults.m_StateData, false));
+			PlayerPrefs.SetString("Data", JsonMapper.ToJson(Defaults.m_StateData));
 		} else {
 			// Coming back after an hour or more of pause restarts from scene 0.
 			if (DateTime.Now.Subtract(m_PausedTime).TotalSeconds >= 3600){

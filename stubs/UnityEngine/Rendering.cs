@@ -11,6 +11,14 @@ namespace UnityEngine
 		/// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
 		public static Camera main => Engine.s_All.OfType<Camera>().FirstOrDefault(c => !c.m_Destroyed && c.isActiveAndEnabled && c.CompareTag("MainCamera"));
 		public float nearClipPlane { get; set; } = 0.3f;
+
+		/// <summary>A perspective camera with Unity's default 60 degree vertical field of view, over the whole screen.</summary>
+		public Vector3 ScreenToWorldPoint(Vector3 p)
+		{
+			float halfH = p.z * (float)System.Math.Tan(System.Math.PI / 6), halfW = halfH * Screen.width / Screen.height;
+			Transform t = transform;
+			return t.position + t.forward * p.z + t.right * ((p.x / Screen.width * 2f - 1f) * halfW) + t.up * ((p.y / Screen.height * 2f - 1f) * halfH);
+		}
 	}
 
 	public enum LightShadows { None, Hard, Soft }
