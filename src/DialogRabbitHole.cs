@@ -64,7 +64,7 @@ public class DialogRabbitHole : DialogComponentBase
 		if (value) {
 			if(IsAbleToPlay())
 			{
-				StartCoroutine(Get<HUD>().EnableMultiplayerButtonNotification(false));
+				StartCoroutine(Get<HUD>().EnableEndlessButtonNotification(false));
 				Play ();
 			} else {
 				Get<DialogLives>().ShowDialog(true, false);

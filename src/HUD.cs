@@ -422,6 +422,13 @@ public class HUD : MainComponent
 		m_MultiplayerButton.transform.FindChild("Notification").gameObject.SetActive(value); // in multi player mode notification on multi button lies on top of screen
 	}
 
+	public IEnumerator EnableEndlessButtonNotification (bool value)
+	{
+		// Waits 1.5 seconds before toggling, as its multiplayer twin does.
+		yield return new WaitForSeconds(1.5f);
+		m_GUI.transform.Find("HUD/RabbitHole/Notification").gameObject.SetActive(value);
+	}
+
 	public void EnableMultiplayerButton(bool value) 
 	{
 		// when we use direct reference to object this enables notification on it
