@@ -1,0 +1,127 @@
+// The engine's part of a start, for the program and the tests: loads the first scene, runs the frame loop,
+// and carries out the typed commands (tap, back, wait, show, quit).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Host
+{
+	/// <summary>Frames run after a tap or a key so the game reacts.</summary>
+	public const int ReactFrames = 5;
+
+	/// <summary>Starts the app as a player does (prefs kept in prefsPath) and runs frames until the intro or App is up.</summary>
+	public static void Start(string prefsPath)
+	{
+		Scenes.Register();
+		EngineHost.PlayerPrefsPath = prefsPath;
+		EngineHost.LoadFirstScene();
+		RunUntil(() => AppIntroController.instance || AppStarted(), 30 * 30);
+	}
+
+	/// <summary>Start, tap Play and run until App has started (the intro ends on its own or by Skip).</summary>
+	public static void Boot(string prefsPath)
+	{
+		Start(prefsPath);
+		EngineHost.Tap("UI/IntroSceneCanvas/ButtonPlay");
+		RunUntil(AppStarted, 60 * 30);
+		EngineHost.Frames(ReactFrames);
+	}
+
+	/// <summary>App.Start has run: the GUI root is set and the intro is gone.</summary>
+	public static bool AppStarted()
+	{
+		return App.m_Instance && App.m_GUI && !AppIntroController.instance;
+	}
+
+	/// <summary>Runs frames until done() or maxFrames; returns done().</summary>
+	public static bool RunUntil(Func<bool> done, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames && !done(); i++)
+			EngineHost.Frame();
+		return done();
+	}
+
+	/// <summary>Reads commands until quit or the end of input; each answer goes to output.</summary>
+	public static void Run(TextReader input, TextWriter output)
+	{
+		string line;
+		while ((line = input.ReadLine()) != null)
+		{
+			if (!Command(line.Trim(), output))
+				return;
+		}
+		Command("quit", output);
+	}
+
+	/// <summary>Carries out one typed command; false after quit.</summary>
+	public static bool Command(string line, TextWriter output)
+	{
+		int errors = EngineHost.Exceptions.Count;
+		string[] parts = line.Split(new[] { ' ' }, 2);
+		string arg = parts.Length > 1 ? parts[1].Trim() : "";
+		switch (parts[0])
+		{
+			case "":
+				return true;
+			case "tap":
+				bool reached = EngineHost.Tap(arg);
+				EngineHost.Frames(ReactFrames);
+				output.WriteLine(reached ? "tapped " + arg : "nothing to tap at " + arg);
+				break;
+			case "back":
+				EngineHost.PressKey(KeyCode.Escape);
+				EngineHost.Frames(ReactFrames);
+				output.WriteLine("back");
+				break;
+			case "wait":
+				float s;
+				if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out s))
+				{
+					output.WriteLine("wait needs seconds, e.g. wait 2");
+					return true;
+				}
+				EngineHost.Seconds(s);
+				output.WriteLine("waited " + arg + " s");
+				break;
+			case "show":
+				output.Write(Show(arg));
+				break;
+			case "quit":
+				EngineHost.ApplicationQuit();
+				output.WriteLine("quit");
+				return false;
+			default:
+				output.WriteLine("commands: tap PATH | back | wait SECONDS | show PATH | quit");
+				return true;
+		}
+		for (int i = errors; i < EngineHost.Exceptions.Count; i++)
+			output.WriteLine("! " + EngineHost.Exceptions[i].GetType().Name + ": " + EngineHost.Exceptions[i].Message);
+		return true;
+	}
+
+	/// <summary>The active state of path and the texts of the active Text components under it.</summary>
+	public static string Show(string path)
+	{
+		GameObject go = EngineHost.FindNoCreate(path);
+		if (go == null)
+			return path + ": not found\n";
+		StringBuilder sb = new StringBuilder();
+		sb.Append(path).Append(go.activeInHierarchy ? ": active\n" : ": inactive\n");
+		AppendTexts(go.transform, "", sb);
+		return sb.ToString();
+	}
+
+	static void AppendTexts(Transform t, string rel, StringBuilder sb)
+	{
+		if (!t.gameObject.activeInHierarchy)
+			return;
+		foreach (Text text in t.gameObject.GetComponents<Text>())
+			if (text.enabled && !string.IsNullOrEmpty(text.text))
+				sb.Append("  ").Append(rel == "" ? "." : rel).Append(": ").Append(text.text).Append('\n');
+		for (int i = 0; i < t.childCount; i++)
+			AppendTexts(t.GetChild(i), rel == "" ? t.GetChild(i).name : rel + "/" + t.GetChild(i).name, sb);
+	}
+}
