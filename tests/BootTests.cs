@@ -1,0 +1,60 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The start as the host joins it: Init (PsdkInit), the intro, then App.Start in scene Edit.</summary>
+public class BootTests
+{
+	static string NewPrefsFile()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "boot-" + Path.GetRandomFileName());
+		Directory.CreateDirectory(dir);
+		return Path.Combine(dir, "prefs.txt");
+	}
+
+	[Fact]
+	public void FirstStartBootsThroughIntroIntoLevelZero()
+	{
+		EngineHost.Reset();
+		EngineHost.LogEnabled = false;
+		Scenes.Register();
+		EngineHost.PlayerPrefsPath = NewPrefsFile();
+		EngineHost.LoadFirstScene();
+		Assert.True(Host.RunUntil(() => AppIntroController.instance, 300));
+		Assert.NotNull(Defaults.m_StateData);
+		Assert.NotNull(PSDKWrapper.GameLevelData);
+
+		Assert.True(EngineHost.Tap("UI/IntroSceneCanvas/ButtonPlay"));
+		Assert.True(Host.RunUntil(Host.AppStarted, 60 * 30));
+		EngineHost.Frames(Host.ReactFrames);
+
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.NotNull(Defaults.m_ConfigData);
+		Assert.True(App.m_Instance.m_LoadedLevel);
+		Assert.True(App.m_Instance.Get<Levels>().IsPlaying());
+		Assert.Equal(0, App.m_Instance.Get<LevelGeneration>().GetLevelIndex());
+		Assert.NotNull(App.m_Instance.Get<Prefabs>().GetMainPlayer());
+	}
+
+	[Fact]
+	public void NextStartShowsTheMapWithTheSavedState()
+	{
+		EngineHost.Reset();
+		EngineHost.LogEnabled = false;
+		string prefs = NewPrefsFile();
+		Host.Boot(prefs);
+		Defaults.SetLvl1IntroFallToChairDone(true);
+		Defaults.ChangeDiamonds(7);
+		Host.Command("quit", TextWriter.Null);
+
+		EngineHost.Reset();
+		Host.Boot(prefs);
+
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.False(App.m_Instance.m_LoadedLevel);
+		Assert.False(App.m_Instance.Get<Levels>().IsPlaying());
+		Assert.True(EngineHost.FindNoCreate("GUIMap/MAP").activeInHierarchy);
+		Assert.True(Defaults.IsLvl1IntroFallToChairDone());
+		Assert.Equal(7, Defaults.GetDiamondCount());
+	}
+}
