@@ -67,9 +67,13 @@ public static class Host
 			case "":
 				return true;
 			case "tap":
-				bool reached = EngineHost.Tap(arg);
+				if (!EngineHost.Tap(arg))
+				{
+					output.WriteLine("nothing to tap at " + arg);
+					return true;
+				}
 				EngineHost.Frames(ReactFrames);
-				output.WriteLine(reached ? "tapped " + arg : "nothing to tap at " + arg);
+				output.WriteLine("tapped " + arg);
 				break;
 			case "back":
 				EngineHost.PressKey(KeyCode.Escape);

@@ -54,6 +54,7 @@ public static class Scenes
 			At(canvas, b).AddComponent<TweenAnchorPosition>();
 			At(canvas, b).AddComponent<TweenAnchorPosition>();
 		}
+		At(canvas, "Logo").AddComponent<TweenAnchorPosition>();
 		foreach (string d in new[] { "DIALOGS/GemStore", "DIALOGS/QuitApp", "DIALOGS/NoInternetConnection", "OVERLAY/SurprizeBox" })
 			At(canvas, d).SetActive(false);
 		intro.m_LoadingCanvas = At(root, "UI/LoadingCanvas");
@@ -128,7 +129,7 @@ public static class Scenes
 		GameObject assets = new GameObject("Assets");
 		assets.SetActive(false);
 		BuildPrefabs(At(app, "Prefabs").AddComponent<Prefabs>(), app, assets);
-		BuildMap(At(app, "Map"), assets);
+		BuildMap(At(app, "Map"), assets, app.transform.Find("Prefabs").GetComponent<Prefabs>());
 	}
 
 	static void BuildPrefabs(Prefabs p, GameObject app, GameObject assets)
@@ -175,9 +176,57 @@ public static class Scenes
 		return c;
 	}
 
-	static void BuildMap(GameObject map, GameObject assets)
+	/// <summary>The generators share one MapGenerator on Map; levels, the race and the endless run are straight platforms.</summary>
+	static void BuildMap(GameObject map, GameObject assets, Prefabs p)
 	{
-		// TODO level data once GenerationItemsSO exists
+		MapGenerator generator = map.AddComponent<MapGenerator>();
+		generator.m_Analogs = new GenerationItemsAnalogSO();
+		map.AddComponent<LevelGeneration>().m_Generator = generator;
+		map.AddComponent<EndlessGeneration>().m_Generator = generator;
+		map.AddComponent<MultiplayerGeneration>().m_Generator = generator;
+		map.AddComponent<DebugCurrentPlatform>();
+
+		LineHolder straight = Straight(At(assets, "StraightPlatform"), 6, 10f);
+		p.m_Levels = new GenerationItemsSO[LevelCount];
+		for (int i = 0; i < LevelCount; i++)
+			p.m_Levels[i] = Level("Level" + (i + 1), straight, 3);
+		p.m_MultiplayerLevel = Level("Multiplayer", straight, 4);
+		p.m_EndlessLevel = Level("Endless", straight, 0);
+		p.m_EndlessLevel.m_Levels[0].m_LevelDistance = 1000f;
+	}
+
+	/// <summary>A level of one difficulty step that plays the platform count times; 0 means random platforms.</summary>
+	static GenerationItemsSO Level(string name, LineHolder platform, int count)
+	{
+		GenerationLevelItem entry = new GenerationLevelItem();
+		entry.m_LevelPlatforms = new[] { platform };
+		entry.m_PredefinedLevelSequence = new int[count];
+		entry.m_LevelDistance = count * ((PathDrawing)platform.m_PartObjects[0]).GetLength();
+		GenerationItemsSO level = new GenerationItemsSO();
+		level.name = name;
+		level.m_Levels = new[] { entry };
+		level.m_1StarPercent = 30;
+		level.m_2StarPercent = 60;
+		level.m_3StarPercent = 90;
+		return level;
+	}
+
+	/// <summary>A platform whose only part is a straight path of points spaced apart along z.</summary>
+	static LineHolder Straight(GameObject go, int points, float spacing)
+	{
+		LineHolder holder = go.AddComponent<LineHolder>();
+		PathDrawing path = At(go, "PATH").AddComponent<PathDrawing>();
+		path.m_Type = LineTypes.PATH;
+		for (int i = 0; i < points; i++)
+		{
+			Transform point = At(path.gameObject, i.ToString()).transform;
+			point.localPosition = new Vector3(0, 0, i * spacing);
+			path.m_Points.Add(point);
+		}
+		path.LookForward();
+		holder.m_PartObjects.Add(path);
+		holder.m_PartTypes.Add(LineTypes.PATH);
+		return holder;
 	}
 
 	// ---- helpers ----
