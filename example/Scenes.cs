@@ -171,7 +171,7 @@ public static class Scenes
 		c.tag = "Player";
 		c.AddComponent<CustomCharacterMotor>();
 		At(c, "Player Model/Body").AddComponent<SkinnedMeshRenderer>();
-		foreach (string n in new[] { "Player Model/MagnetEffect", "Player Model/MagnetObject", "Player Model/SuperCloth", "PowerShield", "FloorChecks/Front", "FloorChecks/Back" })
+		foreach (string n in new[] { "Player Model/MagnetEffect", "Player Model/SuperCloth", "FloorChecks/Front", "FloorChecks/Back" })
 			At(c, n);
 		return c;
 	}

@@ -23,6 +23,7 @@ public class BootTests
 		Assert.True(Host.RunUntil(() => AppIntroController.instance, 300));
 		Assert.NotNull(Defaults.m_StateData);
 		Assert.NotNull(PSDKWrapper.GameLevelData);
+		Assert.Equal(StoreService.PurchaseProductResult.Ok, StoreService.GetInstance().IsStoreAvailable());
 
 		Assert.True(EngineHost.Tap("UI/IntroSceneCanvas/ButtonPlay"));
 		Assert.True(Host.RunUntil(Host.AppStarted, 60 * 30));
