@@ -3,6 +3,7 @@
 // field refers to art), wires the handlers the scenes wire in the editor, and defines the levels as data. Paths the
 // code only looks up are left to the engine stand-in, which creates them on lookup.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -45,7 +46,7 @@ public static class Scenes
 		GameObject root = new GameObject("AppIntro");
 		root.AddComponent<AudioSource>();
 		AppIntroController intro = root.AddComponent<AppIntroController>();
-		Placeholders(intro);
+		BlankClips(intro);
 		GameObject canvas = At(root, "UI/IntroSceneCanvas");
 		At(canvas, "FADER").AddComponent<Image>().enabled = false;
 		// Slide-in tween [0] and slide-out tween [1] on each intro button; the logo only slides.
@@ -128,8 +129,9 @@ public static class Scenes
 		// Assets: prefabs and level parts live under an inactive holder, as project assets would.
 		GameObject assets = new GameObject("Assets");
 		assets.SetActive(false);
-		BuildPrefabs(At(app, "Prefabs").AddComponent<Prefabs>(), app, assets);
-		BuildMap(At(app, "Map"), assets, app.transform.Find("Prefabs").GetComponent<Prefabs>());
+		Prefabs prefabs = At(app, "Prefabs").AddComponent<Prefabs>();
+		BuildPrefabs(prefabs, app, assets);
+		BuildMap(At(app, "Map"), assets, prefabs);
 	}
 
 	static void BuildPrefabs(Prefabs p, GameObject app, GameObject assets)
@@ -162,7 +164,7 @@ public static class Scenes
 			p.m_Sky[i] = new FogData { m_SkyMaterial = new Material((Material)null), m_FogColor = Color.white, m_Start = 20, m_End = 200 };
 		p.m_Backgrounds = new BackgroundData[5];
 		for (int i = 0; i < p.m_Backgrounds.Length; i++)
-			p.m_Backgrounds[i] = new BackgroundData { m_Backgrounds = new System.Collections.Generic.List<LineHolder>() };
+			p.m_Backgrounds[i] = new BackgroundData { m_Backgrounds = new List<LineHolder>() };
 	}
 
 	/// <summary>A runner prefab: the motor and the children it reaches by name, enumerates or searches deep.</summary>
@@ -255,8 +257,8 @@ public static class Scenes
 		return clips;
 	}
 
-	/// <summary>Blank clips, textures and materials for the inspector fields of c that refer to art.</summary>
-	static void Placeholders(Component c)
+	/// <summary>Blank clips for the inspector fields of c that refer to sounds.</summary>
+	static void BlankClips(Component c)
 	{
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 		{
