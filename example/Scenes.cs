@@ -107,7 +107,15 @@ public static class Scenes
 			sounds.AddComponent<AudioSource>();  // music, steps, second music
 		At(app, "Notifications").AddComponent<Notifications>();
 		At(app, "Fader").AddComponent<GUIFader>();
-		At(app, "LevelTutorial").AddComponent<LevelTutorial>();
+		LevelTutorial tutorial = At(app, "LevelTutorial").AddComponent<LevelTutorial>();
+		tutorial.m_TapToJumpElements = new List<Transform>();
+		// Hints of the first two levels: a jump zone and, beside it, the praise label.
+		foreach (string hint in new[] { "Lvl0_Jump", "Lvl1_DoubleJump" })
+		{
+			At(tutorial.gameObject, hint + "/Trigger").AddComponent<TriggerTutorialJump>();
+			At(tutorial.gameObject, hint + "/Reply").AddComponent<Text>();
+			At(tutorial.gameObject, hint + "/Reply").AddComponent<TweenScale>();
+		}
 
 		GameObject camera = At(app, "MainCamera");
 		camera.tag = "MainCamera";
@@ -124,7 +132,21 @@ public static class Scenes
 		At(gui, "HUD/Jump").AddComponent<HoldButton>();
 		foreach (string d in new[] { "Fail", "Finish", "Pause", "Failed", "FinishMultiplayer" })
 			At(gui, "DIALOGS/" + d).SetActive(false);
+		// The power-up icons the HUD shows, by name, while an effect lasts.
+		foreach (string icon in Enum.GetNames(typeof(PowerUps)))
+		{
+			At(gui, "HUD/PowerUpIcons/" + icon).AddComponent<TweenScale>();
+			At(gui, "HUD/PowerUpIcons/" + icon).SetActive(false);
+		}
 		At(new GameObject("GUIMap"), "MAP/Content/Pin/Parent").AddComponent<TweenAnchorPosition>();
+		// Character cards the race lobby and results clone: the Body the skin goes on, the Name label.
+		foreach (string card in new[] { "Multiplayer/ScrollRect/Content/Character0/Model", "Multiplayer/ScrollRect/Content/Character1/Model",
+			"Multiplayer/ScrollRect/Content/Character2/Model", "Multiplayer/ScrollRect/Content/Character3/Model", "FinishMultiplayer/Player1/Model (1)",
+			"FinishMultiplayer/Player2/Model", "FinishMultiplayer/Player3/Model (2)", "FinishMultiplayer/Player4/Model (3)" })
+		{
+			At(gui, "DIALOGS/" + card + "/Body").AddComponent<SkinnedMeshRenderer>();
+			At(gui, "DIALOGS/" + card + "/Name").AddComponent<Text>();
+		}
 
 		// Assets: prefabs and level parts live under an inactive holder, as project assets would.
 		GameObject assets = new GameObject("Assets");
@@ -189,21 +211,22 @@ public static class Scenes
 		map.AddComponent<DebugCurrentPlatform>();
 
 		LineHolder straight = Straight(At(assets, "StraightPlatform"), 6, 10f);
+		LineHolder[] track = { PlayPlatform(assets), FinishPlatform(assets) };
 		p.m_Levels = new GenerationItemsSO[LevelCount];
 		for (int i = 0; i < LevelCount; i++)
-			p.m_Levels[i] = Level("Level" + (i + 1), straight, 3);
-		p.m_MultiplayerLevel = Level("Multiplayer", straight, 4);
-		p.m_EndlessLevel = Level("Endless", straight, 0);
+			p.m_Levels[i] = Level("Level" + (i + 1), track, 0, 1);
+		p.m_MultiplayerLevel = Level("Multiplayer", track, 0, 1);
+		p.m_EndlessLevel = Level("Endless", new[] { straight });
 		p.m_EndlessLevel.m_Levels[0].m_LevelDistance = 1000f;
 	}
 
-	/// <summary>A level of one difficulty step that plays the platform count times; 0 means random platforms.</summary>
-	static GenerationItemsSO Level(string name, LineHolder platform, int count)
+	/// <summary>A level of one difficulty step that plays its platforms in the order given; none means random platforms.</summary>
+	static GenerationItemsSO Level(string name, LineHolder[] platforms, params int[] sequence)
 	{
 		GenerationLevelItem entry = new GenerationLevelItem();
-		entry.m_LevelPlatforms = new[] { platform };
-		entry.m_PredefinedLevelSequence = new int[count];
-		entry.m_LevelDistance = count * ((PathDrawing)platform.m_PartObjects[0]).GetLength();
+		entry.m_LevelPlatforms = platforms;
+		entry.m_PredefinedLevelSequence = sequence;
+		entry.m_LevelDistance = sequence.Length * ((PathDrawing)platforms[0].m_PartObjects[0]).GetLength();
 		GenerationItemsSO level = new GenerationItemsSO();
 		level.name = name;
 		level.m_Levels = new[] { entry };
@@ -229,6 +252,74 @@ public static class Scenes
 		holder.m_PartObjects.Add(path);
 		holder.m_PartTypes.Add(LineTypes.PATH);
 		return holder;
+	}
+
+	/// <summary>The platform a level plays first: a restart point, four coins, one of each pickup, two letters and
+	/// the flying last letter, a surprise box, a hedgehog, a hole and the running rabbit, along z.</summary>
+	static LineHolder PlayPlatform(GameObject assets)
+	{
+		LineHolder holder = Straight(At(assets, "PlayPlatform"), 6, 10f);
+		Place(holder, Prefab<TriggerRestartPosition>(assets, "Restart"), 2);
+		Place(holder, Prefab<CollectableCoin>(assets, "Coin", "Model"), 5, 6, 7, 8);
+		At(assets, "Coin/Model").AddComponent<MeshRenderer>();
+		Place(holder, Prefab<CollectableMagnet>(assets, "Magnet"), 10);
+		Place(holder, Prefab<CollectableFrenzy>(assets, "Frenzy"), 12);
+		Place(holder, Prefab<CollectableSize>(assets, "Size"), 14);
+		Place(holder, Prefab<CollectableSpeed>(assets, "Speed"), 16);
+		Place(holder, Prefab<CollectableMultiplier>(assets, "Multiplier"), 18);
+		Place(holder, Prefab<CollectableLetter>(assets, "Letter", "Letter"), 20, 22);
+		Place(holder, Prefab<CollectablesFlying>(assets, "FlyingLetter", "Cloud", "Letter", "LetterGlow"), 24);
+		Place(holder, Prefab<CollectableUnlocker>(assets, "Box", "Model"), 26);
+		GameObject hedgehog = Prefab<EnemyHedgehog>(assets, "Hedgehog", "Model");
+		At(hedgehog, "Model").AddComponent<CollisionDelegate>();
+		At(hedgehog, "Model").AddComponent<MeshRenderer>();
+		Place(holder, hedgehog, 30);
+		Place(holder, Prefab<TriggerObsticle>(assets, "Hole"), 35);
+		GameObject rabbit = Prefab<TriggerRabbit>(assets, "RabbitTrigger", "Rabbit/Player Model/Body", "Rabbit/FloorChecks");
+		At(rabbit, "Rabbit").AddComponent<RabbitRunner>();
+		At(rabbit, "Rabbit").AddComponent<CapsuleCollider>();
+		At(rabbit, "Rabbit/Player Model/Body").AddComponent<MeshRenderer>();
+		Place(holder, rabbit, 40);
+		return holder;
+	}
+
+	/// <summary>The platform a level ends on: the finish table.</summary>
+	static LineHolder FinishPlatform(GameObject assets)
+	{
+		LineHolder holder = Straight(At(assets, "FinishPlatform"), 6, 10f);
+		Place(holder, Prefab<TriggerFinish>(assets, "Finish"), 20);
+		return holder;
+	}
+
+	/// <summary>A track-object prefab: the game's component T and the children its code reaches.</summary>
+	static GameObject Prefab<T>(GameObject assets, string name, params string[] children) where T : GenerationObject
+	{
+		GameObject go = At(assets, name);
+		go.AddComponent<T>();
+		foreach (string child in children)
+			At(go, child);
+		return go;
+	}
+
+	/// <summary>An object part of the platform: copies of source at the z positions, each point carrying the source's
+	/// GenerationObject settings as the level editor leaves them.</summary>
+	static void Place(LineHolder holder, GameObject source, params float[] z)
+	{
+		ObjectDrawing part = At(holder.gameObject, "Line_" + source.name).AddComponent<ObjectDrawing>();
+		part.m_Type = LineTypes.OBJECT;
+		part.m_SourceObject = source;
+		part.m_Path = (PathDrawing)holder.m_PartObjects[0];
+		for (int i = 0; i < z.Length; i++)
+		{
+			GameObject point = At(part.gameObject, i.ToString());
+			point.transform.localPosition = new Vector3(0, 0, z[i]);
+			foreach (GenerationObject setting in source.GetComponents<GenerationObject>())
+				point.AddComponent(setting.GetType());
+			part.m_Points.Add(point.transform);
+			part.m_Instances.Add(null);
+		}
+		holder.m_PartObjects.Add(part);
+		holder.m_PartTypes.Add(LineTypes.OBJECT);
 	}
 
 	// ---- helpers ----
