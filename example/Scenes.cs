@@ -162,6 +162,7 @@ public static class Scenes
 		for (int i = 0; i < Characters.Length; i++)
 			p.m_Players[i] = Character(At(assets, Characters[i]));
 		p.m_Environment = At(app, "Environment");
+		At(p.m_Environment, "Rabit/Model");  // the skipped intro puffs smoke where the rabbit's model was
 		p.m_FailObject = At(app, "FailObject");
 		p.m_FailCamera = At(app, "FailCamera").AddComponent<Camera>();
 		p.m_MainCamera = At(app, "MainCamera").GetComponent<Camera>();
@@ -194,8 +195,8 @@ public static class Scenes
 	{
 		c.tag = "Player";
 		c.AddComponent<CustomCharacterMotor>();
-		At(c, "Player Model/Body").AddComponent<SkinnedMeshRenderer>();
-		foreach (string n in new[] { "Player Model/MagnetEffect", "Player Model/SuperCloth", "FloorChecks/Front", "FloorChecks/Back" })
+		At(c, "Player Model/Body").AddComponent<SkinnedMeshRenderer>().isVisible = true;  // the camera follows the runner
+		foreach (string n in new[] { "Player Model/MagnetEffect", "Player Model/SuperCloth", "FloorChecks/Front", "FloorChecks/Back", "Magnet/Particles" })
 			At(c, n);
 		return c;
 	}

@@ -179,6 +179,7 @@ public class HUD : MainComponent
 		EnableSettings(false);
 
 		EnableBoxCounter( true ); // TEMP FOR ANDROID LOCAL MONEY MODE
+		RefreshSurprizeBoxValue();
 		EnableHealthPanel( false );
 
 		UpdatePowerUp();

@@ -1,0 +1,233 @@
+using System.IO;
+using System.Linq;
+using TabTale.Plugins.PSDK;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Steps shared by the level, race and lifecycle tests: a fresh start, the map, a running level, and the
+/// engine's trigger messages on the generated track.</summary>
+internal static class Story
+{
+	/// <summary>Resets the engine and the SDK stand-ins; returns a new prefs file.</summary>
+	public static string Fresh()
+	{
+		EngineHost.Reset();
+		EngineHost.LogEnabled = false;
+		PsdkStandIn.Reset();
+		Unibill.Unibiller.Reset();
+		string dir = Path.Combine(Path.GetTempPath(), "level-" + Path.GetRandomFileName());
+		Directory.CreateDirectory(dir);
+		return Path.Combine(dir, "prefs.txt");
+	}
+
+	/// <summary>A first start: the app goes straight into level 0 (the tutorial); runs until the runner is released.</summary>
+	public static string FirstLevel()
+	{
+		string prefs = Fresh();
+		Host.Boot(prefs);
+		Assert.True(Host.RunUntil(() => Motor.IsReady(), 30 * 10));
+		return prefs;
+	}
+
+	/// <summary>A returning player (the first level's intro done) on the map.</summary>
+	public static string Map()
+	{
+		string prefs = Fresh();
+		Host.Boot(prefs);
+		Defaults.SetLvl1IntroFallToChairDone(true);
+		Host.Command("quit", TextWriter.Null);
+		EngineHost.Reset();
+		Host.Boot(prefs);
+		return prefs;
+	}
+
+	/// <summary>Taps level n on the map (open, as finishing the level before opens it) and runs until the runner is
+	/// released.</summary>
+	public static void Play(int n)
+	{
+		if (Defaults.GetLevelData(n).status == (int)MatchStatus.Locked)
+			Defaults.GetLevelData(n).status = (int)MatchStatus.Ready;
+		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level" + n));
+		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel && Motor.IsReady(), 30 * 10));
+	}
+
+	public static T Get<T>() where T : MainComponent => App.m_Instance.Get<T>();
+	public static CustomCharacterMotor Motor => Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>();
+
+	/// <summary>The active objects of type T on the generated track, in track order.</summary>
+	public static T[] Track<T>() where T : Component => Get<LevelGeneration>().m_Generator.GetComponentsInChildren<T>();
+
+	/// <summary>The runner's collider enters the trigger of o, as physics reports it.</summary>
+	public static void Touch(Component o, CustomCharacterMotor runner = null)
+	{
+		EngineHost.Send(o.gameObject, "OnTriggerEnter", (runner ? runner : Motor).GetComponent<CapsuleCollider>());
+		EngineHost.Frame();
+	}
+
+	public static bool Shown(string path) => EngineHost.FindNoCreate(path) && EngineHost.FindNoCreate(path).activeInHierarchy;
+	public static string Text(string path) => EngineHost.FindNoCreate(path).GetComponent<UnityEngine.UI.Text>().text;
+
+	/// <summary>Runs into the hole: the fall fails the level and the continue offer slides in.</summary>
+	public static void FallIntoTheHole()
+	{
+		Touch(Track<TriggerObsticle>()[0]);
+		Assert.True(Host.RunUntil(() => Shown("GUI/DIALOGS/Fail/Exit"), 30 * 4));
+	}
+
+	/// <summary>Runs through the finish; runs until the result (or the box dialog before it) is up.</summary>
+	public static void Finish()
+	{
+		Touch(Track<TriggerFinish>()[0]);
+		Assert.True(Host.RunUntil(() => Get<DialogFinish>().IsOpened() || Get<DialogSurprizeBox>().IsOpened(), 30 * 8));
+	}
+}
+
+/// <summary>Story levels: the load and its intro, the run's pickups, fail and continue, the failed and finish
+/// screens, the tutorial and the rabbit, driven as the engine would (taps, trigger and collision messages).</summary>
+public class LevelTests
+{
+	[Fact]
+	public void ALevelTappedOnTheMapLoadsWithItsHudTrackAndIntro()
+	{
+		Story.Map();
+		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level0"));
+		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel, 30 * 3));
+
+		Assert.Equal(0, PlayerPrefs.GetInt("LastPlayed", -1));
+		foreach (string on in new[] { "Jump", "Pause", "LevelProgress", "CoinProgress", "SkipIntro" })
+			Assert.True(Story.Shown("GUI/HUD/" + on), on);
+		Assert.False(Story.Shown("GUI/HUD/Navigation"));
+		// The HUD's coin target is the number of coins generated on the track.
+		Assert.Equal(4, Story.Track<CollectableCoin>().Length);
+		Assert.Equal(4, Story.Get<HUD>().m_LevelCoins);
+		Assert.False(Story.Motor.IsReady());
+
+		// Skipping the intro releases the runner at once; the jump button makes it jump.
+		Assert.True(EngineHost.Tap("GUI/HUD/SkipIntro"));
+		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 90));
+		Assert.False(Story.Shown("GUI/HUD/SkipIntro"));
+		Assert.True(EngineHost.Tap("GUI/HUD/Jump"));
+		EngineHost.Frame();
+		Assert.True(Story.Motor.m_FirstJump);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void PauseStopsTimeResumeRestoresItAndMenuLeavesTheLevel()
+	{
+		Story.Map();
+		Story.Play(2);
+		Assert.True(EngineHost.Tap("GUI/HUD/Pause"));
+		EngineHost.Frames(5);
+		Assert.True(Story.Shown("GUI/DIALOGS/Pause/Menu"));
+		Assert.Equal(0f, Time.timeScale);
+
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Pause/ContinuePlaying"));
+		Assert.True(Host.RunUntil(() => Time.timeScale == Story.Get<LevelGeneration>().GetTimeScale(), 30 * 5));
+		Assert.False(Story.Get<DialogPause>().IsOpened());
+
+		Assert.True(EngineHost.Tap("GUI/HUD/Pause"));
+		EngineHost.Frames(5);
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Pause/Menu"));
+		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 3));
+		EngineHost.Frames(30);
+		Assert.False(Story.Get<Levels>().IsPlaying());
+		Assert.False(Story.Motor.IsReady());
+		Assert.True(Story.Shown("GUIMap/MAP"));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void CoinsCountOnceFillTheHudBarAndFlyToIt()
+	{
+		Story.FirstLevel();
+		CollectableCoin[] coins = Story.Track<CollectableCoin>();
+		Story.Touch(coins[0]);
+		Story.Touch(coins[0]);
+		Story.Touch(coins[1]);
+
+		Assert.Equal(2, Story.Motor.GetCoinCount());
+		Assert.Equal("2", Story.Text("GUI/HUD/CoinsInEndless/Text"));
+		// Two of the level's four coins fill half of the 100-wide bar.
+		Assert.Equal(50f, EngineHost.FindNoCreate("GUI/HUD/CoinProgress/Fill").GetComponent<RectTransform>().sizeDelta.x);
+		// The coins fly to the HUD and go back to the pool; the wallet gets them only at the finish.
+		Assert.True(Host.RunUntil(() => !coins[0].gameObject.activeInHierarchy && !coins[1].gameObject.activeInHierarchy, 30 * 3));
+		Assert.True(coins[2].gameObject.activeInHierarchy);
+		Assert.Equal(0, Defaults.GetCoinCount());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void PowerUpPickupsGiveTheirEffectAndIconForTheirTime()
+	{
+		Story.FirstLevel();
+		CustomCharacterMotor motor = Story.Motor;
+		Story.Touch(Story.Track<CollectableMagnet>()[0]);
+		Story.Touch(Story.Track<CollectableFrenzy>()[0]);
+		Story.Touch(Story.Track<CollectableSize>()[0]);
+		Story.Touch(Story.Track<CollectableMultiplier>()[0]);
+
+		Assert.Equal(9f, motor.transform.Find("Magnet").GetComponent<SphereCollider>().radius);
+		Assert.True(motor.IsFrenzy());
+		Assert.True(motor.IsBoostedSize());
+		Assert.True(motor.GetSpeedMultiplier() > 1);
+		foreach (string icon in new[] { "Magnet", "Frenzy", "Size", "Multiplier" })
+			Assert.True(Story.Shown("GUI/HUD/PowerUpIcons/" + icon), icon);
+		// The multiplier doubles every coin.
+		Story.Touch(Story.Track<CollectableCoin>()[0]);
+		Assert.Equal(2, motor.GetCoinCount());
+
+		EngineHost.Seconds(30);
+		Assert.False(motor.transform.Find("Magnet").GetComponent<SphereCollider>().enabled);
+		Assert.False(motor.IsFrenzy());
+		Assert.Equal(1, motor.m_CoinMultiplier);
+		foreach (string icon in new[] { "Magnet", "Frenzy", "Size", "Multiplier" })
+			Assert.False(Story.Shown("GUI/HUD/PowerUpIcons/" + icon), icon);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheWordsLettersLightTheHudAndTheLastOneGivesFlight()
+	{
+		Story.FirstLevel();
+		LetterCollecting letters = Story.Get<LetterCollecting>();
+		string word = letters.m_CollectingWord;
+		CollectableLetter[] onTrack = Story.Track<CollectableLetter>();
+		Assert.Equal(word.Length - 1, onTrack.Length);
+
+		foreach (CollectableLetter letter in onTrack)
+			Story.Touch(letter);
+		Assert.Equal(word.Substring(0, word.Length - 1), new string(letters.m_CollectedLetters.ToArray()));
+		for (int i = 0; i < word.Length - 1; i++)
+			Assert.True(Story.Shown("GUI/HUD/Letters/" + i + "/Glow"), "slot " + i);
+
+		Story.Touch(Story.Track<CollectablesFlying>()[0]);
+		Assert.True(Host.RunUntil(() => Story.Motor.IsFlying(), 30 * 2));
+		Assert.True(Story.Shown("GUI/HUD/PowerUpIcons/Fly"));
+		// A new word is drawn for the rest of the run.
+		Assert.Empty(letters.m_CollectedLetters);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ASurpriseBoxCountsOnTheHudAndIsLostOnReplay()
+	{
+		Story.Map();
+		Story.Play(0);
+		Story.Touch(Story.Track<CollectableUnlocker>()[0]);
+		Assert.Equal(1, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal("x1", Story.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
+
+		// The fail offer warns of the box; giving up and replaying starts again with none.
+		Story.FallIntoTheHole();
+		Assert.Equal("if you fail, you lose \n1 surprise box...", Story.Text("GUI/DIALOGS/Fail/SurprizeBox/Text"));
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
+		EngineHost.Frames(5);
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Replay"));
+		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 30 * 10));
+		Assert.Equal(0, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal("x0", Story.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
