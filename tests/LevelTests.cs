@@ -230,4 +230,143 @@ public class LevelTests
 		Assert.Equal("x0", Story.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void AHedgehogKnocksTheRunnerOffAndGemsBuyAContinueAtTheRestartPoint()
+	{
+		Story.FirstLevel();
+		Defaults.ChangeDiamonds(20);
+		CustomCharacterMotor motor = Story.Motor;
+		TriggerRestartPosition restart = Story.Track<TriggerRestartPosition>()[0];
+		Story.Touch(restart);
+		EngineHost.Send(Story.Track<EnemyHedgehog>()[0].GetModel().gameObject, "OnCollisionEnter", new Collision(motor.gameObject));
+		EngineHost.Frame();
+		Assert.True(motor.IsFailing());
+		// Physics would carry the knocked-off runner down past the edge.
+		motor.transform.position = new Vector3(0, -3, 0);
+		Assert.True(Host.RunUntil(() => Story.Shown("GUI/DIALOGS/Fail/ContinuePlayingDiamond"), 30 * 4));
+		Assert.False(Story.Shown("GUI/DIALOGS/Fail/ContinuePlayingRV"));
+		Assert.Equal("5", Story.Text("GUI/DIALOGS/Fail/ContinuePlayingDiamond/Price"));
+
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/ContinuePlayingDiamond"));
+		EngineHost.Frame();
+		Assert.Equal(15, Defaults.GetDiamondCount());
+		Assert.Equal(restart.transform.position + Vector3.up, motor.transform.position);
+		Assert.Equal(1, PlayerPrefs.GetInt("NumbOfRevivesInLevel"));
+		Assert.Equal(5, Story.Get<DialogLives>().GetCurrentHealth());
+		Assert.True(Host.RunUntil(() => motor.IsReady() && !motor.IsImmortal(), 30 * 3));
+		Assert.False(Story.Get<DialogFail>().IsOpened());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(30, true, 1, "ContinuePlayingDiamond", 15)]   // each paid continue raises the price by the base price
+	[InlineData(30, true, 2, "ContinuePlayingDiamond", 0)]
+	[InlineData(4, true, 0, "ContinuePlayingRV", 4)]          // short of gems with an ad ready: the ad
+	[InlineData(4, false, 0, "ContinuePlayingDiamond", 4)]    // nothing else: the gem price, and the gem store
+	public void TheContinueCostsTheBasePriceTimesItsMultiplierOrAnAd(int gems, bool adReady, int paidBefore, string offer, int gemsAfter)
+	{
+		Story.FirstLevel();
+		Defaults.ChangeDiamonds(gems);
+		PsdkStandIn.RewardedAdsAvailable = adReady;
+		for (int i = 0; i <= paidBefore; i++)
+		{
+			if (i > 0)
+			{
+				Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/ContinuePlayingDiamond"));
+				Assert.True(Host.RunUntil(() => !Story.Motor.IsImmortal(), 30 * 3));
+			}
+			Story.FallIntoTheHole();
+		}
+		Assert.True(Story.Shown("GUI/DIALOGS/Fail/" + offer));
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/" + offer));
+		EngineHost.Frames(5);
+		Assert.Equal(gemsAfter, Defaults.GetDiamondCount());
+		Assert.Equal(gemsAfter != gems || adReady, Story.Motor.IsReady());
+		Assert.Equal(gemsAfter == gems && !adReady, Story.Get<DialogGemStore>().IsOpened());
+	}
+
+	[Fact]
+	public void GivingUpShowsTheFailedScreenTakesALifeAndReplayReloadsTheLevel()
+	{
+		Story.Map();
+		Story.Play(2);
+		Story.Touch(Story.Track<CollectableCoin>()[0]);
+		Story.FallIntoTheHole();
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
+		EngineHost.Frames(5);
+
+		Assert.True(Story.Get<DialogFailed>().IsOpened());
+		Assert.Equal("Level 3", Story.Text("GUI/DIALOGS/Failed/Title"));
+		Assert.Equal("5", Story.Text("GUI/DIALOGS/Failed/Heart/BeforeCount"));
+		Assert.Equal("4", Story.Text("GUI/DIALOGS/Failed/Heart/CurrentCount"));
+		Assert.True(Story.Shown("GUI/DIALOGS/Failed/Characters/Character_Alice"));
+		Assert.False(Story.Shown("GUI/DIALOGS/Failed/Characters/Character_Cat"));
+		Assert.Equal(4, Story.Get<DialogLives>().GetCurrentHealth());
+		Assert.Equal(0, Defaults.GetCoinCount());   // the run's coin is lost
+
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Replay"));
+		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 30 * 10));
+		Assert.Equal(2, Story.Get<LevelGeneration>().GetLevelIndex());
+		Assert.Equal(0, Story.Motor.GetCoinCount());
+		Assert.False(Story.Get<DialogFailed>().IsOpened());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void WithTheLastLifeLostReplayOffersLivesAndMenuLeaves()
+	{
+		Story.Map();
+		Story.Play(0);
+		Story.Get<DialogLives>().UpdateTimeStamp();   // four lives lost a moment ago
+		Story.Get<DialogLives>().AddHealth(-4);
+		Story.FallIntoTheHole();
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
+		EngineHost.Frames(5);
+		Assert.Equal(0, Story.Get<DialogLives>().GetCurrentHealth());
+		Assert.False(string.IsNullOrEmpty(Defaults.m_StateData.LivesAndConfig.LastLevelFailedTime));
+
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Replay"));
+		EngineHost.Frames(5);
+		Assert.True(Story.Get<DialogLives>().IsOpened());
+		Assert.False(Story.Motor.IsReady());
+		Assert.True(Story.Shown("GUI/DIALOGS/Failed/HalfFader"));
+
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Lives/Exit"));
+		EngineHost.Frames(5);
+		Assert.False(Story.Shown("GUI/DIALOGS/Failed/HalfFader"));
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Menu"));
+		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 3));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheFinishAddsTheCoinsAwardsStarsOpensTheNextLevelAndNextLoadsIt()
+	{
+		Story.Map();
+		Story.Play(2);
+		CollectableCoin[] coins = Story.Track<CollectableCoin>();
+		for (int i = 0; i < 3; i++)
+			Story.Touch(coins[i]);
+		Story.Finish();
+		Assert.True(Host.RunUntil(() => Story.Text("GUI/DIALOGS/Finish/Progress/CoinScore") == "3", 30 * 3));
+		Assert.Equal(3, Defaults.GetCoinCount());
+		Assert.Equal(2, Defaults.GetLevelData(2).stars);
+		Assert.Equal(3, Defaults.GetLevelData(2).currenciesEarned.value);
+		Assert.Equal((int)MatchStatus.Won, Defaults.GetLevelData(2).status);
+		Assert.Equal((int)MatchStatus.Ready, Defaults.GetLevelData(3).status);
+		Assert.Equal(Color.white, EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star2/Active").GetComponent<UnityEngine.UI.Image>().color);
+		Assert.NotEqual(Color.white, EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star3/Active").GetComponent<UnityEngine.UI.Image>().color);
+
+		// A rewarded ad doubles the run's coins once.
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Progress/DoubleScore"));
+		EngineHost.Frames(5);
+		Assert.Equal(6, Defaults.GetCoinCount());
+		Assert.False(Story.Shown("GUI/DIALOGS/Finish/Progress/DoubleScore"));
+
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Next"));
+		Assert.True(Host.RunUntil(() => Story.Get<LevelGeneration>().GetLevelIndex() == 3 && Story.Motor.IsReady(), 30 * 15));
+		Assert.False(Story.Get<DialogFinish>().IsOpened());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
