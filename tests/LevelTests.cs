@@ -369,4 +369,104 @@ public class LevelTests
 		Assert.False(Story.Get<DialogFinish>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	static int StarsShown() => Enumerable.Range(1, 3).Count(i =>
+		EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star" + i + "/Active").GetComponent<UnityEngine.UI.Image>().color == Color.white);
+
+	[Theory]
+	[InlineData(0, 0)]
+	[InlineData(1, 0)]   // 25% of the coins, under the 30% of one star
+	[InlineData(2, 1)]
+	[InlineData(3, 2)]
+	[InlineData(4, 3)]
+	public void TheStarsComeFromTheShareOfTheLevelsCoins(int coins, int stars)
+	{
+		Story.FirstLevel();
+		CollectableCoin[] onTrack = Story.Track<CollectableCoin>();
+		for (int i = 0; i < coins; i++)
+			Story.Touch(onTrack[i]);
+		Story.Finish();
+		Assert.Equal(stars, StarsShown());
+		Assert.Equal(stars, Defaults.GetLevelData(0).stars);
+	}
+
+	[Fact]
+	public void OnlyARecordRunIsStoredAndTheNextLevelIsNeverLockedAgain()
+	{
+		Story.Map();
+		Story.Play(2);
+		CollectableCoin[] coins = Story.Track<CollectableCoin>();
+		for (int i = 0; i < 3; i++)
+			Story.Touch(coins[i]);
+		Story.Finish();
+		Assert.True(Host.RunUntil(() => Story.Shown("GUI/DIALOGS/Finish/Record"), 30 * 5));
+		Assert.Equal((int)MatchStatus.Ready, Defaults.GetLevelData(3).status);
+		Defaults.GetLevelData(3).status = (int)MatchStatus.Won;   // the next level played meanwhile
+		Defaults.GetLevelData(3).stars = 3;
+
+		// A replay with fewer coins shows no record and keeps the best run.
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Replay"));
+		Assert.True(Host.RunUntil(() => !Story.Get<DialogFinish>().IsOpened() && Story.Motor.IsReady(), 30 * 10));
+		Story.Touch(Story.Track<CollectableCoin>()[0]);
+		Story.Finish();
+		EngineHost.Seconds(5);
+		Assert.Equal(0, StarsShown());
+		Assert.False(Story.Shown("GUI/DIALOGS/Finish/Record"));
+		Assert.Equal(2, Defaults.GetLevelData(2).stars);
+		Assert.Equal(3, Defaults.GetLevelData(2).currenciesEarned.value);
+		Assert.Equal((int)MatchStatus.Won, Defaults.GetLevelData(3).status);
+		Assert.Equal(3, Defaults.GetLevelData(3).stars);
+		Assert.Equal(4, Defaults.GetCoinCount());
+	}
+
+	[Fact]
+	public void TheTutorialGuidesTheFirstTwoLevelsAndEndsAfterTheSecond()
+	{
+		Story.FirstLevel();
+		Assert.True(Story.Shown("AllScene/App/LevelTutorial/Lvl0_Jump"));
+		Assert.False(Story.Shown("AllScene/App/LevelTutorial/Lvl1_DoubleJump"));
+		// A jump inside the hint's zone (once the released runner has control) earns praise on leaving it.
+		EngineHost.Seconds(1.5f);
+		GameObject zone = EngineHost.FindNoCreate("AllScene/App/LevelTutorial/Lvl0_Jump/Trigger");
+		CapsuleCollider runner = Story.Motor.GetComponent<CapsuleCollider>();
+		EngineHost.Send(zone, "OnTriggerEnter", runner);
+		Assert.True(EngineHost.Tap("GUI/HUD/Jump"));
+		EngineHost.Frames(3);
+		EngineHost.Send(zone, "OnTriggerExit", runner);
+		Assert.Contains(Story.Text("AllScene/App/LevelTutorial/Lvl0_Jump/Reply"), new[] { "Wow!", "Fantastic!" });
+
+		Assert.True(EngineHost.Tap("GUI/HUD/Pause"));
+		EngineHost.Frames(5);
+		Assert.False(Story.Shown("GUI/DIALOGS/Pause/Menu"));
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Pause/ContinuePlaying"));
+
+		Story.Finish();
+		Assert.False(Story.Shown("GUI/DIALOGS/Finish/Menu"));
+		Assert.Equal(0, PlayerPrefs.GetInt("TutorialStateInLvlId"));
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Next"));
+		Assert.True(Host.RunUntil(() => Story.Get<LevelGeneration>().GetLevelIndex() == 1 && Story.Motor.IsReady(), 30 * 15));
+		Assert.True(Story.Shown("AllScene/App/LevelTutorial/Lvl1_DoubleJump"));
+		Assert.False(Story.Shown("AllScene/App/LevelTutorial/Lvl0_Jump"));
+
+		Story.Finish();
+		Assert.Equal(1, PlayerPrefs.GetInt("TutorialStateInLvlId"));
+		Assert.False(LevelTutorial.IsTutorialEnabled());
+		Assert.False(Story.Shown("AllScene/App/LevelTutorial/Lvl1_DoubleJump"));
+		Assert.True(Story.Shown("GUI/DIALOGS/Finish/Menu"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheRabbitRunsOffWhenReachedAndHidesOnceOutOfView()
+	{
+		Story.FirstLevel();
+		TriggerRabbit trigger = Story.Track<TriggerRabbit>()[0];
+		RabbitRunner rabbit = trigger.GetComponentInChildren<RabbitRunner>();
+		Assert.False(rabbit.m_Ready);
+		Story.Touch(trigger);
+		Assert.True(rabbit.m_Ready);
+		Assert.True(Host.RunUntil(() => !rabbit.gameObject.activeSelf, 30 * 3));
+		Assert.False(rabbit.m_Ready);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
