@@ -1,0 +1,139 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The multiplayer lobby, the track vote, the race against the simulated runners, its results and boxes.</summary>
+public class RaceTests
+{
+	static readonly int[] Kingdoms = { 0, 1, 4 };
+
+	/// <summary>From the map through the lobby and the vote into the race, until the runners are released.</summary>
+	static void Race()
+	{
+		Story.Map();
+		Assert.True(EngineHost.Tap("GUI/HUD/Multiplayer"));
+		Assert.True(Host.RunUntil(() => Story.Get<DialogLevelSelect>().IsOpened(), 30 * 7));
+		Assert.True(Host.RunUntil(() => Story.Get<Levels>().isPlayingMultiplayer() && Story.Motor.IsReady(), 30 * 12));
+	}
+
+	static CustomCharacterMotor Racer(int i) => Story.Get<Prefabs>().GetPlayer(i).GetComponent<CustomCharacterMotor>();
+
+	/// <summary>The racer reaches the finish; physics would then carry it on to the stop point of its place.</summary>
+	static void Cross(CustomCharacterMotor racer)
+	{
+		Transform finish = Story.Track<TriggerFinish>()[0].transform;
+		racer.transform.position = finish.position;
+		Story.Touch(finish, racer);
+		int place = Story.Get<Prefabs>().GetPlace(racer.gameObject);
+		racer.transform.position = finish.position + Vector3.forward * (20f - place * 2.5f);
+		EngineHost.Frames(2);
+	}
+
+	[Fact]
+	public void TheLobbyFillsUpAndTheVotedTrackIsTheRacesKingdom()
+	{
+		Story.Map();
+		Assert.True(EngineHost.Tap("GUI/HUD/Multiplayer"));
+		EngineHost.Frame();
+		const string slots = "GUI/DIALOGS/Multiplayer/ScrollRect/Content/Character";
+		Assert.Equal("You", Story.Text(slots + "0/Name/Text"));
+		Assert.Equal("Waiting...", Story.Text(slots + "2/Name/Text"));
+		Assert.Equal("Select map in 5 sec", Story.Text("GUI/DIALOGS/Multiplayer/Status"));
+
+		Assert.True(Host.RunUntil(() => Story.Get<DialogLevelSelect>().IsOpened(), 30 * 7));
+		Assert.False(Story.Get<DialogMultiplayer>().IsOpened());
+		for (int i = 1; i < 4; i++)
+			Assert.NotEqual("Waiting...", Story.Text(slots + i + "/Name/Text"));
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/LevelSelect/Map2"));
+		Assert.NotEqual("0", Story.Text("GUI/DIALOGS/LevelSelect/Map2/Vote"));
+
+		// The race is built in the kingdom of the track marked as winner when the countdown ends.
+		int winner = -1;
+		Assert.True(Host.RunUntil(() =>
+		{
+			if (Story.Get<DialogLevelSelect>().IsOpened())
+				winner = Enumerable.Range(0, 3).FirstOrDefault(i => Story.Shown("GUI/DIALOGS/LevelSelect/Map" + i + "/Mark"));
+			return Story.Get<Levels>().isPlayingMultiplayer();
+		}, 30 * 8));
+		int kingdom = Kingdoms[winner];
+		Assert.Equal(kingdom, Story.Get<MultiplayerGeneration>().GetKingdom());
+		Assert.Equal("Kingdom" + (kingdom + 1), Story.Get<MultiplayerGeneration>().m_Generator.m_LevelType);
+		Assert.Same(Story.Get<Prefabs>().m_Sky[kingdom == 4 ? 3 : kingdom].m_SkyMaterial, RenderSettings.skybox);
+
+		// Four runners from the lobby: the player and three simulated ones.
+		Assert.False(Racer(0).IsAI());
+		for (int i = 1; i < 4; i++)
+			Assert.True(Racer(i).IsAI());
+		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 30 * 5));
+		Assert.True(Story.Shown("GUI/HUD/Exit"));
+		Assert.False(Story.Shown("GUI/HUD/Pause"));
+
+		// Leaving by Exit goes back to the map with nothing won.
+		Assert.True(EngineHost.Tap("GUI/HUD/Exit"));
+		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 3));
+		Assert.Equal(0, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ARaceWonWithAPowerUpFromABoxGivesThreeBoxes()
+	{
+		Race();
+		Assert.True(Story.Shown("GUI/HUD/UsePower"));
+		Assert.True(Story.Shown("GUI/HUD/LevelProgressMP/Place"));
+		Assert.NotNull(Story.Motor.GetPowerUp());
+		Assert.True(EngineHost.Tap("GUI/HUD/UsePower"));
+		Assert.Null(Story.Motor.GetPowerUp());
+		// A box gives a runner with no power-up a new one.
+		Story.Touch(Story.Track<CollectableUnlocker>()[0]);
+		Assert.NotNull(Story.Motor.GetPowerUp());
+
+		for (int i = 0; i < 4; i++)
+			Cross(Racer(i));
+		Assert.True(Host.RunUntil(() => Story.Get<DialogFinishMultiplayer>().IsOpened(), 30 * 5));
+		Assert.Equal("You", Story.Text("GUI/DIALOGS/FinishMultiplayer/Image/Player1"));
+		Assert.Equal(3, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+
+		// Next opens the boxes, which then lead to the map.
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/FinishMultiplayer/Next"));
+		EngineHost.Frames(5);
+		Assert.True(Story.Get<DialogSurprizeBox>().IsOpened());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(2, 2)]
+	[InlineData(3, 1)]
+	[InlineData(4, 0)]
+	public void ThePlaceGivesThreeTwoOneOrNoBoxes(int place, int boxes)
+	{
+		Race();
+		for (int i = 1; i < place; i++)
+			Cross(Racer(i));
+		Cross(Story.Motor);
+		for (int i = place; i < 4; i++)
+			Cross(Racer(i));
+		Assert.True(Host.RunUntil(() => Story.Get<DialogFinishMultiplayer>().IsOpened(), 30 * 5));
+		Assert.Equal("You", Story.Text("GUI/DIALOGS/FinishMultiplayer/Image/Player" + place));
+		Assert.Equal(boxes, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+	}
+
+	[Fact]
+	public void LeavingTheAppMidRaceLosesItAndNextWithoutBoxesGoesToTheMap()
+	{
+		Race();
+		Cross(Racer(1));
+		EngineHost.ApplicationFocus(false);
+		EngineHost.ApplicationFocus(true);
+		EngineHost.Frames(5);
+		Assert.True(Story.Get<DialogFinishMultiplayer>().IsOpened());
+		Assert.Equal(4, Story.Get<Prefabs>().GetPlace(Story.Motor.gameObject));
+		Assert.Equal(0, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal("Next", Story.Text("GUI/DIALOGS/FinishMultiplayer/Next/Text"));
+
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/FinishMultiplayer/Next"));
+		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 5));
+		Assert.False(Story.Get<DialogFinishMultiplayer>().IsOpened());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
