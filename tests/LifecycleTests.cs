@@ -1,0 +1,55 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The app going to the background and coming back, and the frame-rate check of the first levels.</summary>
+public class LifecycleTests
+{
+	[Fact]
+	public void PausingTheAppSavesTheStateAndResumingMidLevelOpensPause()
+	{
+		string prefs = Story.FirstLevel();
+		Defaults.ChangeDiamonds(3);
+		EngineHost.ApplicationPause(true);
+		EngineHost.ApplicationPause(false);
+		EngineHost.Frames(5);
+		Assert.True(Story.Get<DialogPause>().IsOpened());
+		Assert.Equal(0f, Time.timeScale);
+
+		// Killed in the background: the next start has the state saved on pause.
+		EngineHost.Reset();
+		Host.Boot(prefs);
+		Assert.Equal(3, Defaults.GetDiamondCount());
+	}
+
+	[Theory]
+	[InlineData(3590, false)]
+	[InlineData(3600, true)]
+	public void AnHourInTheBackgroundRestartsTheApp(int secondsAway, bool restarts)
+	{
+		Story.FirstLevel();
+		EngineHost.ApplicationPause(true);
+		// The host has no clock to wind on: the pause is moved back by the time away.
+		FieldInfo paused = typeof(Defaults).GetField("m_PausedTime", BindingFlags.Instance | BindingFlags.NonPublic);
+		paused.SetValue(Story.Get<Defaults>(), DateTime.Now.AddSeconds(-secondsAway));
+		EngineHost.ApplicationPause(false);
+		Host.RunUntil(() => AppIntroController.instance, 30 * 5);
+
+		Assert.Equal(restarts, (bool)AppIntroController.instance);
+		Assert.Equal(!restarts, (bool)App.m_Instance);
+		Assert.Equal(restarts ? 1f : 0f, Time.timeScale);   // back within the hour, the level waits paused
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheFirstLevelsMeasureTheFrameRateAndKeepShadowsAtThirtyFrames()
+	{
+		Story.FirstLevel();
+		Assert.Equal(-1, PlayerPrefs.GetInt("ShadowsDisabled", -1));
+		EngineHost.Seconds(20);
+		Assert.Equal(0, PlayerPrefs.GetInt("ShadowsDisabled", -1));
+		Assert.Equal(2, QualitySettings.GetQualityLevel());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
