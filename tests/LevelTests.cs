@@ -337,6 +337,12 @@ public class LevelTests
 		Assert.False(Story.Shown("GUI/DIALOGS/Failed/HalfFader"));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Menu"));
 		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 3));
+		EngineHost.Frames(30);
+		// On the map, a level without lives left opens the lives offer instead.
+		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level0"));
+		EngineHost.Frames(30);
+		Assert.True(Story.Get<DialogLives>().IsOpened());
+		Assert.False(App.m_Instance.m_LoadedLevel);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
