@@ -30,6 +30,25 @@ public class GenerationBase : MainComponent {
     public virtual void Generate() {
     }
 
+    /// <summary>
+    /// Builds the whole track of the chosen entry at once: its predefined sequence, or random
+    /// platforms up to its distance when it has none.
+    /// </summary>
+    protected void AddWholeTrack() {
+        GenerationLevelItem entry = m_Kingdom.m_Levels[m_Generator.m_DifficultyLevel];
+        for (int i = 0; i < entry.m_PredefinedLevelSequence.Length; i++)
+            m_Generator.AddSequencePlatform(i);
+        if (entry.m_PredefinedLevelSequence.Length == 0) {
+            while (m_Generator.GetPathDistance() < entry.m_LevelDistance) {
+                float before = m_Generator.GetPathDistance();
+                m_Generator.AddRandomPart();
+                // A platform that adds no path length would never reach the distance.
+                if (m_Generator.GetPathDistance() <= before)
+                    break;
+            }
+        }
+    }
+
     public void SetLevel(GenerationItemsSO level) {
         m_Generator.SetKingdom(level);
     }

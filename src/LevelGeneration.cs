@@ -29,22 +29,7 @@ public class LevelGeneration : GenerationBase
         // m_LevelType must be set first, because base.Init passes it to the generator.
         base.Init();
 
-        GenerationLevelItem entry = m_Kingdom.m_Levels[m_Generator.m_DifficultyLevel];
-        for (int i = 0; i < entry.m_PredefinedLevelSequence.Length; i++)
-        {
-            m_Generator.AddSequencePlatform(i);
-        }
-        if (entry.m_PredefinedLevelSequence.Length == 0)
-        {
-            while (m_Generator.GetPathDistance() < entry.m_LevelDistance)
-            {
-                float before = m_Generator.GetPathDistance();
-                m_Generator.AddRandomPart();
-                // A platform that adds no path length would never reach the distance.
-                if (m_Generator.GetPathDistance() <= before)
-                    break;
-            }
-        }
+        AddWholeTrack();
         m_Generator.AddGenerationMeshes();
 
         Get<HUD>().SetLevelCoinCount(CountLevelCoins());
