@@ -124,7 +124,15 @@ public static class Scenes
 		At(gui, "HUD/Jump").AddComponent<HoldButton>();
 		foreach (string d in new[] { "Fail", "Finish", "Pause", "Failed", "FinishMultiplayer" })
 			At(gui, "DIALOGS/" + d).SetActive(false);
-		At(new GameObject("GUIMap"), "MAP/Content/Pin/Parent").AddComponent<TweenAnchorPosition>();
+		GameObject mapCanvas = new GameObject("GUIMap");
+		mapCanvas.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);  // a screen-space canvas
+		GameObject content = At(mapCanvas, "MAP/Content");
+		At(content, "Pin/Parent").AddComponent<TweenAnchorPosition>();
+		// The map's layout: level buttons spaced along the content, one pin icon per character.
+		for (int i = 0; i < LevelCount; i++)
+			At(content, "Level" + i).GetComponent<RectTransform>().anchoredPosition = new Vector2(300 + 250 * i, 0);
+		foreach (string c in Characters)
+			At(content, "Pin/Parent/" + c);
 
 		// Assets: prefabs and level parts live under an inactive holder, as project assets would.
 		GameObject assets = new GameObject("Assets");

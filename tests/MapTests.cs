@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Starts for the menu tests: a fresh engine, and a player back on the map after level 0.</summary>
+internal static class MenuStart
+{
+	public static string Fresh()
+	{
+		EngineHost.Reset();
+		EngineHost.LogEnabled = false;
+		TabTale.Plugins.PSDK.PsdkStandIn.Reset();
+		Unibill.Unibiller.Reset();
+		string dir = Path.Combine(Path.GetTempPath(), "menu-" + Path.GetRandomFileName());
+		Directory.CreateDirectory(dir);
+		return Path.Combine(dir, "prefs.txt");
+	}
+
+	/// <summary>First start (level 0), level 0 recorded as the finish records it (intro done, 2 stars,
+	/// level 1 open, tutorial step, pin on level 1), seed, quit (saves), then the next start on the map.</summary>
+	public static string Map(Action seed = null)
+	{
+		string prefs = Fresh();
+		Host.Boot(prefs);
+		Defaults.SetLvl1IntroFallToChairDone(true);
+		Get<Defaults>().ChangeLevelData(0, 2, 40, 0, MatchStatus.Won);
+		Get<Defaults>().ChangeLevelData(1, 0, 0, 0, MatchStatus.Ready);
+		LevelTutorial.SetTutorialFinishedForLvl(0);
+		PlayerPrefs.SetInt("LastPlayed", 1);
+		if (seed != null)
+			seed();
+		Restart(prefs);
+		return prefs;
+	}
+
+	/// <summary>Quits (the state is saved) and starts again with the same prefs.</summary>
+	public static void Restart(string prefs)
+	{
+		Host.Command("quit", TextWriter.Null);
+		Fresh();
+		Host.Boot(prefs);
+	}
+
+	public static T Get<T>() where T : MainComponent { return App.m_Instance.Get<T>(); }
+
+	/// <summary>Taps path and runs a second of frames (slide tweens end); false if nothing was there to tap.</summary>
+	public static bool Tap(string path)
+	{
+		bool tapped = EngineHost.Tap(path);
+		EngineHost.Seconds(1);
+		return tapped;
+	}
+
+	public static void Back()
+	{
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.Seconds(1);
+	}
+
+	public static bool Active(string path)
+	{
+		GameObject go = EngineHost.FindNoCreate(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	public static string Text(string path) { return EngineHost.FindNoCreate(path).GetComponent<Text>().text; }
+
+	public static int Currency(string key) { return Get<Defaults>().GetCurrencyCount(key); }
+}
+
+/// <summary>The world map (job 5), the quit and no-internet dialogs and the back button's routing (job 38).</summary>
+public class MapTests
+{
+	const string Map = "GUIMap/MAP/Content/";
+
+	[Fact]
+	public void MapShowsSavedLevelsAndTheOpenLevelLoads()
+	{
+		MenuStart.Map();
+		Assert.True(MenuStart.Active(Map + "Level0/StarOFF2/StarON"));
+		Assert.False(MenuStart.Active(Map + "Level0/StarOFF3/StarON"));
+		Assert.False(MenuStart.Active(Map + "Level0/Rays"));
+		Assert.True(MenuStart.Active(Map + "Level1/UnLocked"));
+		Assert.True(MenuStart.Active(Map + "Level1/Rays"));
+		Assert.True(MenuStart.Active(Map + "Level2/Locked"));
+		Assert.False(MenuStart.Active(Map + "Level2/StarOFF1"));
+		RectTransform pin = EngineHost.FindNoCreate(Map + "Pin").GetComponent<RectTransform>();
+		Assert.Equal(new Vector2(550, 150), pin.anchoredPosition);
+
+		Assert.True(EngineHost.Tap(Map + "Level1"));
+		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel, 30 * 10));
+		EngineHost.Frames(Host.ReactFrames);
+
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.Equal(1, MenuStart.Get<LevelGeneration>().GetLevelIndex());
+		Assert.True(MenuStart.Get<Levels>().IsPlaying());
+		Assert.False(MenuStart.Active("GUIMap/MAP"));
+		Assert.Equal(1, PlayerPrefs.GetInt("LastPlayed"));
+	}
+
+	[Fact]
+	public void LockedLevelOrNoLivesLoadsNothing()
+	{
+		MenuStart.Map(() =>
+		{
+			Defaults.m_StateData.LivesAndConfig.CurrentHealth = 0;
+			MenuStart.Get<Defaults>().SetLastLevelFailedTime();
+		});
+		MenuStart.Tap(Map + "Level2");
+		Assert.False(MenuStart.Get<DialogLives>().IsOpened());
+		Assert.True(MenuStart.Get<DialogWorldSelection>().m_EnabledClicks);
+
+		MenuStart.Tap(Map + "Level1");
+		EngineHost.Seconds(3);
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.True(MenuStart.Get<DialogLives>().IsOpened());
+		Assert.False(App.m_Instance.m_LoadedLevel);
+		Assert.True(MenuStart.Active("GUIMap/MAP"));
+	}
+}
