@@ -104,7 +104,7 @@ public static class Scenes
 		GameObject sounds = At(app, "Sounds");
 		sounds.AddComponent<Sounds>();
 		for (int i = 0; i < 3; i++)
-			sounds.AddComponent<AudioSource>();  // music, steps, second music
+			sounds.AddComponent<AudioSource>().loop = i != 1;  // music, steps, second music (the music sources loop)
 		At(app, "Notifications").AddComponent<Notifications>();
 		At(app, "Fader").AddComponent<GUIFader>();
 		At(app, "LevelTutorial").AddComponent<LevelTutorial>();

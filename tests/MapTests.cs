@@ -119,4 +119,59 @@ public class MapTests
 		Assert.False(App.m_Instance.m_LoadedLevel);
 		Assert.True(MenuStart.Active("GUIMap/MAP"));
 	}
+
+	[Fact]
+	public void BackClosesTheOpenDialogAndOnTheMapAsksToQuit()
+	{
+		MenuStart.Map();
+		MenuStart.Back();
+		Assert.True(MenuStart.Get<DialogQuitApp>().IsOpened());
+		Assert.False(MenuStart.Active("GUI/HUD/Navigation"));
+		MenuStart.Back();
+		Assert.False(MenuStart.Active("GUI/DIALOGS/QuitApp"));
+		Assert.True(MenuStart.Active("GUI/HUD/Navigation"));
+
+		// The gem store over the character dialog it came from: back closes the store, which returns there.
+		MenuStart.Tap("GUI/HUD/Navigation/Character");
+		MenuStart.Tap("GUI/DIALOGS/Character/ScrollRect/Content/Character1/Buy/BuyButton");
+		Assert.True(MenuStart.Get<DialogGemStore>().IsOpened());
+		MenuStart.Back();
+		Assert.False(MenuStart.Get<DialogGemStore>().IsOpened());
+		Assert.True(MenuStart.Active("GUI/DIALOGS/Character"));
+		MenuStart.Back();
+		Assert.False(MenuStart.Active("GUI/DIALOGS/Character"));
+
+		foreach (string open in new[] { "GUI/HUD/Navigation/PowerUp", "GUI/HUD/Navigation/Collection", "GUI/HUD/Navigation/DailyTasks", "GUI/HUD/Settings" })
+		{
+			Assert.True(MenuStart.Tap(open));
+			MenuStart.Back();
+			Assert.True(MenuStart.Active("GUI/HUD/Navigation"));
+			Assert.False(MenuStart.Get<DialogPowerUp>().IsOpened() || MenuStart.Get<DialogCollections>().IsOpened()
+				|| MenuStart.Get<DialogDailyTasks>().IsOpened() || MenuStart.Get<DialogSettings>().IsOpened());
+		}
+		Assert.False(EngineHost.QuitRequested);
+		MenuStart.Back();
+		MenuStart.Tap("GUI/DIALOGS/QuitApp/ButtonQuitApp");
+		Assert.True(EngineHost.QuitRequested);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void OfflineTheStoreShowsNoInternetWhichOnlyCloses()
+	{
+		MenuStart.Map();
+		Application.internetReachability = NetworkReachability.NotReachable;
+		MenuStart.Tap("GUI/HUD/Diamonds");
+		Assert.False(MenuStart.Get<DialogGemStore>().IsOpened());
+		Assert.True(MenuStart.Active("GUI/DIALOGS/NoInternetConnection"));
+		MenuStart.Back();
+		Assert.False(MenuStart.Active("GUI/DIALOGS/NoInternetConnection"));
+
+		MenuStart.Tap("GUI/HUD/Diamonds");
+		MenuStart.Tap("GUI/DIALOGS/NoInternetConnection/ButtonQuitApp");
+		Assert.False(MenuStart.Active("GUI/DIALOGS/NoInternetConnection"));
+		Assert.True(MenuStart.Active("GUI/HUD/Navigation"));
+		Assert.False(EngineHost.QuitRequested);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
