@@ -202,12 +202,13 @@ public class DialogCharacterSelection : DialogSideTransitionComponentBase
         }
         else
         {
-            Get<DialogGemStore>().ShowDialog(true, true);
             Get<DialogGemStore>().SetFastClosing();
             Get<DialogGemStore>().SetExitDelegate(() =>
             {
                 ShowDialog(true);
             });
+            // Opened after the return is set, so an offline store hands it on to the no-internet dialog.
+            Get<DialogGemStore>().ShowDialog(true, true);
         }
     }
 

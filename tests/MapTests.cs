@@ -157,7 +157,7 @@ public class MapTests
 	}
 
 	[Fact]
-	public void OfflineTheStoreShowsNoInternetWhichOnlyCloses()
+	public void OfflineTheStoreShowsNoInternetWhichOnlyClosesAndComesBack()
 	{
 		MenuStart.Map();
 		Application.internetReachability = NetworkReachability.NotReachable;
@@ -167,11 +167,23 @@ public class MapTests
 		MenuStart.Back();
 		Assert.False(MenuStart.Active("GUI/DIALOGS/NoInternetConnection"));
 
-		MenuStart.Tap("GUI/HUD/Diamonds");
+		// Short of gems for a character: the no-internet dialog stands for the store and returns to the characters.
+		MenuStart.Tap("GUI/HUD/Navigation/Character");
+		MenuStart.Tap("GUI/DIALOGS/Character/ScrollRect/Content/Character1/Buy/BuyButton");
+		Assert.True(MenuStart.Active("GUI/DIALOGS/NoInternetConnection"));
 		MenuStart.Tap("GUI/DIALOGS/NoInternetConnection/ButtonQuitApp");
 		Assert.False(MenuStart.Active("GUI/DIALOGS/NoInternetConnection"));
-		Assert.True(MenuStart.Active("GUI/HUD/Navigation"));
+		Assert.True(MenuStart.Active("GUI/DIALOGS/Character"));
 		Assert.False(EngineHost.QuitRequested);
+		MenuStart.Tap("GUI/DIALOGS/Character/Exit");
+
+		// Online again, the store opened from the HUD closes to the map.
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		MenuStart.Tap("GUI/HUD/Diamonds");
+		MenuStart.Tap("GUI/DIALOGS/GemStore/Exit");
+		Assert.False(MenuStart.Get<DialogGemStore>().IsOpened());
+		Assert.False(MenuStart.Active("GUI/DIALOGS/Character"));
+		Assert.True(MenuStart.Active("GUI/HUD/Navigation"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
