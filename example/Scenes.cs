@@ -58,6 +58,7 @@ public static class Scenes
 		At(canvas, "Logo").AddComponent<TweenAnchorPosition>();
 		foreach (string d in new[] { "DIALOGS/GemStore", "DIALOGS/QuitApp", "DIALOGS/NoInternetConnection", "OVERLAY/SurprizeBox" })
 			At(canvas, d).SetActive(false);
+		SurprizeBoxes(At(canvas, "OVERLAY/SurprizeBox"));
 		intro.m_LoadingCanvas = At(root, "UI/LoadingCanvas");
 		intro.m_LoadingLine = At(intro.m_LoadingCanvas, "BottomLoading/LoadingLineMask/Line").AddComponent<Image>();
 		At(intro.m_LoadingCanvas, "LoadingMiddle").SetActive(false);
@@ -125,6 +126,7 @@ public static class Scenes
 		foreach (string d in new[] { "Fail", "Finish", "Pause", "Failed", "FinishMultiplayer" })
 			At(gui, "DIALOGS/" + d).SetActive(false);
 		At(new GameObject("GUIMap"), "MAP/Content/Pin/Parent").AddComponent<TweenAnchorPosition>();
+		SurprizeBoxes(At(gui, "OVERLAY/SurprizeBox"));
 
 		// Assets: prefabs and level parts live under an inactive holder, as project assets would.
 		GameObject assets = new GameObject("Assets");
@@ -229,6 +231,28 @@ public static class Scenes
 		holder.m_PartObjects.Add(path);
 		holder.m_PartTypes.Add(LineTypes.PATH);
 		return holder;
+	}
+
+	/// <summary>The five box slots of a box dialog: the box, and per content the card or counter shown, with the
+	/// entry and pop scale tweens ([0], [1]) the opening plays; cards sit at the index the code picks, the card back
+	/// after them.</summary>
+	static void SurprizeBoxes(GameObject dialog)
+	{
+		for (int i = 1; i <= 5; i++)
+		{
+			GameObject box = At(dialog, "Box" + i);
+			At(box, "SuprizeBox/Particle");
+			foreach (string content in new[] { "CollectionItem", "CharacterCurrency", "Gold", "Diamonds" })
+			{
+				GameObject outcome = At(box, content);
+				outcome.AddComponent<TweenScale>().enabled = false;
+				outcome.AddComponent<TweenScale>().enabled = false;
+				int cards = content == "CollectionItem" ? 20 : content == "CharacterCurrency" ? 3 : 0;
+				for (int c = 0; c < cards; c++)
+					At(outcome, "Coin01/" + c);
+				At(outcome, cards > 0 ? "Coin01/SurpriseBoxCard" : "Coin01/Text");
+			}
+		}
 	}
 
 	// ---- helpers ----
