@@ -40,6 +40,21 @@ static class ShopGame
 		state.Currencies.First(c => c.key == type.ToString()).value = value;
 	}
 
+	/// <summary>Levels 1..last open (Ready), as finishing the level before each would leave them.</summary>
+	public static void Unlock(StateData state, int last)
+	{
+		for (int i = 1; i <= last; i++)
+			state.Levels.Add(new LevelsStateData { id = i, status = (int)MatchStatus.Ready, currenciesEarned = new Currency("Gold", 0) });
+	}
+
+	/// <summary>Taps level n on the map and runs until it plays.</summary>
+	public static void PlayLevel(int n)
+	{
+		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level" + n));
+		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel && App.m_Instance.Get<Levels>().IsPlaying(), 30 * 30));
+		Assert.Equal(n, App.m_Instance.Get<LevelGeneration>().GetLevelIndex());
+	}
+
 	public static bool Active(string path)
 	{
 		GameObject go = EngineHost.FindNoCreate(path);
