@@ -127,6 +127,7 @@ public static class Scenes
 			At(gui, "DIALOGS/" + d).SetActive(false);
 		At(new GameObject("GUIMap"), "MAP/Content/Pin/Parent").AddComponent<TweenAnchorPosition>();
 		SurprizeBoxes(At(gui, "OVERLAY/SurprizeBox"));
+		At(gui, "DIALOGS/RateMe/ButtonDontAsk/Checked").SetActive(false);  // "don't ask again" starts unticked
 
 		// Assets: prefabs and level parts live under an inactive holder, as project assets would.
 		GameObject assets = new GameObject("Assets");

@@ -88,7 +88,7 @@ public class LivesAndBoxTests
 		DialogSurprizeBox boxes = App.m_Instance.Get<DialogSurprizeBox>();
 		for (int i = 0; i < 3; i++)
 			boxes.CollectBox();        // as three box pickups on the track do
-		App.m_Instance.Get<DialogFinish>().ShowDialog(true);     // as the finish trigger does
+		ShopGame.Finish();
 		EngineHost.Frames(Host.ReactFrames);
 		Assert.True(ShopGame.Active(Box + "Box3"));
 		Assert.False(ShopGame.Active(Box + "Box4"));

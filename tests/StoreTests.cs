@@ -55,6 +55,13 @@ static class ShopGame
 		Assert.Equal(n, App.m_Instance.Get<LevelGeneration>().GetLevelIndex());
 	}
 
+	/// <summary>What the finish trigger does once the runner has stopped (no physics brings the runner there).</summary>
+	public static void Finish()
+	{
+		App.m_Instance.Get<DialogFinish>().ShowDialog(true);
+		App.m_Instance.Get<LevelGeneration>().Reset();
+	}
+
 	public static bool Active(string path)
 	{
 		GameObject go = EngineHost.FindNoCreate(path);

@@ -1,0 +1,78 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Between levels (job 15): the finish dialog's Next leads to the rate prompt, the buy suggester or the
+/// next level.</summary>
+public class BetweenLevelsTests
+{
+	const string Rate = "GUI/DIALOGS/RateMe/";
+
+	/// <summary>Plays level n and finishes it as the finish trigger does, then taps Next.</summary>
+	static void FinishAndNext(int n, float seconds = 4f)
+	{
+		ShopGame.PlayLevel(n);
+		ShopGame.Finish();
+		EngineHost.Seconds(1f);
+		ShopGame.Tap("GUI/DIALOGS/Finish/Next", seconds);
+	}
+
+	[Theory]
+	[InlineData(2, 0)]
+	[InlineData(6, 1)]    // the rate level, but the player said not to ask again
+	public void NextMovesThePinAndLoadsTheNextLevel(int level, int dontAsk)
+	{
+		ShopGame.BootOnMap(s => ShopGame.Unlock(s, level));
+		PlayerPrefs.SetInt("RateDontAskAgain", dontAsk);
+		FinishAndNext(level, 0f);
+		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel && App.m_Instance.Get<LevelGeneration>().GetLevelIndex() == level + 1, 30 * 30));
+		Assert.False(ShopGame.Active(Rate + "ButtonLater"));
+		Assert.False(ShopGame.Active("GUI/DIALOGS/SuggesterToBuy"));
+		Assert.Equal((int)MatchStatus.Ready, Defaults.GetLevelData(level + 1).status);
+		Assert.Equal(level + 1, PlayerPrefs.GetInt("LastPlayed"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Theory]
+	[InlineData("ButtonLater", false, 0)]
+	[InlineData("ButtonDontAsk", true, 1)]
+	[InlineData("ButtonRate", false, 1)]
+	public void TheRatePromptAfterLevelSeven(string button, bool stillOpen, int dontAskAgain)
+	{
+		ShopGame.BootOnMap(s => { ShopGame.Unlock(s, 6); ShopGame.Set(s, CurrencyTypes.Smiles, 30); });
+		FinishAndNext(6);
+		Assert.True(ShopGame.Active(Rate + "ButtonRate"));
+		Assert.False(ShopGame.Active("GUI/DIALOGS/SuggesterToBuy"));
+		Assert.Equal(0f, Time.timeScale);
+
+		ShopGame.Tap(Rate + button);
+		if (button == "ButtonRate")
+		{
+			Assert.Equal("market://details?id=com.example.app", EngineHost.LastOpenedURL);
+			EngineHost.ApplicationPause(true);
+			EngineHost.ApplicationPause(false);
+			EngineHost.Seconds(1f);
+		}
+		Assert.Equal(stillOpen, ShopGame.Active(Rate + "ButtonRate"));
+		Assert.Equal(dontAskAgain, PlayerPrefs.GetInt("RateDontAskAgain", 0));
+		Assert.Equal(stillOpen ? 0f : 1f, Time.timeScale);
+		// The prompt does not go on to the next level (a dead end the code has).
+		EngineHost.Seconds(3f);
+		Assert.False(App.m_Instance.m_LoadedLevel);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheSuggesterOffersAnAffordableCharacterThenTheNextLevelLoads()
+	{
+		ShopGame.BootOnMap(s => { ShopGame.Unlock(s, 2); ShopGame.Set(s, CurrencyTypes.Smiles, 30); });
+		FinishAndNext(2);
+		Assert.True(ShopGame.Active("GUI/DIALOGS/SuggesterToBuy/Characters"));
+		Assert.False(ShopGame.Active("GUI/DIALOGS/SuggesterToBuy/PowerUps"));
+		Assert.False(App.m_Instance.m_LoadedLevel);
+
+		ShopGame.Tap("GUI/DIALOGS/SuggesterToBuy/Exit", 0f);
+		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel && App.m_Instance.Get<LevelGeneration>().GetLevelIndex() == 3, 30 * 30));
+		Assert.Equal(30, Defaults.GetCurrencyCount(CurrencyTypes.Smiles));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
