@@ -21,9 +21,9 @@ static class ShopGame
 		return Path.Combine(dir, "prefs.txt");
 	}
 
-	/// <summary>A returning player's start onto the map: the saved state is the new player's with the first
-	/// level's intro seen, changed by change, saved as the game saves it; then start and tap Play.</summary>
-	public static void BootOnMap(Action<StateData> change = null)
+	/// <summary>Fresh stand-ins and a prefs file holding a saved state: the new player's with the first level's
+	/// intro seen, changed by change, saved as the game saves it. Returns the prefs path.</summary>
+	public static string Saved(Action<StateData> change)
 	{
 		string prefs = Fresh();
 		EngineHost.PlayerPrefsPath = prefs;
@@ -32,7 +32,13 @@ static class ShopGame
 		if (change != null)
 			change(state);
 		PlayerPrefs.SetString("Data", JsonMapper.ToJson(state));
-		Host.Boot(prefs);
+		return prefs;
+	}
+
+	/// <summary>A returning player's start onto the map (see Saved), tapping Play.</summary>
+	public static void BootOnMap(Action<StateData> change = null)
+	{
+		Host.Boot(Saved(change));
 	}
 
 	public static void Set(StateData state, CurrencyTypes type, int value)
