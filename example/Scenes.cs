@@ -15,7 +15,7 @@ public static class Scenes
 	/// <summary>Character prefabs, in the order of Prefabs.m_Players.</summary>
 	public static readonly string[] Characters = { "Character_Alice", "Character_Cat", "Character_MadHatter", "Character_Queen" };
 	/// <summary>Story levels on the map.</summary>
-	public const int LevelCount = 10;
+	public const int LevelCount = 100;
 
 	/// <summary>Registers the build list and the builder with the engine stand-in.</summary>
 	public static void Register()
@@ -100,6 +100,9 @@ public static class Scenes
 		At(app, "DIALOGS/NoInternetConnection").AddComponent<DialogNoInternetConnection>();
 		At(app, "DIALOGS/Lives").AddComponent<DialogLives>();
 		At(app, "DIALOGS/Failed").AddComponent<DialogFailed>();
+		At(app, "DIALOGS/RabbitHole").AddComponent<DialogRabbitHole>();
+		At(app, "DIALOGS/FinishEndless").AddComponent<DialogFinishEndless>();
+		At(app, "DIALOGS/LevelBriefing").AddComponent<DialogLevelBriefing>();
 		At(app, "LetterCollecting").AddComponent<LetterCollecting>();
 		GameObject sounds = At(app, "Sounds");
 		sounds.AddComponent<Sounds>();
@@ -122,7 +125,7 @@ public static class Scenes
 		GameObject gui = new GameObject("GUI");
 		At(gui, "HUD/UsePower").AddComponent<HoldButton>();
 		At(gui, "HUD/Jump").AddComponent<HoldButton>();
-		foreach (string d in new[] { "Fail", "Finish", "Pause", "Failed", "FinishMultiplayer" })
+		foreach (string d in new[] { "Fail", "Finish", "Pause", "Failed", "FinishMultiplayer", "FinishEndless" })
 			At(gui, "DIALOGS/" + d).SetActive(false);
 		At(new GameObject("GUIMap"), "MAP/Content/Pin/Parent").AddComponent<TweenAnchorPosition>();
 
@@ -140,6 +143,7 @@ public static class Scenes
 		for (int i = 0; i < Characters.Length; i++)
 			p.m_Players[i] = Character(At(assets, Characters[i]));
 		p.m_Environment = At(app, "Environment");
+		At(p.m_Environment, "Rabit/Model");  // the endless intro spawns its effect at the rabbit's first child
 		p.m_FailObject = At(app, "FailObject");
 		p.m_FailCamera = At(app, "FailCamera").AddComponent<Camera>();
 		p.m_MainCamera = At(app, "MainCamera").GetComponent<Camera>();

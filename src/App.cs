@@ -66,6 +66,9 @@ public class App : MonoBehaviour {
         Add(transform.Find("DIALOGS/NoInternetConnection").GetComponent<DialogNoInternetConnection>());
         Add(transform.Find("DIALOGS/Lives").GetComponent<DialogLives>());
         Add(transform.Find("DIALOGS/Failed").GetComponent<DialogFailed>());
+        Add(transform.Find("DIALOGS/RabbitHole").GetComponent<DialogRabbitHole>());
+        Add(transform.Find("DIALOGS/FinishEndless").GetComponent<DialogFinishEndless>());
+        Add(transform.Find("DIALOGS/LevelBriefing").GetComponent<DialogLevelBriefing>());
         Add(transform.Find("LetterCollecting").GetComponent<LetterCollecting>());
         Add(transform.Find("Sounds").GetComponent<Sounds>());
         Add(transform.Find("Notifications").GetComponent<Notifications>());

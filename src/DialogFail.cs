@@ -401,8 +401,8 @@ public class DialogFail : DialogSideTransitionComponentBase
 
         
 
-        // In story levels the failed dialog takes over; in endless mode a life is removed and the
-        // run is logged as ended.
+        // In story levels the failed dialog takes over; in endless mode a life is removed, the
+        // run is logged as ended and the endless result screen opens.
         if ( !Get<Levels>().IsPlayingEndless() )
             Get<DialogFailed>().ShowDialog(true);
         else
@@ -424,6 +424,7 @@ public class DialogFail : DialogSideTransitionComponentBase
 
             PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent( "Level_Completed_" + Get<LevelGeneration>().GetLevelName(false), 
                                                                 "Boxes", Get<DialogSurprizeBox>().GetCollectedBoxCount().ToString() );
+            Get<DialogFinishEndless>().ShowDialog(true);
         }
     }
 
