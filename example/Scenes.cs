@@ -14,7 +14,7 @@ public static class Scenes
 {
 	/// <summary>Character prefabs, in the order of Prefabs.m_Players.</summary>
 	public static readonly string[] Characters = { "Character_Alice", "Character_Cat", "Character_MadHatter", "Character_Queen" };
-	/// <summary>Story levels on the map.</summary>
+	/// <summary>Story levels on the map: the code's 100 (the pin and Next stop at index 99).</summary>
 	public const int LevelCount = 100;
 
 	/// <summary>Registers the build list and the builder with the engine stand-in.</summary>

@@ -143,4 +143,112 @@ public class EndlessTests
 		Assert.Equal(distance, TaskCount(Defaults.m_StateData.DailyTask.Task1));
 		Assert.Equal(distance + "m", TextAt("GUI/HUD/RabbitHole/DistanceTextHolder/Mask/Distance"));
 	}
+
+	/// <summary>Ends the run as the fail dialog's countdown or Exit does, then takes the result screen's button to the map.</summary>
+	static void EndRunToMap()
+	{
+		Game.Get<DialogFail>().EndPlaying();
+		EngineHost.Seconds(2);
+		Assert.True(Game.Get<DialogFinishEndless>().IsOpened());
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/FinishEndless/Next"));
+		Assert.True(Host.RunUntil(() => !Game.m_LoadedLevel, 5 * 30));
+		EngineHost.Frames(Host.ReactFrames);
+	}
+
+	/// <summary>
+	/// IsAbleToPlay checks lives only: a run starts inside the cooldown and without a ticket (the spent ticket
+	/// goes below zero), each run ends taking a life, and with none left the button opens the lives dialog.
+	/// </summary>
+	[Fact]
+	public void RunsNeedOnlyALife()
+	{
+		BootUnlocked(s =>
+		{
+			s.LivesAndConfig.CurrentHealth = 2;
+			s.LivesAndConfig.LastLevelFailedTime = DateTime.Now.ToString("yyyy MM dd HH mm ss");  // no refill due
+		});
+		Assert.Equal(0, Defaults.GetItemCount(Ticket));
+		Assert.True(TapRabbitHole());
+		EndRunToMap();
+		Assert.Equal(1, Game.Get<DialogLives>().GetCurrentHealth());
+		Assert.True(DateTime.Now - Game.Get<Defaults>().GetEndlessLastPlayed() < Defaults.GetEndlessCooldownTime());
+
+		Assert.True(TapRabbitHole());
+		Assert.Equal(-2, Defaults.GetItemCount(Ticket));
+		EndRunToMap();
+		Assert.Equal(0, Game.Get<DialogLives>().GetCurrentHealth());
+
+		Assert.True(EngineHost.Tap("GUI/HUD/RabbitHole"));
+		EngineHost.Seconds(3);
+		Assert.False(Game.Get<Levels>().IsPlaying());
+		Assert.True(Game.Get<DialogLives>().IsOpened());
+		Assert.Equal(2, TaskCount(Defaults.m_StateData.DailyTask.Task0));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	/// <summary>
+	/// The dialog's gem button buys a ticket (and turns itself off for Play) when the gems cover its price, else opens the gem
+	/// store. The dialog itself is never shown (ShowDialog(true) plays at once), so its button is clicked here.
+	/// </summary>
+	[Theory]
+	[InlineData(9, false)]
+	[InlineData(10, true)]
+	public void GemsBuyATicket(int gems, bool bought)
+	{
+		BootUnlocked(s => Array.Find(s.Currencies, c => c.key == "Diamonds").value = gems);
+		Assert.Equal(10, Defaults.GetItemPrice(Ticket));
+
+		EngineHost.FindNoCreate("GUI/DIALOGS/RabbitHole/UnlockForDiamonds").GetComponent<Button>().onClick.Invoke();
+		EngineHost.Frames(Host.ReactFrames);
+
+		Assert.Equal(bought ? 1 : 0, Defaults.GetItemCount(Ticket));
+		Assert.Equal(bought ? 0 : gems, Defaults.GetDiamondCount());
+		Assert.Equal(!bought, EngineHost.FindNoCreate("GUI/DIALOGS/RabbitHole/UnlockForDiamonds").GetComponent<Button>().interactable);
+		Assert.Equal(!bought, Game.Get<DialogGemStore>().IsOpened());
+		Assert.False(Game.Get<Levels>().IsPlaying());
+	}
+
+	/// <summary>A run shorter than the record leaves it, shows it as the best, and shows no record ribbon.</summary>
+	[Fact]
+	public void AShorterRunKeepsTheRecord()
+	{
+		BootUnlocked(s => s.RabbitHole.DistanceRecord = 500);
+		Assert.True(TapRabbitHole());
+		EngineHost.Seconds(5);
+		int distance = RunAhead(300);
+
+		Game.Get<DialogFail>().EndPlaying();
+		EngineHost.Seconds(2);
+
+		Assert.Equal(distance.ToString(), TextAt("GUI/DIALOGS/FinishEndless/Progress/Distance"));
+		Assert.Equal("your best is 500m", TextAt("GUI/DIALOGS/FinishEndless/Progress/BestDistance"));
+		Assert.False(EngineHost.FindNoCreate("GUI/DIALOGS/FinishEndless/Record").activeInHierarchy);
+		Assert.Equal(500, Game.Get<Defaults>().GetEndlessDistanceRecord());
+	}
+
+	/// <summary>
+	/// The first win of the config's unlock level flags the rabbit hole's appearance; the finish screen's Menu then
+	/// goes to the map in the RabbitHole navigation mode, where the HUD button starts a run.
+	/// </summary>
+	[Fact]
+	public void WinningTheUnlockLevelLeadsToTheRabbitHole()
+	{
+		BootUnlocked();
+		int unlock = Defaults.m_ConfigData.RabbitHole.LevelToUnlock - 1;
+		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level" + unlock));
+		Assert.True(Host.RunUntil(() => Game.Get<Levels>().IsPlaying(), 10 * 30));
+		EngineHost.Seconds(5);
+		GameObject player = Game.Get<Prefabs>().GetMainPlayer();
+		Touch<CollectableCoin>(player);
+		Touch<TriggerFinish>(player);
+		Assert.True(Host.RunUntil(() => Game.Get<DialogFinish>().IsOpened(), 10 * 30));
+		Assert.True(Game.Get<HUD>().m_NowMakeEffectsOnAppearingRabbitHole);
+		Assert.Equal((int)MatchStatus.Won, Defaults.GetLevelData(unlock).status);
+
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Menu"));
+		Assert.True(Host.RunUntil(() => !Game.m_LoadedLevel, 5 * 30));
+		Assert.Equal(Defaults.NavigationOrder.RabbitHole, Game.Get<Defaults>().m_CurrentNavigationTutorialMode);
+		Assert.True(TapRabbitHole());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
