@@ -37,6 +37,7 @@ public class EndlessTests
 		for (int i = 0; i < unlock; i++)
 			Defaults.GetLevelData(i).status = (int)MatchStatus.Won;
 		Defaults.GetLevelData(unlock).status = (int)MatchStatus.Ready;
+		PlayerPrefs.SetInt("TutorialStateInLvlId", 1);  // the level tutorial ends with level 1
 		StateData s = Defaults.m_StateData;
 		s.DailyTask.LastPlayed = DateTime.Now.ToString("yyyy MM dd HH mm ss");
 		s.DailyTask.Task0 = new List<int> { (int)TaskAction.PlayEndlessLevel, 0, 0, 0 };
@@ -66,7 +67,7 @@ public class EndlessTests
 		return Game.Get<HUD>().GetVisableDistance(Game.Get<Prefabs>().GetMainPlayerId());
 	}
 
-	/// <summary>The runner touches a coin and a finish or an obstacle: what the generated track would hold.</summary>
+	/// <summary>The runner enters a pickup or trigger of type T, as on a generated track (the host's straight track holds none; a coin reads its model child).</summary>
 	static void Touch<T>(GameObject player) where T : CollectableBase
 	{
 		GameObject go = new GameObject(typeof(T).Name);
