@@ -14,8 +14,8 @@ public static class Scenes
 {
 	/// <summary>Character prefabs, in the order of Prefabs.m_Players.</summary>
 	public static readonly string[] Characters = { "Character_Alice", "Character_Cat", "Character_MadHatter", "Character_Queen" };
-	/// <summary>Story levels on the map.</summary>
-	public const int LevelCount = 10;
+	/// <summary>Story levels on the map: the code's 100 (the pin and Next stop at index 99).</summary>
+	public const int LevelCount = 100;
 
 	/// <summary>Registers the build list and the builder with the engine stand-in.</summary>
 	public static void Register()
@@ -58,6 +58,7 @@ public static class Scenes
 		At(canvas, "Logo").AddComponent<TweenAnchorPosition>();
 		foreach (string d in new[] { "DIALOGS/GemStore", "DIALOGS/QuitApp", "DIALOGS/NoInternetConnection", "OVERLAY/SurprizeBox" })
 			At(canvas, d).SetActive(false);
+		SurprizeBoxes(At(canvas, "OVERLAY/SurprizeBox"));
 		intro.m_LoadingCanvas = At(root, "UI/LoadingCanvas");
 		intro.m_LoadingLine = At(intro.m_LoadingCanvas, "BottomLoading/LoadingLineMask/Line").AddComponent<Image>();
 		At(intro.m_LoadingCanvas, "LoadingMiddle").SetActive(false);
@@ -100,6 +101,9 @@ public static class Scenes
 		At(app, "DIALOGS/NoInternetConnection").AddComponent<DialogNoInternetConnection>();
 		At(app, "DIALOGS/Lives").AddComponent<DialogLives>();
 		At(app, "DIALOGS/Failed").AddComponent<DialogFailed>();
+		At(app, "DIALOGS/RabbitHole").AddComponent<DialogRabbitHole>();
+		At(app, "DIALOGS/FinishEndless").AddComponent<DialogFinishEndless>();
+		At(app, "DIALOGS/LevelBriefing").AddComponent<DialogLevelBriefing>();
 		At(app, "LetterCollecting").AddComponent<LetterCollecting>();
 		GameObject sounds = At(app, "Sounds");
 		sounds.AddComponent<Sounds>();
@@ -122,7 +126,7 @@ public static class Scenes
 		GameObject gui = new GameObject("GUI");
 		At(gui, "HUD/UsePower").AddComponent<HoldButton>();
 		At(gui, "HUD/Jump").AddComponent<HoldButton>();
-		foreach (string d in new[] { "Fail", "Finish", "Pause", "Failed", "FinishMultiplayer" })
+		foreach (string d in new[] { "Fail", "Finish", "Pause", "Failed", "FinishMultiplayer", "FinishEndless" })
 			At(gui, "DIALOGS/" + d).SetActive(false);
 		GameObject mapCanvas = new GameObject("GUIMap");
 		mapCanvas.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);  // a screen-space canvas
@@ -133,6 +137,8 @@ public static class Scenes
 			At(content, "Level" + i).GetComponent<RectTransform>().anchoredPosition = new Vector2(300 + 250 * i, 0);
 		foreach (string c in Characters)
 			At(content, "Pin/Parent/" + c);
+		SurprizeBoxes(At(gui, "OVERLAY/SurprizeBox"));
+		At(gui, "DIALOGS/RateMe/ButtonDontAsk/Checked").SetActive(false);  // "don't ask again" starts unticked
 
 		// Assets: prefabs and level parts live under an inactive holder, as project assets would.
 		GameObject assets = new GameObject("Assets");
@@ -148,6 +154,7 @@ public static class Scenes
 		for (int i = 0; i < Characters.Length; i++)
 			p.m_Players[i] = Character(At(assets, Characters[i]));
 		p.m_Environment = At(app, "Environment");
+		At(p.m_Environment, "Rabit/Model");  // the endless intro spawns its effect at the rabbit's first child
 		p.m_FailObject = At(app, "FailObject");
 		p.m_FailCamera = At(app, "FailCamera").AddComponent<Camera>();
 		p.m_MainCamera = At(app, "MainCamera").GetComponent<Camera>();
@@ -237,6 +244,28 @@ public static class Scenes
 		holder.m_PartObjects.Add(path);
 		holder.m_PartTypes.Add(LineTypes.PATH);
 		return holder;
+	}
+
+	/// <summary>The five box slots of a box dialog: the box, and per content the card or counter shown, with the
+	/// entry and pop scale tweens ([0], [1]) the opening plays; cards sit at the index the code picks, the card back
+	/// after them.</summary>
+	static void SurprizeBoxes(GameObject dialog)
+	{
+		for (int i = 1; i <= 5; i++)
+		{
+			GameObject box = At(dialog, "Box" + i);
+			At(box, "SuprizeBox/Particle");
+			foreach (string content in new[] { "CollectionItem", "CharacterCurrency", "Gold", "Diamonds" })
+			{
+				GameObject outcome = At(box, content);
+				outcome.AddComponent<TweenScale>().enabled = false;
+				outcome.AddComponent<TweenScale>().enabled = false;
+				int cards = content == "CollectionItem" ? 20 : content == "CharacterCurrency" ? 3 : 0;
+				for (int c = 0; c < cards; c++)
+					At(outcome, "Coin01/" + c);
+				At(outcome, cards > 0 ? "Coin01/SurpriseBoxCard" : "Coin01/Text");
+			}
+		}
 	}
 
 	// ---- helpers ----
