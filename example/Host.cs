@@ -103,6 +103,9 @@ public static class Host
 		}
 		for (int i = errors; i < EngineHost.Exceptions.Count; i++)
 			output.WriteLine("! " + EngineHost.Exceptions[i].GetType().Name + ": " + EngineHost.Exceptions[i].Message);
+		// Application.Quit ends the app as on a device: OnApplicationQuit goes out and the host stops.
+		if (EngineHost.QuitRequested)
+			return Command("quit", output);
 		return true;
 	}
 

@@ -106,9 +106,9 @@ public class DialogGoldStore : DialogSideTransitionComponentBase
 		}
 		else
 		{
-			Get<DialogGemStore>().ShowDialog(true, true);
 			// When gems are short, the gem store opens and this store reopens when it closes.
 			Get<DialogGemStore>().SetExitDelegate(delegate{ShowDialog(true);});
+			Get<DialogGemStore>().ShowDialog(true, true);
 		}
 	}
 }

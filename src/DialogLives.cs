@@ -307,12 +307,12 @@ public class DialogLives : DialogSideTransitionComponentBase
             // When gems are short, this dialog hides and the store opens. Closing the store
             // reopens this dialog without closing others.
             SimpleShowDialog(false);
-            Get<DialogGemStore>().ShowDialog(true, false);
             Get<DialogGemStore>().SetFastClosing();
             Get<DialogGemStore>().SetExitDelegate(() =>
             {
                 ShowDialog(true, false);
             });
+            Get<DialogGemStore>().ShowDialog(true, false);
         }
     }
     #endregion
