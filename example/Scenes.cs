@@ -14,8 +14,8 @@ public static class Scenes
 {
 	/// <summary>Character prefabs, in the order of Prefabs.m_Players.</summary>
 	public static readonly string[] Characters = { "Character_Alice", "Character_Cat", "Character_MadHatter", "Character_Queen" };
-	/// <summary>Story levels on the map.</summary>
-	public const int LevelCount = 10;
+	/// <summary>Story levels on the map: the code's 100 (the pin and Next stop at index 99).</summary>
+	public const int LevelCount = 100;
 
 	/// <summary>Registers the build list and the builder with the engine stand-in.</summary>
 	public static void Register()
@@ -58,6 +58,7 @@ public static class Scenes
 		At(canvas, "Logo").AddComponent<TweenAnchorPosition>();
 		foreach (string d in new[] { "DIALOGS/GemStore", "DIALOGS/QuitApp", "DIALOGS/NoInternetConnection", "OVERLAY/SurprizeBox" })
 			At(canvas, d).SetActive(false);
+		SurprizeBoxes(At(canvas, "OVERLAY/SurprizeBox"));
 		intro.m_LoadingCanvas = At(root, "UI/LoadingCanvas");
 		intro.m_LoadingLine = At(intro.m_LoadingCanvas, "BottomLoading/LoadingLineMask/Line").AddComponent<Image>();
 		At(intro.m_LoadingCanvas, "LoadingMiddle").SetActive(false);
@@ -100,11 +101,14 @@ public static class Scenes
 		At(app, "DIALOGS/NoInternetConnection").AddComponent<DialogNoInternetConnection>();
 		At(app, "DIALOGS/Lives").AddComponent<DialogLives>();
 		At(app, "DIALOGS/Failed").AddComponent<DialogFailed>();
+		At(app, "DIALOGS/RabbitHole").AddComponent<DialogRabbitHole>();
+		At(app, "DIALOGS/FinishEndless").AddComponent<DialogFinishEndless>();
+		At(app, "DIALOGS/LevelBriefing").AddComponent<DialogLevelBriefing>();
 		At(app, "LetterCollecting").AddComponent<LetterCollecting>();
 		GameObject sounds = At(app, "Sounds");
 		sounds.AddComponent<Sounds>();
 		for (int i = 0; i < 3; i++)
-			sounds.AddComponent<AudioSource>();  // music, steps, second music
+			sounds.AddComponent<AudioSource>().loop = i != 1;  // music, steps, second music (the music sources loop)
 		At(app, "Notifications").AddComponent<Notifications>();
 		At(app, "Fader").AddComponent<GUIFader>();
 		LevelTutorial tutorial = At(app, "LevelTutorial").AddComponent<LevelTutorial>();
@@ -130,7 +134,7 @@ public static class Scenes
 		GameObject gui = new GameObject("GUI");
 		At(gui, "HUD/UsePower").AddComponent<HoldButton>();
 		At(gui, "HUD/Jump").AddComponent<HoldButton>();
-		foreach (string d in new[] { "Fail", "Finish", "Pause", "Failed", "FinishMultiplayer" })
+		foreach (string d in new[] { "Fail", "Finish", "Pause", "Failed", "FinishMultiplayer", "FinishEndless" })
 			At(gui, "DIALOGS/" + d).SetActive(false);
 		// The power-up icons the HUD shows, by name, while an effect lasts.
 		foreach (string icon in Enum.GetNames(typeof(PowerUps)))
@@ -138,7 +142,6 @@ public static class Scenes
 			At(gui, "HUD/PowerUpIcons/" + icon).AddComponent<TweenScale>();
 			At(gui, "HUD/PowerUpIcons/" + icon).SetActive(false);
 		}
-		At(new GameObject("GUIMap"), "MAP/Content/Pin/Parent").AddComponent<TweenAnchorPosition>();
 		// Character cards the race lobby and results clone: the Body the skin goes on, the Name label.
 		foreach (string card in new[] { "Multiplayer/ScrollRect/Content/Character0/Model", "Multiplayer/ScrollRect/Content/Character1/Model",
 			"Multiplayer/ScrollRect/Content/Character2/Model", "Multiplayer/ScrollRect/Content/Character3/Model", "FinishMultiplayer/Player1/Model (1)",
@@ -147,6 +150,17 @@ public static class Scenes
 			At(gui, "DIALOGS/" + card + "/Body").AddComponent<SkinnedMeshRenderer>();
 			At(gui, "DIALOGS/" + card + "/Name").AddComponent<Text>();
 		}
+		GameObject mapCanvas = new GameObject("GUIMap");
+		mapCanvas.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);  // a screen-space canvas
+		GameObject content = At(mapCanvas, "MAP/Content");
+		At(content, "Pin/Parent").AddComponent<TweenAnchorPosition>();
+		// The map's layout: level buttons spaced along the content, one pin icon per character.
+		for (int i = 0; i < LevelCount; i++)
+			At(content, "Level" + i).GetComponent<RectTransform>().anchoredPosition = new Vector2(300 + 250 * i, 0);
+		foreach (string c in Characters)
+			At(content, "Pin/Parent/" + c);
+		SurprizeBoxes(At(gui, "OVERLAY/SurprizeBox"));
+		At(gui, "DIALOGS/RateMe/ButtonDontAsk/Checked").SetActive(false);  // "don't ask again" starts unticked
 
 		// Assets: prefabs and level parts live under an inactive holder, as project assets would.
 		GameObject assets = new GameObject("Assets");
@@ -162,7 +176,7 @@ public static class Scenes
 		for (int i = 0; i < Characters.Length; i++)
 			p.m_Players[i] = Character(At(assets, Characters[i]));
 		p.m_Environment = At(app, "Environment");
-		At(p.m_Environment, "Rabit/Model");  // the skipped intro puffs smoke where the rabbit's model was
+		At(p.m_Environment, "Rabit/Model");  // the skipped and the endless intros spawn an effect at the rabbit's first child
 		p.m_FailObject = At(app, "FailObject");
 		p.m_FailCamera = At(app, "FailCamera").AddComponent<Camera>();
 		p.m_MainCamera = At(app, "MainCamera").GetComponent<Camera>();
@@ -201,7 +215,8 @@ public static class Scenes
 		return c;
 	}
 
-	/// <summary>The generators share one MapGenerator on Map; levels, the race and the endless run are straight platforms.</summary>
+	/// <summary>The generators share one MapGenerator on Map; levels and the race play the platform with the track objects
+	/// and the finish platform, the endless run a bare straight platform.</summary>
 	static void BuildMap(GameObject map, GameObject assets, Prefabs p)
 	{
 		MapGenerator generator = map.AddComponent<MapGenerator>();
@@ -321,6 +336,28 @@ public static class Scenes
 		}
 		holder.m_PartObjects.Add(part);
 		holder.m_PartTypes.Add(LineTypes.OBJECT);
+	}
+
+	/// <summary>The five box slots of a box dialog: the box, and per content the card or counter shown, with the
+	/// entry and pop scale tweens ([0], [1]) the opening plays; cards sit at the index the code picks, the card back
+	/// after them.</summary>
+	static void SurprizeBoxes(GameObject dialog)
+	{
+		for (int i = 1; i <= 5; i++)
+		{
+			GameObject box = At(dialog, "Box" + i);
+			At(box, "SuprizeBox/Particle");
+			foreach (string content in new[] { "CollectionItem", "CharacterCurrency", "Gold", "Diamonds" })
+			{
+				GameObject outcome = At(box, content);
+				outcome.AddComponent<TweenScale>().enabled = false;
+				outcome.AddComponent<TweenScale>().enabled = false;
+				int cards = content == "CollectionItem" ? 20 : content == "CharacterCurrency" ? 3 : 0;
+				for (int c = 0; c < cards; c++)
+					At(outcome, "Coin01/" + c);
+				At(outcome, cards > 0 ? "Coin01/SurpriseBoxCard" : "Coin01/Text");
+			}
+		}
 	}
 
 	// ---- helpers ----
