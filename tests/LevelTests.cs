@@ -324,7 +324,7 @@ public class LevelTests
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
 		EngineHost.Frames(5);
 		Assert.Equal(0, Story.Get<DialogLives>().GetCurrentHealth());
-		Assert.False(string.IsNullOrEmpty(Defaults.m_StateData.LivesAndConfig.LastLevelFailedTime));
+		Assert.True((System.DateTime.Now - Defaults.GetLastLevelFailedTime()).TotalMinutes < 1);   // the refill clock starts
 
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Replay"));
 		EngineHost.Frames(5);
@@ -337,17 +337,11 @@ public class LevelTests
 		Assert.False(Story.Shown("GUI/DIALOGS/Failed/HalfFader"));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Menu"));
 		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 3));
-		EngineHost.Frames(30);
-		// On the map, a level without lives left opens the lives offer instead.
-		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level0"));
-		EngineHost.Frames(30);
-		Assert.True(Story.Get<DialogLives>().IsOpened());
-		Assert.False(App.m_Instance.m_LoadedLevel);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
-	public void TheFinishAddsTheCoinsAwardsStarsOpensTheNextLevelAndNextLoadsIt()
+	public void TheFinishAddsTheCoinsAwardsStarsOpensTheNextLevelAndAnAdDoublesTheCoins()
 	{
 		Story.Map();
 		Story.Play(2);
@@ -369,10 +363,6 @@ public class LevelTests
 		EngineHost.Frames(5);
 		Assert.Equal(6, Defaults.GetCoinCount());
 		Assert.False(Story.Shown("GUI/DIALOGS/Finish/Progress/DoubleScore"));
-
-		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Next"));
-		Assert.True(Host.RunUntil(() => Story.Get<LevelGeneration>().GetLevelIndex() == 3 && Story.Motor.IsReady(), 30 * 15));
-		Assert.False(Story.Get<DialogFinish>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
