@@ -90,6 +90,15 @@ public static class Host
 				EngineHost.Seconds(s);
 				output.WriteLine("waited " + arg + " s");
 				break;
+			case "touch":
+				if (!Touch(arg))
+				{
+					output.WriteLine("nothing to touch at " + arg);
+					return true;
+				}
+				EngineHost.Frames(ReactFrames);
+				output.WriteLine("touched " + arg);
+				break;
 			case "show":
 				output.Write(Show(arg));
 				break;
@@ -98,7 +107,7 @@ public static class Host
 				output.WriteLine("quit");
 				return false;
 			default:
-				output.WriteLine("commands: tap PATH | back | wait SECONDS | show PATH | quit");
+				output.WriteLine("commands: tap PATH | touch PATH | back | wait SECONDS | show PATH | quit");
 				return true;
 		}
 		for (int i = errors; i < EngineHost.Exceptions.Count; i++)
@@ -106,6 +115,21 @@ public static class Host
 		// Application.Quit ends the app as on a device: OnApplicationQuit goes out and the host stops.
 		if (EngineHost.QuitRequested)
 			return Command("quit", output);
+		return true;
+	}
+
+	/// <summary>
+	/// The engine's physics part, which is not simulated: the main runner's collider enters the
+	/// trigger at path (e.g. a generated finish), as when the runner reaches it. False when there is
+	/// no runner or path is missing or inactive.
+	/// </summary>
+	public static bool Touch(string path)
+	{
+		GameObject go = EngineHost.FindNoCreate(path);
+		GameObject runner = App.m_Instance ? App.m_Instance.Get<Prefabs>().GetMainPlayer() : null;
+		if (go == null || !go.activeInHierarchy || runner == null)
+			return false;
+		EngineHost.Send(go, "OnTriggerEnter", runner.GetComponent<Collider>());
 		return true;
 	}
 

@@ -44,7 +44,9 @@ public class BootTests
 		EngineHost.LogEnabled = false;
 		string prefs = NewPrefsFile();
 		Host.Boot(prefs);
-		Defaults.SetLvl1IntroFallToChairDone(true);
+		// The runner reaches level 0's finish (the host delivers the trigger, as physics would).
+		Host.Command("touch AllScene/App/Map/Line_Finish/0/Line_Finish0", TextWriter.Null);
+		Assert.True(Host.RunUntil(Defaults.IsLvl1IntroFallToChairDone, 30 * 30));
 		Defaults.ChangeDiamonds(7);
 		Host.Command("quit", TextWriter.Null);
 
