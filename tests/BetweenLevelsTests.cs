@@ -25,8 +25,8 @@ public class BetweenLevelsTests
 		PlayerPrefs.SetInt("RateDontAskAgain", dontAsk);
 		FinishAndNext(level, 0f);
 		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel && App.m_Instance.Get<LevelGeneration>().GetLevelIndex() == level + 1, 30 * 30));
-		Assert.False(ShopGame.Active(Rate + "ButtonLater"));
-		Assert.False(ShopGame.Active("GUI/DIALOGS/SuggesterToBuy"));
+		Assert.False(TestGame.Active(Rate + "ButtonLater"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/SuggesterToBuy"));
 		Assert.Equal((int)MatchStatus.Ready, Defaults.GetLevelData(level + 1).status);
 		Assert.Equal(level + 1, PlayerPrefs.GetInt("LastPlayed"));
 		Assert.Empty(EngineHost.Exceptions);
@@ -40,8 +40,8 @@ public class BetweenLevelsTests
 	{
 		ShopGame.BootOnMap(s => { ShopGame.Unlock(s, 6); ShopGame.Set(s, CurrencyTypes.Smiles, 30); });
 		FinishAndNext(6);
-		Assert.True(ShopGame.Active(Rate + "ButtonRate"));
-		Assert.False(ShopGame.Active("GUI/DIALOGS/SuggesterToBuy"));
+		Assert.True(TestGame.Active(Rate + "ButtonRate"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/SuggesterToBuy"));
 		Assert.Equal(0f, Time.timeScale);
 
 		ShopGame.Tap(Rate + button);
@@ -52,7 +52,7 @@ public class BetweenLevelsTests
 			EngineHost.ApplicationPause(false);
 			EngineHost.Seconds(1f);
 		}
-		Assert.Equal(stillOpen, ShopGame.Active(Rate + "ButtonRate"));
+		Assert.Equal(stillOpen, TestGame.Active(Rate + "ButtonRate"));
 		Assert.Equal(dontAskAgain, PlayerPrefs.GetInt("RateDontAskAgain", 0));
 		Assert.Equal(stillOpen ? 0f : 1f, Time.timeScale);
 		// The prompt does not go on to the next level (a dead end the code has).
@@ -66,8 +66,8 @@ public class BetweenLevelsTests
 	{
 		ShopGame.BootOnMap(s => { ShopGame.Unlock(s, 2); ShopGame.Set(s, CurrencyTypes.Smiles, 30); });
 		FinishAndNext(2);
-		Assert.True(ShopGame.Active("GUI/DIALOGS/SuggesterToBuy/Characters"));
-		Assert.False(ShopGame.Active("GUI/DIALOGS/SuggesterToBuy/PowerUps"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/SuggesterToBuy/Characters"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/SuggesterToBuy/PowerUps"));
 		Assert.False(App.m_Instance.m_LoadedLevel);
 
 		ShopGame.Tap("GUI/DIALOGS/SuggesterToBuy/Exit", 0f);

@@ -5,20 +5,12 @@ using Xunit;
 /// <summary>The start as the host joins it: Init (PsdkInit), the intro, then App.Start in scene Edit.</summary>
 public class BootTests
 {
-	static string NewPrefsFile()
-	{
-		string dir = Path.Combine(Path.GetTempPath(), "boot-" + Path.GetRandomFileName());
-		Directory.CreateDirectory(dir);
-		return Path.Combine(dir, "prefs.txt");
-	}
-
 	[Fact]
 	public void FirstStartBootsThroughIntroIntoLevelZero()
 	{
-		EngineHost.Reset();
-		EngineHost.LogEnabled = false;
+		string prefs = TestGame.Fresh();
 		Scenes.Register();
-		EngineHost.PlayerPrefsPath = NewPrefsFile();
+		EngineHost.PlayerPrefsPath = prefs;
 		EngineHost.LoadFirstScene();
 		Assert.True(Host.RunUntil(() => AppIntroController.instance, 300));
 		Assert.NotNull(Defaults.m_StateData);
@@ -40,9 +32,7 @@ public class BootTests
 	[Fact]
 	public void NextStartShowsTheMapWithTheSavedState()
 	{
-		EngineHost.Reset();
-		EngineHost.LogEnabled = false;
-		string prefs = NewPrefsFile();
+		string prefs = TestGame.Fresh();
 		Host.Boot(prefs);
 		// The runner reaches level 0's finish (the host delivers the trigger, as physics would).
 		Host.Command("touch AllScene/App/Map/Line_Finish/0/Line_Finish0", TextWriter.Null);
@@ -50,7 +40,7 @@ public class BootTests
 		Defaults.ChangeDiamonds(7);
 		Host.Command("quit", TextWriter.Null);
 
-		EngineHost.Reset();
+		TestGame.Fresh();
 		Host.Boot(prefs);
 
 		Assert.Empty(EngineHost.Exceptions);

@@ -12,14 +12,6 @@ public class EndlessTests
 
 	static App Game => App.m_Instance;
 
-	static void Fresh()
-	{
-		EngineHost.Reset();
-		EngineHost.LogEnabled = false;
-		TabTale.Plugins.PSDK.PsdkStandIn.Reset();
-		Unibill.Unibiller.Reset();
-	}
-
 	/// <summary>
 	/// First start, then a saved state where the levels before the config's unlock level are won and that level
 	/// is open (so the rabbit hole is unlocked), today's daily tasks are the two endless ones plus two others,
@@ -27,10 +19,7 @@ public class EndlessTests
 	/// </summary>
 	static void BootUnlocked(Action<StateData> change = null)
 	{
-		Fresh();
-		string dir = Path.Combine(Path.GetTempPath(), "endless-" + Path.GetRandomFileName());
-		Directory.CreateDirectory(dir);
-		string prefs = Path.Combine(dir, "prefs.txt");
+		string prefs = TestGame.Fresh();
 		Host.Boot(prefs);
 		Defaults.SetLvl1IntroFallToChairDone(true);
 		int unlock = Defaults.m_ConfigData.RabbitHole.LevelToUnlock - 1;
@@ -47,7 +36,7 @@ public class EndlessTests
 		change?.Invoke(s);
 		Host.Command("quit", TextWriter.Null);
 
-		Fresh();
+		TestGame.Fresh();
 		Host.Boot(prefs);
 		Assert.True(Game.Get<Defaults>().IsRabbitHoleEnabled());
 	}

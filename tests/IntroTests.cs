@@ -14,7 +14,7 @@ public class IntroTests
 	[Fact]
 	public void TheIntroStoreSellsPacksAndABoxThenPlayStartsTheGame()
 	{
-		Host.Start(ShopGame.Fresh());
+		Host.Start(TestGame.Fresh());
 		ShopGame.Tap(Ui + "Store");
 		Assert.Equal("x800", EngineHost.FindNoCreate(Gems + "Diamonds4/DiamondCount").GetComponent<UnityEngine.UI.Text>().text);
 		ShopGame.Tap(Gems + "Diamonds1");
@@ -23,21 +23,21 @@ public class IntroTests
 		ShopGame.Tap(Gems + "Diamonds1");
 		Assert.Equal(50, Defaults.GetDiamondCount());
 
-		Assert.True(ShopGame.Active(Gems + "SurprizeBox/PriceRV"));
+		Assert.True(TestGame.Active(Gems + "SurprizeBox/PriceRV"));
 		ShopGame.Tap(Gems + "SurprizeBox", 2f);
-		Assert.True(ShopGame.Active(Ui + "OVERLAY/SurprizeBox/Box1"));
-		Assert.False(ShopGame.Active(Ui + "OVERLAY/SurprizeBox/Box2"));
-		Assert.False(ShopGame.Active(Gems + "Diamonds1"));
+		Assert.True(TestGame.Active(Ui + "OVERLAY/SurprizeBox/Box1"));
+		Assert.False(TestGame.Active(Ui + "OVERLAY/SurprizeBox/Box2"));
+		Assert.False(TestGame.Active(Gems + "Diamonds1"));
 		ShopGame.Tap(Ui + "OVERLAY/SurprizeBox/Button", 7f);
-		Assert.False(ShopGame.Active(Ui + "OVERLAY/SurprizeBox"));
-		Assert.True(ShopGame.Active(Gems + "Diamonds1"));
+		Assert.False(TestGame.Active(Ui + "OVERLAY/SurprizeBox"));
+		Assert.True(TestGame.Active(Gems + "Diamonds1"));
 		int gained = Defaults.GetCoinCount() + Defaults.GetDiamondCount() - 50 + Defaults.GetCurrencyCount(CurrencyTypes.Smiles)
 			+ Defaults.GetCurrencyCount(CurrencyTypes.Hats) + Defaults.GetCurrencyCount(CurrencyTypes.Hearts);
 		Assert.Contains(gained, new[] { 0, 5, 150, 3 });   // 0: a collection piece
 		int gems = Defaults.GetDiamondCount();
 
 		ShopGame.Tap(Gems + "Exit");
-		Assert.False(ShopGame.Active(Gems + "Diamonds1"));
+		Assert.False(TestGame.Active(Gems + "Diamonds1"));
 		ShopGame.Tap(Ui + "ButtonPlay", 0f);
 		Assert.True(Host.RunUntil(Host.AppStarted, 60 * 30));
 		Assert.Equal(gems, Defaults.GetDiamondCount());
@@ -50,45 +50,45 @@ public class IntroTests
 		Host.Start(ShopGame.Saved(s => ShopGame.Set(s, CurrencyTypes.Diamonds, 20)));
 		PsdkStandIn.RewardedAdsAvailable = false;
 		ShopGame.Tap(Ui + "Store");
-		Assert.True(ShopGame.Active(Gems + "SurprizeBox/PriceDiamonds"));
+		Assert.True(TestGame.Active(Gems + "SurprizeBox/PriceDiamonds"));
 		ShopGame.Tap(Gems + "SurprizeBox", 2f);
 		Assert.Equal(0, Defaults.GetDiamondCount());
-		Assert.True(ShopGame.Active(Ui + "OVERLAY/SurprizeBox/Box1"));
+		Assert.True(TestGame.Active(Ui + "OVERLAY/SurprizeBox/Box1"));
 		ShopGame.Tap(Ui + "OVERLAY/SurprizeBox/Button", 7f);
 		int gems = Defaults.GetDiamondCount();    // 0, or 3 if the box held gems
 
 		ShopGame.Tap(Gems + "SurprizeBox");
-		Assert.False(ShopGame.Active(Ui + "OVERLAY/SurprizeBox"));
+		Assert.False(TestGame.Active(Ui + "OVERLAY/SurprizeBox"));
 		Assert.Equal(gems, Defaults.GetDiamondCount());
 	}
 
 	[Fact]
 	public void TheAudioToggleSwitchesMusicAndSoundsAndIsSavedOnPause()
 	{
-		Host.Start(ShopGame.Fresh());
+		Host.Start(TestGame.Fresh());
 		ShopGame.Tap(Ui + "Settings");
 		Assert.False(Defaults.m_StateData.LivesAndConfig.MusicEnabled || Defaults.m_StateData.LivesAndConfig.SoundsEnabled);
 		Assert.Equal(0f, AudioListener.volume);
-		Assert.True(ShopGame.Active(Ui + "Settings/Buttons/MusicOFF"));
-		Assert.False(ShopGame.Active(Ui + "Settings/Buttons/MusicON"));
+		Assert.True(TestGame.Active(Ui + "Settings/Buttons/MusicOFF"));
+		Assert.False(TestGame.Active(Ui + "Settings/Buttons/MusicON"));
 		EngineHost.ApplicationPause(true);
 		Assert.False(JsonMapper.ToObject<StateData>(PlayerPrefs.GetString("Data")).LivesAndConfig.MusicEnabled);
 
 		ShopGame.Tap(Ui + "Settings");
 		Assert.True(Defaults.m_StateData.LivesAndConfig.MusicEnabled && Defaults.m_StateData.LivesAndConfig.SoundsEnabled);
 		Assert.Equal(1f, AudioListener.volume);
-		Assert.True(ShopGame.Active(Ui + "Settings/Buttons/MusicON"));
+		Assert.True(TestGame.Active(Ui + "Settings/Buttons/MusicON"));
 	}
 
 	[Fact]
 	public void MoreAppsShowsOnceReady()
 	{
-		string prefs = ShopGame.Fresh();
+		string prefs = TestGame.Fresh();
 		PsdkStandIn.MoreAppsAvailable = false;
 		Host.Start(prefs);
 		List<string> shown = new List<string>();
 		PsdkEventSystem.Instance.onShownEvent += (location, attributes) => shown.Add(location);
-		Assert.False(ShopGame.Active(Ui + "MoreApps"));
+		Assert.False(TestGame.Active(Ui + "MoreApps"));
 
 		PsdkStandIn.MoreAppsAvailable = true;
 		EngineHost.Seconds(1.1f);
@@ -99,14 +99,14 @@ public class IntroTests
 	[Fact]
 	public void BackOpensAndClosesTheQuitDialogWhoseButtonQuits()
 	{
-		Host.Start(ShopGame.Fresh());
+		Host.Start(TestGame.Fresh());
 		EngineHost.Seconds(1f);    // the session-start ad is up on the first frame and takes the back key
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Seconds(1f);
-		Assert.True(ShopGame.Active(Ui + "DIALOGS/QuitApp"));
+		Assert.True(TestGame.Active(Ui + "DIALOGS/QuitApp"));
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Seconds(1f);
-		Assert.False(ShopGame.Active(Ui + "DIALOGS/QuitApp"));
+		Assert.False(TestGame.Active(Ui + "DIALOGS/QuitApp"));
 		Assert.False(EngineHost.QuitRequested);
 
 		EngineHost.PressKey(KeyCode.Escape);
@@ -118,13 +118,13 @@ public class IntroTests
 	[Fact]
 	public void OfflineTheStoreOpensNoInternetWhoseButtonOnlyCloses()
 	{
-		Host.Start(ShopGame.Fresh());
+		Host.Start(TestGame.Fresh());
 		Application.internetReachability = NetworkReachability.NotReachable;
 		ShopGame.Tap(Ui + "Store");
-		Assert.False(ShopGame.Active(Gems + "Diamonds1"));
-		Assert.True(ShopGame.Active(Ui + "DIALOGS/NoInternetConnection"));
+		Assert.False(TestGame.Active(Gems + "Diamonds1"));
+		Assert.True(TestGame.Active(Ui + "DIALOGS/NoInternetConnection"));
 		ShopGame.Tap(Ui + "DIALOGS/NoInternetConnection/ButtonQuitApp");
-		Assert.False(ShopGame.Active(Ui + "DIALOGS/NoInternetConnection"));
+		Assert.False(TestGame.Active(Ui + "DIALOGS/NoInternetConnection"));
 		Assert.False(EngineHost.QuitRequested);
 	}
 }

@@ -8,22 +8,10 @@ using Xunit;
 /// engine's trigger messages on the generated track.</summary>
 internal static class Story
 {
-	/// <summary>Resets the engine and the SDK stand-ins; returns a new prefs file.</summary>
-	public static string Fresh()
-	{
-		EngineHost.Reset();
-		EngineHost.LogEnabled = false;
-		PsdkStandIn.Reset();
-		Unibill.Unibiller.Reset();
-		string dir = Path.Combine(Path.GetTempPath(), "level-" + Path.GetRandomFileName());
-		Directory.CreateDirectory(dir);
-		return Path.Combine(dir, "prefs.txt");
-	}
-
 	/// <summary>A first start: the app goes straight into level 0 (the tutorial); runs until the runner is released.</summary>
 	public static string FirstLevel()
 	{
-		string prefs = Fresh();
+		string prefs = TestGame.Fresh();
 		Host.Boot(prefs);
 		Assert.True(Host.RunUntil(() => Motor.IsReady(), 30 * 10));
 		return prefs;
@@ -32,11 +20,11 @@ internal static class Story
 	/// <summary>A returning player (the first level's intro done) on the map.</summary>
 	public static string Map()
 	{
-		string prefs = Fresh();
+		string prefs = TestGame.Fresh();
 		Host.Boot(prefs);
 		Defaults.SetLvl1IntroFallToChairDone(true);
 		Host.Command("quit", TextWriter.Null);
-		EngineHost.Reset();
+		TestGame.Fresh();
 		Host.Boot(prefs);
 		return prefs;
 	}
@@ -51,11 +39,10 @@ internal static class Story
 		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel && Motor.IsReady(), 30 * 10));
 	}
 
-	public static T Get<T>() where T : MainComponent => App.m_Instance.Get<T>();
-	public static CustomCharacterMotor Motor => Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>();
+	public static CustomCharacterMotor Motor => TestGame.Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>();
 
 	/// <summary>The active objects of type T on the generated track, in track order.</summary>
-	public static T[] Track<T>() where T : Component => Get<LevelGeneration>().m_Generator.GetComponentsInChildren<T>();
+	public static T[] Track<T>() where T : Component => TestGame.Get<LevelGeneration>().m_Generator.GetComponentsInChildren<T>();
 
 	/// <summary>The runner's collider enters the trigger of o, as physics reports it.</summary>
 	public static void Touch(Component o, CustomCharacterMotor runner = null)
@@ -64,21 +51,18 @@ internal static class Story
 		EngineHost.Frame();
 	}
 
-	public static bool Shown(string path) => EngineHost.FindNoCreate(path) && EngineHost.FindNoCreate(path).activeInHierarchy;
-	public static string Text(string path) => EngineHost.FindNoCreate(path).GetComponent<UnityEngine.UI.Text>().text;
-
 	/// <summary>Runs into the hole: the fall fails the level and the continue offer slides in.</summary>
 	public static void FallIntoTheHole()
 	{
 		Touch(Track<TriggerObsticle>()[0]);
-		Assert.True(Host.RunUntil(() => Shown("GUI/DIALOGS/Fail/Exit"), 30 * 4));
+		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Fail/Exit"), 30 * 4));
 	}
 
 	/// <summary>Runs through the finish; runs until the result (or the box dialog before it) is up.</summary>
 	public static void Finish()
 	{
 		Touch(Track<TriggerFinish>()[0]);
-		Assert.True(Host.RunUntil(() => Get<DialogFinish>().IsOpened() || Get<DialogSurprizeBox>().IsOpened(), 30 * 8));
+		Assert.True(Host.RunUntil(() => TestGame.Get<DialogFinish>().IsOpened() || TestGame.Get<DialogSurprizeBox>().IsOpened(), 30 * 8));
 	}
 }
 
@@ -95,17 +79,17 @@ public class LevelTests
 
 		Assert.Equal(0, PlayerPrefs.GetInt("LastPlayed", -1));
 		foreach (string on in new[] { "Jump", "Pause", "LevelProgress", "CoinProgress", "SkipIntro" })
-			Assert.True(Story.Shown("GUI/HUD/" + on), on);
-		Assert.False(Story.Shown("GUI/HUD/Navigation"));
+			Assert.True(TestGame.Active("GUI/HUD/" + on), on);
+		Assert.False(TestGame.Active("GUI/HUD/Navigation"));
 		// The HUD's coin target is the number of coins generated on the track.
 		Assert.Equal(4, Story.Track<CollectableCoin>().Length);
-		Assert.Equal(4, Story.Get<HUD>().m_LevelCoins);
+		Assert.Equal(4, TestGame.Get<HUD>().m_LevelCoins);
 		Assert.False(Story.Motor.IsReady());
 
 		// Skipping the intro releases the runner at once; the jump button makes it jump.
 		Assert.True(EngineHost.Tap("GUI/HUD/SkipIntro"));
 		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 90));
-		Assert.False(Story.Shown("GUI/HUD/SkipIntro"));
+		Assert.False(TestGame.Active("GUI/HUD/SkipIntro"));
 		Assert.True(EngineHost.Tap("GUI/HUD/Jump"));
 		EngineHost.Frame();
 		Assert.True(Story.Motor.m_FirstJump);
@@ -119,21 +103,21 @@ public class LevelTests
 		Story.Play(2);
 		Assert.True(EngineHost.Tap("GUI/HUD/Pause"));
 		EngineHost.Frames(5);
-		Assert.True(Story.Shown("GUI/DIALOGS/Pause/Menu"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/Pause/Menu"));
 		Assert.Equal(0f, Time.timeScale);
 
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Pause/ContinuePlaying"));
-		Assert.True(Host.RunUntil(() => Time.timeScale == Story.Get<LevelGeneration>().GetTimeScale(), 30 * 5));
-		Assert.False(Story.Get<DialogPause>().IsOpened());
+		Assert.True(Host.RunUntil(() => Time.timeScale == TestGame.Get<LevelGeneration>().GetTimeScale(), 30 * 5));
+		Assert.False(TestGame.Get<DialogPause>().IsOpened());
 
 		Assert.True(EngineHost.Tap("GUI/HUD/Pause"));
 		EngineHost.Frames(5);
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Pause/Menu"));
 		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 3));
 		EngineHost.Frames(30);
-		Assert.False(Story.Get<Levels>().IsPlaying());
+		Assert.False(TestGame.Get<Levels>().IsPlaying());
 		Assert.False(Story.Motor.IsReady());
-		Assert.True(Story.Shown("GUIMap/MAP"));
+		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -148,7 +132,7 @@ public class LevelTests
 		Story.Touch(coins[1]);
 
 		Assert.Equal(2, Story.Motor.GetCoinCount());
-		Assert.Equal("2", Story.Text("GUI/HUD/CoinsInEndless/Text"));
+		Assert.Equal("2", TestGame.Text("GUI/HUD/CoinsInEndless/Text"));
 		// Two of the level's four coins fill half of the 100-wide bar.
 		Assert.Equal(50f, EngineHost.FindNoCreate("GUI/HUD/CoinProgress/Fill").GetComponent<RectTransform>().sizeDelta.x);
 		// The coins fly to the HUD and go back to the pool; the wallet gets them only at the finish.
@@ -173,7 +157,7 @@ public class LevelTests
 		Assert.True(motor.IsBoostedSize());
 		Assert.True(motor.GetSpeedMultiplier() > 1);
 		foreach (string icon in new[] { "Magnet", "Frenzy", "Size", "Multiplier" })
-			Assert.True(Story.Shown("GUI/HUD/PowerUpIcons/" + icon), icon);
+			Assert.True(TestGame.Active("GUI/HUD/PowerUpIcons/" + icon), icon);
 		// The multiplier doubles every coin.
 		Story.Touch(Story.Track<CollectableCoin>()[0]);
 		Assert.Equal(2, motor.GetCoinCount());
@@ -183,7 +167,7 @@ public class LevelTests
 		Assert.False(motor.IsFrenzy());
 		Assert.Equal(1, motor.m_CoinMultiplier);
 		foreach (string icon in new[] { "Magnet", "Frenzy", "Size", "Multiplier" })
-			Assert.False(Story.Shown("GUI/HUD/PowerUpIcons/" + icon), icon);
+			Assert.False(TestGame.Active("GUI/HUD/PowerUpIcons/" + icon), icon);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -191,7 +175,7 @@ public class LevelTests
 	public void TheWordsLettersLightTheHudAndTheLastOneGivesFlight()
 	{
 		Story.FirstLevel();
-		LetterCollecting letters = Story.Get<LetterCollecting>();
+		LetterCollecting letters = TestGame.Get<LetterCollecting>();
 		string word = letters.m_CollectingWord;
 		CollectableLetter[] onTrack = Story.Track<CollectableLetter>();
 		Assert.Equal(word.Length - 1, onTrack.Length);
@@ -200,11 +184,11 @@ public class LevelTests
 			Story.Touch(letter);
 		Assert.Equal(word.Substring(0, word.Length - 1), new string(letters.m_CollectedLetters.ToArray()));
 		for (int i = 0; i < word.Length - 1; i++)
-			Assert.True(Story.Shown("GUI/HUD/Letters/" + i + "/Glow"), "slot " + i);
+			Assert.True(TestGame.Active("GUI/HUD/Letters/" + i + "/Glow"), "slot " + i);
 
 		Story.Touch(Story.Track<CollectablesFlying>()[0]);
 		Assert.True(Host.RunUntil(() => Story.Motor.IsFlying(), 30 * 2));
-		Assert.True(Story.Shown("GUI/HUD/PowerUpIcons/Fly"));
+		Assert.True(TestGame.Active("GUI/HUD/PowerUpIcons/Fly"));
 		// A new word is drawn for the rest of the run.
 		Assert.Empty(letters.m_CollectedLetters);
 		Assert.Empty(EngineHost.Exceptions);
@@ -216,18 +200,18 @@ public class LevelTests
 		Story.Map();
 		Story.Play(0);
 		Story.Touch(Story.Track<CollectableUnlocker>()[0]);
-		Assert.Equal(1, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
-		Assert.Equal("x1", Story.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
+		Assert.Equal(1, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal("x1", TestGame.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
 
 		// The fail offer warns of the box; giving up and replaying starts again with none.
 		Story.FallIntoTheHole();
-		Assert.Equal("if you fail, you lose \n1 surprise box...", Story.Text("GUI/DIALOGS/Fail/SurprizeBox/Text"));
+		Assert.Equal("if you fail, you lose \n1 surprise box...", TestGame.Text("GUI/DIALOGS/Fail/SurprizeBox/Text"));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
 		EngineHost.Frames(5);
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Replay"));
 		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 30 * 10));
-		Assert.Equal(0, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
-		Assert.Equal("x0", Story.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
+		Assert.Equal(0, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal("x0", TestGame.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -244,18 +228,18 @@ public class LevelTests
 		Assert.True(motor.IsFailing());
 		// Physics would carry the knocked-off runner down past the edge.
 		motor.transform.position = new Vector3(0, -3, 0);
-		Assert.True(Host.RunUntil(() => Story.Shown("GUI/DIALOGS/Fail/ContinuePlayingDiamond"), 30 * 4));
-		Assert.False(Story.Shown("GUI/DIALOGS/Fail/ContinuePlayingRV"));
-		Assert.Equal("5", Story.Text("GUI/DIALOGS/Fail/ContinuePlayingDiamond/Price"));
+		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Fail/ContinuePlayingDiamond"), 30 * 4));
+		Assert.False(TestGame.Active("GUI/DIALOGS/Fail/ContinuePlayingRV"));
+		Assert.Equal("5", TestGame.Text("GUI/DIALOGS/Fail/ContinuePlayingDiamond/Price"));
 
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/ContinuePlayingDiamond"));
 		EngineHost.Frame();
 		Assert.Equal(15, Defaults.GetDiamondCount());
 		Assert.Equal(restart.transform.position + Vector3.up, motor.transform.position);
 		Assert.Equal(1, PlayerPrefs.GetInt("NumbOfRevivesInLevel"));
-		Assert.Equal(5, Story.Get<DialogLives>().GetCurrentHealth());
+		Assert.Equal(5, TestGame.Get<DialogLives>().GetCurrentHealth());
 		Assert.True(Host.RunUntil(() => motor.IsReady() && !motor.IsImmortal(), 30 * 3));
-		Assert.False(Story.Get<DialogFail>().IsOpened());
+		Assert.False(TestGame.Get<DialogFail>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -278,12 +262,12 @@ public class LevelTests
 			}
 			Story.FallIntoTheHole();
 		}
-		Assert.True(Story.Shown("GUI/DIALOGS/Fail/" + offer));
+		Assert.True(TestGame.Active("GUI/DIALOGS/Fail/" + offer));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/" + offer));
 		EngineHost.Frames(5);
 		Assert.Equal(gemsAfter, Defaults.GetDiamondCount());
 		Assert.Equal(gemsAfter != gems || adReady, Story.Motor.IsReady());
-		Assert.Equal(gemsAfter == gems && !adReady, Story.Get<DialogGemStore>().IsOpened());
+		Assert.Equal(gemsAfter == gems && !adReady, TestGame.Get<DialogGemStore>().IsOpened());
 	}
 
 	[Fact]
@@ -296,20 +280,20 @@ public class LevelTests
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
 		EngineHost.Frames(5);
 
-		Assert.True(Story.Get<DialogFailed>().IsOpened());
-		Assert.Equal("Level 3", Story.Text("GUI/DIALOGS/Failed/Title"));
-		Assert.Equal("5", Story.Text("GUI/DIALOGS/Failed/Heart/BeforeCount"));
-		Assert.Equal("4", Story.Text("GUI/DIALOGS/Failed/Heart/CurrentCount"));
-		Assert.True(Story.Shown("GUI/DIALOGS/Failed/Characters/Character_Alice"));
-		Assert.False(Story.Shown("GUI/DIALOGS/Failed/Characters/Character_Cat"));
-		Assert.Equal(4, Story.Get<DialogLives>().GetCurrentHealth());
+		Assert.True(TestGame.Get<DialogFailed>().IsOpened());
+		Assert.Equal("Level 3", TestGame.Text("GUI/DIALOGS/Failed/Title"));
+		Assert.Equal("5", TestGame.Text("GUI/DIALOGS/Failed/Heart/BeforeCount"));
+		Assert.Equal("4", TestGame.Text("GUI/DIALOGS/Failed/Heart/CurrentCount"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/Failed/Characters/Character_Alice"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/Failed/Characters/Character_Cat"));
+		Assert.Equal(4, TestGame.Get<DialogLives>().GetCurrentHealth());
 		Assert.Equal(0, Defaults.GetCoinCount());   // the run's coin is lost
 
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Replay"));
 		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 30 * 10));
-		Assert.Equal(2, Story.Get<LevelGeneration>().GetLevelIndex());
+		Assert.Equal(2, TestGame.Get<LevelGeneration>().GetLevelIndex());
 		Assert.Equal(0, Story.Motor.GetCoinCount());
-		Assert.False(Story.Get<DialogFailed>().IsOpened());
+		Assert.False(TestGame.Get<DialogFailed>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -318,23 +302,23 @@ public class LevelTests
 	{
 		Story.Map();
 		Story.Play(0);
-		Story.Get<DialogLives>().UpdateTimeStamp();   // four lives lost a moment ago
-		Story.Get<DialogLives>().AddHealth(-4);
+		TestGame.Get<DialogLives>().UpdateTimeStamp();   // four lives lost a moment ago
+		TestGame.Get<DialogLives>().AddHealth(-4);
 		Story.FallIntoTheHole();
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
 		EngineHost.Frames(5);
-		Assert.Equal(0, Story.Get<DialogLives>().GetCurrentHealth());
+		Assert.Equal(0, TestGame.Get<DialogLives>().GetCurrentHealth());
 		Assert.True((System.DateTime.Now - Defaults.GetLastLevelFailedTime()).TotalMinutes < 1);   // the refill clock starts
 
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Replay"));
 		EngineHost.Frames(5);
-		Assert.True(Story.Get<DialogLives>().IsOpened());
+		Assert.True(TestGame.Get<DialogLives>().IsOpened());
 		Assert.False(Story.Motor.IsReady());
-		Assert.True(Story.Shown("GUI/DIALOGS/Failed/HalfFader"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/Failed/HalfFader"));
 
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Lives/Exit"));
 		EngineHost.Frames(5);
-		Assert.False(Story.Shown("GUI/DIALOGS/Failed/HalfFader"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/Failed/HalfFader"));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Menu"));
 		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 3));
 		Assert.Empty(EngineHost.Exceptions);
@@ -349,7 +333,7 @@ public class LevelTests
 		for (int i = 0; i < 3; i++)
 			Story.Touch(coins[i]);
 		Story.Finish();
-		Assert.True(Host.RunUntil(() => Story.Text("GUI/DIALOGS/Finish/Progress/CoinScore") == "3", 30 * 3));
+		Assert.True(Host.RunUntil(() => TestGame.Text("GUI/DIALOGS/Finish/Progress/CoinScore") == "3", 30 * 3));
 		Assert.Equal(3, Defaults.GetCoinCount());
 		Assert.Equal(2, Defaults.GetLevelData(2).stars);
 		Assert.Equal(3, Defaults.GetLevelData(2).currenciesEarned.value);
@@ -362,7 +346,7 @@ public class LevelTests
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Progress/DoubleScore"));
 		EngineHost.Frames(5);
 		Assert.Equal(6, Defaults.GetCoinCount());
-		Assert.False(Story.Shown("GUI/DIALOGS/Finish/Progress/DoubleScore"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/Finish/Progress/DoubleScore"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -395,19 +379,19 @@ public class LevelTests
 		for (int i = 0; i < 3; i++)
 			Story.Touch(coins[i]);
 		Story.Finish();
-		Assert.True(Host.RunUntil(() => Story.Shown("GUI/DIALOGS/Finish/Record"), 30 * 5));
+		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Finish/Record"), 30 * 5));
 		Assert.Equal((int)MatchStatus.Ready, Defaults.GetLevelData(3).status);
 		Defaults.GetLevelData(3).status = (int)MatchStatus.Won;   // the next level played meanwhile
 		Defaults.GetLevelData(3).stars = 3;
 
 		// A replay with fewer coins shows no record and keeps the best run.
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Replay"));
-		Assert.True(Host.RunUntil(() => !Story.Get<DialogFinish>().IsOpened() && Story.Motor.IsReady(), 30 * 10));
+		Assert.True(Host.RunUntil(() => !TestGame.Get<DialogFinish>().IsOpened() && Story.Motor.IsReady(), 30 * 10));
 		Story.Touch(Story.Track<CollectableCoin>()[0]);
 		Story.Finish();
 		EngineHost.Seconds(5);
 		Assert.Equal(0, StarsShown());
-		Assert.False(Story.Shown("GUI/DIALOGS/Finish/Record"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/Finish/Record"));
 		Assert.Equal(2, Defaults.GetLevelData(2).stars);
 		Assert.Equal(3, Defaults.GetLevelData(2).currenciesEarned.value);
 		Assert.Equal((int)MatchStatus.Won, Defaults.GetLevelData(3).status);
@@ -419,8 +403,8 @@ public class LevelTests
 	public void TheTutorialGuidesTheFirstTwoLevelsAndEndsAfterTheSecond()
 	{
 		Story.FirstLevel();
-		Assert.True(Story.Shown("AllScene/App/LevelTutorial/Lvl0_Jump"));
-		Assert.False(Story.Shown("AllScene/App/LevelTutorial/Lvl1_DoubleJump"));
+		Assert.True(TestGame.Active("AllScene/App/LevelTutorial/Lvl0_Jump"));
+		Assert.False(TestGame.Active("AllScene/App/LevelTutorial/Lvl1_DoubleJump"));
 		// A jump inside the hint's zone (once the released runner has control) earns praise on leaving it.
 		EngineHost.Seconds(1.5f);
 		GameObject zone = EngineHost.FindNoCreate("AllScene/App/LevelTutorial/Lvl0_Jump/Trigger");
@@ -429,26 +413,26 @@ public class LevelTests
 		Assert.True(EngineHost.Tap("GUI/HUD/Jump"));
 		EngineHost.Frames(3);
 		EngineHost.Send(zone, "OnTriggerExit", runner);
-		Assert.Contains(Story.Text("AllScene/App/LevelTutorial/Lvl0_Jump/Reply"), new[] { "Wow!", "Fantastic!" });
+		Assert.Contains(TestGame.Text("AllScene/App/LevelTutorial/Lvl0_Jump/Reply"), new[] { "Wow!", "Fantastic!" });
 
 		Assert.True(EngineHost.Tap("GUI/HUD/Pause"));
 		EngineHost.Frames(5);
-		Assert.False(Story.Shown("GUI/DIALOGS/Pause/Menu"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/Pause/Menu"));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Pause/ContinuePlaying"));
 
 		Story.Finish();
-		Assert.False(Story.Shown("GUI/DIALOGS/Finish/Menu"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/Finish/Menu"));
 		Assert.Equal(0, PlayerPrefs.GetInt("TutorialStateInLvlId"));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Next"));
-		Assert.True(Host.RunUntil(() => Story.Get<LevelGeneration>().GetLevelIndex() == 1 && Story.Motor.IsReady(), 30 * 15));
-		Assert.True(Story.Shown("AllScene/App/LevelTutorial/Lvl1_DoubleJump"));
-		Assert.False(Story.Shown("AllScene/App/LevelTutorial/Lvl0_Jump"));
+		Assert.True(Host.RunUntil(() => TestGame.Get<LevelGeneration>().GetLevelIndex() == 1 && Story.Motor.IsReady(), 30 * 15));
+		Assert.True(TestGame.Active("AllScene/App/LevelTutorial/Lvl1_DoubleJump"));
+		Assert.False(TestGame.Active("AllScene/App/LevelTutorial/Lvl0_Jump"));
 
 		Story.Finish();
 		Assert.Equal(1, PlayerPrefs.GetInt("TutorialStateInLvlId"));
 		Assert.False(LevelTutorial.IsTutorialEnabled());
-		Assert.False(Story.Shown("AllScene/App/LevelTutorial/Lvl1_DoubleJump"));
-		Assert.True(Story.Shown("GUI/DIALOGS/Finish/Menu"));
+		Assert.False(TestGame.Active("AllScene/App/LevelTutorial/Lvl1_DoubleJump"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/Finish/Menu"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

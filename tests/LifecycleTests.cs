@@ -14,11 +14,11 @@ public class LifecycleTests
 		EngineHost.ApplicationPause(true);
 		EngineHost.ApplicationPause(false);
 		EngineHost.Frames(5);
-		Assert.True(Story.Get<DialogPause>().IsOpened());
+		Assert.True(TestGame.Get<DialogPause>().IsOpened());
 		Assert.Equal(0f, Time.timeScale);
 
 		// Killed in the background: the next start has the state saved on pause.
-		EngineHost.Reset();
+		TestGame.Fresh();
 		Host.Boot(prefs);
 		Assert.Equal(3, Defaults.GetDiamondCount());
 	}
@@ -32,7 +32,7 @@ public class LifecycleTests
 		EngineHost.ApplicationPause(true);
 		// The host has no clock to wind on: the pause is moved back by the time away.
 		FieldInfo paused = typeof(Defaults).GetField("m_PausedTime", BindingFlags.Instance | BindingFlags.NonPublic);
-		paused.SetValue(Story.Get<Defaults>(), DateTime.Now.AddSeconds(-secondsAway));
+		paused.SetValue(TestGame.Get<Defaults>(), DateTime.Now.AddSeconds(-secondsAway));
 		EngineHost.ApplicationPause(false);
 		Host.RunUntil(() => AppIntroController.instance, 30 * 5);
 

@@ -21,16 +21,16 @@ public class LivesAndBoxTests
 	public void ALevelRefusedAtNoLivesOpensLivesAndAVideoGivesOne()
 	{
 		ShopGame.BootOnMap(s => NoLives(s, 5));
-		Assert.True(ShopGame.Active("GUI/HUD/Health/AddHealth"));
+		Assert.True(TestGame.Active("GUI/HUD/Health/AddHealth"));
 		ShopGame.Tap("GUIMap/MAP/Content/Level0");
-		Assert.True(ShopGame.Active(Lives + "ButtonRestoreFree"));
+		Assert.True(TestGame.Active(Lives + "ButtonRestoreFree"));
 		Assert.Equal("0", EngineHost.FindNoCreate(Lives + "CurrentHealthCount").GetComponent<Text>().text);
 		Assert.False(App.m_Instance.m_LoadedLevel);
 
 		ShopGame.Tap(Lives + "ButtonRestoreFree");
 		Assert.Equal(1, Defaults.m_StateData.LivesAndConfig.CurrentHealth);
-		Assert.False(ShopGame.Active(Lives + "ButtonRestoreFree"));
-		Assert.False(ShopGame.Active("GUI/HUD/Health/AddHealth"));
+		Assert.False(TestGame.Active(Lives + "ButtonRestoreFree"));
+		Assert.False(TestGame.Active("GUI/HUD/Health/AddHealth"));
 
 		ShopGame.PlayLevel(0);
 		Assert.Empty(EngineHost.Exceptions);
@@ -42,11 +42,11 @@ public class LivesAndBoxTests
 		ShopGame.BootOnMap(s => { NoLives(s, 5); ShopGame.Set(s, CurrencyTypes.Diamonds, 14); });
 		PsdkStandIn.RewardedAdsAvailable = false;
 		ShopGame.Tap("GUI/HUD/Health/AddHealth");
-		Assert.True(ShopGame.Active(Lives + "ButtonRestoreAll"));
-		Assert.False(ShopGame.Active(Lives + "ButtonRestoreFree"));
+		Assert.True(TestGame.Active(Lives + "ButtonRestoreAll"));
+		Assert.False(TestGame.Active(Lives + "ButtonRestoreFree"));
 
 		ShopGame.Tap(Lives + "ButtonRestoreAll");
-		Assert.False(ShopGame.Active(Lives + "ButtonRestoreAll"));
+		Assert.False(TestGame.Active(Lives + "ButtonRestoreAll"));
 		Assert.Equal(0, Defaults.m_StateData.LivesAndConfig.CurrentHealth);
 		Assert.Equal(14, Defaults.GetDiamondCount());
 		Unibill.Unibiller.TestCompletePurchases = true;
@@ -56,7 +56,7 @@ public class LivesAndBoxTests
 		ShopGame.Tap(Lives + "ButtonRestoreAll");
 		Assert.Equal(5, Defaults.m_StateData.LivesAndConfig.CurrentHealth);
 		Assert.Equal(64 - 15, Defaults.GetDiamondCount());
-		Assert.False(ShopGame.Active(Lives + "ButtonRestoreAll"));
+		Assert.False(TestGame.Active(Lives + "ButtonRestoreAll"));
 		Assert.Equal("full", EngineHost.FindNoCreate("GUI/HUD/Health/Text").GetComponent<Text>().text);
 	}
 
@@ -90,21 +90,21 @@ public class LivesAndBoxTests
 			boxes.CollectBox();        // as three box pickups on the track do
 		ShopGame.Finish();
 		EngineHost.Frames(Host.ReactFrames);
-		Assert.True(ShopGame.Active(Box + "Box3"));
-		Assert.False(ShopGame.Active(Box + "Box4"));
-		Assert.False(ShopGame.Active("GUI/DIALOGS/Finish"));
+		Assert.True(TestGame.Active(Box + "Box3"));
+		Assert.False(TestGame.Active(Box + "Box4"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/Finish"));
 
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Seconds(2f);    // the dialog runs at double speed: a box each half second
-		Assert.True(ShopGame.Active(Box + "Box3"));
+		Assert.True(TestGame.Active(Box + "Box3"));
 		// Each box gave one content with its count: a collection piece, 5 tokens, 150 gold or 3 gems.
 		int gold = Defaults.GetCoinCount(), gems = Defaults.GetDiamondCount(), tokens = Tokens(), pieces = Collection();
 		Assert.Equal(0, gold % 150 + gems % 3 + tokens % 5);
 		Assert.Equal(3, gold / 150 + gems / 3 + tokens / 5 + pieces);
 
 		EngineHost.Seconds(3f);
-		Assert.False(ShopGame.Active("GUI/OVERLAY/SurprizeBox"));
-		Assert.True(ShopGame.Active("GUI/DIALOGS/Finish/Next"));
+		Assert.False(TestGame.Active("GUI/OVERLAY/SurprizeBox"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/Finish/Next"));
 		Assert.Equal(0, boxes.GetCollectedBoxCount());
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -129,8 +129,8 @@ public class LivesAndBoxTests
 		ShopGame.Tap(Box + "Box1/Button");    // a second tap on an opened box gives nothing more
 		Assert.Equal(new[] { pieces, tokens, gold, gems }, new[] { Collection(), Tokens(), Defaults.GetCoinCount(), Defaults.GetDiamondCount() });
 		EngineHost.Seconds(6f);
-		Assert.False(ShopGame.Active("GUI/OVERLAY/SurprizeBox"));
-		Assert.True(ShopGame.Active("GUIMap/MAP"));
+		Assert.False(TestGame.Active("GUI/OVERLAY/SurprizeBox"));
+		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -145,7 +145,7 @@ public class LivesAndBoxTests
 		boxes.SetToCloseToMenu();      // as the race results' Next does
 		ShopGame.Tap(Box + "Box1/Button", 8f);
 		Assert.False(App.m_Instance.m_LoadedLevel);
-		Assert.True(ShopGame.Active("GUIMap/MAP"));
+		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

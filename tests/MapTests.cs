@@ -7,26 +7,15 @@ using Xunit;
 /// <summary>Starts for the menu tests: a fresh engine, and a player back on the map after level 0.</summary>
 internal static class MenuStart
 {
-	public static string Fresh()
-	{
-		EngineHost.Reset();
-		EngineHost.LogEnabled = false;
-		TabTale.Plugins.PSDK.PsdkStandIn.Reset();
-		Unibill.Unibiller.Reset();
-		string dir = Path.Combine(Path.GetTempPath(), "menu-" + Path.GetRandomFileName());
-		Directory.CreateDirectory(dir);
-		return Path.Combine(dir, "prefs.txt");
-	}
-
 	/// <summary>First start (level 0), level 0 recorded as the finish records it (intro done, 2 stars,
 	/// level 1 open, tutorial step, pin on level 1), seed, quit (saves), then the next start on the map.</summary>
 	public static string Map(Action seed = null)
 	{
-		string prefs = Fresh();
+		string prefs = TestGame.Fresh();
 		Host.Boot(prefs);
 		Defaults.SetLvl1IntroFallToChairDone(true);
-		Get<Defaults>().ChangeLevelData(0, 2, 40, 0, MatchStatus.Won);
-		Get<Defaults>().ChangeLevelData(1, 0, 0, 0, MatchStatus.Ready);
+		TestGame.Get<Defaults>().ChangeLevelData(0, 2, 40, 0, MatchStatus.Won);
+		TestGame.Get<Defaults>().ChangeLevelData(1, 0, 0, 0, MatchStatus.Ready);
 		LevelTutorial.SetTutorialFinishedForLvl(0);
 		PlayerPrefs.SetInt("LastPlayed", 1);
 		if (seed != null)
@@ -39,11 +28,9 @@ internal static class MenuStart
 	public static void Restart(string prefs)
 	{
 		Host.Command("quit", TextWriter.Null);
-		Fresh();
+		TestGame.Fresh();
 		Host.Boot(prefs);
 	}
-
-	public static T Get<T>() where T : MainComponent { return App.m_Instance.Get<T>(); }
 
 	/// <summary>Taps path and runs a second of frames (slide tweens end); false if nothing was there to tap.</summary>
 	public static bool Tap(string path)
@@ -59,15 +46,7 @@ internal static class MenuStart
 		EngineHost.Seconds(1);
 	}
 
-	public static bool Active(string path)
-	{
-		GameObject go = EngineHost.FindNoCreate(path);
-		return go != null && go.activeInHierarchy;
-	}
-
-	public static string Text(string path) { return EngineHost.FindNoCreate(path).GetComponent<Text>().text; }
-
-	public static int Currency(string key) { return Get<Defaults>().GetCurrencyCount(key); }
+	public static int Currency(string key) { return TestGame.Get<Defaults>().GetCurrencyCount(key); }
 }
 
 /// <summary>The world map (job 5), the quit and no-internet dialogs and the back button's routing (job 38).</summary>
@@ -79,13 +58,13 @@ public class MapTests
 	public void MapShowsSavedLevelsAndTheOpenLevelLoads()
 	{
 		MenuStart.Map();
-		Assert.True(MenuStart.Active(Map + "Level0/StarOFF2/StarON"));
-		Assert.False(MenuStart.Active(Map + "Level0/StarOFF3/StarON"));
-		Assert.False(MenuStart.Active(Map + "Level0/Rays"));
-		Assert.True(MenuStart.Active(Map + "Level1/UnLocked"));
-		Assert.True(MenuStart.Active(Map + "Level1/Rays"));
-		Assert.True(MenuStart.Active(Map + "Level2/Locked"));
-		Assert.False(MenuStart.Active(Map + "Level2/StarOFF1"));
+		Assert.True(TestGame.Active(Map + "Level0/StarOFF2/StarON"));
+		Assert.False(TestGame.Active(Map + "Level0/StarOFF3/StarON"));
+		Assert.False(TestGame.Active(Map + "Level0/Rays"));
+		Assert.True(TestGame.Active(Map + "Level1/UnLocked"));
+		Assert.True(TestGame.Active(Map + "Level1/Rays"));
+		Assert.True(TestGame.Active(Map + "Level2/Locked"));
+		Assert.False(TestGame.Active(Map + "Level2/StarOFF1"));
 		RectTransform pin = EngineHost.FindNoCreate(Map + "Pin").GetComponent<RectTransform>();
 		Assert.Equal(new Vector2(550, 150), pin.anchoredPosition);
 
@@ -94,9 +73,9 @@ public class MapTests
 		EngineHost.Frames(Host.ReactFrames);
 
 		Assert.Empty(EngineHost.Exceptions);
-		Assert.Equal(1, MenuStart.Get<LevelGeneration>().GetLevelIndex());
-		Assert.True(MenuStart.Get<Levels>().IsPlaying());
-		Assert.False(MenuStart.Active("GUIMap/MAP"));
+		Assert.Equal(1, TestGame.Get<LevelGeneration>().GetLevelIndex());
+		Assert.True(TestGame.Get<Levels>().IsPlaying());
+		Assert.False(TestGame.Active("GUIMap/MAP"));
 		Assert.Equal(1, PlayerPrefs.GetInt("LastPlayed"));
 	}
 
@@ -106,18 +85,18 @@ public class MapTests
 		MenuStart.Map(() =>
 		{
 			Defaults.m_StateData.LivesAndConfig.CurrentHealth = 0;
-			MenuStart.Get<Defaults>().SetLastLevelFailedTime();
+			TestGame.Get<Defaults>().SetLastLevelFailedTime();
 		});
 		MenuStart.Tap(Map + "Level2");
-		Assert.False(MenuStart.Get<DialogLives>().IsOpened());
-		Assert.True(MenuStart.Get<DialogWorldSelection>().m_EnabledClicks);
+		Assert.False(TestGame.Get<DialogLives>().IsOpened());
+		Assert.True(TestGame.Get<DialogWorldSelection>().m_EnabledClicks);
 
 		MenuStart.Tap(Map + "Level1");
 		EngineHost.Seconds(3);
 		Assert.Empty(EngineHost.Exceptions);
-		Assert.True(MenuStart.Get<DialogLives>().IsOpened());
+		Assert.True(TestGame.Get<DialogLives>().IsOpened());
 		Assert.False(App.m_Instance.m_LoadedLevel);
-		Assert.True(MenuStart.Active("GUIMap/MAP"));
+		Assert.True(TestGame.Active("GUIMap/MAP"));
 	}
 
 	[Fact]
@@ -125,29 +104,29 @@ public class MapTests
 	{
 		MenuStart.Map();
 		MenuStart.Back();
-		Assert.True(MenuStart.Get<DialogQuitApp>().IsOpened());
-		Assert.False(MenuStart.Active("GUI/HUD/Navigation"));
+		Assert.True(TestGame.Get<DialogQuitApp>().IsOpened());
+		Assert.False(TestGame.Active("GUI/HUD/Navigation"));
 		MenuStart.Back();
-		Assert.False(MenuStart.Active("GUI/DIALOGS/QuitApp"));
-		Assert.True(MenuStart.Active("GUI/HUD/Navigation"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/QuitApp"));
+		Assert.True(TestGame.Active("GUI/HUD/Navigation"));
 
 		// The gem store over the character dialog it came from: back closes the store, which returns there.
 		MenuStart.Tap("GUI/HUD/Navigation/Character");
 		MenuStart.Tap("GUI/DIALOGS/Character/ScrollRect/Content/Character1/Buy/BuyButton");
-		Assert.True(MenuStart.Get<DialogGemStore>().IsOpened());
+		Assert.True(TestGame.Get<DialogGemStore>().IsOpened());
 		MenuStart.Back();
-		Assert.False(MenuStart.Get<DialogGemStore>().IsOpened());
-		Assert.True(MenuStart.Active("GUI/DIALOGS/Character"));
+		Assert.False(TestGame.Get<DialogGemStore>().IsOpened());
+		Assert.True(TestGame.Active("GUI/DIALOGS/Character"));
 		MenuStart.Back();
-		Assert.False(MenuStart.Active("GUI/DIALOGS/Character"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/Character"));
 
 		foreach (string open in new[] { "GUI/HUD/Navigation/PowerUp", "GUI/HUD/Navigation/Collection", "GUI/HUD/Navigation/DailyTasks", "GUI/HUD/Settings" })
 		{
 			Assert.True(MenuStart.Tap(open));
 			MenuStart.Back();
-			Assert.True(MenuStart.Active("GUI/HUD/Navigation"));
-			Assert.False(MenuStart.Get<DialogPowerUp>().IsOpened() || MenuStart.Get<DialogCollections>().IsOpened()
-				|| MenuStart.Get<DialogDailyTasks>().IsOpened() || MenuStart.Get<DialogSettings>().IsOpened());
+			Assert.True(TestGame.Active("GUI/HUD/Navigation"));
+			Assert.False(TestGame.Get<DialogPowerUp>().IsOpened() || TestGame.Get<DialogCollections>().IsOpened()
+				|| TestGame.Get<DialogDailyTasks>().IsOpened() || TestGame.Get<DialogSettings>().IsOpened());
 		}
 		Assert.False(EngineHost.QuitRequested);
 		MenuStart.Back();
@@ -162,18 +141,18 @@ public class MapTests
 		MenuStart.Map();
 		Application.internetReachability = NetworkReachability.NotReachable;
 		MenuStart.Tap("GUI/HUD/Diamonds");
-		Assert.False(MenuStart.Get<DialogGemStore>().IsOpened());
-		Assert.True(MenuStart.Active("GUI/DIALOGS/NoInternetConnection"));
+		Assert.False(TestGame.Get<DialogGemStore>().IsOpened());
+		Assert.True(TestGame.Active("GUI/DIALOGS/NoInternetConnection"));
 		MenuStart.Back();
-		Assert.False(MenuStart.Active("GUI/DIALOGS/NoInternetConnection"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/NoInternetConnection"));
 
 		// Short of gems for a character: the no-internet dialog stands for the store and returns to the characters.
 		MenuStart.Tap("GUI/HUD/Navigation/Character");
 		MenuStart.Tap("GUI/DIALOGS/Character/ScrollRect/Content/Character1/Buy/BuyButton");
-		Assert.True(MenuStart.Active("GUI/DIALOGS/NoInternetConnection"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/NoInternetConnection"));
 		MenuStart.Tap("GUI/DIALOGS/NoInternetConnection/ButtonQuitApp");
-		Assert.False(MenuStart.Active("GUI/DIALOGS/NoInternetConnection"));
-		Assert.True(MenuStart.Active("GUI/DIALOGS/Character"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/NoInternetConnection"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/Character"));
 		Assert.False(EngineHost.QuitRequested);
 		MenuStart.Tap("GUI/DIALOGS/Character/Exit");
 
@@ -181,9 +160,9 @@ public class MapTests
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		MenuStart.Tap("GUI/HUD/Diamonds");
 		MenuStart.Tap("GUI/DIALOGS/GemStore/Exit");
-		Assert.False(MenuStart.Get<DialogGemStore>().IsOpened());
-		Assert.False(MenuStart.Active("GUI/DIALOGS/Character"));
-		Assert.True(MenuStart.Active("GUI/HUD/Navigation"));
+		Assert.False(TestGame.Get<DialogGemStore>().IsOpened());
+		Assert.False(TestGame.Active("GUI/DIALOGS/Character"));
+		Assert.True(TestGame.Active("GUI/HUD/Navigation"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

@@ -26,10 +26,10 @@ public class MenuTests
 			Defaults.ChangeCurrency(30, CurrencyTypes.Smiles);
 		});
 		Assert.True(MenuStart.Tap(Nav + "Character"));
-		Assert.True(MenuStart.Active("GUI/DIALOGS/Character"));
-		Assert.Equal("30 / 30", MenuStart.Text(Chars + "Character1/Buy/CoinCount"));
-		Assert.Equal("<color=red>0</color> / 40", MenuStart.Text(Chars + "Character2/Buy/CoinCount"));
-		Assert.Equal("75", MenuStart.Text(Chars + "Character2/Buy/BuyPrice"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/Character"));
+		Assert.Equal("30 / 30", TestGame.Text(Chars + "Character1/Buy/CoinCount"));
+		Assert.Equal("<color=red>0</color> / 40", TestGame.Text(Chars + "Character2/Buy/CoinCount"));
+		Assert.Equal("75", TestGame.Text(Chars + "Character2/Buy/BuyPrice"));
 
 		// Cat: the tokens pay, though the gems would too.
 		MenuStart.Tap(Chars + "Character1/Buy/BuyButton");
@@ -37,9 +37,9 @@ public class MenuTests
 		Assert.Equal("Character_Cat", CharacterInUse());
 		Assert.Equal(0, MenuStart.Currency("Smiles"));
 		Assert.Equal(80, MenuStart.Currency("Diamonds"));
-		Assert.True(MenuStart.Active("GUIMap/MAP/Content/Pin/Parent/Character_Cat"));
-		Assert.False(MenuStart.Active("GUIMap/MAP/Content/Pin/Parent/Character_Alice"));
-		Assert.True(MenuStart.Active(Chars + "Character0/Select"));
+		Assert.True(TestGame.Active("GUIMap/MAP/Content/Pin/Parent/Character_Cat"));
+		Assert.False(TestGame.Active("GUIMap/MAP/Content/Pin/Parent/Character_Alice"));
+		Assert.True(TestGame.Active(Chars + "Character0/Select"));
 
 		// Mad Hatter: no hats, so gems.
 		MenuStart.Tap(Chars + "Character2/Buy/BuyButton");
@@ -49,20 +49,20 @@ public class MenuTests
 		// Queen: short of both, the gem store opens; closing it comes back here.
 		MenuStart.Tap(Chars + "Character3/Buy/BuyButton");
 		Assert.Equal(0, Item("Character_Queen").quantity);
-		Assert.True(MenuStart.Get<DialogGemStore>().IsOpened());
-		Assert.False(MenuStart.Active("GUI/DIALOGS/Character"));
+		Assert.True(TestGame.Get<DialogGemStore>().IsOpened());
+		Assert.False(TestGame.Active("GUI/DIALOGS/Character"));
 		MenuStart.Tap("GUI/DIALOGS/GemStore/Exit");
-		Assert.False(MenuStart.Get<DialogGemStore>().IsOpened());
-		Assert.True(MenuStart.Active("GUI/DIALOGS/Character"));
+		Assert.False(TestGame.Get<DialogGemStore>().IsOpened());
+		Assert.True(TestGame.Active("GUI/DIALOGS/Character"));
 
 		MenuStart.Tap(Chars + "Character0/Select");
-		Assert.True(MenuStart.Active(Chars + "Character0/Checkmark"));
-		Assert.True(MenuStart.Active("GUIMap/MAP/Content/Pin/Parent/Character_Alice"));
+		Assert.True(TestGame.Active(Chars + "Character0/Checkmark"));
+		Assert.True(TestGame.Active("GUIMap/MAP/Content/Pin/Parent/Character_Alice"));
 		MenuStart.Restart(prefs);
 		Assert.Empty(EngineHost.Exceptions);
 		Assert.Equal("Character_Alice", CharacterInUse());
 		Assert.Equal(1, Item("Character_MadHatter").quantity);
-		Assert.Equal("Character_Alice", MenuStart.Get<DialogCharacterSelection>().GetCurrentCharacterID());
+		Assert.Equal("Character_Alice", TestGame.Get<DialogCharacterSelection>().GetCurrentCharacterID());
 	}
 
 	[Fact]
@@ -74,20 +74,20 @@ public class MenuTests
 			Defaults.ChangeCurrency(10, CurrencyTypes.Diamonds);
 		});
 		Assert.True(MenuStart.Tap(Nav + "PowerUp"));
-		Assert.Equal(6f, MenuStart.Get<Defaults>().GetCurrentLevelDuration("Character_Alice", PowerUps.Magnet));
+		Assert.Equal(6f, TestGame.Get<Defaults>().GetCurrentLevelDuration("Character_Alice", PowerUps.Magnet));
 		MenuStart.Tap(Powers + "PowerMagnet/BuyGold");
 		MenuStart.Tap(Powers + "PowerMagnet/BuyGold");
 		Assert.Equal(2, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Magnet));
-		Assert.Equal(8f, MenuStart.Get<Defaults>().GetCurrentLevelDuration("Character_Alice", PowerUps.Magnet));
+		Assert.Equal(8f, TestGame.Get<Defaults>().GetCurrentLevelDuration("Character_Alice", PowerUps.Magnet));
 		Assert.Equal(50, MenuStart.Currency("Gold"));
-		Assert.Equal("1000", MenuStart.Text(Powers + "PowerMagnet/BuyGold/Text"));
-		Assert.Equal("20", MenuStart.Text(Powers + "PowerMagnet/BuyDiamonds/Text"));
+		Assert.Equal("1000", TestGame.Text(Powers + "PowerMagnet/BuyGold/Text"));
+		Assert.Equal("20", TestGame.Text(Powers + "PowerMagnet/BuyDiamonds/Text"));
 
 		MenuStart.Tap(Powers + "PowerFly/BuyGold");
 		Assert.Equal(0, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Fly));
-		Assert.True(MenuStart.Get<DialogGoldStore>().IsOpened());
+		Assert.True(TestGame.Get<DialogGoldStore>().IsOpened());
 		MenuStart.Tap("GUI/DIALOGS/GoldStore/Exit");
-		Assert.True(MenuStart.Get<DialogPowerUp>().IsOpened());
+		Assert.True(TestGame.Get<DialogPowerUp>().IsOpened());
 
 		MenuStart.Tap(Powers + "PowerFly/BuyDiamonds");
 		MenuStart.Tap(Powers + "PowerSize/BuyDiamonds");
@@ -96,9 +96,9 @@ public class MenuTests
 		Assert.Equal(0, MenuStart.Currency("Diamonds"));
 		MenuStart.Tap(Powers + "PowerSize/BuyDiamonds");
 		Assert.Equal(1, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Size));
-		Assert.True(MenuStart.Get<DialogGemStore>().IsOpened());
+		Assert.True(TestGame.Get<DialogGemStore>().IsOpened());
 		MenuStart.Tap("GUI/DIALOGS/GemStore/Exit");
-		Assert.True(MenuStart.Get<DialogPowerUp>().IsOpened());
+		Assert.True(TestGame.Get<DialogPowerUp>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -114,7 +114,7 @@ public class MenuTests
 		Assert.True(MenuStart.Tap(Powers + "PowerFrenzy/BuyGold"));
 		Assert.Equal(4, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Frenzy));
 		Assert.Equal(3000, MenuStart.Currency("Gold"));
-		Assert.True(MenuStart.Active(Powers + "PowerFrenzy/MaxLevel"));
+		Assert.True(TestGame.Active(Powers + "PowerFrenzy/MaxLevel"));
 		Assert.False(MenuStart.Tap(Powers + "PowerFrenzy/BuyGold"));
 		Assert.False(MenuStart.Tap(Powers + "PowerFrenzy/BuyDiamonds"));
 		Assert.Equal(4, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Frenzy));
@@ -127,18 +127,18 @@ public class MenuTests
 	{
 		MenuStart.Map(() => Defaults.ChangeCurrency(1300, CurrencyTypes.Gold));
 		Assert.True(MenuStart.Tap(Nav + "Collection"));
-		Assert.False(MenuStart.Active(Colls + "Collection0/MainSlot"));
+		Assert.False(TestGame.Active(Colls + "Collection0/MainSlot"));
 		foreach (int j in new[] { 0, 1, 2, 0, 3 })
 			MenuStart.Tap(Colls + "Collection0/Slot" + j);
 		Assert.Equal(300, MenuStart.Currency("Gold"));
 		Assert.Equal(1, Item("Collection_0_Item_0").quantity);
-		Assert.True(MenuStart.Active(Colls + "Collection0/Slot3/Activated"));
-		Assert.True(MenuStart.Active(Colls + "Collection0/MainSlot"));
+		Assert.True(TestGame.Active(Colls + "Collection0/Slot3/Activated"));
+		Assert.True(TestGame.Active(Colls + "Collection0/MainSlot"));
 
 		MenuStart.Tap(Colls + "Collection0/MainSlot");
 		Assert.Equal(5, MenuStart.Currency("Diamonds"));
 		Assert.All(Enumerable.Range(0, 4), j => Assert.Equal(0, Item("Collection_0_Item_" + j).quantity));
-		Assert.False(MenuStart.Active(Colls + "Collection0/MainSlot"));
+		Assert.False(TestGame.Active(Colls + "Collection0/MainSlot"));
 		Assert.False(MenuStart.Tap(Colls + "Collection0/MainSlot"));
 		Assert.Equal(5, MenuStart.Currency("Diamonds"));
 
@@ -146,9 +146,9 @@ public class MenuTests
 		MenuStart.Tap(Colls + "Collection1/Slot1");
 		Assert.Equal(0, MenuStart.Currency("Gold"));
 		Assert.Equal(0, Item("Collection_1_Item_1").quantity);
-		Assert.True(MenuStart.Get<DialogGoldStore>().IsOpened());
+		Assert.True(TestGame.Get<DialogGoldStore>().IsOpened());
 		MenuStart.Tap("GUI/DIALOGS/GoldStore/Exit");
-		Assert.True(MenuStart.Get<DialogCollections>().IsOpened());
+		Assert.True(TestGame.Get<DialogCollections>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -161,16 +161,16 @@ public class MenuTests
 				Defaults.IncreaseItemCount("Collection_4_Item_" + j, j == 2 ? 3 : 1);
 		});
 		MenuStart.Tap(Nav + "Collection");
-		Assert.Equal("3", MenuStart.Text(Colls + "Collection4/Slot2/Count"));
+		Assert.Equal("3", TestGame.Text(Colls + "Collection4/Slot2/Count"));
 		MenuStart.Tap(Colls + "Collection4/MainSlot");
 		Assert.Equal(10, MenuStart.Currency("Diamonds"));
 		Assert.Equal(new[] { 0, 0, 2, 0 }, Enumerable.Range(0, 4).Select(j => Item("Collection_4_Item_" + j).quantity));
-		Assert.True(MenuStart.Active(Colls + "Collection4/Slot2/Activated"));
-		Assert.True(MenuStart.Active(Colls + "Collection4/Slot0/Price"));
-		Assert.False(MenuStart.Active(Colls + "Collection4/MainSlot"));
+		Assert.True(TestGame.Active(Colls + "Collection4/Slot2/Activated"));
+		Assert.True(TestGame.Active(Colls + "Collection4/Slot0/Price"));
+		Assert.False(TestGame.Active(Colls + "Collection4/MainSlot"));
 	}
 
-	static List<int> Saved(int i) { return MenuStart.Get<Defaults>().GetDailyTasksValues(i); }
+	static List<int> Saved(int i) { return TestGame.Get<Defaults>().GetDailyTasksValues(i); }
 
 	static int TaskOf(TaskAction a) { return Enumerable.Range(0, 4).First(i => Saved(i)[0] == (int)a); }
 
@@ -183,24 +183,24 @@ public class MenuTests
 		MenuStart.Restart(prefs);
 		Assert.True(MenuStart.Tap("GUIMap/MAP/Content/Level1"));
 		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel, 300));
-		GameObject player = MenuStart.Get<Prefabs>().GetMainPlayer();
+		GameObject player = TestGame.Get<Prefabs>().GetMainPlayer();
 		GameObject coin = new GameObject("Coin");
 		coin.AddComponent<CollectableCoin>();
 		EngineHost.Send(coin, "OnTriggerEnter", player.GetComponent<CapsuleCollider>());
 		EngineHost.Frames(Host.ReactFrames);
-		Assert.Equal(1, MenuStart.Get<HUD>().GetCollectedCoinCount());
+		Assert.Equal(1, TestGame.Get<HUD>().GetCollectedCoinCount());
 		Assert.Equal((int)TaskCurrentState.PendingState, Saved(t)[2]);
 
 		App.m_Instance.LoadMenu();  // the pause and fail dialogs' Menu
 		EngineHost.Seconds(1);
 		Assert.Equal(new[] { (int)TaskAction.CollectCoins, 300, (int)TaskCurrentState.ClaimState }, Saved(t).Take(3));
-		Assert.True(MenuStart.Active("GUI/HUD/Navigation/DailyTasks/Notification"));
+		Assert.True(TestGame.Active("GUI/HUD/Navigation/DailyTasks/Notification"));
 		MenuStart.Tap("GUI/HUD/Navigation/DailyTasks");
-		Assert.False(MenuStart.Active("GUI/HUD/Navigation/DailyTasks/Notification"));
-		Assert.Equal("Collect 300 coins", MenuStart.Text(Tasks + "Task" + t + "/TaskName"));
+		Assert.False(TestGame.Active("GUI/HUD/Navigation/DailyTasks/Notification"));
+		Assert.Equal("Collect 300 coins", TestGame.Text(Tasks + "Task" + t + "/TaskName"));
 		Assert.True(MenuStart.Tap(Tasks + "Task" + t + "/Claim"));
 		Assert.Equal(3, MenuStart.Currency("Diamonds"));
-		Assert.True(MenuStart.Active(Tasks + "Task" + t + "/Done"));
+		Assert.True(TestGame.Active(Tasks + "Task" + t + "/Done"));
 		Assert.False(MenuStart.Tap(Tasks + "Task" + t + "/Claim"));
 
 		MenuStart.Restart(prefs);
@@ -212,14 +212,14 @@ public class MenuTests
 	[Fact]
 	public void TasksAreKeptThroughTheDayAndRolledAgainOnANewOne()
 	{
-		string prefs = MenuStart.Map(() => MenuStart.Get<Defaults>().GetDailyTasksValues(0)[1] = 2);
+		string prefs = MenuStart.Map(() => TestGame.Get<Defaults>().GetDailyTasksValues(0)[1] = 2);
 		List<int>[] day1 = Enumerable.Range(0, 4).Select(Saved).ToArray();
 		Assert.Equal(2, day1[0][1]);
 		Assert.Equal(4, day1.Select(v => v[0]).Distinct().Count());
 
 		Defaults.m_StateData.DailyTask.LastPlayed = System.DateTime.Now.AddDays(-1).ToString("yyyy MM dd HH mm ss");
 		MenuStart.Restart(prefs);
-		Assert.Equal(System.DateTime.Now.Date, MenuStart.Get<Defaults>().GetRecievedDailyQuestTime().Date);
+		Assert.Equal(System.DateTime.Now.Date, TestGame.Get<Defaults>().GetRecievedDailyQuestTime().Date);
 		List<int>[] day2 = Enumerable.Range(0, 4).Select(Saved).ToArray();
 		Assert.Equal(4, day2.Select(v => v[0]).Distinct().Count());
 		Assert.All(day2, v => Assert.Equal(new[] { 0, (int)TaskCurrentState.PendingState }, v.Skip(1).Take(2)));
@@ -230,23 +230,23 @@ public class MenuTests
 	public void SettingsToggleSoundAndMusicAndKeepThem()
 	{
 		string prefs = MenuStart.Map();
-		AudioSource music = MenuStart.Get<Sounds>().GetComponents<AudioSource>()[0];
+		AudioSource music = TestGame.Get<Sounds>().GetComponents<AudioSource>()[0];
 		Assert.True(music.isPlaying);
-		Assert.False(MenuStart.Active("GUI/HUD/Settings/Buttons"));
+		Assert.False(TestGame.Active("GUI/HUD/Settings/Buttons"));
 		MenuStart.Tap("GUI/HUD/Settings");
-		Assert.True(MenuStart.Active("GUI/HUD/Settings/Buttons/SoundsON"));
+		Assert.True(TestGame.Active("GUI/HUD/Settings/Buttons/SoundsON"));
 		MenuStart.Tap("GUI/HUD/Settings/Buttons/SoundsON");
 		MenuStart.Tap("GUI/HUD/Settings/Buttons/MusicON");
-		Assert.True(MenuStart.Active("GUI/HUD/Settings/Buttons/SoundsOFF"));
-		Assert.False(MenuStart.Active("GUI/HUD/Settings/Buttons/MusicON"));
+		Assert.True(TestGame.Active("GUI/HUD/Settings/Buttons/SoundsOFF"));
+		Assert.False(TestGame.Active("GUI/HUD/Settings/Buttons/MusicON"));
 		Assert.False(music.isPlaying);
 		MenuStart.Tap("GUI/HUD/Settings");
-		Assert.False(MenuStart.Active("GUI/HUD/Settings/Buttons"));
+		Assert.False(TestGame.Active("GUI/HUD/Settings/Buttons"));
 
 		MenuStart.Restart(prefs);
 		Assert.False(Defaults.m_StateData.LivesAndConfig.SoundsEnabled);
 		Assert.False(Defaults.m_StateData.LivesAndConfig.MusicEnabled);
-		music = MenuStart.Get<Sounds>().GetComponents<AudioSource>()[0];
+		music = TestGame.Get<Sounds>().GetComponents<AudioSource>()[0];
 		Assert.False(music.isPlaying);
 		MenuStart.Tap("GUI/HUD/Settings");
 		MenuStart.Tap("GUI/HUD/Settings/Buttons/MusicOFF");
@@ -263,28 +263,28 @@ public class MenuTests
 			Defaults.ChangeCurrency(300, CurrencyTypes.Gold);
 			Defaults.ChangeCurrency(40, CurrencyTypes.Hats);
 		});
-		Assert.True(MenuStart.Active(Nav + "Character/Notification"));
-		Assert.True(MenuStart.Active(Nav + "PowerUp/Notification"));
-		Assert.False(MenuStart.Active(Nav + "Collection/Notification"));
-		Assert.False(MenuStart.Active(Nav + "DailyTasks/Notification"));
+		Assert.True(TestGame.Active(Nav + "Character/Notification"));
+		Assert.True(TestGame.Active(Nav + "PowerUp/Notification"));
+		Assert.False(TestGame.Active(Nav + "Collection/Notification"));
+		Assert.False(TestGame.Active(Nav + "DailyTasks/Notification"));
 
 		MenuStart.Tap(Nav + "PowerUp");
-		Assert.False(MenuStart.Active("GUI/DIALOGS/PowerUp/PowerUp/Notification"));
-		Assert.True(MenuStart.Active("GUI/DIALOGS/PowerUp/Character/Notification"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/PowerUp/PowerUp/Notification"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/PowerUp/Character/Notification"));
 		MenuStart.Tap("GUI/DIALOGS/PowerUp/ScrollRect/PowerUps/PowerSize/BuyGold");
-		Assert.False(MenuStart.Active("GUI/DIALOGS/PowerUp/PowerUp/Notification"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/PowerUp/PowerUp/Notification"));
 
 		MenuStart.Tap("GUI/DIALOGS/PowerUp/Character");
-		Assert.True(MenuStart.Get<DialogCharacterSelection>().IsOpened());
-		Assert.False(MenuStart.Active("GUI/DIALOGS/Character/Character/Notification"));
+		Assert.True(TestGame.Get<DialogCharacterSelection>().IsOpened());
+		Assert.False(TestGame.Active("GUI/DIALOGS/Character/Character/Notification"));
 		MenuStart.Tap("GUI/DIALOGS/Character/Exit");
-		Assert.False(MenuStart.Active(Nav + "Character/Notification"));
-		Assert.False(MenuStart.Active(Nav + "PowerUp/Notification"));
+		Assert.False(TestGame.Active(Nav + "Character/Notification"));
+		Assert.False(TestGame.Active(Nav + "PowerUp/Notification"));
 
 		for (int j = 0; j < 4; j++)
-			MenuStart.Get<DialogCollections>().CollectItem(1, j);  // as the surprise boxes do
-		Assert.True(MenuStart.Active(Nav + "Collection/Notification"));
-		Assert.True(MenuStart.Active(Nav + "Character/Notification"));
+			TestGame.Get<DialogCollections>().CollectItem(1, j);  // as the surprise boxes do
+		Assert.True(TestGame.Active(Nav + "Collection/Notification"));
+		Assert.True(TestGame.Active(Nav + "Character/Notification"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

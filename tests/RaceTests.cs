@@ -12,11 +12,11 @@ public class RaceTests
 	{
 		Story.Map();
 		Assert.True(EngineHost.Tap("GUI/HUD/Multiplayer"));
-		Assert.True(Host.RunUntil(() => Story.Get<DialogLevelSelect>().IsOpened(), 30 * 7));
-		Assert.True(Host.RunUntil(() => Story.Get<Levels>().isPlayingMultiplayer() && Story.Motor.IsReady(), 30 * 12));
+		Assert.True(Host.RunUntil(() => TestGame.Get<DialogLevelSelect>().IsOpened(), 30 * 7));
+		Assert.True(Host.RunUntil(() => TestGame.Get<Levels>().isPlayingMultiplayer() && Story.Motor.IsReady(), 30 * 12));
 	}
 
-	static CustomCharacterMotor Racer(int i) => Story.Get<Prefabs>().GetPlayer(i).GetComponent<CustomCharacterMotor>();
+	static CustomCharacterMotor Racer(int i) => TestGame.Get<Prefabs>().GetPlayer(i).GetComponent<CustomCharacterMotor>();
 
 	/// <summary>The racer reaches the finish; physics would then carry it on to the stop point of its place.</summary>
 	static void Cross(CustomCharacterMotor racer)
@@ -24,7 +24,7 @@ public class RaceTests
 		Transform finish = Story.Track<TriggerFinish>()[0].transform;
 		racer.transform.position = finish.position;
 		Story.Touch(finish, racer);
-		int place = Story.Get<Prefabs>().GetPlace(racer.gameObject);
+		int place = TestGame.Get<Prefabs>().GetPlace(racer.gameObject);
 		racer.transform.position = finish.position + Vector3.forward * (20f - place * 2.5f);
 		EngineHost.Frames(2);
 	}
@@ -36,42 +36,42 @@ public class RaceTests
 		Assert.True(EngineHost.Tap("GUI/HUD/Multiplayer"));
 		EngineHost.Frame();
 		const string slots = "GUI/DIALOGS/Multiplayer/ScrollRect/Content/Character";
-		Assert.Equal("You", Story.Text(slots + "0/Name/Text"));
-		Assert.Equal("Waiting...", Story.Text(slots + "2/Name/Text"));
-		Assert.Equal("Select map in 5 sec", Story.Text("GUI/DIALOGS/Multiplayer/Status"));
+		Assert.Equal("You", TestGame.Text(slots + "0/Name/Text"));
+		Assert.Equal("Waiting...", TestGame.Text(slots + "2/Name/Text"));
+		Assert.Equal("Select map in 5 sec", TestGame.Text("GUI/DIALOGS/Multiplayer/Status"));
 
-		Assert.True(Host.RunUntil(() => Story.Get<DialogLevelSelect>().IsOpened(), 30 * 7));
-		Assert.False(Story.Get<DialogMultiplayer>().IsOpened());
+		Assert.True(Host.RunUntil(() => TestGame.Get<DialogLevelSelect>().IsOpened(), 30 * 7));
+		Assert.False(TestGame.Get<DialogMultiplayer>().IsOpened());
 		for (int i = 1; i < 4; i++)
-			Assert.NotEqual("Waiting...", Story.Text(slots + i + "/Name/Text"));
+			Assert.NotEqual("Waiting...", TestGame.Text(slots + i + "/Name/Text"));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/LevelSelect/Map2"));
-		Assert.NotEqual("0", Story.Text("GUI/DIALOGS/LevelSelect/Map2/Vote"));
+		Assert.NotEqual("0", TestGame.Text("GUI/DIALOGS/LevelSelect/Map2/Vote"));
 
 		// The race is built in the kingdom of the track marked as winner when the countdown ends.
 		int winner = -1;
 		Assert.True(Host.RunUntil(() =>
 		{
-			if (Story.Get<DialogLevelSelect>().IsOpened())
-				winner = Enumerable.Range(0, 3).FirstOrDefault(i => Story.Shown("GUI/DIALOGS/LevelSelect/Map" + i + "/Mark"));
-			return Story.Get<Levels>().isPlayingMultiplayer();
+			if (TestGame.Get<DialogLevelSelect>().IsOpened())
+				winner = Enumerable.Range(0, 3).FirstOrDefault(i => TestGame.Active("GUI/DIALOGS/LevelSelect/Map" + i + "/Mark"));
+			return TestGame.Get<Levels>().isPlayingMultiplayer();
 		}, 30 * 8));
 		int kingdom = Kingdoms[winner];
-		Assert.Equal(kingdom, Story.Get<MultiplayerGeneration>().GetKingdom());
-		Assert.Equal("Kingdom" + (kingdom + 1), Story.Get<MultiplayerGeneration>().m_Generator.m_LevelType);
-		Assert.Same(Story.Get<Prefabs>().m_Sky[kingdom == 4 ? 3 : kingdom].m_SkyMaterial, RenderSettings.skybox);
+		Assert.Equal(kingdom, TestGame.Get<MultiplayerGeneration>().GetKingdom());
+		Assert.Equal("Kingdom" + (kingdom + 1), TestGame.Get<MultiplayerGeneration>().m_Generator.m_LevelType);
+		Assert.Same(TestGame.Get<Prefabs>().m_Sky[kingdom == 4 ? 3 : kingdom].m_SkyMaterial, RenderSettings.skybox);
 
 		// Four runners from the lobby: the player and three simulated ones.
 		Assert.False(Racer(0).IsAI());
 		for (int i = 1; i < 4; i++)
 			Assert.True(Racer(i).IsAI());
 		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 30 * 5));
-		Assert.True(Story.Shown("GUI/HUD/Exit"));
-		Assert.False(Story.Shown("GUI/HUD/Pause"));
+		Assert.True(TestGame.Active("GUI/HUD/Exit"));
+		Assert.False(TestGame.Active("GUI/HUD/Pause"));
 
 		// Leaving by Exit goes back to the map with nothing won.
 		Assert.True(EngineHost.Tap("GUI/HUD/Exit"));
 		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 3));
-		Assert.Equal(0, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal(0, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -79,8 +79,8 @@ public class RaceTests
 	public void ARaceWonWithAPowerUpFromABoxGivesThreeBoxes()
 	{
 		Race();
-		Assert.True(Story.Shown("GUI/HUD/UsePower"));
-		Assert.True(Story.Shown("GUI/HUD/LevelProgressMP/Place"));
+		Assert.True(TestGame.Active("GUI/HUD/UsePower"));
+		Assert.True(TestGame.Active("GUI/HUD/LevelProgressMP/Place"));
 		Assert.NotNull(Story.Motor.GetPowerUp());
 		Assert.True(EngineHost.Tap("GUI/HUD/UsePower"));
 		Assert.Null(Story.Motor.GetPowerUp());
@@ -90,14 +90,14 @@ public class RaceTests
 
 		for (int i = 0; i < 4; i++)
 			Cross(Racer(i));
-		Assert.True(Host.RunUntil(() => Story.Get<DialogFinishMultiplayer>().IsOpened(), 30 * 5));
-		Assert.Equal("You", Story.Text("GUI/DIALOGS/FinishMultiplayer/Image/Player1"));
-		Assert.Equal(3, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.True(Host.RunUntil(() => TestGame.Get<DialogFinishMultiplayer>().IsOpened(), 30 * 5));
+		Assert.Equal("You", TestGame.Text("GUI/DIALOGS/FinishMultiplayer/Image/Player1"));
+		Assert.Equal(3, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
 
 		// Next opens the boxes, which then lead to the map.
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/FinishMultiplayer/Next"));
 		EngineHost.Frames(5);
-		Assert.True(Story.Get<DialogSurprizeBox>().IsOpened());
+		Assert.True(TestGame.Get<DialogSurprizeBox>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -113,9 +113,9 @@ public class RaceTests
 		Cross(Story.Motor);
 		for (int i = place; i < 4; i++)
 			Cross(Racer(i));
-		Assert.True(Host.RunUntil(() => Story.Get<DialogFinishMultiplayer>().IsOpened(), 30 * 5));
-		Assert.Equal("You", Story.Text("GUI/DIALOGS/FinishMultiplayer/Image/Player" + place));
-		Assert.Equal(boxes, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.True(Host.RunUntil(() => TestGame.Get<DialogFinishMultiplayer>().IsOpened(), 30 * 5));
+		Assert.Equal("You", TestGame.Text("GUI/DIALOGS/FinishMultiplayer/Image/Player" + place));
+		Assert.Equal(boxes, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
 	}
 
 	[Fact]
@@ -126,14 +126,14 @@ public class RaceTests
 		EngineHost.ApplicationFocus(false);
 		EngineHost.ApplicationFocus(true);
 		EngineHost.Frames(5);
-		Assert.True(Story.Get<DialogFinishMultiplayer>().IsOpened());
-		Assert.Equal(4, Story.Get<Prefabs>().GetPlace(Story.Motor.gameObject));
-		Assert.Equal(0, Story.Get<DialogSurprizeBox>().GetCollectedBoxCount());
-		Assert.Equal("Next", Story.Text("GUI/DIALOGS/FinishMultiplayer/Next/Text"));
+		Assert.True(TestGame.Get<DialogFinishMultiplayer>().IsOpened());
+		Assert.Equal(4, TestGame.Get<Prefabs>().GetPlace(Story.Motor.gameObject));
+		Assert.Equal(0, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal("Next", TestGame.Text("GUI/DIALOGS/FinishMultiplayer/Next/Text"));
 
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/FinishMultiplayer/Next"));
 		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 5));
-		Assert.False(Story.Get<DialogFinishMultiplayer>().IsOpened());
+		Assert.False(TestGame.Get<DialogFinishMultiplayer>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

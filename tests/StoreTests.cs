@@ -9,23 +9,11 @@ using Xunit;
 /// <summary>Starts for the store, lives, box and between-level tests (the lead may fold this into a shared helper).</summary>
 static class ShopGame
 {
-	/// <summary>Clean engine, SDK and billing stand-ins, and a fresh prefs file; returns its path.</summary>
-	public static string Fresh()
-	{
-		EngineHost.Reset();
-		EngineHost.LogEnabled = false;
-		PsdkStandIn.Reset();
-		Unibill.Unibiller.Reset();
-		string dir = Path.Combine(Path.GetTempPath(), "t8-" + Path.GetRandomFileName());
-		Directory.CreateDirectory(dir);
-		return Path.Combine(dir, "prefs.txt");
-	}
-
 	/// <summary>Fresh stand-ins and a prefs file holding a saved state: the new player's with the first level's
 	/// intro seen, changed by change, saved as the game saves it. Returns the prefs path.</summary>
 	public static string Saved(Action<StateData> change)
 	{
-		string prefs = Fresh();
+		string prefs = TestGame.Fresh();
 		EngineHost.PlayerPrefsPath = prefs;
 		StateData state = JsonMapper.ToObject<StateData>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "StateData.json")));
 		state.TutorialNavigationCompleted.Add(5);
@@ -68,12 +56,6 @@ static class ShopGame
 		App.m_Instance.Get<LevelGeneration>().Reset();
 	}
 
-	public static bool Active(string path)
-	{
-		GameObject go = EngineHost.FindNoCreate(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	/// <summary>Taps path (asserting something answered) and runs frames for s seconds.</summary>
 	public static void Tap(string path, float s = 1f)
 	{
@@ -93,7 +75,7 @@ public class StoreTests
 	{
 		ShopGame.BootOnMap();
 		ShopGame.Tap("GUI/HUD/Diamonds");
-		Assert.True(ShopGame.Active(Gems + "Diamonds2"));
+		Assert.True(TestGame.Active(Gems + "Diamonds2"));
 		Assert.Equal("x120", EngineHost.FindNoCreate(Gems + "Diamonds2/DiamondCount").GetComponent<UnityEngine.UI.Text>().text);
 
 		ShopGame.Tap(Gems + "Diamonds2");
@@ -106,7 +88,7 @@ public class StoreTests
 		Assert.Equal(350, Defaults.GetDiamondCount());
 		Assert.Equal("350", EngineHost.FindNoCreate("GUI/HUD/Diamonds/Text").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.Equal(1, PlayerPrefs.GetInt("sumOfPurchases", 0));
-		Assert.True(ShopGame.Active(Gems + "Diamonds3"));
+		Assert.True(TestGame.Active(Gems + "Diamonds3"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -117,13 +99,13 @@ public class StoreTests
 		ShopGame.Tap("GUI/HUD/Diamonds");
 		ShopGame.Tap(Gems + "RemoveAds");
 		Assert.True(PSDKWrapper.AdvertisementsEnabled);
-		Assert.True(ShopGame.Active(Gems + "RemoveAds"));
+		Assert.True(TestGame.Active(Gems + "RemoveAds"));
 
 		Unibill.Unibiller.TestCompletePurchases = true;
 		ShopGame.Tap(Gems + "RemoveAds");
 		Assert.False(PSDKWrapper.AdvertisementsEnabled);
 		Assert.Equal(0, PlayerPrefs.GetInt("AdvertisementsEnabled", 1));
-		Assert.False(ShopGame.Active(Gems + "RemoveAds"));
+		Assert.False(TestGame.Active(Gems + "RemoveAds"));
 		Assert.Equal(0, Defaults.GetDiamondCount());
 	}
 
@@ -135,16 +117,16 @@ public class StoreTests
 		ShopGame.BootOnMap(s => ShopGame.Set(s, CurrencyTypes.Diamonds, gems));
 		PsdkStandIn.RewardedAdsAvailable = video;
 		ShopGame.Tap("GUI/HUD/Diamonds");
-		Assert.Equal(video, ShopGame.Active(Gems + "SurprizeBox/PriceRV"));
+		Assert.Equal(video, TestGame.Active(Gems + "SurprizeBox/PriceRV"));
 		ShopGame.Tap(Gems + "SurprizeBox");
-		Assert.True(ShopGame.Active("GUI/OVERLAY/SurprizeBox/Box1"));
-		Assert.False(ShopGame.Active("GUI/OVERLAY/SurprizeBox/Box2"));
-		Assert.False(ShopGame.Active(Gems + "Diamonds1"));
+		Assert.True(TestGame.Active("GUI/OVERLAY/SurprizeBox/Box1"));
+		Assert.False(TestGame.Active("GUI/OVERLAY/SurprizeBox/Box2"));
+		Assert.False(TestGame.Active(Gems + "Diamonds1"));
 		Assert.Equal(gemsLeft, Defaults.GetDiamondCount());
 
 		ShopGame.Tap("GUI/OVERLAY/SurprizeBox/Box1/Button", 6f);
-		Assert.False(ShopGame.Active("GUI/OVERLAY/SurprizeBox"));
-		Assert.True(ShopGame.Active(Gems + "Diamonds1"));
+		Assert.False(TestGame.Active("GUI/OVERLAY/SurprizeBox"));
+		Assert.True(TestGame.Active(Gems + "Diamonds1"));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -157,8 +139,8 @@ public class StoreTests
 		ShopGame.Tap("GUI/HUD/Diamonds");
 		ShopGame.Tap(Gems + "SurprizeBox");
 		Assert.Equal(19, Defaults.GetDiamondCount());
-		Assert.False(ShopGame.Active("GUI/OVERLAY/SurprizeBox"));
-		Assert.True(ShopGame.Active(Gems + "SurprizeBox"));
+		Assert.False(TestGame.Active("GUI/OVERLAY/SurprizeBox"));
+		Assert.True(TestGame.Active(Gems + "SurprizeBox"));
 	}
 
 	[Fact]
@@ -167,8 +149,8 @@ public class StoreTests
 		ShopGame.BootOnMap();
 		Application.internetReachability = NetworkReachability.NotReachable;
 		ShopGame.Tap("GUI/HUD/Diamonds");
-		Assert.False(ShopGame.Active(Gems + "Diamonds1"));
-		Assert.True(ShopGame.Active("GUI/DIALOGS/NoInternetConnection"));
+		Assert.False(TestGame.Active(Gems + "Diamonds1"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/NoInternetConnection"));
 	}
 
 	[Fact]
@@ -181,7 +163,7 @@ public class StoreTests
 		Assert.Equal(2, Defaults.GetDiamondCount());
 		Assert.Equal(1200, Defaults.GetCoinCount());
 		Assert.Equal(1, PlayerPrefs.GetInt("sumOfCoinsPurchases", 0));
-		Assert.True(ShopGame.Active(Gold + "Gold1"));
+		Assert.True(TestGame.Active(Gold + "Gold1"));
 	}
 
 	[Fact]
@@ -192,10 +174,10 @@ public class StoreTests
 		ShopGame.Tap(Gold + "Gold0");
 		Assert.Equal(4, Defaults.GetDiamondCount());
 		Assert.Equal(0, Defaults.GetCoinCount());
-		Assert.True(ShopGame.Active(Gems + "Diamonds1"));
+		Assert.True(TestGame.Active(Gems + "Diamonds1"));
 
 		ShopGame.Tap(Gems + "Exit");
-		Assert.False(ShopGame.Active(Gems + "Diamonds1"));
-		Assert.True(ShopGame.Active(Gold + "Gold0"));
+		Assert.False(TestGame.Active(Gems + "Diamonds1"));
+		Assert.True(TestGame.Active(Gold + "Gold0"));
 	}
 }
