@@ -64,6 +64,15 @@ internal static class Story
 		Touch(Track<TriggerFinish>()[0]);
 		Assert.True(Host.RunUntil(() => TestGame.Get<DialogFinish>().IsOpened() || TestGame.Get<DialogSurprizeBox>().IsOpened(), 30 * 8));
 	}
+
+	/// <summary>Collects the first n coins of the track, then runs through the finish.</summary>
+	public static void FinishWithCoins(int n)
+	{
+		CollectableCoin[] coins = Track<CollectableCoin>();
+		for (int i = 0; i < n; i++)
+			Touch(coins[i]);
+		Finish();
+	}
 }
 
 /// <summary>Story levels: the load and its intro, the run's pickups, fail and continue, the failed and finish
@@ -329,10 +338,7 @@ public class LevelTests
 	{
 		Story.Map();
 		Story.Play(2);
-		CollectableCoin[] coins = Story.Track<CollectableCoin>();
-		for (int i = 0; i < 3; i++)
-			Story.Touch(coins[i]);
-		Story.Finish();
+		Story.FinishWithCoins(3);
 		Assert.True(Host.RunUntil(() => TestGame.Text("GUI/DIALOGS/Finish/Progress/CoinScore") == "3", 30 * 3));
 		Assert.Equal(3, Defaults.GetCoinCount());
 		Assert.Equal(2, Defaults.GetLevelData(2).stars);
@@ -362,10 +368,7 @@ public class LevelTests
 	public void TheStarsComeFromTheShareOfTheLevelsCoins(int coins, int stars)
 	{
 		Story.FirstLevel();
-		CollectableCoin[] onTrack = Story.Track<CollectableCoin>();
-		for (int i = 0; i < coins; i++)
-			Story.Touch(onTrack[i]);
-		Story.Finish();
+		Story.FinishWithCoins(coins);
 		Assert.Equal(stars, StarsShown());
 		Assert.Equal(stars, Defaults.GetLevelData(0).stars);
 	}
@@ -375,10 +378,7 @@ public class LevelTests
 	{
 		Story.Map();
 		Story.Play(2);
-		CollectableCoin[] coins = Story.Track<CollectableCoin>();
-		for (int i = 0; i < 3; i++)
-			Story.Touch(coins[i]);
-		Story.Finish();
+		Story.FinishWithCoins(3);
 		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Finish/Record"), 30 * 5));
 		Assert.Equal((int)MatchStatus.Ready, Defaults.GetLevelData(3).status);
 		Defaults.GetLevelData(3).status = (int)MatchStatus.Won;   // the next level played meanwhile
