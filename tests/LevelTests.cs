@@ -203,6 +203,18 @@ public class LevelTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	[Theory]
+	[InlineData(9, 3)]
+	[InlineData(10, 4)]
+	[InlineData(49, 4)]
+	[InlineData(50, 5)]
+	[InlineData(100, 5)]   // the id endless and races use
+	public void TheWordGrowsWithTheLevel(int level, int letters)
+	{
+		Host.Boot(TestGame.Fresh());
+		Assert.Equal(letters, TestGame.Get<Defaults>().GetRandomWord(level).Length);
+	}
+
 	[Fact]
 	public void ASurpriseBoxCountsOnTheHudAndIsLostOnReplay()
 	{
