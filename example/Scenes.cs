@@ -111,6 +111,8 @@ public static class Scenes
 			sounds.AddComponent<AudioSource>().loop = i != 1;  // music, steps, second music (the music sources loop)
 		At(app, "Notifications").AddComponent<Notifications>();
 		At(app, "Fader").AddComponent<GUIFader>();
+		// The debug spawner sits in the scene with no character set, so it spawns nothing.
+		At(app, "TestSpawn").AddComponent<TestSpawn>();
 		LevelTutorial tutorial = At(app, "LevelTutorial").AddComponent<LevelTutorial>();
 		tutorial.m_TapToJumpElements = new List<Transform>();
 		// Hints of the first two levels: a jump zone and, beside it, the praise label.
