@@ -42,16 +42,6 @@ public class DebugCurrentPlatform : MonoBehaviour
         m_SegmentEnds.Add(App.m_Instance.Get<EndlessGeneration>().m_Generator.GetPathDistance());
     }
 
-    void Update()
-    {
-        if (!App.m_Instance || !App.m_Instance.Get<Levels>().IsPlayingEndless())
-            return;
-        // Moves on once the runner has passed the end of the current segment.
-        float distance = App.m_Instance.Get<HUD>().GetDistance(App.m_Instance.Get<Prefabs>().GetMainPlayerId());
-        while (index < m_SegmentEnds.Count - 1 && distance > m_SegmentEnds[index])
-            index++;
-    }
-
     /// <summary>
     /// The endless platform the runner is on; on a story level, a race or the opening part of a run,
     /// the level's name.
@@ -59,7 +49,12 @@ public class DebugCurrentPlatform : MonoBehaviour
     public string GetCurrentSegmentName()
     {
         float distance = App.m_Instance.Get<HUD>().GetDistance(App.m_Instance.Get<Prefabs>().GetMainPlayerId());
-        if (!App.m_Instance.Get<Levels>().IsPlayingEndless() || index >= m_SegmentNames.Count || distance <= m_HistoryStart)
+        if (!App.m_Instance.Get<Levels>().IsPlayingEndless())
+            return App.m_Instance.Get<LevelGeneration>().GetLevelName(true);
+        // Moves on past the segments whose end the runner has passed.
+        while (index < m_SegmentEnds.Count - 1 && distance > m_SegmentEnds[index])
+            index++;
+        if (index >= m_SegmentNames.Count || distance <= m_HistoryStart)
             return App.m_Instance.Get<LevelGeneration>().GetLevelName(true);
         return m_SegmentNames[index];
     }

@@ -31,8 +31,18 @@ public class GenerationBase : MainComponent {
     }
 
     /// <summary>
-    /// Builds the whole track of the chosen entry at once: its predefined sequence, or random
-    /// platforms up to its distance when it has none.
+    /// Gives the track the look of a kingdom (0 to 4), as endless does: its level type and
+    /// background, and the sky of the given level.
+    /// </summary>
+    protected void SetKingdomLook(int kingdom, int skyLevel) {
+        m_LevelType = "Kingdom" + (kingdom + 1);
+        m_Generator.AddBackground(m_LevelType, Get<Prefabs>().GetBackground(kingdom));
+        Get<Prefabs>().ApplySky(skyLevel);
+    }
+
+    /// <summary>
+    /// Builds the whole track of the chosen entry at once, with its meshes: its predefined
+    /// sequence, or random platforms up to its distance when it has none.
     /// </summary>
     protected void AddWholeTrack() {
         GenerationLevelItem entry = m_Kingdom.m_Levels[m_Generator.m_DifficultyLevel];
@@ -47,6 +57,7 @@ public class GenerationBase : MainComponent {
                     break;
             }
         }
+        m_Generator.AddGenerationMeshes();
     }
 
     public void SetLevel(GenerationItemsSO level) {

@@ -179,7 +179,6 @@ public class HUD : MainComponent
 		EnableSettings(false);
 
 		EnableBoxCounter( true ); // TEMP FOR ANDROID LOCAL MONEY MODE
-		RefreshSurprizeBoxValue();
 		EnableHealthPanel( false );
 
 		UpdatePowerUp();
@@ -267,6 +266,9 @@ public class HUD : MainComponent
 	public void EnableBoxCounter(bool value)
 	{
 		m_BoxCounterPanel.SetActive( value );
+		// Shown with the current count: HUD resets before the box dialog clears its count.
+		if ( value )
+			RefreshSurprizeBoxValue();
 	}
 
 	public void EnableSettings(bool value)

@@ -20,17 +20,12 @@ public class LevelGeneration : GenerationBase
     /// </summary>
     public override void Generate()
     {
-        int kingdom = (m_LevelIndex % 50) / 10;
-        m_LevelType = "Kingdom" + (kingdom + 1);
         m_LevelName = "Level" + (m_LevelIndex + 1);
         m_Generator.SetLevelName(m_LevelName);
-        m_Generator.AddBackground(m_LevelType, Get<Prefabs>().GetBackground(kingdom));
-        Get<Prefabs>().ApplySky(m_LevelIndex);
+        SetKingdomLook((m_LevelIndex % 50) / 10, m_LevelIndex);
         // m_LevelType must be set first, because base.Init passes it to the generator.
         base.Init();
-
         AddWholeTrack();
-        m_Generator.AddGenerationMeshes();
 
         Get<HUD>().SetLevelCoinCount(CountLevelCoins());
         m_Generating = true;

@@ -29,19 +29,14 @@ public class MultiplayerGeneration : GenerationBase
     }
 
     /// <summary>
-    /// The whole track is built at once: the entry's predefined sequence, or random platforms up to
-    /// its distance when it has none.
+    /// The whole race track is built at once, with the look and the sky of the kingdom's first level.
     /// </summary>
     public override void Generate()
     {
-        m_LevelType = "Kingdom" + (m_KingdomIndex + 1);
-        m_Generator.AddBackground(m_LevelType, Get<Prefabs>().GetBackground(m_KingdomIndex));
-        Get<Prefabs>().ApplySky(m_KingdomIndex * 10);
+        SetKingdomLook(m_KingdomIndex, m_KingdomIndex * 10);
         // m_LevelType must be set first, because base.Init passes it to the generator.
         base.Init();
-
         AddWholeTrack();
-        m_Generator.AddGenerationMeshes();
         m_Generating = true;
     }
 }
