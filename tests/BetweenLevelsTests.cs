@@ -7,13 +7,13 @@ public class BetweenLevelsTests
 {
 	const string Rate = "GUI/DIALOGS/RateMe/";
 
-	/// <summary>Plays level n and finishes it as the finish trigger does, then taps Next.</summary>
+	/// <summary>Plays level n, runs through its finish, then taps Next.</summary>
 	static void FinishAndNext(int n, float seconds = 4f)
 	{
-		ShopGame.PlayLevel(n);
-		ShopGame.Finish();
+		Story.Play(n);
+		Story.Finish();
 		EngineHost.Seconds(1f);
-		ShopGame.Tap("GUI/DIALOGS/Finish/Next", seconds);
+		TestGame.Tap("GUI/DIALOGS/Finish/Next", seconds);
 	}
 
 	[Theory]
@@ -21,7 +21,7 @@ public class BetweenLevelsTests
 	[InlineData(6, 1)]    // the rate level, but the player said not to ask again
 	public void NextMovesThePinAndLoadsTheNextLevel(int level, int dontAsk)
 	{
-		ShopGame.BootOnMap(s => ShopGame.Unlock(s, level));
+		TestGame.BootOnMap(s => TestGame.Unlock(s, level));
 		PlayerPrefs.SetInt("RateDontAskAgain", dontAsk);
 		FinishAndNext(level, 0f);
 		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel && App.m_Instance.Get<LevelGeneration>().GetLevelIndex() == level + 1, 30 * 30));
@@ -38,13 +38,13 @@ public class BetweenLevelsTests
 	[InlineData("ButtonRate", false, 1)]
 	public void TheRatePromptAfterLevelSeven(string button, bool stillOpen, int dontAskAgain)
 	{
-		ShopGame.BootOnMap(s => { ShopGame.Unlock(s, 6); ShopGame.Set(s, CurrencyTypes.Smiles, 30); });
+		TestGame.BootOnMap(s => { TestGame.Unlock(s, 6); TestGame.Set(s, CurrencyTypes.Smiles, 30); });
 		FinishAndNext(6);
 		Assert.True(TestGame.Active(Rate + "ButtonRate"));
 		Assert.False(TestGame.Active("GUI/DIALOGS/SuggesterToBuy"));
 		Assert.Equal(0f, Time.timeScale);
 
-		ShopGame.Tap(Rate + button);
+		TestGame.Tap(Rate + button);
 		if (button == "ButtonRate")
 		{
 			Assert.Equal("market://details?id=com.example.app", EngineHost.LastOpenedURL);
@@ -64,13 +64,13 @@ public class BetweenLevelsTests
 	[Fact]
 	public void TheSuggesterOffersAnAffordableCharacterThenTheNextLevelLoads()
 	{
-		ShopGame.BootOnMap(s => { ShopGame.Unlock(s, 2); ShopGame.Set(s, CurrencyTypes.Smiles, 30); });
+		TestGame.BootOnMap(s => { TestGame.Unlock(s, 2); TestGame.Set(s, CurrencyTypes.Smiles, 30); });
 		FinishAndNext(2);
 		Assert.True(TestGame.Active("GUI/DIALOGS/SuggesterToBuy/Characters"));
 		Assert.False(TestGame.Active("GUI/DIALOGS/SuggesterToBuy/PowerUps"));
 		Assert.False(App.m_Instance.m_LoadedLevel);
 
-		ShopGame.Tap("GUI/DIALOGS/SuggesterToBuy/Exit", 0f);
+		TestGame.Tap("GUI/DIALOGS/SuggesterToBuy/Exit", 0f);
 		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel && App.m_Instance.Get<LevelGeneration>().GetLevelIndex() == 3, 30 * 30));
 		Assert.Equal(30, Defaults.GetCurrencyCount(CurrencyTypes.Smiles));
 		Assert.Empty(EngineHost.Exceptions);

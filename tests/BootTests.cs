@@ -8,11 +8,8 @@ public class BootTests
 	[Fact]
 	public void FirstStartBootsThroughIntroIntoLevelZero()
 	{
-		string prefs = TestGame.Fresh();
-		Scenes.Register();
-		EngineHost.PlayerPrefsPath = prefs;
-		EngineHost.LoadFirstScene();
-		Assert.True(Host.RunUntil(() => AppIntroController.instance, 300));
+		Host.Start(TestGame.Fresh());
+		Assert.True(AppIntroController.instance);
 		Assert.NotNull(Defaults.m_StateData);
 		Assert.NotNull(PSDKWrapper.GameLevelData);
 		Assert.Equal(StoreService.PurchaseProductResult.Ok, StoreService.GetInstance().IsStoreAvailable());
@@ -38,15 +35,12 @@ public class BootTests
 		Host.Command("touch AllScene/App/Map/Line_Finish/0/Line_Finish0", TextWriter.Null);
 		Assert.True(Host.RunUntil(Defaults.IsLvl1IntroFallToChairDone, 30 * 30));
 		Defaults.ChangeDiamonds(7);
-		Host.Command("quit", TextWriter.Null);
-
-		TestGame.Fresh();
-		Host.Boot(prefs);
+		TestGame.Restart(prefs);
 
 		Assert.Empty(EngineHost.Exceptions);
 		Assert.False(App.m_Instance.m_LoadedLevel);
 		Assert.False(App.m_Instance.Get<Levels>().IsPlaying());
-		Assert.True(EngineHost.FindNoCreate("GUIMap/MAP").activeInHierarchy);
+		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.True(Defaults.IsLvl1IntroFallToChairDone());
 		Assert.Equal(7, Defaults.GetDiamondCount());
 	}

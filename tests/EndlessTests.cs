@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,50 +9,41 @@ public class EndlessTests
 {
 	const string Ticket = "TicketToRabbitHole";
 
-	static App Game => App.m_Instance;
-
 	/// <summary>
-	/// First start, then a saved state where the levels before the config's unlock level are won and that level
-	/// is open (so the rabbit hole is unlocked), today's daily tasks are the two endless ones plus two others,
-	/// changed further by change; quit and start again onto the map.
+	/// A returning player on the map with the levels before the config's unlock level (10, one-based) won and that
+	/// level open (so the rabbit hole is unlocked), the level tutorial ended with level 1, today's daily tasks the two
+	/// endless ones plus two others, changed further by change.
 	/// </summary>
 	static void BootUnlocked(Action<StateData> change = null)
 	{
-		string prefs = TestGame.Fresh();
-		Host.Boot(prefs);
-		Defaults.SetLvl1IntroFallToChairDone(true);
-		int unlock = Defaults.m_ConfigData.RabbitHole.LevelToUnlock - 1;
-		for (int i = 0; i < unlock; i++)
-			Defaults.GetLevelData(i).status = (int)MatchStatus.Won;
-		Defaults.GetLevelData(unlock).status = (int)MatchStatus.Ready;
-		PlayerPrefs.SetInt("TutorialStateInLvlId", 1);  // the level tutorial ends with level 1
-		StateData s = Defaults.m_StateData;
-		s.DailyTask.LastPlayed = DateTime.Now.ToString("yyyy MM dd HH mm ss");
-		s.DailyTask.Task0 = new List<int> { (int)TaskAction.PlayEndlessLevel, 0, 0, 0 };
-		s.DailyTask.Task1 = new List<int> { (int)TaskAction.TravelInEndlessLevel, 0, 0, 0 };
-		s.DailyTask.Task2 = new List<int> { (int)TaskAction.CollectBox, 0, 0, 0 };
-		s.DailyTask.Task3 = new List<int> { (int)TaskAction.JumpOnMonster, 0, 0, 0 };
-		change?.Invoke(s);
-		Host.Command("quit", TextWriter.Null);
-
-		TestGame.Fresh();
-		Host.Boot(prefs);
-		Assert.True(Game.Get<Defaults>().IsRabbitHoleEnabled());
+		TestGame.BootOnMap(s =>
+		{
+			for (int i = 0; i < 10; i++)
+				s.Levels.Add(new LevelsStateData { id = i, status = (int)(i < 9 ? MatchStatus.Won : MatchStatus.Ready), currenciesEarned = new Currency("Gold", 0) });
+			PlayerPrefs.SetInt("TutorialStateInLvlId", 1);
+			s.DailyTask.LastPlayed = DateTime.Now.ToString("yyyy MM dd HH mm ss");
+			s.DailyTask.Task0 = new List<int> { (int)TaskAction.PlayEndlessLevel, 0, 0, 0 };
+			s.DailyTask.Task1 = new List<int> { (int)TaskAction.TravelInEndlessLevel, 0, 0, 0 };
+			s.DailyTask.Task2 = new List<int> { (int)TaskAction.CollectBox, 0, 0, 0 };
+			s.DailyTask.Task3 = new List<int> { (int)TaskAction.JumpOnMonster, 0, 0, 0 };
+			change?.Invoke(s);
+		});
+		Assert.True(TestGame.Get<Defaults>().IsRabbitHoleEnabled());
 	}
 
 	/// <summary>Taps the HUD's rabbit-hole button; true once an endless run is under way.</summary>
 	static bool TapRabbitHole()
 	{
 		Assert.True(EngineHost.Tap("GUI/HUD/RabbitHole"));
-		return Host.RunUntil(() => Game.Get<Levels>().IsPlayingEndless(), 10 * 30);
+		return Host.RunUntil(() => TestGame.Get<Levels>().IsPlayingEndless(), 10 * 30);
 	}
 
 	/// <summary>Moves the runner z units ahead (no physics moves it here) and lets the HUD measure it.</summary>
 	static int RunAhead(float z)
 	{
-		Game.Get<Prefabs>().GetMainPlayer().transform.position = new Vector3(0, 0, z);
+		TestGame.Get<Prefabs>().GetMainPlayer().transform.position = new Vector3(0, 0, z);
 		EngineHost.Frames(2);
-		return Game.Get<HUD>().GetVisableDistance(Game.Get<Prefabs>().GetMainPlayerId());
+		return TestGame.Get<HUD>().GetVisableDistance(TestGame.Get<Prefabs>().GetMainPlayerId());
 	}
 
 	/// <summary>The runner enters a pickup or trigger of type T, as on a generated track (the host's straight track holds none; a coin reads its model child).</summary>
@@ -65,8 +55,6 @@ public class EndlessTests
 		EngineHost.Send(go, "OnTriggerEnter", player.GetComponent<CapsuleCollider>());
 	}
 
-	static string TextAt(string path) => EngineHost.FindNoCreate(path).GetComponent<Text>().text;
-
 	static int TaskCount(List<int> saved) => saved[1];
 
 	/// <summary>Job 32, start: the HUD button of an unlocked rabbit hole starts the endless run.</summary>
@@ -74,19 +62,19 @@ public class EndlessTests
 	public void RabbitHoleButtonStartsAnEndlessRun()
 	{
 		BootUnlocked();
-		Assert.Equal("0m", TextAt("GUI/HUD/RabbitHole/DistanceTextHolder/Mask/Distance"));
+		Assert.Equal("0m", TestGame.Text("GUI/HUD/RabbitHole/DistanceTextHolder/Mask/Distance"));
 
 		Assert.True(TapRabbitHole());
 		EngineHost.Seconds(5);
 
 		Assert.Empty(EngineHost.Exceptions);
-		Assert.True(Game.Get<EndlessGeneration>().IsGenerating());
-		Assert.True(EngineHost.FindNoCreate("GUI/HUD/Distance").activeInHierarchy);
-		Assert.True(EngineHost.FindNoCreate("GUI/HUD/CoinsInEndless").activeInHierarchy);
-		Assert.False(EngineHost.FindNoCreate("GUI/HUD/Navigation").activeInHierarchy);
-		Assert.True((DateTime.Now - Game.Get<Defaults>().GetEndlessLastPlayed()).TotalMinutes < 1);
+		Assert.True(TestGame.Get<EndlessGeneration>().IsGenerating());
+		Assert.True(TestGame.Active("GUI/HUD/Distance"));
+		Assert.True(TestGame.Active("GUI/HUD/CoinsInEndless"));
+		Assert.False(TestGame.Active("GUI/HUD/Navigation"));
+		Assert.True((DateTime.Now - TestGame.Get<Defaults>().GetEndlessLastPlayed()).TotalMinutes < 1);
 		Assert.Equal(1, TaskCount(Defaults.m_StateData.DailyTask.Task0));
-		Assert.Equal(5, Game.Get<DialogLives>().GetCurrentHealth());
+		Assert.Equal(5, TestGame.Get<DialogLives>().GetCurrentHealth());
 	}
 
 	/// <summary>
@@ -99,7 +87,7 @@ public class EndlessTests
 		BootUnlocked();
 		Assert.True(TapRabbitHole());
 		EngineHost.Seconds(5);
-		GameObject player = Game.Get<Prefabs>().GetMainPlayer();
+		GameObject player = TestGame.Get<Prefabs>().GetMainPlayer();
 		for (int i = 0; i < 3; i++)
 			Touch<CollectableCoin>(player);
 		int distance = RunAhead(300);
@@ -110,38 +98,38 @@ public class EndlessTests
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
 		EngineHost.Seconds(2);
 
-		Assert.True(Game.Get<DialogFinishEndless>().IsOpened());
-		Assert.Equal(distance.ToString(), TextAt("GUI/DIALOGS/FinishEndless/Progress/Distance"));
-		Assert.Equal("3", TextAt("GUI/DIALOGS/FinishEndless/CoinCounter/Count"));
-		Assert.Equal("3", TextAt("GUI/DIALOGS/FinishEndless/TotalScore/Score"));
-		Assert.Equal("your best is " + distance + "m", TextAt("GUI/DIALOGS/FinishEndless/Progress/BestDistance"));
-		Assert.True(EngineHost.FindNoCreate("GUI/DIALOGS/FinishEndless/Record").activeInHierarchy);
-		Assert.Equal(distance, Game.Get<Defaults>().GetEndlessDistanceRecord());
+		Assert.True(TestGame.Get<DialogFinishEndless>().IsOpened());
+		Assert.Equal(distance.ToString(), TestGame.Text("GUI/DIALOGS/FinishEndless/Progress/Distance"));
+		Assert.Equal("3", TestGame.Text("GUI/DIALOGS/FinishEndless/CoinCounter/Count"));
+		Assert.Equal("3", TestGame.Text("GUI/DIALOGS/FinishEndless/TotalScore/Score"));
+		Assert.Equal("your best is " + distance + "m", TestGame.Text("GUI/DIALOGS/FinishEndless/Progress/BestDistance"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/FinishEndless/Record"));
+		Assert.Equal(distance, TestGame.Get<Defaults>().GetEndlessDistanceRecord());
 		Assert.Equal(3, Defaults.GetCoinCount());
-		Assert.Equal(4, Game.Get<DialogLives>().GetCurrentHealth());
+		Assert.Equal(4, TestGame.Get<DialogLives>().GetCurrentHealth());
 
 		// Only Next ("OK") is shown; the code hides Menu, and both lead to the map.
-		Assert.False(EngineHost.FindNoCreate("GUI/DIALOGS/FinishEndless/Menu").activeInHierarchy);
+		Assert.False(TestGame.Active("GUI/DIALOGS/FinishEndless/Menu"));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/FinishEndless/Next"));
-		Assert.True(Host.RunUntil(() => !Game.m_LoadedLevel, 5 * 30));
+		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 5 * 30));
 		EngineHost.Frames(Host.ReactFrames);
 
 		Assert.Empty(EngineHost.Exceptions);
-		Assert.False(Game.Get<Levels>().IsPlaying());
-		Assert.True(EngineHost.FindNoCreate("GUIMap/MAP").activeInHierarchy);
-		Assert.False(EngineHost.FindNoCreate("GUI/DIALOGS/FinishEndless").activeInHierarchy);
+		Assert.False(TestGame.Get<Levels>().IsPlaying());
+		Assert.True(TestGame.Active("GUIMap/MAP"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/FinishEndless"));
 		Assert.Equal(distance, TaskCount(Defaults.m_StateData.DailyTask.Task1));
-		Assert.Equal(distance + "m", TextAt("GUI/HUD/RabbitHole/DistanceTextHolder/Mask/Distance"));
+		Assert.Equal(distance + "m", TestGame.Text("GUI/HUD/RabbitHole/DistanceTextHolder/Mask/Distance"));
 	}
 
 	/// <summary>Ends the run as the fail dialog's countdown or Exit does, then takes the result screen's button to the map.</summary>
 	static void EndRunToMap()
 	{
-		Game.Get<DialogFail>().EndPlaying();
+		TestGame.Get<DialogFail>().EndPlaying();
 		EngineHost.Seconds(2);
-		Assert.True(Game.Get<DialogFinishEndless>().IsOpened());
+		Assert.True(TestGame.Get<DialogFinishEndless>().IsOpened());
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/FinishEndless/Next"));
-		Assert.True(Host.RunUntil(() => !Game.m_LoadedLevel, 5 * 30));
+		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 5 * 30));
 		EngineHost.Frames(Host.ReactFrames);
 	}
 
@@ -160,18 +148,18 @@ public class EndlessTests
 		Assert.Equal(0, Defaults.GetItemCount(Ticket));
 		Assert.True(TapRabbitHole());
 		EndRunToMap();
-		Assert.Equal(1, Game.Get<DialogLives>().GetCurrentHealth());
-		Assert.True(DateTime.Now - Game.Get<Defaults>().GetEndlessLastPlayed() < Defaults.GetEndlessCooldownTime());
+		Assert.Equal(1, TestGame.Get<DialogLives>().GetCurrentHealth());
+		Assert.True(DateTime.Now - TestGame.Get<Defaults>().GetEndlessLastPlayed() < Defaults.GetEndlessCooldownTime());
 
 		Assert.True(TapRabbitHole());
 		Assert.Equal(-2, Defaults.GetItemCount(Ticket));
 		EndRunToMap();
-		Assert.Equal(0, Game.Get<DialogLives>().GetCurrentHealth());
+		Assert.Equal(0, TestGame.Get<DialogLives>().GetCurrentHealth());
 
 		Assert.True(EngineHost.Tap("GUI/HUD/RabbitHole"));
 		EngineHost.Seconds(3);
-		Assert.False(Game.Get<Levels>().IsPlaying());
-		Assert.True(Game.Get<DialogLives>().IsOpened());
+		Assert.False(TestGame.Get<Levels>().IsPlaying());
+		Assert.True(TestGame.Get<DialogLives>().IsOpened());
 		Assert.Equal(2, TaskCount(Defaults.m_StateData.DailyTask.Task0));
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -185,7 +173,7 @@ public class EndlessTests
 	[InlineData(10, true)]
 	public void GemsBuyATicket(int gems, bool bought)
 	{
-		BootUnlocked(s => Array.Find(s.Currencies, c => c.key == "Diamonds").value = gems);
+		BootUnlocked(s => TestGame.Set(s, CurrencyTypes.Diamonds, gems));
 		Assert.Equal(10, Defaults.GetItemPrice(Ticket));
 
 		EngineHost.FindNoCreate("GUI/DIALOGS/RabbitHole/UnlockForDiamonds").GetComponent<Button>().onClick.Invoke();
@@ -194,8 +182,8 @@ public class EndlessTests
 		Assert.Equal(bought ? 1 : 0, Defaults.GetItemCount(Ticket));
 		Assert.Equal(bought ? 0 : gems, Defaults.GetDiamondCount());
 		Assert.Equal(!bought, EngineHost.FindNoCreate("GUI/DIALOGS/RabbitHole/UnlockForDiamonds").GetComponent<Button>().interactable);
-		Assert.Equal(!bought, Game.Get<DialogGemStore>().IsOpened());
-		Assert.False(Game.Get<Levels>().IsPlaying());
+		Assert.Equal(!bought, TestGame.Get<DialogGemStore>().IsOpened());
+		Assert.False(TestGame.Get<Levels>().IsPlaying());
 	}
 
 	/// <summary>A run shorter than the record leaves it, shows it as the best, and shows no record ribbon.</summary>
@@ -207,13 +195,13 @@ public class EndlessTests
 		EngineHost.Seconds(5);
 		int distance = RunAhead(300);
 
-		Game.Get<DialogFail>().EndPlaying();
+		TestGame.Get<DialogFail>().EndPlaying();
 		EngineHost.Seconds(2);
 
-		Assert.Equal(distance.ToString(), TextAt("GUI/DIALOGS/FinishEndless/Progress/Distance"));
-		Assert.Equal("your best is 500m", TextAt("GUI/DIALOGS/FinishEndless/Progress/BestDistance"));
-		Assert.False(EngineHost.FindNoCreate("GUI/DIALOGS/FinishEndless/Record").activeInHierarchy);
-		Assert.Equal(500, Game.Get<Defaults>().GetEndlessDistanceRecord());
+		Assert.Equal(distance.ToString(), TestGame.Text("GUI/DIALOGS/FinishEndless/Progress/Distance"));
+		Assert.Equal("your best is 500m", TestGame.Text("GUI/DIALOGS/FinishEndless/Progress/BestDistance"));
+		Assert.False(TestGame.Active("GUI/DIALOGS/FinishEndless/Record"));
+		Assert.Equal(500, TestGame.Get<Defaults>().GetEndlessDistanceRecord());
 	}
 
 	/// <summary>
@@ -226,18 +214,18 @@ public class EndlessTests
 		BootUnlocked();
 		int unlock = Defaults.m_ConfigData.RabbitHole.LevelToUnlock - 1;
 		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level" + unlock));
-		Assert.True(Host.RunUntil(() => Game.Get<Levels>().IsPlaying(), 10 * 30));
+		Assert.True(Host.RunUntil(() => TestGame.Get<Levels>().IsPlaying(), 10 * 30));
 		EngineHost.Seconds(5);
-		GameObject player = Game.Get<Prefabs>().GetMainPlayer();
+		GameObject player = TestGame.Get<Prefabs>().GetMainPlayer();
 		Touch<CollectableCoin>(player);
 		Touch<TriggerFinish>(player);
-		Assert.True(Host.RunUntil(() => Game.Get<DialogFinish>().IsOpened(), 10 * 30));
-		Assert.True(Game.Get<HUD>().m_NowMakeEffectsOnAppearingRabbitHole);
+		Assert.True(Host.RunUntil(() => TestGame.Get<DialogFinish>().IsOpened(), 10 * 30));
+		Assert.True(TestGame.Get<HUD>().m_NowMakeEffectsOnAppearingRabbitHole);
 		Assert.Equal((int)MatchStatus.Won, Defaults.GetLevelData(unlock).status);
 
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Menu"));
-		Assert.True(Host.RunUntil(() => !Game.m_LoadedLevel, 5 * 30));
-		Assert.Equal(Defaults.NavigationOrder.RabbitHole, Game.Get<Defaults>().m_CurrentNavigationTutorialMode);
+		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 5 * 30));
+		Assert.Equal(Defaults.NavigationOrder.RabbitHole, TestGame.Get<Defaults>().m_CurrentNavigationTutorialMode);
 		Assert.True(TapRabbitHole());
 		Assert.Empty(EngineHost.Exceptions);
 	}

@@ -15,20 +15,20 @@ public class IntroTests
 	public void TheIntroStoreSellsPacksAndABoxThenPlayStartsTheGame()
 	{
 		Host.Start(TestGame.Fresh());
-		ShopGame.Tap(Ui + "Store");
-		Assert.Equal("x800", EngineHost.FindNoCreate(Gems + "Diamonds4/DiamondCount").GetComponent<UnityEngine.UI.Text>().text);
-		ShopGame.Tap(Gems + "Diamonds1");
+		TestGame.Tap(Ui + "Store");
+		Assert.Equal("x800", TestGame.Text(Gems + "Diamonds4/DiamondCount"));
+		TestGame.Tap(Gems + "Diamonds1");
 		Assert.Equal(0, Defaults.GetDiamondCount());
 		Unibill.Unibiller.TestCompletePurchases = true;
-		ShopGame.Tap(Gems + "Diamonds1");
+		TestGame.Tap(Gems + "Diamonds1");
 		Assert.Equal(50, Defaults.GetDiamondCount());
 
 		Assert.True(TestGame.Active(Gems + "SurprizeBox/PriceRV"));
-		ShopGame.Tap(Gems + "SurprizeBox", 2f);
+		TestGame.Tap(Gems + "SurprizeBox", 2f);
 		Assert.True(TestGame.Active(Ui + "OVERLAY/SurprizeBox/Box1"));
 		Assert.False(TestGame.Active(Ui + "OVERLAY/SurprizeBox/Box2"));
 		Assert.False(TestGame.Active(Gems + "Diamonds1"));
-		ShopGame.Tap(Ui + "OVERLAY/SurprizeBox/Button", 7f);
+		TestGame.Tap(Ui + "OVERLAY/SurprizeBox/Button", 7f);
 		Assert.False(TestGame.Active(Ui + "OVERLAY/SurprizeBox"));
 		Assert.True(TestGame.Active(Gems + "Diamonds1"));
 		int gained = Defaults.GetCoinCount() + Defaults.GetDiamondCount() - 50 + Defaults.GetCurrencyCount(CurrencyTypes.Smiles)
@@ -36,9 +36,9 @@ public class IntroTests
 		Assert.Contains(gained, new[] { 0, 5, 150, 3 });   // 0: a collection piece
 		int gems = Defaults.GetDiamondCount();
 
-		ShopGame.Tap(Gems + "Exit");
+		TestGame.Tap(Gems + "Exit");
 		Assert.False(TestGame.Active(Gems + "Diamonds1"));
-		ShopGame.Tap(Ui + "ButtonPlay", 0f);
+		TestGame.Tap(Ui + "ButtonPlay", 0f);
 		Assert.True(Host.RunUntil(Host.AppStarted, 60 * 30));
 		Assert.Equal(gems, Defaults.GetDiamondCount());
 		Assert.Empty(EngineHost.Exceptions);
@@ -47,17 +47,17 @@ public class IntroTests
 	[Fact]
 	public void TheIntroBoxForGemsNeedsTwenty()
 	{
-		Host.Start(ShopGame.Saved(s => ShopGame.Set(s, CurrencyTypes.Diamonds, 20)));
+		Host.Start(TestGame.Saved(s => TestGame.Set(s, CurrencyTypes.Diamonds, 20)));
 		PsdkStandIn.RewardedAdsAvailable = false;
-		ShopGame.Tap(Ui + "Store");
+		TestGame.Tap(Ui + "Store");
 		Assert.True(TestGame.Active(Gems + "SurprizeBox/PriceDiamonds"));
-		ShopGame.Tap(Gems + "SurprizeBox", 2f);
+		TestGame.Tap(Gems + "SurprizeBox", 2f);
 		Assert.Equal(0, Defaults.GetDiamondCount());
 		Assert.True(TestGame.Active(Ui + "OVERLAY/SurprizeBox/Box1"));
-		ShopGame.Tap(Ui + "OVERLAY/SurprizeBox/Button", 7f);
+		TestGame.Tap(Ui + "OVERLAY/SurprizeBox/Button", 7f);
 		int gems = Defaults.GetDiamondCount();    // 0, or 3 if the box held gems
 
-		ShopGame.Tap(Gems + "SurprizeBox");
+		TestGame.Tap(Gems + "SurprizeBox");
 		Assert.False(TestGame.Active(Ui + "OVERLAY/SurprizeBox"));
 		Assert.Equal(gems, Defaults.GetDiamondCount());
 	}
@@ -66,7 +66,7 @@ public class IntroTests
 	public void TheAudioToggleSwitchesMusicAndSoundsAndIsSavedOnPause()
 	{
 		Host.Start(TestGame.Fresh());
-		ShopGame.Tap(Ui + "Settings");
+		TestGame.Tap(Ui + "Settings");
 		Assert.False(Defaults.m_StateData.LivesAndConfig.MusicEnabled || Defaults.m_StateData.LivesAndConfig.SoundsEnabled);
 		Assert.Equal(0f, AudioListener.volume);
 		Assert.True(TestGame.Active(Ui + "Settings/Buttons/MusicOFF"));
@@ -74,7 +74,7 @@ public class IntroTests
 		EngineHost.ApplicationPause(true);
 		Assert.False(JsonMapper.ToObject<StateData>(PlayerPrefs.GetString("Data")).LivesAndConfig.MusicEnabled);
 
-		ShopGame.Tap(Ui + "Settings");
+		TestGame.Tap(Ui + "Settings");
 		Assert.True(Defaults.m_StateData.LivesAndConfig.MusicEnabled && Defaults.m_StateData.LivesAndConfig.SoundsEnabled);
 		Assert.Equal(1f, AudioListener.volume);
 		Assert.True(TestGame.Active(Ui + "Settings/Buttons/MusicON"));
@@ -92,7 +92,7 @@ public class IntroTests
 
 		PsdkStandIn.MoreAppsAvailable = true;
 		EngineHost.Seconds(1.1f);
-		ShopGame.Tap(Ui + "MoreApps");
+		TestGame.Tap(Ui + "MoreApps");
 		Assert.Contains("moreApps", shown);
 	}
 
@@ -111,7 +111,7 @@ public class IntroTests
 
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Seconds(1f);
-		ShopGame.Tap(Ui + "DIALOGS/QuitApp/ButtonQuitApp");
+		TestGame.Tap(Ui + "DIALOGS/QuitApp/ButtonQuitApp");
 		Assert.True(EngineHost.QuitRequested);
 	}
 
@@ -120,10 +120,10 @@ public class IntroTests
 	{
 		Host.Start(TestGame.Fresh());
 		Application.internetReachability = NetworkReachability.NotReachable;
-		ShopGame.Tap(Ui + "Store");
+		TestGame.Tap(Ui + "Store");
 		Assert.False(TestGame.Active(Gems + "Diamonds1"));
 		Assert.True(TestGame.Active(Ui + "DIALOGS/NoInternetConnection"));
-		ShopGame.Tap(Ui + "DIALOGS/NoInternetConnection/ButtonQuitApp");
+		TestGame.Tap(Ui + "DIALOGS/NoInternetConnection/ButtonQuitApp");
 		Assert.False(TestGame.Active(Ui + "DIALOGS/NoInternetConnection"));
 		Assert.False(EngineHost.QuitRequested);
 	}

@@ -1,79 +1,7 @@
-using System.IO;
 using System.Linq;
 using TabTale.Plugins.PSDK;
 using UnityEngine;
 using Xunit;
-
-/// <summary>Steps shared by the level, race and lifecycle tests: a fresh start, the map, a running level, and the
-/// engine's trigger messages on the generated track.</summary>
-internal static class Story
-{
-	/// <summary>A first start: the app goes straight into level 0 (the tutorial); runs until the runner is released.</summary>
-	public static string FirstLevel()
-	{
-		string prefs = TestGame.Fresh();
-		Host.Boot(prefs);
-		Assert.True(Host.RunUntil(() => Motor.IsReady(), 30 * 10));
-		return prefs;
-	}
-
-	/// <summary>A returning player (the first level's intro done) on the map.</summary>
-	public static string Map()
-	{
-		string prefs = TestGame.Fresh();
-		Host.Boot(prefs);
-		Defaults.SetLvl1IntroFallToChairDone(true);
-		Host.Command("quit", TextWriter.Null);
-		TestGame.Fresh();
-		Host.Boot(prefs);
-		return prefs;
-	}
-
-	/// <summary>Taps level n on the map (open, as finishing the level before opens it) and runs until the runner is
-	/// released.</summary>
-	public static void Play(int n)
-	{
-		if (Defaults.GetLevelData(n).status == (int)MatchStatus.Locked)
-			Defaults.GetLevelData(n).status = (int)MatchStatus.Ready;
-		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level" + n));
-		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel && Motor.IsReady(), 30 * 10));
-	}
-
-	public static CustomCharacterMotor Motor => TestGame.Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>();
-
-	/// <summary>The active objects of type T on the generated track, in track order.</summary>
-	public static T[] Track<T>() where T : Component => TestGame.Get<LevelGeneration>().m_Generator.GetComponentsInChildren<T>();
-
-	/// <summary>The runner's collider enters the trigger of o, as physics reports it.</summary>
-	public static void Touch(Component o, CustomCharacterMotor runner = null)
-	{
-		EngineHost.Send(o.gameObject, "OnTriggerEnter", (runner ? runner : Motor).GetComponent<CapsuleCollider>());
-		EngineHost.Frame();
-	}
-
-	/// <summary>Runs into the hole: the fall fails the level and the continue offer slides in.</summary>
-	public static void FallIntoTheHole()
-	{
-		Touch(Track<TriggerObsticle>()[0]);
-		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Fail/Exit"), 30 * 4));
-	}
-
-	/// <summary>Runs through the finish; runs until the result (or the box dialog before it) is up.</summary>
-	public static void Finish()
-	{
-		Touch(Track<TriggerFinish>()[0]);
-		Assert.True(Host.RunUntil(() => TestGame.Get<DialogFinish>().IsOpened() || TestGame.Get<DialogSurprizeBox>().IsOpened(), 30 * 8));
-	}
-
-	/// <summary>Collects the first n coins of the track, then runs through the finish.</summary>
-	public static void FinishWithCoins(int n)
-	{
-		CollectableCoin[] coins = Track<CollectableCoin>();
-		for (int i = 0; i < n; i++)
-			Touch(coins[i]);
-		Finish();
-	}
-}
 
 /// <summary>Story levels: the load and its intro, the run's pickups, fail and continue, the failed and finish
 /// screens, the tutorial and the rabbit, driven as the engine would (taps, trigger and collision messages).</summary>
@@ -82,7 +10,7 @@ public class LevelTests
 	[Fact]
 	public void ALevelTappedOnTheMapLoadsWithItsHudTrackAndIntro()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level0"));
 		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel, 30 * 3));
 
@@ -108,7 +36,7 @@ public class LevelTests
 	[Fact]
 	public void PauseStopsTimeResumeRestoresItAndMenuLeavesTheLevel()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Story.Play(2);
 		Assert.True(EngineHost.Tap("GUI/HUD/Pause"));
 		EngineHost.Frames(5);
@@ -218,7 +146,7 @@ public class LevelTests
 	[Fact]
 	public void ASurpriseBoxCountsOnTheHudAndIsLostOnReplay()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Story.Play(0);
 		Story.Touch(Story.Track<CollectableUnlocker>()[0]);
 		Assert.Equal(1, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
@@ -294,7 +222,7 @@ public class LevelTests
 	[Fact]
 	public void GivingUpShowsTheFailedScreenTakesALifeAndReplayReloadsTheLevel()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Story.Play(2);
 		Story.Touch(Story.Track<CollectableCoin>()[0]);
 		Story.FallIntoTheHole();
@@ -321,7 +249,7 @@ public class LevelTests
 	[Fact]
 	public void WithTheLastLifeLostReplayOffersLivesAndMenuLeaves()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Story.Play(0);
 		TestGame.Get<DialogLives>().UpdateTimeStamp();   // four lives lost a moment ago
 		TestGame.Get<DialogLives>().AddHealth(-4);
@@ -348,7 +276,7 @@ public class LevelTests
 	[Fact]
 	public void TheFinishAddsTheCoinsAwardsStarsOpensTheNextLevelAndAnAdDoublesTheCoins()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Story.Play(2);
 		Story.FinishWithCoins(3);
 		Assert.True(Host.RunUntil(() => TestGame.Text("GUI/DIALOGS/Finish/Progress/CoinScore") == "3", 30 * 3));
@@ -388,7 +316,7 @@ public class LevelTests
 	[Fact]
 	public void OnlyARecordRunIsStoredAndTheNextLevelIsNeverLockedAgain()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Story.Play(2);
 		Story.FinishWithCoins(3);
 		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Finish/Record"), 30 * 5));

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using TabTale.Plugins.PSDK;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Lives (job 13) and opening surprise boxes (job 27).</summary>
@@ -20,44 +19,44 @@ public class LivesAndBoxTests
 	[Fact]
 	public void ALevelRefusedAtNoLivesOpensLivesAndAVideoGivesOne()
 	{
-		ShopGame.BootOnMap(s => NoLives(s, 5));
+		TestGame.BootOnMap(s => NoLives(s, 5));
 		Assert.True(TestGame.Active("GUI/HUD/Health/AddHealth"));
-		ShopGame.Tap("GUIMap/MAP/Content/Level0");
+		TestGame.Tap("GUIMap/MAP/Content/Level0");
 		Assert.True(TestGame.Active(Lives + "ButtonRestoreFree"));
-		Assert.Equal("0", EngineHost.FindNoCreate(Lives + "CurrentHealthCount").GetComponent<Text>().text);
+		Assert.Equal("0", TestGame.Text(Lives + "CurrentHealthCount"));
 		Assert.False(App.m_Instance.m_LoadedLevel);
 
-		ShopGame.Tap(Lives + "ButtonRestoreFree");
+		TestGame.Tap(Lives + "ButtonRestoreFree");
 		Assert.Equal(1, Defaults.m_StateData.LivesAndConfig.CurrentHealth);
 		Assert.False(TestGame.Active(Lives + "ButtonRestoreFree"));
 		Assert.False(TestGame.Active("GUI/HUD/Health/AddHealth"));
 
-		ShopGame.PlayLevel(0);
+		Story.Play(0);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
 	public void RestoreAllShortOfGemsGoesToTheGemStoreAndBack()
 	{
-		ShopGame.BootOnMap(s => { NoLives(s, 5); ShopGame.Set(s, CurrencyTypes.Diamonds, 14); });
+		TestGame.BootOnMap(s => { NoLives(s, 5); TestGame.Set(s, CurrencyTypes.Diamonds, 14); });
 		PsdkStandIn.RewardedAdsAvailable = false;
-		ShopGame.Tap("GUI/HUD/Health/AddHealth");
+		TestGame.Tap("GUI/HUD/Health/AddHealth");
 		Assert.True(TestGame.Active(Lives + "ButtonRestoreAll"));
 		Assert.False(TestGame.Active(Lives + "ButtonRestoreFree"));
 
-		ShopGame.Tap(Lives + "ButtonRestoreAll");
+		TestGame.Tap(Lives + "ButtonRestoreAll");
 		Assert.False(TestGame.Active(Lives + "ButtonRestoreAll"));
 		Assert.Equal(0, Defaults.m_StateData.LivesAndConfig.CurrentHealth);
 		Assert.Equal(14, Defaults.GetDiamondCount());
 		Unibill.Unibiller.TestCompletePurchases = true;
-		ShopGame.Tap("GUI/DIALOGS/GemStore/Diamonds1");
-		ShopGame.Tap("GUI/DIALOGS/GemStore/Exit");
+		TestGame.Tap("GUI/DIALOGS/GemStore/Diamonds1");
+		TestGame.Tap("GUI/DIALOGS/GemStore/Exit");
 
-		ShopGame.Tap(Lives + "ButtonRestoreAll");
+		TestGame.Tap(Lives + "ButtonRestoreAll");
 		Assert.Equal(5, Defaults.m_StateData.LivesAndConfig.CurrentHealth);
 		Assert.Equal(64 - 15, Defaults.GetDiamondCount());
 		Assert.False(TestGame.Active(Lives + "ButtonRestoreAll"));
-		Assert.Equal("full", EngineHost.FindNoCreate("GUI/HUD/Health/Text").GetComponent<Text>().text);
+		Assert.Equal("full", TestGame.Text("GUI/HUD/Health/Text"));
 	}
 
 	/// <summary>One life back per 20 minutes since the saved time, at most 5; the part of a period already
@@ -68,9 +67,9 @@ public class LivesAndBoxTests
 	[InlineData(3, 300, 5, -1)]
 	public void LivesComeBackFromTheSavedTime(int health, int minutesAgo, int expected, int nextLifeInMinutes)
 	{
-		ShopGame.BootOnMap(s => NoLives(s, minutesAgo, health));
+		TestGame.BootOnMap(s => NoLives(s, minutesAgo, health));
 		Assert.Equal(expected, Defaults.m_StateData.LivesAndConfig.CurrentHealth);
-		string timer = EngineHost.FindNoCreate("GUI/HUD/Health/Text").GetComponent<Text>().text;
+		string timer = TestGame.Text("GUI/HUD/Health/Text");
 		if (nextLifeInMinutes < 0)
 			Assert.Equal("full", timer);
 		else
@@ -83,12 +82,12 @@ public class LivesAndBoxTests
 	[Fact]
 	public void BoxesFromALevelOpenOnBackThenTheFinishShows()
 	{
-		ShopGame.BootOnMap(s => ShopGame.Unlock(s, 2));
-		ShopGame.PlayLevel(2);
+		TestGame.BootOnMap();
+		Story.Play(2);
 		DialogSurprizeBox boxes = App.m_Instance.Get<DialogSurprizeBox>();
 		for (int i = 0; i < 3; i++)
 			boxes.CollectBox();        // as three box pickups on the track do
-		ShopGame.Finish();
+		Story.Finish();
 		EngineHost.Frames(Host.ReactFrames);
 		Assert.True(TestGame.Active(Box + "Box3"));
 		Assert.False(TestGame.Active(Box + "Box4"));
@@ -119,14 +118,14 @@ public class LivesAndBoxTests
 	[InlineData("", 0, 0, 150, 0)]
 	public void ABoxGivesTheContentTheConfigRolls(string sure, int pieces, int tokens, int gold, int gems)
 	{
-		ShopGame.BootOnMap();
+		TestGame.BootOnMap();
 		foreach (SurprizeBoxConfigItems item in Defaults.m_ConfigData.SurprizeBox.SurprizeBoxItems)
 			item.Probability = item.id == sure ? 100 : 0;
 		DialogSurprizeBox boxes = App.m_Instance.Get<DialogSurprizeBox>();
 		boxes.CollectBox();
 		boxes.ShowDialog(true);
-		ShopGame.Tap(Box + "Box1/Button");
-		ShopGame.Tap(Box + "Box1/Button");    // a second tap on an opened box gives nothing more
+		TestGame.Tap(Box + "Box1/Button");
+		TestGame.Tap(Box + "Box1/Button");    // a second tap on an opened box gives nothing more
 		Assert.Equal(new[] { pieces, tokens, gold, gems }, new[] { Collection(), Tokens(), Defaults.GetCoinCount(), Defaults.GetDiamondCount() });
 		EngineHost.Seconds(6f);
 		Assert.False(TestGame.Active("GUI/OVERLAY/SurprizeBox"));
@@ -137,13 +136,13 @@ public class LivesAndBoxTests
 	[Fact]
 	public void BoxesSetToCloseToTheMenuEndOnTheMap()
 	{
-		ShopGame.BootOnMap(s => ShopGame.Unlock(s, 2));
-		ShopGame.PlayLevel(2);
+		TestGame.BootOnMap();
+		Story.Play(2);
 		DialogSurprizeBox boxes = App.m_Instance.Get<DialogSurprizeBox>();
 		boxes.CollectBox();
 		boxes.ShowDialog(true);
 		boxes.SetToCloseToMenu();      // as the race results' Next does
-		ShopGame.Tap(Box + "Box1/Button", 8f);
+		TestGame.Tap(Box + "Box1/Button", 8f);
 		Assert.False(App.m_Instance.m_LoadedLevel);
 		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.Empty(EngineHost.Exceptions);

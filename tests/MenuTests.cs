@@ -15,50 +15,53 @@ public class MenuTests
 
 	static ItemStateItems Item(string id) { return Defaults.m_StateData.Items.First(x => x.itemConfigId == id); }
 
+	static int Currency(string key) { return TestGame.Get<Defaults>().GetCurrencyCount(key); }
+
 	static string CharacterInUse() { return Defaults.m_StateData.Items.Single(x => x.inUse).itemConfigId; }
 
 	[Fact]
 	public void CharactersSelectAndBuyWithTokensOrGems()
 	{
-		string prefs = MenuStart.Map(() =>
+		string prefs = TestGame.BootOnMap(s =>
 		{
-			Defaults.ChangeCurrency(80, CurrencyTypes.Diamonds);
-			Defaults.ChangeCurrency(30, CurrencyTypes.Smiles);
+			TestGame.PastLevel0(s);
+			TestGame.Set(s, CurrencyTypes.Diamonds, 80);
+			TestGame.Set(s, CurrencyTypes.Smiles, 30);
 		});
-		Assert.True(MenuStart.Tap(Nav + "Character"));
+		TestGame.Tap(Nav + "Character");
 		Assert.True(TestGame.Active("GUI/DIALOGS/Character"));
 		Assert.Equal("30 / 30", TestGame.Text(Chars + "Character1/Buy/CoinCount"));
 		Assert.Equal("<color=red>0</color> / 40", TestGame.Text(Chars + "Character2/Buy/CoinCount"));
 		Assert.Equal("75", TestGame.Text(Chars + "Character2/Buy/BuyPrice"));
 
 		// Cat: the tokens pay, though the gems would too.
-		MenuStart.Tap(Chars + "Character1/Buy/BuyButton");
+		TestGame.Tap(Chars + "Character1/Buy/BuyButton");
 		Assert.Equal(1, Item("Character_Cat").quantity);
 		Assert.Equal("Character_Cat", CharacterInUse());
-		Assert.Equal(0, MenuStart.Currency("Smiles"));
-		Assert.Equal(80, MenuStart.Currency("Diamonds"));
+		Assert.Equal(0, Currency("Smiles"));
+		Assert.Equal(80, Currency("Diamonds"));
 		Assert.True(TestGame.Active("GUIMap/MAP/Content/Pin/Parent/Character_Cat"));
 		Assert.False(TestGame.Active("GUIMap/MAP/Content/Pin/Parent/Character_Alice"));
 		Assert.True(TestGame.Active(Chars + "Character0/Select"));
 
 		// Mad Hatter: no hats, so gems.
-		MenuStart.Tap(Chars + "Character2/Buy/BuyButton");
+		TestGame.Tap(Chars + "Character2/Buy/BuyButton");
 		Assert.Equal("Character_MadHatter", CharacterInUse());
-		Assert.Equal(5, MenuStart.Currency("Diamonds"));
+		Assert.Equal(5, Currency("Diamonds"));
 
 		// Queen: short of both, the gem store opens; closing it comes back here.
-		MenuStart.Tap(Chars + "Character3/Buy/BuyButton");
+		TestGame.Tap(Chars + "Character3/Buy/BuyButton");
 		Assert.Equal(0, Item("Character_Queen").quantity);
 		Assert.True(TestGame.Get<DialogGemStore>().IsOpened());
 		Assert.False(TestGame.Active("GUI/DIALOGS/Character"));
-		MenuStart.Tap("GUI/DIALOGS/GemStore/Exit");
+		TestGame.Tap("GUI/DIALOGS/GemStore/Exit");
 		Assert.False(TestGame.Get<DialogGemStore>().IsOpened());
 		Assert.True(TestGame.Active("GUI/DIALOGS/Character"));
 
-		MenuStart.Tap(Chars + "Character0/Select");
+		TestGame.Tap(Chars + "Character0/Select");
 		Assert.True(TestGame.Active(Chars + "Character0/Checkmark"));
 		Assert.True(TestGame.Active("GUIMap/MAP/Content/Pin/Parent/Character_Alice"));
-		MenuStart.Restart(prefs);
+		TestGame.Restart(prefs);
 		Assert.Empty(EngineHost.Exceptions);
 		Assert.Equal("Character_Alice", CharacterInUse());
 		Assert.Equal(1, Item("Character_MadHatter").quantity);
@@ -68,36 +71,37 @@ public class MenuTests
 	[Fact]
 	public void PowerUpsRiseWithGoldOrGemsAndShortOpensTheStore()
 	{
-		MenuStart.Map(() =>
+		TestGame.BootOnMap(s =>
 		{
-			Defaults.ChangeCurrency(800, CurrencyTypes.Gold);
-			Defaults.ChangeCurrency(10, CurrencyTypes.Diamonds);
+			TestGame.PastLevel0(s);
+			TestGame.Set(s, CurrencyTypes.Gold, 800);
+			TestGame.Set(s, CurrencyTypes.Diamonds, 10);
 		});
-		Assert.True(MenuStart.Tap(Nav + "PowerUp"));
+		TestGame.Tap(Nav + "PowerUp");
 		Assert.Equal(6f, TestGame.Get<Defaults>().GetCurrentLevelDuration("Character_Alice", PowerUps.Magnet));
-		MenuStart.Tap(Powers + "PowerMagnet/BuyGold");
-		MenuStart.Tap(Powers + "PowerMagnet/BuyGold");
+		TestGame.Tap(Powers + "PowerMagnet/BuyGold");
+		TestGame.Tap(Powers + "PowerMagnet/BuyGold");
 		Assert.Equal(2, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Magnet));
 		Assert.Equal(8f, TestGame.Get<Defaults>().GetCurrentLevelDuration("Character_Alice", PowerUps.Magnet));
-		Assert.Equal(50, MenuStart.Currency("Gold"));
+		Assert.Equal(50, Currency("Gold"));
 		Assert.Equal("1000", TestGame.Text(Powers + "PowerMagnet/BuyGold/Text"));
 		Assert.Equal("20", TestGame.Text(Powers + "PowerMagnet/BuyDiamonds/Text"));
 
-		MenuStart.Tap(Powers + "PowerFly/BuyGold");
+		TestGame.Tap(Powers + "PowerFly/BuyGold");
 		Assert.Equal(0, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Fly));
 		Assert.True(TestGame.Get<DialogGoldStore>().IsOpened());
-		MenuStart.Tap("GUI/DIALOGS/GoldStore/Exit");
+		TestGame.Tap("GUI/DIALOGS/GoldStore/Exit");
 		Assert.True(TestGame.Get<DialogPowerUp>().IsOpened());
 
-		MenuStart.Tap(Powers + "PowerFly/BuyDiamonds");
-		MenuStart.Tap(Powers + "PowerSize/BuyDiamonds");
+		TestGame.Tap(Powers + "PowerFly/BuyDiamonds");
+		TestGame.Tap(Powers + "PowerSize/BuyDiamonds");
 		Assert.Equal(1, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Fly));
 		Assert.Equal(1, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Size));
-		Assert.Equal(0, MenuStart.Currency("Diamonds"));
-		MenuStart.Tap(Powers + "PowerSize/BuyDiamonds");
+		Assert.Equal(0, Currency("Diamonds"));
+		TestGame.Tap(Powers + "PowerSize/BuyDiamonds");
 		Assert.Equal(1, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Size));
 		Assert.True(TestGame.Get<DialogGemStore>().IsOpened());
-		MenuStart.Tap("GUI/DIALOGS/GemStore/Exit");
+		TestGame.Tap("GUI/DIALOGS/GemStore/Exit");
 		Assert.True(TestGame.Get<DialogPowerUp>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -105,49 +109,50 @@ public class MenuTests
 	[Fact]
 	public void PowerUpStopsAtTheMaximumLevel()
 	{
-		MenuStart.Map(() =>
+		TestGame.BootOnMap(s =>
 		{
-			Defaults.SetPowerUpLevel("Character_Alice", PowerUps.Frenzy, 3);
-			Defaults.ChangeCurrency(5000, CurrencyTypes.Gold);
+			TestGame.PastLevel0(s);
+			s.PowerUpState.Levels.First(x => x.id == "Character_Alice").CharLevels[(int)PowerUps.Frenzy] = 3;
+			TestGame.Set(s, CurrencyTypes.Gold, 5000);
 		});
-		MenuStart.Tap(Nav + "PowerUp");
-		Assert.True(MenuStart.Tap(Powers + "PowerFrenzy/BuyGold"));
+		TestGame.Tap(Nav + "PowerUp");
+		TestGame.Tap(Powers + "PowerFrenzy/BuyGold");
 		Assert.Equal(4, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Frenzy));
-		Assert.Equal(3000, MenuStart.Currency("Gold"));
+		Assert.Equal(3000, Currency("Gold"));
 		Assert.True(TestGame.Active(Powers + "PowerFrenzy/MaxLevel"));
-		Assert.False(MenuStart.Tap(Powers + "PowerFrenzy/BuyGold"));
-		Assert.False(MenuStart.Tap(Powers + "PowerFrenzy/BuyDiamonds"));
+		Assert.False(EngineHost.Tap(Powers + "PowerFrenzy/BuyGold"));
+		Assert.False(EngineHost.Tap(Powers + "PowerFrenzy/BuyDiamonds"));
 		Assert.Equal(4, Defaults.GetCurrentPowerUpLevel("Character_Alice", PowerUps.Frenzy));
-		Assert.Equal(3000, MenuStart.Currency("Gold"));
+		Assert.Equal(3000, Currency("Gold"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
 	public void CollectionsBuyMissingPiecesAndSellTheFullSet()
 	{
-		MenuStart.Map(() => Defaults.ChangeCurrency(1300, CurrencyTypes.Gold));
-		Assert.True(MenuStart.Tap(Nav + "Collection"));
+		TestGame.BootOnMap(s => { TestGame.PastLevel0(s); TestGame.Set(s, CurrencyTypes.Gold, 1300); });
+		TestGame.Tap(Nav + "Collection");
 		Assert.False(TestGame.Active(Colls + "Collection0/MainSlot"));
 		foreach (int j in new[] { 0, 1, 2, 0, 3 })
-			MenuStart.Tap(Colls + "Collection0/Slot" + j);
-		Assert.Equal(300, MenuStart.Currency("Gold"));
+			TestGame.Tap(Colls + "Collection0/Slot" + j);
+		Assert.Equal(300, Currency("Gold"));
 		Assert.Equal(1, Item("Collection_0_Item_0").quantity);
 		Assert.True(TestGame.Active(Colls + "Collection0/Slot3/Activated"));
 		Assert.True(TestGame.Active(Colls + "Collection0/MainSlot"));
 
-		MenuStart.Tap(Colls + "Collection0/MainSlot");
-		Assert.Equal(5, MenuStart.Currency("Diamonds"));
+		TestGame.Tap(Colls + "Collection0/MainSlot");
+		Assert.Equal(5, Currency("Diamonds"));
 		Assert.All(Enumerable.Range(0, 4), j => Assert.Equal(0, Item("Collection_0_Item_" + j).quantity));
 		Assert.False(TestGame.Active(Colls + "Collection0/MainSlot"));
-		Assert.False(MenuStart.Tap(Colls + "Collection0/MainSlot"));
-		Assert.Equal(5, MenuStart.Currency("Diamonds"));
+		Assert.False(EngineHost.Tap(Colls + "Collection0/MainSlot"));
+		Assert.Equal(5, Currency("Diamonds"));
 
-		MenuStart.Tap(Colls + "Collection1/Slot0");
-		MenuStart.Tap(Colls + "Collection1/Slot1");
-		Assert.Equal(0, MenuStart.Currency("Gold"));
+		TestGame.Tap(Colls + "Collection1/Slot0");
+		TestGame.Tap(Colls + "Collection1/Slot1");
+		Assert.Equal(0, Currency("Gold"));
 		Assert.Equal(0, Item("Collection_1_Item_1").quantity);
 		Assert.True(TestGame.Get<DialogGoldStore>().IsOpened());
-		MenuStart.Tap("GUI/DIALOGS/GoldStore/Exit");
+		TestGame.Tap("GUI/DIALOGS/GoldStore/Exit");
 		Assert.True(TestGame.Get<DialogCollections>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -155,15 +160,16 @@ public class MenuTests
 	[Fact]
 	public void SellingASetWithSparesKeepsTheSpares()
 	{
-		MenuStart.Map(() =>
+		TestGame.BootOnMap(s =>
 		{
+			TestGame.PastLevel0(s);
 			for (int j = 0; j < 4; j++)
-				Defaults.IncreaseItemCount("Collection_4_Item_" + j, j == 2 ? 3 : 1);
+				s.Items.First(x => x.itemConfigId == "Collection_4_Item_" + j).quantity = j == 2 ? 3 : 1;
 		});
-		MenuStart.Tap(Nav + "Collection");
+		TestGame.Tap(Nav + "Collection");
 		Assert.Equal("3", TestGame.Text(Colls + "Collection4/Slot2/Count"));
-		MenuStart.Tap(Colls + "Collection4/MainSlot");
-		Assert.Equal(10, MenuStart.Currency("Diamonds"));
+		TestGame.Tap(Colls + "Collection4/MainSlot");
+		Assert.Equal(10, Currency("Diamonds"));
 		Assert.Equal(new[] { 0, 0, 2, 0 }, Enumerable.Range(0, 4).Select(j => Item("Collection_4_Item_" + j).quantity));
 		Assert.True(TestGame.Active(Colls + "Collection4/Slot2/Activated"));
 		Assert.True(TestGame.Active(Colls + "Collection4/Slot0/Price"));
@@ -177,12 +183,11 @@ public class MenuTests
 	[Fact]
 	public void CoinsCompleteATaskAndClaimPaysOnce()
 	{
-		string prefs = MenuStart.Map();
+		string prefs = TestGame.BootOnMap(TestGame.PastLevel0);
 		int t = TaskOf(TaskAction.CollectCoins);
 		Saved(t)[1] = 299;
-		MenuStart.Restart(prefs);
-		Assert.True(MenuStart.Tap("GUIMap/MAP/Content/Level1"));
-		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel, 300));
+		TestGame.Restart(prefs);
+		Story.Play(1);
 		GameObject player = TestGame.Get<Prefabs>().GetMainPlayer();
 		GameObject coin = new GameObject("Coin");
 		coin.AddComponent<CollectableCoin>();
@@ -195,16 +200,16 @@ public class MenuTests
 		EngineHost.Seconds(1);
 		Assert.Equal(new[] { (int)TaskAction.CollectCoins, 300, (int)TaskCurrentState.ClaimState }, Saved(t).Take(3));
 		Assert.True(TestGame.Active("GUI/HUD/Navigation/DailyTasks/Notification"));
-		MenuStart.Tap("GUI/HUD/Navigation/DailyTasks");
+		TestGame.Tap("GUI/HUD/Navigation/DailyTasks");
 		Assert.False(TestGame.Active("GUI/HUD/Navigation/DailyTasks/Notification"));
 		Assert.Equal("Collect 300 coins", TestGame.Text(Tasks + "Task" + t + "/TaskName"));
-		Assert.True(MenuStart.Tap(Tasks + "Task" + t + "/Claim"));
-		Assert.Equal(3, MenuStart.Currency("Diamonds"));
+		TestGame.Tap(Tasks + "Task" + t + "/Claim");
+		Assert.Equal(3, Currency("Diamonds"));
 		Assert.True(TestGame.Active(Tasks + "Task" + t + "/Done"));
-		Assert.False(MenuStart.Tap(Tasks + "Task" + t + "/Claim"));
+		Assert.False(EngineHost.Tap(Tasks + "Task" + t + "/Claim"));
 
-		MenuStart.Restart(prefs);
-		Assert.Equal(3, MenuStart.Currency("Diamonds"));
+		TestGame.Restart(prefs);
+		Assert.Equal(3, Currency("Diamonds"));
 		Assert.Equal((int)TaskCurrentState.RewardedState, Saved(t)[2]);
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -212,13 +217,15 @@ public class MenuTests
 	[Fact]
 	public void TasksAreKeptThroughTheDayAndRolledAgainOnANewOne()
 	{
-		string prefs = MenuStart.Map(() => TestGame.Get<Defaults>().GetDailyTasksValues(0)[1] = 2);
+		string prefs = TestGame.BootOnMap(TestGame.PastLevel0);
+		Saved(0)[1] = 2;
+		TestGame.Restart(prefs);
 		List<int>[] day1 = Enumerable.Range(0, 4).Select(Saved).ToArray();
 		Assert.Equal(2, day1[0][1]);
 		Assert.Equal(4, day1.Select(v => v[0]).Distinct().Count());
 
 		Defaults.m_StateData.DailyTask.LastPlayed = System.DateTime.Now.AddDays(-1).ToString("yyyy MM dd HH mm ss");
-		MenuStart.Restart(prefs);
+		TestGame.Restart(prefs);
 		Assert.Equal(System.DateTime.Now.Date, TestGame.Get<Defaults>().GetRecievedDailyQuestTime().Date);
 		List<int>[] day2 = Enumerable.Range(0, 4).Select(Saved).ToArray();
 		Assert.Equal(4, day2.Select(v => v[0]).Distinct().Count());
@@ -229,27 +236,27 @@ public class MenuTests
 	[Fact]
 	public void SettingsToggleSoundAndMusicAndKeepThem()
 	{
-		string prefs = MenuStart.Map();
+		string prefs = TestGame.BootOnMap(TestGame.PastLevel0);
 		AudioSource music = TestGame.Get<Sounds>().GetComponents<AudioSource>()[0];
 		Assert.True(music.isPlaying);
 		Assert.False(TestGame.Active("GUI/HUD/Settings/Buttons"));
-		MenuStart.Tap("GUI/HUD/Settings");
+		TestGame.Tap("GUI/HUD/Settings");
 		Assert.True(TestGame.Active("GUI/HUD/Settings/Buttons/SoundsON"));
-		MenuStart.Tap("GUI/HUD/Settings/Buttons/SoundsON");
-		MenuStart.Tap("GUI/HUD/Settings/Buttons/MusicON");
+		TestGame.Tap("GUI/HUD/Settings/Buttons/SoundsON");
+		TestGame.Tap("GUI/HUD/Settings/Buttons/MusicON");
 		Assert.True(TestGame.Active("GUI/HUD/Settings/Buttons/SoundsOFF"));
 		Assert.False(TestGame.Active("GUI/HUD/Settings/Buttons/MusicON"));
 		Assert.False(music.isPlaying);
-		MenuStart.Tap("GUI/HUD/Settings");
+		TestGame.Tap("GUI/HUD/Settings");
 		Assert.False(TestGame.Active("GUI/HUD/Settings/Buttons"));
 
-		MenuStart.Restart(prefs);
+		TestGame.Restart(prefs);
 		Assert.False(Defaults.m_StateData.LivesAndConfig.SoundsEnabled);
 		Assert.False(Defaults.m_StateData.LivesAndConfig.MusicEnabled);
 		music = TestGame.Get<Sounds>().GetComponents<AudioSource>()[0];
 		Assert.False(music.isPlaying);
-		MenuStart.Tap("GUI/HUD/Settings");
-		MenuStart.Tap("GUI/HUD/Settings/Buttons/MusicOFF");
+		TestGame.Tap("GUI/HUD/Settings");
+		TestGame.Tap("GUI/HUD/Settings/Buttons/MusicOFF");
 		Assert.True(music.isPlaying);
 		Assert.True(Defaults.m_StateData.LivesAndConfig.MusicEnabled);
 		Assert.Empty(EngineHost.Exceptions);
@@ -258,26 +265,27 @@ public class MenuTests
 	[Fact]
 	public void BadgesShowWhatIsAffordableOrReadyAndHideOnOpening()
 	{
-		MenuStart.Map(() =>
+		TestGame.BootOnMap(s =>
 		{
-			Defaults.ChangeCurrency(300, CurrencyTypes.Gold);
-			Defaults.ChangeCurrency(40, CurrencyTypes.Hats);
+			TestGame.PastLevel0(s);
+			TestGame.Set(s, CurrencyTypes.Gold, 300);
+			TestGame.Set(s, CurrencyTypes.Hats, 40);
 		});
 		Assert.True(TestGame.Active(Nav + "Character/Notification"));
 		Assert.True(TestGame.Active(Nav + "PowerUp/Notification"));
 		Assert.False(TestGame.Active(Nav + "Collection/Notification"));
 		Assert.False(TestGame.Active(Nav + "DailyTasks/Notification"));
 
-		MenuStart.Tap(Nav + "PowerUp");
+		TestGame.Tap(Nav + "PowerUp");
 		Assert.False(TestGame.Active("GUI/DIALOGS/PowerUp/PowerUp/Notification"));
 		Assert.True(TestGame.Active("GUI/DIALOGS/PowerUp/Character/Notification"));
-		MenuStart.Tap("GUI/DIALOGS/PowerUp/ScrollRect/PowerUps/PowerSize/BuyGold");
+		TestGame.Tap("GUI/DIALOGS/PowerUp/ScrollRect/PowerUps/PowerSize/BuyGold");
 		Assert.False(TestGame.Active("GUI/DIALOGS/PowerUp/PowerUp/Notification"));
 
-		MenuStart.Tap("GUI/DIALOGS/PowerUp/Character");
+		TestGame.Tap("GUI/DIALOGS/PowerUp/Character");
 		Assert.True(TestGame.Get<DialogCharacterSelection>().IsOpened());
 		Assert.False(TestGame.Active("GUI/DIALOGS/Character/Character/Notification"));
-		MenuStart.Tap("GUI/DIALOGS/Character/Exit");
+		TestGame.Tap("GUI/DIALOGS/Character/Exit");
 		Assert.False(TestGame.Active(Nav + "Character/Notification"));
 		Assert.False(TestGame.Active(Nav + "PowerUp/Notification"));
 

@@ -10,7 +10,7 @@ public class RaceTests
 	/// <summary>From the map through the lobby and the vote into the race, until the runners are released.</summary>
 	static void Race()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Assert.True(EngineHost.Tap("GUI/HUD/Multiplayer"));
 		Assert.True(Host.RunUntil(() => TestGame.Get<DialogLevelSelect>().IsOpened(), 30 * 7));
 		Assert.True(Host.RunUntil(() => TestGame.Get<Levels>().isPlayingMultiplayer() && Story.Motor.IsReady(), 30 * 12));
@@ -32,7 +32,7 @@ public class RaceTests
 	[Fact]
 	public void TheLobbyFillsUpAndTheVotedTrackIsTheRacesKingdom()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Assert.True(EngineHost.Tap("GUI/HUD/Multiplayer"));
 		EngineHost.Frame();
 		const string slots = "GUI/DIALOGS/Multiplayer/ScrollRect/Content/Character";
