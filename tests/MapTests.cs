@@ -102,6 +102,7 @@ public class MapTests
 		Application.internetReachability = NetworkReachability.NotReachable;
 		TestGame.Tap("GUI/HUD/Diamonds");
 		Assert.False(TestGame.Get<DialogGemStore>().IsOpened());
+		Assert.False(TestGame.Active("GUI/DIALOGS/GemStore/Diamonds1"));
 		Assert.True(TestGame.Active("GUI/DIALOGS/NoInternetConnection"));
 		Back();
 		Assert.False(TestGame.Active("GUI/DIALOGS/NoInternetConnection"));

@@ -82,16 +82,6 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void OfflineTheStoreOpensNoInternetInstead()
-	{
-		TestGame.BootOnMap();
-		Application.internetReachability = NetworkReachability.NotReachable;
-		TestGame.Tap("GUI/HUD/Diamonds");
-		Assert.False(TestGame.Active(Gems + "Diamonds1"));
-		Assert.True(TestGame.Active("GUI/DIALOGS/NoInternetConnection"));
-	}
-
-	[Fact]
 	public void GoldStoreSellsCoinsForGems()
 	{
 		TestGame.BootOnMap(s => TestGame.Set(s, CurrencyTypes.Diamonds, 12));
