@@ -132,19 +132,4 @@ public class LivesAndBoxTests
 		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
-
-	[Fact]
-	public void BoxesSetToCloseToTheMenuEndOnTheMap()
-	{
-		TestGame.BootOnMap();
-		Story.Play(2);
-		DialogSurprizeBox boxes = App.m_Instance.Get<DialogSurprizeBox>();
-		boxes.CollectBox();
-		boxes.ShowDialog(true);
-		boxes.SetToCloseToMenu();      // as the race results' Next does
-		TestGame.Tap(Box + "Box1/Button", 8f);
-		Assert.False(App.m_Instance.m_LoadedLevel);
-		Assert.True(TestGame.Active("GUIMap/MAP"));
-		Assert.Empty(EngineHost.Exceptions);
-	}
 }

@@ -76,7 +76,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void ARaceWonWithAPowerUpFromABoxGivesThreeBoxes()
+	public void ARaceWonWithAPowerUpFromABoxGivesThreeBoxesOpenedOnTheWayToTheMap()
 	{
 		Race();
 		Assert.True(TestGame.Active("GUI/HUD/UsePower"));
@@ -98,6 +98,10 @@ public class RaceTests
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/FinishMultiplayer/Next"));
 		EngineHost.Frames(5);
 		Assert.True(TestGame.Get<DialogSurprizeBox>().IsOpened());
+		for (int i = 1; i <= 3; i++)
+			TestGame.Tap("GUI/OVERLAY/SurprizeBox/Box" + i + "/Button", 0f);
+		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 8));
+		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
