@@ -273,8 +273,11 @@ public class LevelTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	static int StarsShown() => Enumerable.Range(1, 3).Count(i =>
+		EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star" + i + "/Active").GetComponent<UnityEngine.UI.Image>().color == Color.white);
+
 	[Fact]
-	public void TheFinishAddsTheCoinsAwardsStarsOpensTheNextLevelAndAnAdDoublesTheCoins()
+	public void TheFinishAddsTheCoinsStoresOnlyARecordRunOpensTheNextLevelForGoodAndAnAdDoublesTheCoins()
 	{
 		TestGame.BootOnMap();
 		Story.Play(2);
@@ -285,42 +288,16 @@ public class LevelTests
 		Assert.Equal(3, Defaults.GetLevelData(2).currenciesEarned.value);
 		Assert.Equal((int)MatchStatus.Won, Defaults.GetLevelData(2).status);
 		Assert.Equal((int)MatchStatus.Ready, Defaults.GetLevelData(3).status);
+		Assert.Equal(2, StarsShown());
 		Assert.Equal(Color.white, EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star2/Active").GetComponent<UnityEngine.UI.Image>().color);
 		Assert.NotEqual(Color.white, EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star3/Active").GetComponent<UnityEngine.UI.Image>().color);
+		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Finish/Record"), 30 * 5));
 
 		// A rewarded ad doubles the run's coins once.
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Progress/DoubleScore"));
 		EngineHost.Frames(5);
 		Assert.Equal(6, Defaults.GetCoinCount());
 		Assert.False(TestGame.Active("GUI/DIALOGS/Finish/Progress/DoubleScore"));
-		Assert.Empty(EngineHost.Exceptions);
-	}
-
-	static int StarsShown() => Enumerable.Range(1, 3).Count(i =>
-		EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star" + i + "/Active").GetComponent<UnityEngine.UI.Image>().color == Color.white);
-
-	[Theory]
-	[InlineData(0, 0)]
-	[InlineData(1, 0)]   // 25% of the coins, under the 30% of one star
-	[InlineData(2, 1)]
-	[InlineData(3, 2)]
-	[InlineData(4, 3)]
-	public void TheStarsComeFromTheShareOfTheLevelsCoins(int coins, int stars)
-	{
-		Story.FirstLevel();
-		Story.FinishWithCoins(coins);
-		Assert.Equal(stars, StarsShown());
-		Assert.Equal(stars, Defaults.GetLevelData(0).stars);
-	}
-
-	[Fact]
-	public void OnlyARecordRunIsStoredAndTheNextLevelIsNeverLockedAgain()
-	{
-		TestGame.BootOnMap();
-		Story.Play(2);
-		Story.FinishWithCoins(3);
-		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Finish/Record"), 30 * 5));
-		Assert.Equal((int)MatchStatus.Ready, Defaults.GetLevelData(3).status);
 		Defaults.GetLevelData(3).status = (int)MatchStatus.Won;   // the next level played meanwhile
 		Defaults.GetLevelData(3).stars = 3;
 
@@ -336,7 +313,21 @@ public class LevelTests
 		Assert.Equal(3, Defaults.GetLevelData(2).currenciesEarned.value);
 		Assert.Equal((int)MatchStatus.Won, Defaults.GetLevelData(3).status);
 		Assert.Equal(3, Defaults.GetLevelData(3).stars);
-		Assert.Equal(4, Defaults.GetCoinCount());
+		Assert.Equal(7, Defaults.GetCoinCount());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(0, 0)]
+	[InlineData(1, 0)]   // 25% of the coins, under the 30% of one star
+	[InlineData(2, 1)]
+	[InlineData(4, 3)]
+	public void TheStarsComeFromTheShareOfTheLevelsCoins(int coins, int stars)
+	{
+		Story.FirstLevel();
+		Story.FinishWithCoins(coins);
+		Assert.Equal(stars, StarsShown());
+		Assert.Equal(stars, Defaults.GetLevelData(0).stars);
 	}
 
 	[Fact]
