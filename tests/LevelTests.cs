@@ -144,27 +144,6 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void ASurpriseBoxCountsOnTheHudAndIsLostOnReplay()
-	{
-		TestGame.BootOnMap();
-		Story.Play(0);
-		Story.Touch(Story.Track<CollectableUnlocker>()[0]);
-		Assert.Equal(1, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
-		Assert.Equal("x1", TestGame.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
-
-		// The fail offer warns of the box; giving up and replaying starts again with none.
-		Story.FallIntoTheHole();
-		Assert.Equal("if you fail, you lose \n1 surprise box...", TestGame.Text("GUI/DIALOGS/Fail/SurprizeBox/Text"));
-		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
-		EngineHost.Frames(5);
-		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Replay"));
-		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 30 * 10));
-		Assert.Equal(0, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
-		Assert.Equal("x0", TestGame.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
-		Assert.Empty(EngineHost.Exceptions);
-	}
-
-	[Fact]
 	public void AHedgehogKnocksTheRunnerOffAndGemsBuyAContinueAtTheRestartPoint()
 	{
 		Story.FirstLevel();
@@ -220,12 +199,17 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void GivingUpShowsTheFailedScreenTakesALifeAndReplayReloadsTheLevel()
+	public void GivingUpShowsTheFailedScreenTakesALifeAndReplayReloadsTheLevelWithoutTheRunsBox()
 	{
 		TestGame.BootOnMap();
 		Story.Play(2);
 		Story.Touch(Story.Track<CollectableCoin>()[0]);
+		Story.Touch(Story.Track<CollectableUnlocker>()[0]);
+		Assert.Equal(1, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal("x1", TestGame.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
 		Story.FallIntoTheHole();
+		// The fail offer warns of the box.
+		Assert.Equal("if you fail, you lose \n1 surprise box...", TestGame.Text("GUI/DIALOGS/Fail/SurprizeBox/Text"));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
 		EngineHost.Frames(5);
 
@@ -242,6 +226,8 @@ public class LevelTests
 		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 30 * 10));
 		Assert.Equal(2, TestGame.Get<LevelGeneration>().GetLevelIndex());
 		Assert.Equal(0, Story.Motor.GetCoinCount());
+		Assert.Equal(0, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal("x0", TestGame.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
 		Assert.False(TestGame.Get<DialogFailed>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
