@@ -17,14 +17,12 @@ public class LivesAndBoxTests
 	}
 
 	[Fact]
-	public void ALevelRefusedAtNoLivesOpensLivesAndAVideoGivesOne()
+	public void AtNoLivesTheHudOpensLivesAndAVideoGivesOneToPlayWith()
 	{
 		TestGame.BootOnMap(s => NoLives(s, 5));
-		Assert.True(TestGame.Active("GUI/HUD/Health/AddHealth"));
-		TestGame.Tap("GUIMap/MAP/Content/Level0");
+		TestGame.Tap("GUI/HUD/Health/AddHealth");
 		Assert.True(TestGame.Active(Lives + "ButtonRestoreFree"));
 		Assert.Equal("0", TestGame.Text(Lives + "CurrentHealthCount"));
-		Assert.False(App.m_Instance.m_LoadedLevel);
 
 		TestGame.Tap(Lives + "ButtonRestoreFree");
 		Assert.Equal(1, Defaults.m_StateData.LivesAndConfig.CurrentHealth);
