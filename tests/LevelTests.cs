@@ -15,6 +15,9 @@ public class LevelTests
 		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel, 30 * 3));
 
 		Assert.Equal(0, PlayerPrefs.GetInt("LastPlayed", -1));
+		Assert.Equal(0, TestGame.Get<LevelGeneration>().GetLevelIndex());
+		Assert.True(TestGame.Get<Levels>().IsPlaying());
+		Assert.False(TestGame.Active("GUIMap/MAP"));
 		foreach (string on in new[] { "Jump", "Pause", "LevelProgress", "CoinProgress", "SkipIntro" })
 			Assert.True(TestGame.Active("GUI/HUD/" + on), on);
 		Assert.False(TestGame.Active("GUI/HUD/Navigation"));

@@ -14,7 +14,7 @@ public class MapTests
 	}
 
 	[Fact]
-	public void MapShowsSavedLevelsAndTheOpenLevelLoads()
+	public void MapShowsTheSavedStarsLocksRaysAndPin()
 	{
 		TestGame.BootOnMap(TestGame.PastLevel0);
 		Assert.True(TestGame.Active(Map + "Level0/StarOFF2/StarON"));
@@ -26,16 +26,7 @@ public class MapTests
 		Assert.False(TestGame.Active(Map + "Level2/StarOFF1"));
 		RectTransform pin = EngineHost.FindNoCreate(Map + "Pin").GetComponent<RectTransform>();
 		Assert.Equal(new Vector2(550, 150), pin.anchoredPosition);
-
-		Assert.True(EngineHost.Tap(Map + "Level1"));
-		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel, 30 * 10));
-		EngineHost.Frames(Host.ReactFrames);
-
 		Assert.Empty(EngineHost.Exceptions);
-		Assert.Equal(1, TestGame.Get<LevelGeneration>().GetLevelIndex());
-		Assert.True(TestGame.Get<Levels>().IsPlaying());
-		Assert.False(TestGame.Active("GUIMap/MAP"));
-		Assert.Equal(1, PlayerPrefs.GetInt("LastPlayed"));
 	}
 
 	[Fact]
