@@ -1,79 +1,7 @@
-using System.IO;
 using System.Linq;
 using TabTale.Plugins.PSDK;
 using UnityEngine;
 using Xunit;
-
-/// <summary>Steps shared by the level, race and lifecycle tests: a fresh start, the map, a running level, and the
-/// engine's trigger messages on the generated track.</summary>
-internal static class Story
-{
-	/// <summary>A first start: the app goes straight into level 0 (the tutorial); runs until the runner is released.</summary>
-	public static string FirstLevel()
-	{
-		string prefs = TestGame.Fresh();
-		Host.Boot(prefs);
-		Assert.True(Host.RunUntil(() => Motor.IsReady(), 30 * 10));
-		return prefs;
-	}
-
-	/// <summary>A returning player (the first level's intro done) on the map.</summary>
-	public static string Map()
-	{
-		string prefs = TestGame.Fresh();
-		Host.Boot(prefs);
-		Defaults.SetLvl1IntroFallToChairDone(true);
-		Host.Command("quit", TextWriter.Null);
-		TestGame.Fresh();
-		Host.Boot(prefs);
-		return prefs;
-	}
-
-	/// <summary>Taps level n on the map (open, as finishing the level before opens it) and runs until the runner is
-	/// released.</summary>
-	public static void Play(int n)
-	{
-		if (Defaults.GetLevelData(n).status == (int)MatchStatus.Locked)
-			Defaults.GetLevelData(n).status = (int)MatchStatus.Ready;
-		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level" + n));
-		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel && Motor.IsReady(), 30 * 10));
-	}
-
-	public static CustomCharacterMotor Motor => TestGame.Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>();
-
-	/// <summary>The active objects of type T on the generated track, in track order.</summary>
-	public static T[] Track<T>() where T : Component => TestGame.Get<LevelGeneration>().m_Generator.GetComponentsInChildren<T>();
-
-	/// <summary>The runner's collider enters the trigger of o, as physics reports it.</summary>
-	public static void Touch(Component o, CustomCharacterMotor runner = null)
-	{
-		EngineHost.Send(o.gameObject, "OnTriggerEnter", (runner ? runner : Motor).GetComponent<CapsuleCollider>());
-		EngineHost.Frame();
-	}
-
-	/// <summary>Runs into the hole: the fall fails the level and the continue offer slides in.</summary>
-	public static void FallIntoTheHole()
-	{
-		Touch(Track<TriggerObsticle>()[0]);
-		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Fail/Exit"), 30 * 4));
-	}
-
-	/// <summary>Runs through the finish; runs until the result (or the box dialog before it) is up.</summary>
-	public static void Finish()
-	{
-		Touch(Track<TriggerFinish>()[0]);
-		Assert.True(Host.RunUntil(() => TestGame.Get<DialogFinish>().IsOpened() || TestGame.Get<DialogSurprizeBox>().IsOpened(), 30 * 8));
-	}
-
-	/// <summary>Collects the first n coins of the track, then runs through the finish.</summary>
-	public static void FinishWithCoins(int n)
-	{
-		CollectableCoin[] coins = Track<CollectableCoin>();
-		for (int i = 0; i < n; i++)
-			Touch(coins[i]);
-		Finish();
-	}
-}
 
 /// <summary>Story levels: the load and its intro, the run's pickups, fail and continue, the failed and finish
 /// screens, the tutorial and the rabbit, driven as the engine would (taps, trigger and collision messages).</summary>
@@ -82,11 +10,14 @@ public class LevelTests
 	[Fact]
 	public void ALevelTappedOnTheMapLoadsWithItsHudTrackAndIntro()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Assert.True(EngineHost.Tap("GUIMap/MAP/Content/Level0"));
 		Assert.True(Host.RunUntil(() => App.m_Instance.m_LoadedLevel, 30 * 3));
 
 		Assert.Equal(0, PlayerPrefs.GetInt("LastPlayed", -1));
+		Assert.Equal(0, TestGame.Get<LevelGeneration>().GetLevelIndex());
+		Assert.True(TestGame.Get<Levels>().IsPlaying());
+		Assert.False(TestGame.Active("GUIMap/MAP"));
 		foreach (string on in new[] { "Jump", "Pause", "LevelProgress", "CoinProgress", "SkipIntro" })
 			Assert.True(TestGame.Active("GUI/HUD/" + on), on);
 		Assert.False(TestGame.Active("GUI/HUD/Navigation"));
@@ -108,7 +39,7 @@ public class LevelTests
 	[Fact]
 	public void PauseStopsTimeResumeRestoresItAndMenuLeavesTheLevel()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Story.Play(2);
 		Assert.True(EngineHost.Tap("GUI/HUD/Pause"));
 		EngineHost.Frames(5);
@@ -216,27 +147,6 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void ASurpriseBoxCountsOnTheHudAndIsLostOnReplay()
-	{
-		Story.Map();
-		Story.Play(0);
-		Story.Touch(Story.Track<CollectableUnlocker>()[0]);
-		Assert.Equal(1, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
-		Assert.Equal("x1", TestGame.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
-
-		// The fail offer warns of the box; giving up and replaying starts again with none.
-		Story.FallIntoTheHole();
-		Assert.Equal("if you fail, you lose \n1 surprise box...", TestGame.Text("GUI/DIALOGS/Fail/SurprizeBox/Text"));
-		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
-		EngineHost.Frames(5);
-		Assert.True(EngineHost.Tap("GUI/DIALOGS/Failed/Replay"));
-		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 30 * 10));
-		Assert.Equal(0, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
-		Assert.Equal("x0", TestGame.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
-		Assert.Empty(EngineHost.Exceptions);
-	}
-
-	[Fact]
 	public void AHedgehogKnocksTheRunnerOffAndGemsBuyAContinueAtTheRestartPoint()
 	{
 		Story.FirstLevel();
@@ -292,12 +202,17 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void GivingUpShowsTheFailedScreenTakesALifeAndReplayReloadsTheLevel()
+	public void GivingUpShowsTheFailedScreenTakesALifeAndReplayReloadsTheLevelWithoutTheRunsBox()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Story.Play(2);
 		Story.Touch(Story.Track<CollectableCoin>()[0]);
+		Story.Touch(Story.Track<CollectableUnlocker>()[0]);
+		Assert.Equal(1, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal("x1", TestGame.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
 		Story.FallIntoTheHole();
+		// The fail offer warns of the box.
+		Assert.Equal("if you fail, you lose \n1 surprise box...", TestGame.Text("GUI/DIALOGS/Fail/SurprizeBox/Text"));
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
 		EngineHost.Frames(5);
 
@@ -314,6 +229,8 @@ public class LevelTests
 		Assert.True(Host.RunUntil(() => Story.Motor.IsReady(), 30 * 10));
 		Assert.Equal(2, TestGame.Get<LevelGeneration>().GetLevelIndex());
 		Assert.Equal(0, Story.Motor.GetCoinCount());
+		Assert.Equal(0, TestGame.Get<DialogSurprizeBox>().GetCollectedBoxCount());
+		Assert.Equal("x0", TestGame.Text("GUI/HUD/SurprizeBoxProgress/Fill"));
 		Assert.False(TestGame.Get<DialogFailed>().IsOpened());
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -321,7 +238,7 @@ public class LevelTests
 	[Fact]
 	public void WithTheLastLifeLostReplayOffersLivesAndMenuLeaves()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Story.Play(0);
 		TestGame.Get<DialogLives>().UpdateTimeStamp();   // four lives lost a moment ago
 		TestGame.Get<DialogLives>().AddHealth(-4);
@@ -345,10 +262,13 @@ public class LevelTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	static int StarsShown() => Enumerable.Range(1, 3).Count(i =>
+		EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star" + i + "/Active").GetComponent<UnityEngine.UI.Image>().color == Color.white);
+
 	[Fact]
-	public void TheFinishAddsTheCoinsAwardsStarsOpensTheNextLevelAndAnAdDoublesTheCoins()
+	public void TheFinishAddsTheCoinsStoresOnlyARecordRunOpensTheNextLevelForGoodAndAnAdDoublesTheCoins()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Story.Play(2);
 		Story.FinishWithCoins(3);
 		Assert.True(Host.RunUntil(() => TestGame.Text("GUI/DIALOGS/Finish/Progress/CoinScore") == "3", 30 * 3));
@@ -357,42 +277,16 @@ public class LevelTests
 		Assert.Equal(3, Defaults.GetLevelData(2).currenciesEarned.value);
 		Assert.Equal((int)MatchStatus.Won, Defaults.GetLevelData(2).status);
 		Assert.Equal((int)MatchStatus.Ready, Defaults.GetLevelData(3).status);
+		Assert.Equal(2, StarsShown());
 		Assert.Equal(Color.white, EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star2/Active").GetComponent<UnityEngine.UI.Image>().color);
 		Assert.NotEqual(Color.white, EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star3/Active").GetComponent<UnityEngine.UI.Image>().color);
+		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Finish/Record"), 30 * 5));
 
 		// A rewarded ad doubles the run's coins once.
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Progress/DoubleScore"));
 		EngineHost.Frames(5);
 		Assert.Equal(6, Defaults.GetCoinCount());
 		Assert.False(TestGame.Active("GUI/DIALOGS/Finish/Progress/DoubleScore"));
-		Assert.Empty(EngineHost.Exceptions);
-	}
-
-	static int StarsShown() => Enumerable.Range(1, 3).Count(i =>
-		EngineHost.FindNoCreate("GUI/DIALOGS/Finish/Star" + i + "/Active").GetComponent<UnityEngine.UI.Image>().color == Color.white);
-
-	[Theory]
-	[InlineData(0, 0)]
-	[InlineData(1, 0)]   // 25% of the coins, under the 30% of one star
-	[InlineData(2, 1)]
-	[InlineData(3, 2)]
-	[InlineData(4, 3)]
-	public void TheStarsComeFromTheShareOfTheLevelsCoins(int coins, int stars)
-	{
-		Story.FirstLevel();
-		Story.FinishWithCoins(coins);
-		Assert.Equal(stars, StarsShown());
-		Assert.Equal(stars, Defaults.GetLevelData(0).stars);
-	}
-
-	[Fact]
-	public void OnlyARecordRunIsStoredAndTheNextLevelIsNeverLockedAgain()
-	{
-		Story.Map();
-		Story.Play(2);
-		Story.FinishWithCoins(3);
-		Assert.True(Host.RunUntil(() => TestGame.Active("GUI/DIALOGS/Finish/Record"), 30 * 5));
-		Assert.Equal((int)MatchStatus.Ready, Defaults.GetLevelData(3).status);
 		Defaults.GetLevelData(3).status = (int)MatchStatus.Won;   // the next level played meanwhile
 		Defaults.GetLevelData(3).stars = 3;
 
@@ -408,7 +302,21 @@ public class LevelTests
 		Assert.Equal(3, Defaults.GetLevelData(2).currenciesEarned.value);
 		Assert.Equal((int)MatchStatus.Won, Defaults.GetLevelData(3).status);
 		Assert.Equal(3, Defaults.GetLevelData(3).stars);
-		Assert.Equal(4, Defaults.GetCoinCount());
+		Assert.Equal(7, Defaults.GetCoinCount());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(0, 0)]
+	[InlineData(1, 0)]   // 25% of the coins, under the 30% of one star
+	[InlineData(2, 1)]
+	[InlineData(4, 3)]
+	public void TheStarsComeFromTheShareOfTheLevelsCoins(int coins, int stars)
+	{
+		Story.FirstLevel();
+		Story.FinishWithCoins(coins);
+		Assert.Equal(stars, StarsShown());
+		Assert.Equal(stars, Defaults.GetLevelData(0).stars);
 	}
 
 	[Fact]

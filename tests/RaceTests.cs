@@ -10,7 +10,7 @@ public class RaceTests
 	/// <summary>From the map through the lobby and the vote into the race, until the runners are released.</summary>
 	static void Race()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Assert.True(EngineHost.Tap("GUI/HUD/Multiplayer"));
 		Assert.True(Host.RunUntil(() => TestGame.Get<DialogLevelSelect>().IsOpened(), 30 * 7));
 		Assert.True(Host.RunUntil(() => TestGame.Get<Levels>().isPlayingMultiplayer() && Story.Motor.IsReady(), 30 * 12));
@@ -32,7 +32,7 @@ public class RaceTests
 	[Fact]
 	public void TheLobbyFillsUpAndTheVotedTrackIsTheRacesKingdom()
 	{
-		Story.Map();
+		TestGame.BootOnMap();
 		Assert.True(EngineHost.Tap("GUI/HUD/Multiplayer"));
 		EngineHost.Frame();
 		const string slots = "GUI/DIALOGS/Multiplayer/ScrollRect/Content/Character";
@@ -76,7 +76,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void ARaceWonWithAPowerUpFromABoxGivesThreeBoxes()
+	public void ARaceWonWithAPowerUpFromABoxGivesThreeBoxesOpenedOnTheWayToTheMap()
 	{
 		Race();
 		Assert.True(TestGame.Active("GUI/HUD/UsePower"));
@@ -98,6 +98,10 @@ public class RaceTests
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/FinishMultiplayer/Next"));
 		EngineHost.Frames(5);
 		Assert.True(TestGame.Get<DialogSurprizeBox>().IsOpened());
+		for (int i = 1; i <= 3; i++)
+			TestGame.Tap("GUI/OVERLAY/SurprizeBox/Box" + i + "/Button", 0f);
+		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 8));
+		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
