@@ -32,6 +32,20 @@ public class BetweenLevelsTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	/// <summary>The navigation tutorial (job 16): after a level the config names, with something to buy, Next goes to
+	/// the menu, where the counters and navigation slide in and the step is recorded.</summary>
+	[Fact]
+	public void AfterANamedLevelWithSomethingToBuyNextGoesToTheMenuNavigation()
+	{
+		TestGame.BootOnMap(s => { TestGame.Unlock(s, 1); TestGame.Set(s, CurrencyTypes.Smiles, 30); });
+		FinishAndNext(1);   // "GoToMapAfterLevel" names level 2
+		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel && TestGame.Active("GUIMap/MAP"), 30 * 10));
+		Assert.Equal(Defaults.NavigationOrder.PowerUps, App.m_Instance.Get<Defaults>().m_CurrentNavigationTutorialMode);
+		Assert.Contains((int)Defaults.NavigationOrder.PowerUps, Defaults.m_StateData.TutorialNavigationCompleted);
+		Assert.True(TestGame.Active("GUI/HUD/Navigation/Character"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	[Theory]
 	[InlineData("ButtonLater", false, 0)]
 	[InlineData("ButtonDontAsk", true, 1)]
