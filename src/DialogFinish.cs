@@ -137,7 +137,11 @@ public class DialogFinish : DialogComponentBase
 		AnimateProgressBar(starCount);
 		StartCoroutine(AnimateFlyingCoins(coinCount));
 		m_Score.GetComponent<TweenTextNumber>().to = coinCount;
+		m_Score.GetComponent<TweenTextNumber>().Reset();
+		m_Score.GetComponent<TweenTextNumber>().enabled = true;
 		m_CoinScore.GetComponent<TweenTextNumber>().to = coinCount;
+		m_CoinScore.GetComponent<TweenTextNumber>().Reset();
+		m_CoinScore.GetComponent<TweenTextNumber>().enabled = true;
 		LevelsStateData data = Defaults.GetLevelData (level);
 		// Compared with the stored best coin count, before that value is overwritten below.
 		bool newRecord = data.currenciesEarned.value < coinCount;

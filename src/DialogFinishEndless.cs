@@ -78,6 +78,8 @@ public class DialogFinishEndless : DialogComponentBase
 	private void SetCollectedCoins(int count)
 	{
 		m_CoinText.to = count;
+		m_CoinText.Reset();
+		m_CoinText.enabled = true;
 	}
 
 	private void SetRecord(int maxDistance)
@@ -90,6 +92,8 @@ public class DialogFinishEndless : DialogComponentBase
 		int record = Get<Defaults>().GetEndlessDistanceRecord();
 
 		m_DistanceText.to = distance;
+		m_DistanceText.Reset();
+		m_DistanceText.enabled = true;
 
 		if(distance > record)
 		{

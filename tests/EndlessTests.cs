@@ -120,6 +120,18 @@ public class EndlessTests
 		Assert.False(TestGame.Active("GUI/DIALOGS/FinishEndless"));
 		Assert.Equal(distance, TaskCount(Defaults.m_StateData.DailyTask.Task1));
 		Assert.Equal(distance + "m", TestGame.Text("GUI/HUD/RabbitHole/DistanceTextHolder/Mask/Distance"));
+
+		// A second, longer run in the session shows its own numbers and the record ribbon again.
+		Assert.True(TapRabbitHole());
+		EngineHost.Seconds(5);
+		Touch<CollectableCoin>(TestGame.Get<Prefabs>().GetMainPlayer());
+		int longer = RunAhead(600);
+		TestGame.Get<DialogFail>().EndPlaying();
+		EngineHost.Seconds(2);
+		Assert.Equal(longer.ToString(), TestGame.Text("GUI/DIALOGS/FinishEndless/Progress/Distance"));
+		Assert.Equal("1", TestGame.Text("GUI/DIALOGS/FinishEndless/CoinCounter/Count"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/FinishEndless/Record"));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	/// <summary>Ends the run as the fail dialog's countdown or Exit does, then takes the result screen's button to the map.</summary>

@@ -297,12 +297,23 @@ public class LevelTests
 		Story.Finish();
 		EngineHost.Seconds(5);
 		Assert.Equal(0, StarsShown());
+		Assert.Equal("1", TestGame.Text("GUI/DIALOGS/Finish/Score"));
+		Assert.Equal("1", TestGame.Text("GUI/DIALOGS/Finish/Progress/CoinScore"));
 		Assert.False(TestGame.Active("GUI/DIALOGS/Finish/Record"));
 		Assert.Equal(2, Defaults.GetLevelData(2).stars);
 		Assert.Equal(3, Defaults.GetLevelData(2).currenciesEarned.value);
 		Assert.Equal((int)MatchStatus.Won, Defaults.GetLevelData(3).status);
 		Assert.Equal(3, Defaults.GetLevelData(3).stars);
 		Assert.Equal(7, Defaults.GetCoinCount());
+
+		// A later record run in the session shows its own coins and the record ribbon again.
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Finish/Replay"));
+		Assert.True(Host.RunUntil(() => !TestGame.Get<DialogFinish>().IsOpened() && Story.Motor.IsReady(), 30 * 10));
+		Story.FinishWithCoins(4);
+		EngineHost.Seconds(5);
+		Assert.Equal("4", TestGame.Text("GUI/DIALOGS/Finish/Score"));
+		Assert.True(TestGame.Active("GUI/DIALOGS/Finish/Record"));
+		Assert.Equal(4, Defaults.GetLevelData(2).currenciesEarned.value);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -138,6 +139,18 @@ public class RaceTests
 		Assert.True(EngineHost.Tap("GUI/DIALOGS/FinishMultiplayer/Next"));
 		Assert.True(Host.RunUntil(() => !App.m_Instance.m_LoadedLevel, 30 * 5));
 		Assert.False(TestGame.Get<DialogFinishMultiplayer>().IsOpened());
+
+		// A second race in the session counts Ready, Set on the start counter as the first does.
+		var counted = new HashSet<string>();
+		Assert.True(EngineHost.Tap("GUI/HUD/Multiplayer"));
+		Assert.True(Host.RunUntil(() =>
+		{
+			if (TestGame.Active("GUI/HUD/StartCounter"))
+				counted.Add(TestGame.Text("GUI/HUD/StartCounter"));
+			return TestGame.Get<Levels>().isPlayingMultiplayer() && Story.Motor.IsReady();
+		}, 30 * 20));
+		Assert.Contains("Ready", counted);
+		Assert.Contains("Set", counted);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

@@ -118,13 +118,14 @@ namespace UnityEngine
 		internal static T[] GetComponents<T>(GameObject go) => go.m_Components.OfType<T>().ToArray();
 		internal static T GetComponentInChildren<T>(GameObject go)
 		{
-			// active objects only, as in Unity; the implicit add happens only when nothing in the subtree has one
+			// as in Unity: the object itself is searched even when inactive, its children only when active;
+			// the implicit add happens only when nothing in the subtree has one
 			object found = null;
 			bool any = false;
 			Walk(go, g =>
 			{
 				foreach (Component c in g.m_Components)
-					if (c is T) { any = true; if (found == null && g.activeInHierarchy) found = c; }
+					if (c is T) { any = true; if (found == null && (g == go || g.activeInHierarchy)) found = c; }
 			});
 			if (!any && IsStandIn(typeof(T)) && !go.m_Destroyed) return (T)(object)AddComponent(go, typeof(T));
 			return (T)found;
