@@ -218,7 +218,7 @@ public static class Scenes
 	}
 
 	/// <summary>The generators share one MapGenerator on Map; levels and the race play the platform with the track objects
-	/// and the finish platform, the endless run a bare straight platform.</summary>
+	/// and the finish platform, the endless run the platform with the track objects.</summary>
 	static void BuildMap(GameObject map, GameObject assets, Prefabs p)
 	{
 		MapGenerator generator = map.AddComponent<MapGenerator>();
@@ -228,13 +228,12 @@ public static class Scenes
 		map.AddComponent<MultiplayerGeneration>().m_Generator = generator;
 		map.AddComponent<DebugCurrentPlatform>();
 
-		LineHolder straight = Straight(At(assets, "StraightPlatform"), 6, 10f);
 		LineHolder[] track = { PlayPlatform(assets), FinishPlatform(assets) };
 		p.m_Levels = new GenerationItemsSO[LevelCount];
 		for (int i = 0; i < LevelCount; i++)
 			p.m_Levels[i] = Level("Level" + (i + 1), track, 0, 1);
 		p.m_MultiplayerLevel = Level("Multiplayer", track, 0, 1);
-		p.m_EndlessLevel = Level("Endless", new[] { straight });
+		p.m_EndlessLevel = Level("Endless", new[] { track[0] });
 		p.m_EndlessLevel.m_Levels[0].m_LevelDistance = 1000f;
 	}
 
@@ -272,8 +271,9 @@ public static class Scenes
 		return holder;
 	}
 
-	/// <summary>The platform a level plays first: a restart point, four coins, one of each pickup, two letters and
-	/// the flying last letter, a surprise box, a hedgehog, a hole and the running rabbit, along z.</summary>
+	/// <summary>The platform a level plays first: a restart point, four coins, one of each pickup, four letters (all but
+	/// the last of the config's longest word, five letters) and the flying last letter, a surprise box, a hedgehog, a
+	/// hole and the running rabbit, along z.</summary>
 	static LineHolder PlayPlatform(GameObject assets)
 	{
 		LineHolder holder = Straight(At(assets, "PlayPlatform"), 6, 10f);
@@ -285,7 +285,7 @@ public static class Scenes
 		Place(holder, Prefab<CollectableSize>(assets, "Size"), 14);
 		Place(holder, Prefab<CollectableSpeed>(assets, "Speed"), 16);
 		Place(holder, Prefab<CollectableMultiplier>(assets, "Multiplier"), 18);
-		Place(holder, Prefab<CollectableLetter>(assets, "Letter", "Letter"), 20, 22);
+		Place(holder, Prefab<CollectableLetter>(assets, "Letter", "Letter"), 20, 21, 22, 23);
 		Place(holder, Prefab<CollectablesFlying>(assets, "FlyingLetter", "Cloud", "Letter", "LetterGlow"), 24);
 		Place(holder, Prefab<CollectableUnlocker>(assets, "Box", "Model"), 26);
 		GameObject hedgehog = Prefab<EnemyHedgehog>(assets, "Hedgehog", "Model");
