@@ -46,7 +46,7 @@ public class EndlessTests
 		return TestGame.Get<HUD>().GetVisableDistance(TestGame.Get<Prefabs>().GetMainPlayerId());
 	}
 
-	/// <summary>The runner enters a pickup or trigger of type T, as on a generated track (the host's straight track holds none; a coin reads its model child).</summary>
+	/// <summary>The runner enters a pickup or trigger of type T, as on a generated track (a coin reads its model child).</summary>
 	static void Touch<T>(GameObject player) where T : CollectableBase
 	{
 		GameObject go = new GameObject(typeof(T).Name);
