@@ -1,5 +1,5 @@
 // The engine's part of a start, for the program and the tests: loads the first scene, runs the frame loop,
-// and carries out the typed commands (tap, back, wait, show, quit).
+// and carries out the typed commands (tap, touch, back, key, away, network, overlay, press, wait, show, quit).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +11,9 @@ public static class Host
 {
 	/// <summary>Frames run after a tap or a key so the game reacts.</summary>
 	public const int ReactFrames = 5;
+
+	/// <summary>The typed commands, as the start and an unknown command list them.</summary>
+	public const string Help = "tap PATH | touch PATH | back | key KEY [down|up] | away | network on|off | overlay | press LABEL | wait SECONDS | show PATH | quit";
 
 	/// <summary>Starts the app as a player does (prefs kept in prefsPath) and runs frames until the intro or App is up.</summary>
 	public static void Start(string prefsPath)
@@ -80,6 +83,59 @@ public static class Host
 				EngineHost.Frames(ReactFrames);
 				output.WriteLine("back");
 				break;
+			case "key":
+				// a KeyCode name (a digit stands for Alpha0..Alpha9); "down" holds it, also during taps, until "up"
+				string[] k = arg.Split(' ');
+				KeyCode key;
+				if (k[0].Length == 1 && char.IsDigit(k[0][0]))
+					k[0] = "Alpha" + k[0];
+				if (!Enum.TryParse(k[0], true, out key) || !Enum.IsDefined(typeof(KeyCode), key) || (k.Length > 1 && k[1] != "down" && k[1] != "up"))
+				{
+					output.WriteLine("key needs a key, e.g. key 1, key Space, key LeftAlt down, key LeftAlt up");
+					return true;
+				}
+				if (k.Length == 1)
+					EngineHost.PressKey(key);
+				else if (k[1] == "down")
+					EngineHost.HoldKey(key);
+				else
+					EngineHost.ReleaseKey(key);
+				EngineHost.Frames(ReactFrames);
+				output.WriteLine("key " + key + (k.Length > 1 ? " " + k[1] : ""));
+				break;
+			case "away":
+				// the order a phone sends them in (see App.OnApplicationPause); no time passes while away
+				EngineHost.ApplicationFocus(false);
+				EngineHost.ApplicationPause(true);
+				EngineHost.ApplicationPause(false);
+				EngineHost.ApplicationFocus(true);
+				EngineHost.Frames(ReactFrames);
+				output.WriteLine("left the app and came back");
+				break;
+			case "network":
+				if (arg != "on" && arg != "off")
+				{
+					output.WriteLine("network needs on or off");
+					return true;
+				}
+				Application.internetReachability = arg == "on" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+				output.WriteLine("network " + arg);
+				break;
+			case "overlay":
+				// the log viewer's gesture, which shows it and with it App's debug overlay
+				Reporter.show = true;
+				EngineHost.Frames(ReactFrames);
+				output.WriteLine("overlay shown");
+				break;
+			case "press":
+				if (!EngineHost.PressButton(arg))
+				{
+					output.WriteLine("no overlay button " + arg);
+					return true;
+				}
+				EngineHost.Frames(ReactFrames);
+				output.WriteLine("pressed " + arg);
+				break;
 			case "wait":
 				float s;
 				if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out s))
@@ -107,7 +163,7 @@ public static class Host
 				output.WriteLine("quit");
 				return false;
 			default:
-				output.WriteLine("commands: tap PATH | touch PATH | back | wait SECONDS | show PATH | quit");
+				output.WriteLine("commands: " + Help);
 				return true;
 		}
 		for (int i = errors; i < EngineHost.Exceptions.Count; i++)
@@ -120,8 +176,10 @@ public static class Host
 
 	/// <summary>
 	/// The engine's physics part, which is not simulated: the main runner's collider enters the
-	/// trigger at path (e.g. a generated finish), as when the runner reaches it. False when there is
-	/// no runner or path is missing or inactive.
+	/// trigger at path (e.g. a generated finish), or collides with path where it reports collisions
+	/// (an enemy's model), as when the runner reaches it. A runner the collision knocks off is put
+	/// below the track, where physics would carry it. False when there is no runner or path is
+	/// missing or inactive.
 	/// </summary>
 	public static bool Touch(string path)
 	{
@@ -129,7 +187,16 @@ public static class Host
 		GameObject runner = App.m_Instance ? App.m_Instance.Get<Prefabs>().GetMainPlayer() : null;
 		if (go == null || !go.activeInHierarchy || runner == null)
 			return false;
-		EngineHost.Send(go, "OnTriggerEnter", runner.GetComponent<Collider>());
+		if (go.GetComponent<CollisionDelegate>())
+		{
+			CustomCharacterMotor motor = runner.GetComponent<CustomCharacterMotor>();
+			bool failing = motor.IsFailing();
+			EngineHost.Send(go, "OnCollisionEnter", new Collision(runner));
+			if (!failing && motor.IsFailing())
+				runner.transform.position = new Vector3(runner.transform.position.x, -3f, runner.transform.position.z);
+		}
+		else
+			EngineHost.Send(go, "OnTriggerEnter", runner.GetComponent<Collider>());
 		return true;
 	}
 

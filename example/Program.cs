@@ -18,7 +18,7 @@ public static class Program
 		}
 		Host.Start(prefs);
 		Console.WriteLine(Host.AppStarted() ? "App is up." : "Intro is up: tap UI/IntroSceneCanvas/ButtonPlay");
-		Console.WriteLine("commands: tap PATH | touch PATH | back | wait SECONDS | show PATH | quit");
+		Console.WriteLine("commands: " + Host.Help);
 		Host.Run(Console.In, Console.Out);
 		return 0;
 	}

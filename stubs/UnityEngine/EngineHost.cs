@@ -83,6 +83,19 @@ namespace UnityEngine
 
 		/// <summary>Input.GetKey/GetKeyDown answer true for key during the next frame only.</summary>
 		public static void PressKey(KeyCode key) => Input.s_Pending.Add(key);
+		/// <summary>The key goes down (GetKeyDown during the next frame) and stays held (GetKey, also during a Tap) until ReleaseKey.</summary>
+		public static void HoldKey(KeyCode key) { Input.s_Pending.Add(key); Input.s_Held.Add(key); }
+		public static void ReleaseKey(KeyCode key) => Input.s_Held.Remove(key);
+
+		/// <summary>Runs one frame in which the IMGUI button drawn with label reports a press; false when no OnGUI drew it.</summary>
+		public static bool PressButton(string label)
+		{
+			GUI.s_Press = label;
+			Engine.Frame();
+			bool pressed = GUI.s_Press == null;
+			GUI.s_Press = null;
+			return pressed;
+		}
 
 		public static void ApplicationPause(bool paused) => Broadcast("OnApplicationPause", paused);
 		public static void ApplicationFocus(bool focused) => Broadcast("OnApplicationFocus", focused);
@@ -113,6 +126,7 @@ namespace UnityEngine
 			PlayerPrefs.s_Values.Clear();
 			Input.s_Pending.Clear();
 			Input.s_Now.Clear();
+			Input.s_Held.Clear();
 			Random.s_Rng = new System.Random(seed);
 			Exceptions.Clear();
 			QuitRequested = false;

@@ -97,13 +97,14 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	/// <summary>No touches, mouse or axes; keys come from EngineHost.PressKey, down for one frame.</summary>
+	/// <summary>No touches, mouse or axes; keys come from EngineHost.PressKey, down for one frame, and EngineHost.HoldKey,
+	/// held (GetKey, between frames too) until EngineHost.ReleaseKey.</summary>
 	public static class Input
 	{
-		internal static readonly HashSet<KeyCode> s_Pending = new HashSet<KeyCode>(), s_Now = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> s_Pending = new HashSet<KeyCode>(), s_Now = new HashSet<KeyCode>(), s_Held = new HashSet<KeyCode>();
 		internal static void BeginFrame() { s_Now.Clear(); s_Now.UnionWith(s_Pending); s_Pending.Clear(); }
 		internal static void EndFrame() => s_Now.Clear();
-		public static bool GetKey(KeyCode key) => s_Now.Contains(key);
+		public static bool GetKey(KeyCode key) => s_Now.Contains(key) || s_Held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => s_Now.Contains(key);
 		public static Vector3 mousePosition => Vector3.zero;
 		public static int touchCount => 0;
@@ -169,8 +170,18 @@ namespace UnityEngine
 		public GUIStyleState onHover { get; } = new GUIStyleState();
 		public RectOffset padding { get; } = new RectOffset();
 	}
-	/// <summary>IMGUI is never drawn: OnGUI is called each frame, but no button is ever pressed.</summary>
-	public static class GUI { public static bool Button(Rect position, string text) => false; }
+	/// <summary>IMGUI is never drawn: OnGUI is called each frame; a button reports a press only when EngineHost.PressButton
+	/// names its label, once, in the frame PressButton runs.</summary>
+	public static class GUI
+	{
+		internal static string s_Press;
+		public static bool Button(Rect position, string text)
+		{
+			if (s_Press == null || text != s_Press) return false;
+			s_Press = null;
+			return true;
+		}
+	}
 	public static class Gizmos
 	{
 		public static Color color { get; set; }
