@@ -143,9 +143,7 @@ public class DialogCharacterSelection : DialogSideTransitionComponentBase
             m_Buttons[id].m_PriceText.text = (currPrice >= diamondPrice ? currPrice.ToString() : "<color=red>" + currPrice + "</color>") + " / " + (diamondPrice);
             m_Buttons[id].m_DiamondPriceText.text = price.ToString();
             m_Buttons[id].m_DiamondPriceText.color = Defaults.GetDiamondCount() >= price ? Color.white : Color.red;
-            // The Color constructor takes components from 0 to 1, so (77, 255, 0, 0) clamps to
-            // green with zero alpha, which makes the outline invisible when gems are short.
-            m_Buttons[id].m_DiamondPriceText.GetComponent<Outline>().effectColor = (Defaults.GetDiamondCount() >= price ? new Color(0.0039215686274509803921568627451f, 0.3019607843137254901960784313725f, 0f) : new Color(77, 255, 0, 0));
+            m_Buttons[id].m_DiamondPriceText.GetComponent<Outline>().effectColor = (Defaults.GetDiamondCount() >= price ? new Color(0.0039215686274509803921568627451f, 0.3019607843137254901960784313725f, 0f) : new Color(0.3019607843137254901960784313725f, 1f, 0f));
         }
     }
 

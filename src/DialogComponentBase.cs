@@ -123,10 +123,9 @@ public class DialogComponentBase : MainComponent
         ScrollRect scroll = m_ScrollObject.GetComponent<ScrollRect>();
         // The count is the number of content children minus one, because a normalized position of
         // 1 is the last child. With 5 children and notification index 2, the position is 2/4 =
-        // 0.5. A single child gives a division by zero, which produces NaN or infinity for a
-        // float.
+        // 0.5. A single child leaves nothing to scroll, so the position stays 0.
         int count = m_ScrollObject.transform.GetChild(0).childCount-1;
-        scroll.horizontalNormalizedPosition = 1f * (m_NotificationEnabled ? m_NotificationIndex : 0) / count;
+        scroll.horizontalNormalizedPosition = count > 0 ? 1f * (m_NotificationEnabled ? m_NotificationIndex : 0) / count : 0f;
     }
 
     public void SetExitDelegate(VoidDelegate del) { m_ExitDelegate = del; }

@@ -316,11 +316,12 @@ public class DialogFail : DialogSideTransitionComponentBase
 
     /// <summary>
     /// value is true only when the ad was watched to the end; only then is the continue granted.
-    /// Breadcrumbs are cleared either way.
+    /// Breadcrumbs are cleared and the countdown resumes either way.
     /// </summary>
     private void EndOfRV( bool value )
     {
         PsdkSingleton<PSDKWrapper>.Instance.AddBreadCrumb ( "DialogLevelPlayOn -> RV_Finished:" + value);
+        m_CanCount                          = true;
 
         if( value ) {
             PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent ( "Game_Transaction","ItemPurchase", "PlayOn" );
@@ -351,8 +352,9 @@ public class DialogFail : DialogSideTransitionComponentBase
         }
         else
         {
-            // If no ad could be shown, the buttons are recomputed, which may swap to the gem
-            // button.
+            // If no ad could be shown, the countdown resumes and the buttons are recomputed,
+            // which may swap to the gem button.
+            m_CanCount                      = true;
             ApplyContinueButton();
         }
     }

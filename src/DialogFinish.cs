@@ -447,6 +447,7 @@ public class DialogFinish : DialogComponentBase
 	
 	public void ReplayLevel()
 	{
+		m_PlayDialogSounds = false;
 		Get<Sounds>().PlaySound(SoundClips.ButtonClick);
 		Get<GUIFader>().SetFadeToBlack();
 		Get<GUIFader>().SetFadeEndDelegate(() =>

@@ -12,6 +12,7 @@ using TabTale.Plugins.PSDK;
 public class DialogLevelSelect : DialogComponentBase
 {
     bool isCanceled = false;
+    Coroutine m_PlayRoutine = null;
 
     private Text _status = null;
     private int[] _votes = new int[3 + 1];
@@ -51,9 +52,12 @@ public class DialogLevelSelect : DialogComponentBase
             UpdateVotes();
 
             // The flag is reset before Play starts, because Play stops as soon as it sees
-            // isCanceled set.
+            // isCanceled set; a Play still waiting from an earlier opening is stopped, since it
+            // would see the flag reset too.
             isCanceled = false;
-            StartCoroutine(Play());
+            if (m_PlayRoutine != null)
+                StopCoroutine(m_PlayRoutine);
+            m_PlayRoutine = StartCoroutine(Play());
         }
         else
         {

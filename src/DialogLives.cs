@@ -117,10 +117,16 @@ public class DialogLives : DialogSideTransitionComponentBase
 
     /// <summary>
     /// Seconds left for the current life plus a full cooldown for each further missing life. With
-    /// max 5, health 2, cooldown 600 s and 200 s passed, the result is 400 + 2*600 = 1600.
+    /// max 5, health 2, cooldown 600 s and 200 s passed, the result is 400 + 2*600 = 1600. At full
+    /// health it is 0.
     /// </summary>
     public int                  GetTimeleftToRecoverAllLives()
     {
+        if (IsFullHealth() == true)
+        {
+            return 0;
+        }
+
         int timeleft = 0;
         TimeSpan time = m_CooldownTime.Subtract(m_CurrentDifference);
         timeleft = (int)time.TotalSeconds;

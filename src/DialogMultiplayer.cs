@@ -9,6 +9,7 @@ using UnityEngine.UI;
 public class DialogMultiplayer : DialogComponentBase
 {
 	private UnityEngine.Coroutine m_TextsRoutine;
+	private UnityEngine.Coroutine m_PlayRoutine;
 	private string[] _randomNames =
 	{
 		"John",
@@ -158,8 +159,14 @@ public class DialogMultiplayer : DialogComponentBase
 				CheckCharacter(i, i == 0);
 			}
 
+			// A Play still waiting from an earlier opening would see the flag reset, so it is stopped.
 			isCanceled = false;
-			StartCoroutine(Play());
+			if (m_PlayRoutine != null)
+			{
+				StopCoroutine(m_PlayRoutine);
+			}
+
+			m_PlayRoutine = StartCoroutine(Play());
 		}
 		else
 		{
@@ -504,6 +511,7 @@ public class DialogMultiplayer : DialogComponentBase
 			tweener.duration = Mathf.Abs(tweener.to.x - tweener.from.x) / shift;
 			tweener.enabled = true;
 			tweener.Reset();
+			yield return new WaitForSeconds(tweener.duration);
 			tweener.from = infoText.GetComponent<RectTransform>().anchoredPosition3D;
 			to = tweener.from;
 			to.x = -infoText.GetComponent<RectTransform>().sizeDelta.x - shift;

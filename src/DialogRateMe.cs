@@ -35,7 +35,7 @@ public class DialogRateMe:DialogSideTransitionComponentBase
 	public void DebugShowForce()
 	{
 		PlayerPrefs.SetInt("RateDontAskAgain", 0);
-		var arraySomething = m_ShowDialogBeforeLevels.ToList();
+		var arraySomething = (m_ShowDialogBeforeLevels ?? new string[0]).ToList();
 		arraySomething.Add((this.Get<LevelGeneration>().GetLevelIndex() + 1).ToString());
 		m_ShowDialogBeforeLevels = arraySomething.ToArray();
 		ShowDialog(true);

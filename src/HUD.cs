@@ -299,6 +299,8 @@ public class HUD : MainComponent
 				ts.to = value ? Vector3.one : Vector3.zero;
 				if (value == true)
 				{
+					// A hide still shrinking must not deactivate the icon when this grow ends.
+					ts.onFinished = null;
 					child.gameObject.SetActive(true);
 				}
 				else
