@@ -32,7 +32,7 @@ public class BaseDrawing : MonoBehaviour
         {
             for (int i = 0; i < m_Points.Count - 1; i++)
             {
-                if (m_Points[i] == null)
+                if (m_Points[i] == null || m_Points[i + 1] == null)
                 {
                     m_Points.Clear();
                     Debug.LogWarning("Some points were deleted!");

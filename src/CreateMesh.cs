@@ -49,7 +49,7 @@ public class CreateMesh
     {
         for (int nI = 0; nI < m_StartingV.Count; nI++)
         {
-            for (int nP = 1; nP < m_V.Count / m_StartingV.Count - m_StartingV.Count - 1; nP++)
+            for (int nP = 1; nP < m_V.Count / m_StartingV.Count - 1; nP++)
             {
                 Vector3 prev = (m_V[nP * m_StartingV.Count + nI] - m_V[(nP - 1) * m_StartingV.Count + nI]).normalized;
                 Vector3 next = (m_V[(nP + 1) * m_StartingV.Count + nI] - m_V[(nP) * m_StartingV.Count + nI]).normalized;
@@ -71,7 +71,7 @@ public class CreateMesh
         for (int i = 0; i < m_StartingV.Count; ++i)
         {
             float uvAdd = 0;
-            for (int j = 1; j < m_V.Count / m_StartingV.Count - m_StartingV.Count; ++j)
+            for (int j = 1; j < m_V.Count / m_StartingV.Count; ++j)
             {
                 Vector3 pos = m_V[j * m_StartingV.Count + i];
                 Vector3 posPrev = m_V[((j - 1) * m_StartingV.Count) + i];
@@ -136,6 +136,8 @@ public class CreateMesh
                         g2.transform.position = m_V[m_V.Count - m_StartingV.Count - 1];
                         g2.name = p + "_" + i;
                         Debug.DrawLine(g.transform.position, g2.transform.position, Color.red, 500);
+                        Object.DestroyImmediate(g);
+                        Object.DestroyImmediate(g2);
                     }
 
                     Vector2 lastUV = m_UV[m_UV.Count - m_StartingV.Count];

@@ -52,10 +52,10 @@ public class LineHolder : MonoBehaviour {
 			m_PartObjects [i].m_Type = type;
 			m_PartObjects [i].Init();
 			m_PartObjects[i].SetPoints(t);
-			// Object parts always take part 0 as their path, so part 0 must already be a
-			// PathDrawing or this cast throws.
+			// Object parts always take part 0 as their path; while part 0 is not a PathDrawing
+			// (for example this part itself) they get no path.
 			if(type == LineTypes.OBJECT){
-				((ObjectDrawing)m_PartObjects [i]).m_Path = (PathDrawing)m_PartObjects [0];
+				((ObjectDrawing)m_PartObjects [i]).m_Path = m_PartObjects [0] as PathDrawing;
 			}
 		}
 	}

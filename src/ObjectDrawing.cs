@@ -17,6 +17,11 @@ public class ObjectDrawing : BaseDrawing {
 	}
 	public override void SetPoints(List<Transform>p){
 			base.SetPoints(p);
+			// Props past the new point count are destroyed and dropped, so both lists keep the same length.
+			while(m_Instances.Count > m_Points.Count) {
+				DestroyImmediate(m_Instances[m_Instances.Count - 1]);
+				m_Instances.RemoveAt(m_Instances.Count - 1);
+			}
 			// Only slots already in m_Instances are refilled; points past that count get no new
 			// prop here.
 			for(int i = 0; i < m_Instances.Count; i++) {
@@ -67,10 +72,10 @@ public class ObjectDrawing : BaseDrawing {
 	/// </summary>
 	public virtual void Snap(int startindex = 0, int startindex2 = 0){
 		//Snap the m_Points; to PathDrawing m_Points
-		if(m_Path != null) {
+		if(m_Path != null && m_Path.m_Points.Count > 1) {
 			for(int i = startindex2; i < m_Points.Count; i++) {
 				float dist = float.MaxValue;
-				int closest = 0;
+				int closest = startindex;
 				Vector3 closet_point = Vector3.zero;
 				// Segment i2 runs from path point i2 to i2+1, so the loop stops one before the
 				// end.
@@ -80,11 +85,10 @@ public class ObjectDrawing : BaseDrawing {
 					Vector3 p = new Vector3(m_Points[i].position.x, 0.0f, m_Points[i].position.z);
 					Vector3 p1 = new Vector3(m_Path.m_Points[i2].position.x, 0.0f, m_Path.m_Points[i2].position.z);
 					Vector3 p2 = new Vector3(m_Path.m_Points[i2 + 1].position.x, 0.0f, m_Path.m_Points[i2 + 1].position.z);
-					float dist1 = Vector3.Distance(p, p1);
-					float dist2 = Vector3.Distance(p, p2);
+					float dist1 = Vector3.Distance(p, GetClosetPoint(p1, p2, p, true));
 					//if it is the shortest distance;
-					if(dist1 + dist2 < dist && Vector3.Dot(p1 - p, p2 - p) <= 0.0f) {
-						dist = dist1 + dist2;
+					if(dist1 < dist) {
+						dist = dist1;
 						closest = i2;
 					}
 				}

@@ -380,4 +380,52 @@ public class LevelTests
 		Assert.False(rabbit.m_Ready);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void AnObjectBesideTheTrackSnapsToItsNearestPathSegment()
+	{
+		TestGame.BootOnMap();
+		// The finish table stands 2 to the side of the finish platform's third path point (z 20).
+		ObjectDrawing finishPart = (ObjectDrawing)TestGame.Get<Prefabs>().m_Levels[1].m_Levels[0].m_LevelPlatforms[1].m_PartObjects[1];
+		finishPart.m_Points[0].localPosition = new Vector3(2, 0, 20);
+		Story.Play(1);
+		// The second platform starts at main path point 5, so that point is 7.
+		Vector3 path = TestGame.Get<LevelGeneration>().m_Generator.m_MainPath.m_Points[7].position;
+		Vector3 finish = Story.Track<TriggerFinish>()[0].transform.position;
+		Assert.Equal(path.x, finish.x, 3);
+		Assert.Equal(path.z, finish.z, 3);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheTracksPathMeshLeavesNoObjectsBehind()
+	{
+		TestGame.BootOnMap();
+		// A road mesh on the generator, as the scene wires it: a cross-section of two vertices.
+		MeshDrawing road = new GameObject("Road").AddComponent<MeshDrawing>();
+		road.m_StartVertex.Add(new GameObject("Left").transform);
+		road.m_StartVertex.Add(new GameObject("Right").transform);
+		road.m_StartVertex[1].position = new Vector3(4, 0, 0);
+		TestGame.Get<LevelGeneration>().m_Generator.m_Meshes.Add(road);
+		Story.Play(1);
+		Assert.Equal(24, road.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+		Assert.Null(EngineHost.FindNoCreate("1_0"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheEditorsFirstObjectPartAndAShorterPointListKeepTheirPropsInStep()
+	{
+		TestGame.Fresh();
+		// A platform's first part added with its default type, an object part, has no path to take yet.
+		LineHolder holder = new GameObject("Platform").AddComponent<LineHolder>();
+		holder.AddPart();
+		ObjectDrawing part = (ObjectDrawing)holder.m_PartObjects[0];
+		Assert.Null(part.m_Path);
+		part.m_SourceObject = new GameObject("Coin");
+		for (int i = 0; i < 3; i++)
+			part.AddPoint();
+		part.SetPoints(part.m_Points.GetRange(0, 2));
+		Assert.Equal(2, part.m_Instances.Count);
+	}
 }
