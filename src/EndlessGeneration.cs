@@ -28,6 +28,7 @@ public class EndlessGeneration : GenerationBase
         m_DifficultyIndex = 0;
         m_SequenceIndex = 0;
         m_DistanceToIncreaseDifficulty = 0;
+        m_GeneratedDistance = 0;
         m_Generating = false;
     }
 

@@ -9,8 +9,7 @@ public class GenerationItemsAnalogSO : ScriptableObject
     public GenerationItemAnalog[] m_Analogs = new GenerationItemAnalog[0];
 
     /// <summary>
-    /// The variant of source for levelType, or source itself when none is listed. Background parts
-    /// must have no variant, since MapGenerator looks them up by the source's own name.
+    /// The variant of source for levelType, or source itself when none is listed.
     /// </summary>
     public GameObject GetAnalog(GameObject source, string levelType)
     {

@@ -62,11 +62,12 @@ public class MapGenerator : MonoBehaviour
 
     public void Reset()
     {
-        // Points are destroyed before the dictionaries are cleared, because the elements are
-        // reachable only through m_AvailableElements.
+        // Points and elements are destroyed before the dictionaries are cleared, because the
+        // elements are reachable only through m_AvailableElements.
         foreach (var e in m_AvailableElements.Values)
         {
             e.DeleteAllPoints();
+            Destroy(e.gameObject);
         }
         m_ActivePoints.Clear();
         m_AvailableElements.Clear();
@@ -75,6 +76,7 @@ public class MapGenerator : MonoBehaviour
         m_RandomIndex = 0;
         m_DeleteIndex = 0;
         m_LastPathCountAdd = 0;
+        m_PathCount = 20;
     }
 
     #region SETTERS AND GETTERS
@@ -307,7 +309,7 @@ public class MapGenerator : MonoBehaviour
     }
     /// <summary>
     /// index -1 picks a random platform of the level. A rejected pick is retried by calling again
-    /// with the same arguments.
+    /// with index -1, a random platform of the same level.
     /// </summary>
     private void AddPlatform(int index = -1, int level = 0)
     {
@@ -351,7 +353,7 @@ public class MapGenerator : MonoBehaviour
         }
         else if (App.m_Instance.Get<Levels>().IsPlayingEndless() && platform.name == "Path240Platform01")
         {
-            AddPlatform(index, level);
+            AddPlatform(-1, level);
             return;
         }
 
@@ -364,7 +366,7 @@ public class MapGenerator : MonoBehaviour
                 {
                     Debug.Log("IGNORE PL 368");
                     m_IgnorePlatformLeft = true;
-                    m_TimeIgnoreStartedLeft = Time.timeSinceLevelLoad;
+                    m_TimeIgnoreStartedLeft = Time.time;
                 }
                 else
                 {
@@ -376,7 +378,7 @@ public class MapGenerator : MonoBehaviour
                     else
                     {
                         Debug.Log("IGNORE PL 380");
-                        AddPlatform(index, level);
+                        AddPlatform(-1, level);
                         return;
                     }
 
@@ -388,7 +390,7 @@ public class MapGenerator : MonoBehaviour
                 {
                     Debug.Log("IGNORE PL 389");
                     m_IgnorePlatformRight = true;
-                    m_TimeIgnoreStartedRight = Time.timeSinceLevelLoad;
+                    m_TimeIgnoreStartedRight = Time.time;
                 }
                 else
                 {
@@ -400,7 +402,7 @@ public class MapGenerator : MonoBehaviour
                     else
                     {
                         Debug.Log("IGNORE PL 401");
-                        AddPlatform(index, level);
+                        AddPlatform(-1, level);
                         return;
                     }
 
@@ -463,7 +465,7 @@ public class MapGenerator : MonoBehaviour
         // part is handled as an offset object.
         for (int i = 1; i < bg.m_PartObjects.Count; ++i)
         {
-            string name = "Offset_" + ((ObjectDrawingOffset)bg.m_PartObjects[i]).m_SourceObject.name;
+            string name = "Offset_" + m_Analogs.GetAnalog(((ObjectDrawingOffset)bg.m_PartObjects[i]).m_SourceObject, m_LevelType).name;
             LineTypes lt = bg.m_PartTypes[i];
             System.Type parttype = LineSysTypes.m_Types[(int)lt];
 

@@ -241,4 +241,100 @@ public class EndlessTests
 		Assert.True(TapRabbitHole());
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	/// <summary>
+	/// Starts a run on the host's platform (index 0) and a bare one named name (index 1, the path alone) in the given
+	/// sequence. A third platform that is the host's has coins 105 to 108 along the track.
+	/// </summary>
+	static void RunWith(string name, params int[] sequence)
+	{
+		GenerationLevelItem entry = TestGame.Get<Prefabs>().m_EndlessLevel.m_Levels[0];
+		LineHolder bare = new GameObject(name).AddComponent<LineHolder>();
+		bare.m_PartObjects.Add(entry.m_LevelPlatforms[0].m_PartObjects[0]);
+		bare.m_PartTypes.Add(LineTypes.PATH);
+		entry.m_LevelPlatforms = new[] { entry.m_LevelPlatforms[0], bare };
+		entry.m_PredefinedLevelSequence = sequence;
+		Assert.True(TapRabbitHole());
+		EngineHost.Seconds(5);
+	}
+
+	/// <summary>
+	/// A sequence platform the run must not take now (a turn the same way as one within 20 s, or the fly platform with
+	/// no flight asked for) gives way to a random platform of the level.
+	/// </summary>
+	[Theory]
+	[InlineData("PlatformLeft")]
+	[InlineData("PlatformRight")]
+	[InlineData("Path240Platform01")]
+	public void ASequencePlatformNotToTakeNowGivesWayToAnother(string name)
+	{
+		BootUnlocked();
+		RunWith(name, 0, 1, 1);
+		Assert.Contains(Story.Track<CollectableCoin>(), c => c.transform.position.z > 100 && c.transform.position.z < 150);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	/// <summary>After the app restarts from scene 0 (an hour in the background), two turns the same way still keep 20 s apart.</summary>
+	[Theory]
+	[InlineData("PlatformLeft")]
+	[InlineData("PlatformRight")]
+	public void TurnsKeepTheirGapAfterTheAppRestarts(string name)
+	{
+		BootUnlocked();
+		EngineHost.Seconds(25);
+		EngineHost.ApplicationPause(true);
+		typeof(Defaults).GetField("m_PausedTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.SetValue(TestGame.Get<Defaults>(), DateTime.Now.AddHours(-1));
+		EngineHost.ApplicationPause(false);
+		Assert.True(Host.RunUntil(() => AppIntroController.instance, 30 * 5));
+		EngineHost.Tap("UI/IntroSceneCanvas/ButtonPlay");
+		Assert.True(Host.RunUntil(Host.AppStarted, 60 * 30));
+		EngineHost.Frames(Host.ReactFrames);
+
+		RunWith(name, 0, 1, 1);
+		Assert.Contains(Story.Track<CollectableCoin>(), c => c.transform.position.z > 100 && c.transform.position.z < 150);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	/// <summary>A run after a longer one trims the track 300 behind the runner, counted from its own start.</summary>
+	[Fact]
+	public void ARunAfterALongerOneTrimsTheTrackBehindTheRunner()
+	{
+		BootUnlocked();
+		Assert.True(TapRabbitHole());
+		EngineHost.Seconds(5);
+		RunAhead(1200);
+		EngineHost.Seconds(1);
+		EndRunToMap();
+
+		Assert.True(TapRabbitHole());
+		EngineHost.Seconds(5);
+		RunAhead(400);
+		EngineHost.Seconds(1);
+		// The first platform's coins (z 5 to 8) went back to the pool.
+		Assert.DoesNotContain(Story.Track<CollectableCoin>(), c => c.transform.position.z < 50);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	/// <summary>A story level after a run that trimmed its track lays the ground mesh along the level's whole path.</summary>
+	[Fact]
+	public void ALevelAfterATrimmedRunMeshesItsWholePath()
+	{
+		BootUnlocked();
+		MapGenerator generator = TestGame.Get<LevelGeneration>().m_Generator;
+		MeshDrawing ground = new GameObject("Ground").AddComponent<MeshDrawing>();
+		ground.m_StartVertex.Add(new GameObject("Left").transform);
+		ground.m_StartVertex.Add(new GameObject("Right").transform);
+		generator.m_Meshes.Add(ground);
+		Assert.True(TapRabbitHole());
+		EngineHost.Seconds(5);
+		RunAhead(400);
+		EngineHost.Seconds(1);
+		EndRunToMap();
+
+		Story.Play(1);
+		// The cross-section at the first point, then one ring per path point.
+		Assert.Equal(2 * (1 + generator.m_MainPath.m_Points.Count), ground.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }

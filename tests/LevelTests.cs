@@ -380,4 +380,26 @@ public class LevelTests
 		Assert.False(rabbit.m_Ready);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	/// <summary>A kingdom's background part whose variant for the kingdom has another name is placed as that variant.</summary>
+	[Fact]
+	public void ABackgroundPartIsPlacedAsTheKingdomsVariant()
+	{
+		TestGame.BootOnMap();
+		Prefabs prefabs = TestGame.Get<Prefabs>();
+		GameObject tree = new GameObject("Tree");
+		ObjectDrawingOffset trees = new GameObject("Trees").AddComponent<ObjectDrawingOffset>();
+		trees.m_SourceObject = tree;
+		trees.m_Points.Add(new GameObject("0").transform);
+		LineHolder background = new GameObject("Background").AddComponent<LineHolder>();
+		background.m_PartObjects.AddRange(new BaseDrawing[] { prefabs.m_Levels[1].m_Levels[0].m_LevelPlatforms[0].m_PartObjects[0], trees });
+		background.m_PartTypes.AddRange(new[] { LineTypes.PATH, LineTypes.OBJECT_OFFSET });
+		prefabs.m_Backgrounds[0].m_Backgrounds.Add(background);   // level 1 plays kingdom 1
+		TestGame.Get<LevelGeneration>().m_Generator.m_Analogs.m_Analogs = new[]
+			{ new GenerationItemAnalog { m_Source = tree, m_LevelType = "Kingdom1", m_Analog = new GameObject("Kingdom1Tree") } };
+
+		Story.Play(1);
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.Single(Story.Track<Transform>(), t => t.name == "Offset_Kingdom1Tree0");
+	}
 }
