@@ -159,7 +159,7 @@ public class DialogCollections : DialogSideTransitionComponentBase
                 b.onClick.RemoveAllListeners();
                 b.onClick.AddListener(() =>
                 {
-                    BuyItem(tempvalue1, tempValue2);
+                    BuyItem(tempvalue1, tempValue2, callerParent);
                 });
                 
             }
@@ -235,9 +235,9 @@ public class DialogCollections : DialogSideTransitionComponentBase
         
     }
 
-    void ShowSmallEffect(int collectionID, int itemID)
+    void ShowSmallEffect(int collectionID, int itemID, Transform callerParent = null)
     {
-        GameObject particle = m_Dialog.transform.Find("ScrollRect/Collections/Collection" + collectionID + "/Slot"+ itemID + "/Particle").gameObject;
+        GameObject particle = (callerParent ? callerParent : m_Dialog.transform.Find("ScrollRect/Collections")).Find("Collection" + collectionID + "/Slot"+ itemID + "/Particle").gameObject;
         particle.SetActive(true);
 
         StartCoroutine(Get<Prefabs>().DeactivateAfterTime(particle, 2));
@@ -285,7 +285,7 @@ public class DialogCollections : DialogSideTransitionComponentBase
         }
     }
 
-    private void BuyItem(int collectionID, int itemID)
+    private void BuyItem(int collectionID, int itemID, Transform callerParent = null)
     {
         Get<Sounds>().PlaySound(SoundClips.ButtonClick);
         // Only missing pieces can be bought; clicking an owned slot does nothing, so duplicates
@@ -303,10 +303,14 @@ public class DialogCollections : DialogSideTransitionComponentBase
 
                 Defaults.IncreaseItemCount("Collection_" + collectionID + "_Item_" + itemID, 1);
                 ApplyData();
+                if (callerParent)
+                {
+                    ApplyData(true, collectionID);
+                }
 
                 Get<Notifications>().CheckNotifications();
 
-                ShowSmallEffect(collectionID, itemID);
+                ShowSmallEffect(collectionID, itemID, callerParent);
             }
             else
             {

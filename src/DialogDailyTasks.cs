@@ -369,17 +369,17 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
             tempMinId           = 2;
         }
 
-        // Integer Random.Range excludes its upper bound: with 7 tasks and min 2 the range is 2..5,
-        // four values, so exactly four distinct picks exist and the redraw loop can end.
-        numbers.Add             ( Random.Range ( tempMinId, m_AllTasks.Count - 1) );
+        // Integer Random.Range excludes its upper bound: with 7 tasks and min 2 the range is 2..6,
+        // five values, so four distinct picks exist and the redraw loop can end.
+        numbers.Add             ( Random.Range ( tempMinId, m_AllTasks.Count) );
 
         for (int i = 1; i < 4; i++)
         {
-            int b = Random.Range( tempMinId, m_AllTasks.Count - 1 );
+            int b = Random.Range( tempMinId, m_AllTasks.Count );
 
             while (numbers.Contains(b))
             {
-                b = Random.Range( tempMinId, m_AllTasks.Count - 1);
+                b = Random.Range( tempMinId, m_AllTasks.Count);
             }
 
             numbers.Add( b );            

@@ -219,21 +219,22 @@ public class DialogFinishMultiplayer : DialogComponentBase
 			{
 				TweenScale scale = null;
 				// Containers shrink in the reverse of their intro order: slot i uses the tween
-				// timing of slot 3 - i, and each shrink takes 75% of that tween's duration.
+				// timing of slot 3 - i, and each shrink takes 75% of that tween's duration. The
+				// partner's container is read from its template, as SetCharacter places it, so an
+				// empty partner slot does not matter.
 				switch(i)
 				{
 				case 0:
-					// Every slot's partner must be present, or this dereference throws.
-					scale = _characters[3].transform.parent.GetComponent<TweenScale>();
+					scale = _catCard.transform.parent.GetComponent<TweenScale>();
 					break;
 				case 1:
-					scale = _characters[2].transform.parent.GetComponent<TweenScale>();
+					scale = _queenCard.transform.parent.GetComponent<TweenScale>();
 					break;
 				case 2:
-					scale = _characters[1].transform.parent.GetComponent<TweenScale>();
+					scale = _aliceCard.transform.parent.GetComponent<TweenScale>();
 					break;
 				case 3:
-					scale = _characters[0].transform.parent.GetComponent<TweenScale>();
+					scale = _madCard.transform.parent.GetComponent<TweenScale>();
 					break;
 				}
 				

@@ -89,7 +89,7 @@ public class DialogPowerUp:DialogSideTransitionComponentBase
 			// Local copy so each lambda captures its own power-up instead of the shared loop
 			// variable.
 			PowerUps tempvalaue = i;
-			m_PowerUpLevels.Add(i,new List<Image>());
+			m_PowerUpLevels[i] = new List<Image>();
 			
 			Transform levels = powers.transform.Find("Power" + i + "/Levels");
 			m_PowerUpLevels[i].AddRange(levels.Cast<Transform>().Select(t =>t.GetComponent<Image>()).ToArray());

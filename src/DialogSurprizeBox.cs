@@ -500,13 +500,14 @@ public class DialogSurprizeBox : DialogComponentBase
 		if(!m_Opening)
 		{
 			m_TapToOpen.SetActive(false);
-			// The count is copied first because every OpenRandomBox call decrements
-			// m_UnopenedBoxCount.
-			int count = m_UnopenedBoxCount;
 			// Guards against a second concurrent run opening the same boxes.
 			m_Opening = true;
-			for(int i = 0; i < count; i++)
+			// Walks the slots until every OpenRandomBox call has brought m_UnopenedBoxCount to
+			// zero, passing over the boxes already opened by hand.
+			for(int i = 0; i < m_BoxButtons.Length && m_UnopenedBoxCount > 0; i++)
 			{
+				if(m_OpenedBoxes[i])
+					continue;
 				OpenBox(i);
 				yield return new WaitForSeconds(1);
 			}

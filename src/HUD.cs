@@ -663,7 +663,7 @@ public class HUD : MainComponent
 						else if(mpos < p)
 						{
 							if (p - s < 0) s = p;
-							if (mpos + s > w) s = w - s;
+							if (mpos + s > w) s = w - mpos;
 							p = mpos + Mathf.Pow(d / s, 0.3f) * s;
 						}
 					}

@@ -130,4 +130,20 @@ public class LivesAndBoxTests
 		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void BackAfterABoxOpenedByHandOpensTheRestAndCloses()
+	{
+		TestGame.BootOnMap();
+		DialogSurprizeBox boxes = App.m_Instance.Get<DialogSurprizeBox>();
+		for (int i = 0; i < 3; i++)
+			boxes.CollectBox();
+		boxes.ShowDialog(true);
+		TestGame.Tap(Box + "Box1/Button");
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.Seconds(8f);
+		Assert.Equal(0, boxes.GetCollectedBoxCount());
+		Assert.False(TestGame.Active("GUI/OVERLAY/SurprizeBox"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }

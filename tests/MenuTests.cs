@@ -295,4 +295,37 @@ public class MenuTests
 		Assert.True(TestGame.Active(Nav + "Character/Notification"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void PiecesBoughtInTheSuggesterCompleteItsPotionAgain()
+	{
+		TestGame.BootOnMap(s =>
+		{
+			TestGame.PastLevel0(s);
+			PlayerPrefs.SetInt("TutorialStateInLvlId", 1);
+			TestGame.Set(s, CurrencyTypes.Gold, 1000);
+			for (int k = 0; k < 4; k++)
+				s.PowerUpState.Levels.First(x => x.id == "Character_Alice").CharLevels[k] = 4;  // no upgrade to offer first
+			for (int j = 0; j < 4; j++)
+				s.Items.First(x => x.itemConfigId == "Collection_0_Item_" + j).quantity = 1;
+		});
+		const string Offer = "GUI/DIALOGS/SuggesterToBuy/Collections/Collection0/";
+		TestGame.Get<DialogSuggesterToBuy>().ShowDialog(true);  // the overlay's Offer
+		TestGame.Tap(Offer + "MainSlot", 0f);
+		Assert.Equal(5, Currency("Diamonds"));
+		for (int j = 0; j < 4; j++)
+			TestGame.Tap(Offer + "Slot" + j, 0f);
+		Assert.Equal(0, Currency("Gold"));
+		Assert.True(TestGame.Active(Offer + "MainSlot"));
+		TestGame.Tap(Offer + "MainSlot", 0f);
+		Assert.Equal(10, Currency("Diamonds"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ANewDayCanRollTheLastTaskOfThePool()
+	{
+		TestGame.BootOnMap(TestGame.PastLevel0);
+		Assert.Contains(Enumerable.Range(0, 4), i => Saved(i)[0] == (int)TaskAction.EarnStar);
+	}
 }

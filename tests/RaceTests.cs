@@ -153,4 +153,17 @@ public class RaceTests
 		Assert.Contains("Set", counted);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void ARivalAtTheFinishIsPinnedAtTheRightEndOfTheBar()
+	{
+		Race();
+		Cross(Racer(1));
+		EngineHost.Seconds(3f);
+		Transform bar = EngineHost.FindNoCreate("GUI/HUD/LevelProgressMP").transform;
+		// A pin's x is its place on the bar (fill width less 10), less half the bar's width, plus 12.
+		float end = EngineHost.FindNoCreate("GUI/HUD/LevelProgressMP/Mask/Fill").GetComponent<RectTransform>().rect.width - 10
+			- bar.GetComponent<RectTransform>().rect.width * 0.5f + 12;
+		Assert.InRange(bar.Cast<Transform>().Where(t => t.name == "Pin(Clone)").Max(t => t.localPosition.x), end - 1f, end);
+	}
 }
