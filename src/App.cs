@@ -388,7 +388,7 @@ public class App : MonoBehaviour {
                         PsdkSingleton<PSDKWrapper>.Instance.SetAdvertisementsEnabled(true);                
             }
 
-            if (GUI.Button(new Rect(Screen.width * 0.69f, Screen.height * 0.75f, Screen.width * 0.1f, Screen.height * 0.05f), (StoreService.m_StoreDisabled ? "Disable" : "Enable") + " Store")) {
+            if (GUI.Button(new Rect(Screen.width * 0.69f, Screen.height * 0.75f, Screen.width * 0.1f, Screen.height * 0.05f), (StoreService.m_StoreDisabled ? "Enable" : "Disable") + " Store")) {
                 if (StoreService.m_StoreDisabled) {
                     StoreService.m_StoreDisabled = false;
                     StoreService.GetInstance();

@@ -467,8 +467,9 @@ public class AppIntroController : MonoBehaviour {
 			// State is saved on every pause, and quit is routed through here too.
 			PlayerPrefs.SetString("Data", JsonMapper.ToJson(Defaults.m_StateData));
 		} else {
-			// Coming back after an hour or more of pause restarts from scene 0.
-			if (DateTime.Now.Subtract(m_PausedTime).TotalSeconds >= 3600){
+			// Coming back after an hour or more of pause restarts from scene 0; a resume with no pause
+			// before it (as at startup) does not.
+			if (m_PausedTime != DateTime.MinValue && DateTime.Now.Subtract(m_PausedTime).TotalSeconds >= 3600){
 				StartCoroutine(RestartApp());
 			}
 		}

@@ -64,7 +64,7 @@ public class Defaults : MainComponent
 	public override void Init()
 	{
 		// Without level data the config cannot be parsed, so the Init scene is loaded instead.
-		if (m_ConfigData == null && PSDKWrapper.GameLevelData != null) // reset it after editing in the editor.
+		if (_configData == null && PSDKWrapper.GameLevelData != null) // reset it after editing in the editor.
 			TryParsePlist ();
 		else if (PSDKWrapper.GameLevelData == null) {
 			Debug.Log ("Application.LoadLevel: Init" + (PSDKWrapper.GameLevelData == null));
@@ -87,6 +87,10 @@ public class Defaults : MainComponent
 			Debug.Log ("ReadStateData from local");
             m_StateData = JsonMapper.ToObject<StateData>(fileData); //fileData should not be null here.
 		}
+		// A state without lives data gets the record the getters stand in for (3 health, a failure
+		// now, sounds and music on), so the setters have it too.
+		if (m_StateData.LivesAndConfig == null)
+			m_StateData.LivesAndConfig = new LivesAndConfigState { LastLevelFailedTime = DateTime.Now.ToString ("yyyy MM dd HH mm ss"), CurrentHealth = 3, SoundsEnabled = true, MusicEnabled = true };
 		Debug.Log ("ReadStateData: " + (m_StateData == null));
 	}
 
@@ -117,8 +121,8 @@ public class Defaults : MainComponent
 		else
 		{
 			// A pause of an hour or more restarts the game, e.g. 3600 seconds away triggers it and
-			// 3599 does not.
-			if (DateTime.Now.Subtract(m_PausedTime).TotalSeconds >= 3600)
+			// 3599 does not; a resume with no pause before it (as at startup) does not.
+			if (m_PausedTime != DateTime.MinValue && DateTime.Now.Subtract(m_PausedTime).TotalSeconds >= 3600)
 			{
 				StartCoroutine(RestartApp());
 			}

@@ -16,9 +16,9 @@ public class LevelTutorial : MonoBehaviour
 
 	public static bool IsTutorialEnabled(int lvl = -1)
 	{
-		// A stored 1 means the tutorial ended in an earlier session. The first query turns it off
-		// and hides its hints, and clearing m_TutorialEnabled keeps this from running again.
-		if(PlayerPrefs.GetInt("TutorialStateInLvlId", -1) == 1 && m_Instance.m_TutorialEnabled)
+		// A stored id of 1 or more means the tutorial ended in an earlier session. The first query
+		// turns it off and hides its hints, and clearing m_TutorialEnabled keeps this from running again.
+		if(PlayerPrefs.GetInt("TutorialStateInLvlId", -1) >= 1 && m_Instance != false && m_Instance.m_TutorialEnabled)
 		{
 			m_Instance.m_TutorialEnabled = false;
 			App.m_Instance.Get<HUD>().DisableNavigationInTutorial(true);

@@ -323,12 +323,12 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
     }
 
     /// <summary>
-    /// The banner is shown or hidden first. The flag is assigned afterwards, so ShowBanner checks
-    /// the previous value: enabling ads while the flag is still false will not show the banner on
-    /// this call.
+    /// The flag is assigned before the banner is shown or hidden, so enabling ads shows the banner
+    /// on this call.
     /// </summary>
     public void SetAdvertisementsEnabled(bool enabled)
     {
+        AdvertisementsEnabled = enabled;
         if (!enabled)
         {
             HideBanner();
@@ -344,7 +344,6 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
             App.m_Instance.Get<DialogGemStore>().m_ButtonRemoveAds.gameObject.SetActive(enabled);
         }
         Debug.Log("SetAdvertisementsEnabled 309");
-        AdvertisementsEnabled = enabled;
         // Stored as 1 or 0. Readers elsewhere treat a missing key as 1, meaning ads are on.
         PlayerPrefs.SetInt("AdvertisementsEnabled", AdvertisementsEnabled ? 1 : 0);
         Debug.Log("SetAdvertisementsEnabled OK.");
@@ -453,8 +452,11 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
         // OR-ed so a failed Show never clears a banner that was already shown.
         m_IsBannerEnabled =m_IsBannerEnabled || show;
         Debug.Log("SHOW BANNER RESULT: "+ show);
-        // Dereferences App.m_Instance without the null check that HideBanner makes.
-        App.m_Instance.Get<Prefabs>().ShrinkCameras(show, true);
+        // Before App exists (on the intro) there are no game cameras to shrink, as in HideBanner.
+        if( App.m_Instance )
+        {
+            App.m_Instance.Get<Prefabs>().ShrinkCameras(show, true);
+        }
         return show;
     }
     
@@ -813,7 +815,7 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
         {
             playMusicEvent(false);
             // Global audio is near-muted rather than set to zero, and ContinueAppMusic restores it
-            // to 1 only if music is enabled.
+            // to 1 only if music or sounds are enabled.
             AudioListener.volume = 0.001f;
         }
     }
@@ -823,7 +825,7 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
         if (playMusicEvent != null)
         {
             playMusicEvent(true);
-            if (Sounds.IsMusicEnabled())
+            if (Sounds.IsMusicEnabled() || Sounds.IsSoundsEnabled())
             {
                 AudioListener.volume = 1;
             }
@@ -1065,7 +1067,7 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
 
     /// <summary>
     /// Unsubscribes itself, so the ready event is handled only once per instance. Analytics stays
-    /// null if the service is not configured, and the timed Log methods below then throw.
+    /// null if the service is not configured, and the Log methods below then only report it.
     /// </summary>
     private void OnPsdkReady()
     {
@@ -1267,6 +1269,11 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
 
     public void LogTimedEventStart(string eventName, string param, string value)
     {
+        if (m_AnalyticsService == null)
+        {
+            Debug.LogError("PSDK Analytics was not initialized, please check psdk json configuration !");
+            return;
+        }
         // param and value are only logged here; the timed start sends no parameters.
         m_AnalyticsService.LogEvent(eventName, null, true);
         if (m_LogAnalyticEvents) Debug.Log("LogTimedEventStart " + eventName + " " + param + " " + value);
@@ -1274,12 +1281,22 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
 
     public void LogTimedEventEnd(string eventName, string param, string value)
     {
+        if (m_AnalyticsService == null)
+        {
+            Debug.LogError("PSDK Analytics was not initialized, please check psdk json configuration !");
+            return;
+        }
         m_AnalyticsService.EndLogEvent(eventName, new Dictionary<string, string> { { param, value } });
         if (m_LogAnalyticEvents) Debug.Log("LogTimedEventEnd " + eventName + " " + param + " " + value);
     }
 
     public void LogTimedEventEnd(string eventName, Dictionary<string, string> parameters)
     {
+        if (m_AnalyticsService == null)
+        {
+            Debug.LogError("PSDK Analytics was not initialized, please check psdk json configuration !");
+            return;
+        }
         m_AnalyticsService.EndLogEvent(eventName, parameters);
         // parameters must not be null, even when logging is off, since EndLogEvent receives them
         // first.

@@ -109,6 +109,12 @@ public class PsdkInit : MonoBehaviour {
 		return false;
 	}
 
+	void OnDestroy(){
+		// The level may load (Android timer) before the ready or resume event has come.
+		PsdkEventSystem.Instance.onPsdkReady -= onPsdkReady;
+		PsdkEventSystem.Instance.onResumeEvent -= onPsdkResumeEvent;
+	}
+
 	void onPsdkResumeEvent(AppLifeCycleResumeState rs){
 		PsdkEventSystem.Instance.onResumeEvent -= onPsdkResumeEvent;
 		Debug.Log("PSDK resumed with state: " + rs);

@@ -300,11 +300,10 @@ public class Sounds : MainComponent
         {
             return;
         }
-        // The int Range upper bound is exclusive, so the last clip in the list is never chosen.
-        // The list is read as a contiguous enum span, not as its actual members.
-        int randomIndex = UnityEngine.Random.Range((int) clips[0], (int)clips[clips.Count - 1]);
+        // Any member of the list, the last one included (the int Range upper bound is exclusive).
+        int randomIndex = UnityEngine.Random.Range(0, clips.Count);
      
-        PlaySoundAt((SoundClips)randomIndex, position, 0);
+        PlaySoundAt(clips[randomIndex], position, 0);
     }
 
 
@@ -315,8 +314,8 @@ public class Sounds : MainComponent
         {
             return;
         }
-        int randomIndex = UnityEngine.Random.Range((int) clips[0], (int)clips[clips.Count - 1]);
-        PlaySound((SoundClips)randomIndex);
+        int randomIndex = UnityEngine.Random.Range(0, clips.Count);
+        PlaySound(clips[randomIndex]);
     }
     #endregion
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -43,5 +44,27 @@ public class BootTests
 		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.True(Defaults.IsLvl1IntroFallToChairDone());
 		Assert.Equal(7, Defaults.GetDiamondCount());
+	}
+
+	[Fact]
+	public void TheGameSceneWithoutLevelDataGoesBackToInit()
+	{
+		Host.Start(TestGame.Fresh());
+		// As when scene Edit starts before the SDK has served its level data.
+		PSDKWrapper.GameLevelData = null;
+		Defaults.m_ConfigData = null;
+		Assert.True(EngineHost.Tap("UI/IntroSceneCanvas/ButtonPlay"));
+		Assert.True(Host.RunUntil(() => App.m_Instance, 60 * 30));
+		Assert.True(Host.RunUntil(() => AppIntroController.instance, 30 * 10));
+		Assert.NotNull(PSDKWrapper.GameLevelData);
+	}
+
+	[Fact]
+	public void TimedEventsBeforeThePsdkIsReadyThrowNothing()
+	{
+		TestGame.Fresh();
+		PSDKWrapper.Instance.LogTimedEventStart("TrackRaceScene", string.Empty, string.Empty);
+		PSDKWrapper.Instance.LogTimedEventEnd("TrackRaceScene", "Level", "1");
+		PSDKWrapper.Instance.LogTimedEventEnd("TrackRaceScene", new Dictionary<string, string>());
 	}
 }

@@ -127,4 +127,14 @@ public class IntroTests
 		Assert.False(TestGame.Active(Ui + "DIALOGS/NoInternetConnection"));
 		Assert.False(EngineHost.QuitRequested);
 	}
+
+	[Fact]
+	public void AdsEnabledOnTheIntroShowTheBannerAndAreKept()
+	{
+		App.m_Instance = null;   // a first start: no App yet
+		Host.Start(TestGame.Fresh());
+		PSDKWrapper.Instance.SetAdvertisementsEnabled(true);
+		Assert.True(PSDKWrapper.AdvertisementsEnabled);
+		Assert.Equal(1, PlayerPrefs.GetInt("AdvertisementsEnabled", -1));
+	}
 }

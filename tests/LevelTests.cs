@@ -380,4 +380,17 @@ public class LevelTests
 		Assert.False(rabbit.m_Ready);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void ATutorialEndedPastLevelOneStaysEndedAfterARestart()
+	{
+		string prefs = TestGame.BootOnMap(TestGame.PastLevel0);
+		Story.Play(2);
+		Story.Finish();
+		Assert.Equal(2, PlayerPrefs.GetInt("TutorialStateInLvlId"));
+		Assert.False(LevelTutorial.IsTutorialEnabled());
+		TestGame.Restart(prefs);
+		Assert.False(LevelTutorial.IsTutorialEnabled());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }

@@ -52,4 +52,23 @@ public class LifecycleTests
 		Assert.Equal(2, QualitySettings.GetQualityLevel());
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void AResumeBeforeAnyPauseRestartsNothing()
+	{
+		// The engine sends OnApplicationPause(false) at startup, with no pause before it.
+		Host.Start(TestGame.Fresh());
+		AppIntroController intro = AppIntroController.instance;
+		EngineHost.ApplicationPause(false);
+		EngineHost.Frames(30);
+		Assert.True(intro);
+
+		TestGame.BootOnMap();
+		App app = App.m_Instance;
+		EngineHost.ApplicationPause(false);
+		EngineHost.Frames(30);
+		Assert.True(app);
+		Assert.False(AppIntroController.instance);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }

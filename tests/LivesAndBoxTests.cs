@@ -130,4 +130,18 @@ public class LivesAndBoxTests
 		Assert.True(TestGame.Active("GUIMap/MAP"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void AStateWithoutLivesHasThreeAndAFailTakesOne()
+	{
+		TestGame.BootOnMap(s => s.LivesAndConfig = null);
+		Assert.Equal(3, TestGame.Get<DialogLives>().GetCurrentHealth());
+		Story.Play(2);
+		Story.FallIntoTheHole();
+		Assert.True(EngineHost.Tap("GUI/DIALOGS/Fail/Exit"));
+		EngineHost.Frames(5);
+		Assert.True(TestGame.Get<DialogFailed>().IsOpened());
+		Assert.Equal(2, TestGame.Get<DialogLives>().GetCurrentHealth());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }

@@ -295,4 +295,26 @@ public class MenuTests
 		Assert.True(TestGame.Active(Nav + "Character/Notification"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void WithMusicOffTheSoundsAreHeardAfterAnAd()
+	{
+		// The session-start ad has shown and closed during the start.
+		TestGame.BootOnMap(s => { TestGame.PastLevel0(s); s.LivesAndConfig.MusicEnabled = false; });
+		Assert.Equal(1f, AudioListener.volume);
+	}
+
+	[Fact]
+	public void RandomSoundsPickEachListedClipAndNoOther()
+	{
+		Story.FirstLevel();   // PlayRandomSoundAt places the sound by the runner
+		List<SoundClips> clips = new List<SoundClips> { SoundClips.Fantastic, SoundClips.Wow };
+		EngineHost.PlayedClips = new List<AudioClip>();
+		for (int i = 0; i < 30; i++)
+		{
+			TestGame.Get<Sounds>().PlayRandomSound(clips);
+			TestGame.Get<Sounds>().PlayRandomSoundAt(clips, Vector3.zero);
+		}
+		Assert.Equal(new[] { "Fantastic", "Wow" }, EngineHost.PlayedClips.Select(c => c.name).Distinct().OrderBy(n => n));
+	}
 }

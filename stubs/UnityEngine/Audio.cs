@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (AudioSource, AudioListener). Nothing is heard; a source counts as playing from
-// Play() until its clip's length has passed in unscaled time (or until Stop(), when it loops).
+// Play() until its clip's length has passed in unscaled time (or until Stop(), when it loops); PlayClipAtPoint
+// notes its clip in EngineHost.PlayedClips while a test has set that list.
 namespace UnityEngine
 {
 	public sealed class AudioSource : Behaviour
@@ -14,8 +15,8 @@ namespace UnityEngine
 		public void Play() { m_Playing = clip; m_Start = Time.unscaledTime; }
 		public void Stop() => m_Playing = false;
 		public void PlayOneShot(AudioClip clip) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => EngineHost.PlayedClips?.Add(clip);
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) => EngineHost.PlayedClips?.Add(clip);
 	}
 
 	public sealed class AudioListener : Behaviour

@@ -23,6 +23,8 @@ namespace UnityEngine
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 		public static bool QuitRequested { get; internal set; }
 		public static string LastOpenedURL { get; internal set; }
+		/// <summary>While a test sets it (null after Reset): the clips AudioSource.PlayClipAtPoint was given, in order.</summary>
+		public static List<AudioClip> PlayedClips;
 
 		/// <summary>null: PlayerPrefs live in memory only; a path: loaded from that file (if present) and written on every change.</summary>
 		public static string PlayerPrefsPath
@@ -131,6 +133,7 @@ namespace UnityEngine
 			Exceptions.Clear();
 			QuitRequested = false;
 			LastOpenedURL = null;
+			PlayedClips = null;
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			QualitySettings.s_Level = 2;
 		}
