@@ -450,4 +450,17 @@ public class LevelTests
 		Assert.Empty(EngineHost.Exceptions);
 		Assert.Single(Story.Track<Transform>(), t => t.name == "Offset_Kingdom1Tree0");
 	}
+
+	[Fact]
+	public void ATutorialEndedPastLevelOneStaysEndedAfterARestart()
+	{
+		string prefs = TestGame.BootOnMap(TestGame.PastLevel0);
+		Story.Play(2);
+		Story.Finish();
+		Assert.Equal(2, PlayerPrefs.GetInt("TutorialStateInLvlId"));
+		Assert.False(LevelTutorial.IsTutorialEnabled());
+		TestGame.Restart(prefs);
+		Assert.False(LevelTutorial.IsTutorialEnabled());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
