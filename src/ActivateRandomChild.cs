@@ -7,22 +7,23 @@ public class ActivateRandomChild : GenerationObject {
 	public override void Init()
 	{
         var cc = transform.childCount;
+        int childIndex;
         // -1 means choose at random. Any other value is clamped into the child range.
         if (m_ChildIndex == -1)
         {
-            m_ChildIndex = Random.Range(0, cc);
+            childIndex = Random.Range(0, cc);
         }
         else
         {
             // With no children, cc - 1 is -1 and the loop below does nothing.
-            m_ChildIndex = Mathf.Clamp(m_ChildIndex, 0, cc -1);
+            childIndex = Mathf.Clamp(m_ChildIndex, 0, cc -1);
         }
 
         for (int i = 0; i < cc; i++)
         {
             Transform child = transform.GetChild(i);
 
-            if (m_ChildIndex == i)
+            if (childIndex == i)
             {
                 // SetActive is only called when the state actually changes, which avoids redundant
                 // enable or disable callbacks.

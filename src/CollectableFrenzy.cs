@@ -10,13 +10,12 @@ public class CollectableFrenzy : CollectableBase
     protected override void ActionEnter(GameObject player)
     {
         string id = App.m_Instance.Get<DialogCharacterSelection>().GetCurrentCharacterID();
-        // m_EffectTime is a field and grows with each pickup, so a reused object keeps adding the
-        // level bonus.
-        m_EffectTime += App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Frenzy);
+        // The level bonus is added to a local copy, so a reused object keeps its base time.
+        float effectTime = m_EffectTime + App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Frenzy);
 
         App.m_Instance.Get<Sounds>().PlaySoundAt(SoundClips.ShieldPowerUp, player.transform.position);
         App.m_Instance.Get<Prefabs>().SpawnEffect( PrefabEffect.Default, transform.position,1.0f);
-        player.GetComponent<CustomCharacterMotor>().SetSpeed(m_Speed, m_EffectTime);
-        player.GetComponent<CustomCharacterMotor>().SetFrenzy(true, m_EffectTime);
+        player.GetComponent<CustomCharacterMotor>().SetSpeed(m_Speed, effectTime);
+        player.GetComponent<CustomCharacterMotor>().SetFrenzy(true, effectTime);
     }
 }

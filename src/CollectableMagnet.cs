@@ -11,10 +11,10 @@ public class CollectableMagnet : CollectableBase
     {
         App.m_Instance.Get<Sounds>().PlaySoundAt(SoundClips.MagnetPowerUp, player.transform.position);
         string id = App.m_Instance.Get<DialogCharacterSelection>().GetCurrentCharacterID();
-        // Adds to the field, so the bonus piles up if this object is picked up again.
-        m_EffectTime += App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Magnet);
+        // Added to a local copy, so the bonus does not pile up if this object is picked up again.
+        float effectTime = m_EffectTime + App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Magnet);
 
         App.m_Instance.Get<Prefabs>().SpawnEffect( PrefabEffect.Default, transform.position,1.0f);
-        player.GetComponent<CustomCharacterMotor>().SetMagnetSize(m_ColliderSize, m_EffectTime);
+        player.GetComponent<CustomCharacterMotor>().SetMagnetSize(m_ColliderSize, effectTime);
     }
 }

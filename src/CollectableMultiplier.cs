@@ -11,10 +11,10 @@ public class CollectableMultiplier : CollectableBase
     {
         App.m_Instance.Get<Sounds>().PlaySoundAt(SoundClips.DoubleCoinCollectPowerup, player.transform.position);
         string id = App.m_Instance.Get<DialogCharacterSelection>().GetCurrentCharacterID();
-        // Added to the field, so repeated pickups of one object lengthen the effect.
-        m_EffectTime += App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Multiplier);
+        // Added to a local copy, so repeated pickups of one object keep the same length.
+        float effectTime = m_EffectTime + App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Multiplier);
 
         App.m_Instance.Get<Prefabs>().SpawnEffect(PrefabEffect.Default, transform.position, 1.0f);
-        player.GetComponent<CustomCharacterMotor>().SetMultiplier(m_Multiplier, m_EffectTime);
+        player.GetComponent<CustomCharacterMotor>().SetMultiplier(m_Multiplier, effectTime);
     }
 }

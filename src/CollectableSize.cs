@@ -11,10 +11,10 @@ public class CollectableSize : CollectableBase
     {
         App.m_Instance.Get<Sounds>().PlaySoundAt(SoundClips.DoubleSizePowerUp, player.transform.position);
         string id = App.m_Instance.Get<DialogCharacterSelection>().GetCurrentCharacterID();
-        m_EffectTime += App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Size);
+        float effectTime = m_EffectTime + App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Size);
 
         App.m_Instance.Get<Prefabs>().SpawnEffect( PrefabEffect.Default, transform.position,1.0f);
 		// The size passed is 0.5 less than the field; the default 2.0 gives 1.5.
-		player.GetComponent<CustomCharacterMotor>().SetSize(m_SizeMultiplier - 0.5f, m_EffectTime);
+		player.GetComponent<CustomCharacterMotor>().SetSize(m_SizeMultiplier - 0.5f, effectTime);
     }
 }

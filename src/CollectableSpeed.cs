@@ -11,10 +11,10 @@ public class CollectableSpeed : CollectableBase
 	{
         App.m_Instance.Get<Sounds>().PlaySoundAt(SoundClips.PlayerPickUp, player.transform.position);
         string id = App.m_Instance.Get<DialogCharacterSelection>().GetCurrentCharacterID();
-        // Each pickup adds the level bonus to the field again.
-        m_EffectTime += App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Speed);
+        // Each pickup adds the level bonus to the base time, not to the field.
+        float effectTime = m_EffectTime + App.m_Instance.Get<Defaults>().GetCurrentLevelDuration(id, PowerUps.Speed);
       
         App.m_Instance.Get<Prefabs>().SpawnEffect(PrefabEffect.Default, transform.position, 1.0f);
-		player.GetComponent<CustomCharacterMotor>().SetSpeed(m_SpeedMultiplier, m_EffectTime);
+		player.GetComponent<CustomCharacterMotor>().SetSpeed(m_SpeedMultiplier, effectTime);
 	}
 }

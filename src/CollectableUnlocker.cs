@@ -19,7 +19,8 @@ public class CollectableUnlocker : CollectableBase
         // runs can restore it.
         if (App.m_Instance.Get<Levels>().isPlayingMultiplayer())
         {
-			m_InitMaterial = gameObject.GetComponentInChildren<MeshRenderer>().material;
+			if (m_InitMaterial == null)
+				m_InitMaterial = gameObject.GetComponentInChildren<MeshRenderer>().material;
 			gameObject.GetComponentInChildren<MeshRenderer>().material = App.m_Instance.Get<Prefabs>().m_MultiplayerSurprizeMaterial;
         }
         else if (m_InitMaterial != null)

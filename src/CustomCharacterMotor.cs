@@ -390,6 +390,7 @@ public class CustomCharacterMotor : MainComponent
 		{
 			effectTime = m_UnhittableTimer;
 		}
+		m_UnhittableTimer = effectTime;
 	}
 
 	public void SetMultiplier(int multiplier = 1, float effectTime = 0)
@@ -643,7 +644,7 @@ public class CustomCharacterMotor : MainComponent
 		{
 			if (m_Grounded)
 			{
-				m_RigidBody.AddRelativeForce(m_Model.right * 3f, ForceMode.VelocityChange);
+				m_RigidBody.AddForce(m_Model.right * 3f, ForceMode.VelocityChange);
 			}
 
 			yield return null;
@@ -1074,7 +1075,8 @@ public class CustomCharacterMotor : MainComponent
 		Get<Sounds>().PlaySoundAt(SoundClips.FlyPowerUpEnd, transform.position);
 		if (m_FlyAudio != null)
 		{
-			Destroy(m_FlyAudio);
+			m_FlyAudio.loop = false;
+			m_FlyAudio.Recycle();
 		}
 		m_FlyAudio = null;
 	}
@@ -1566,6 +1568,9 @@ public class CustomCharacterMotor : MainComponent
 		}
 		else
 		{
+			// Kept above zero until ReleaseRope clears it after its 0.1 s wait, so the release
+			// starts once.
+			m_OnRopeTimer = 1;
 			StartCoroutine(ReleaseRope());
 		}
 
@@ -1922,7 +1927,7 @@ public class CustomCharacterMotor : MainComponent
 				{
 					if (!col.isTrigger || col.CompareTag("Platform"))
 					{
-						if (!m_Grounded) // reset first jump when hit the ground
+						if (!m_Grounded && !grounded) // reset first jump when hit the ground, once for all checkers
 						{
 							if (m_App != null)
 							{

@@ -148,7 +148,8 @@ public class LetterCollecting : MainComponent
 
 		for (int i = 0; i < tempList.Count; ++i) 
 		{
-			if(tempList[i] == tl)
+			// Pickups back in the object pool get no letter and stay inactive.
+			if(tempList[i] == tl || tempList[i].transform.parent.name=="ObjectPool")
 				continue;
 			 
 			// A pickup is hidden once all but the last letter are taken, or when it lies farther

@@ -98,8 +98,8 @@ public class SpeedTrail : MonoBehaviour
 					// not 1.
 					float itime = i == 0 ? 0.0f : Mathf.Clamp((time - s.Time) / (duration * 2.0f), 0.0f, 1.0f);
 					float ihighlight = time - s.Time > HighlightTime 
-						? (itime - HighlightTime) / (duration - HighlightTime) 
-						: 1.0f - itime / HighlightTime;
+						? (time - s.Time - HighlightTime) / (duration - HighlightTime) 
+						: 1.0f - (time - s.Time) / HighlightTime;
 
 					Color cl = Color.Lerp(new Color(1.0f, 1.0f, 1.0f, fade), new Color(1.0f, 1.0f, 1.0f, 0.0f), ihighlight * fade);
 					

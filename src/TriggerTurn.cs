@@ -66,6 +66,7 @@ public class TriggerTurn : CollectableBase
 				m_Turned = true;
 				Turn (m_Player);
 			}
+			m_LastDistance = m_CurrentDistance;
 		}
 	}
 

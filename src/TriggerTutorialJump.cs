@@ -76,7 +76,7 @@ public class TriggerTutorialJump : CollectableBase
 			{
 				if(Time.timeScale < LevelTutorial.TrySetTimeScaleForTutorial (Time.timeScale) )
 				{
-					if(Time.timeScale < LevelTutorial.TrySetTimeScaleForTutorial (Time.timeScale) )
+					if(Time.timeScale + Time.fixedDeltaTime * m_SpeedUpAfterSlowSpeed < LevelTutorial.TrySetTimeScaleForTutorial (Time.timeScale) )
 					{
 						// Raises the scale step by step after leaving, so the return to normal
 						// speed is gradual.

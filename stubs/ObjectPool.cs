@@ -1,7 +1,8 @@
 // Stand-in for the object-pool extension methods (CreatePool / Spawn / Recycle): a small working
 // replacement. A prefab gets a pool with CreatePool; Spawn reuses an inactive copy from its pool or
 // instantiates one (a prefab without a pool just gets a fresh copy); Recycle deactivates a pooled
-// copy and returns it to its pool, and destroys an object that no pool made.
+// copy and returns it to its pool, kept under the pool's own object "ObjectPool" as the real pool
+// keeps it, and destroys an object that no pool made.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -11,6 +12,7 @@ public static class ObjectPool
 	private static readonly Dictionary<GameObject, List<GameObject>> s_Pools = new Dictionary<GameObject, List<GameObject>>();
 	private static readonly Dictionary<GameObject, GameObject> s_PrefabOf = new Dictionary<GameObject, GameObject>();
 	private static int s_PruneAt = 256;
+	private static GameObject s_Root;   // "ObjectPool": recycled copies wait under it (a scene load destroys it with them)
 
 	public static void CreatePool<T>(this T prefab) where T : Component
 	{
@@ -70,7 +72,9 @@ public static class ObjectPool
 		}
 		if (pool.Contains(obj))
 			return; // already recycled
-		obj.transform.SetParent(null);
+		if (s_Root == null)
+			s_Root = new GameObject("ObjectPool");
+		obj.transform.SetParent(s_Root.transform);
 		obj.SetActive(false);
 		pool.Add(obj);
 	}

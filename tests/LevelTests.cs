@@ -380,4 +380,50 @@ public class LevelTests
 		Assert.False(rabbit.m_Ready);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void APowerUpPickedUpAgainLastsItsOwnTimeNotTheSumOfThePickups()
+	{
+		Story.FirstLevel();
+		CustomCharacterMotor motor = Story.Motor;
+		// Each pickup is entered twice, as when the runner passes it again after a continue. Alice's times: the
+		// pickup's base time plus her level's duration (speed 8 s, frenzy 9 s, magnet and size 11 s, multiplier 23 s).
+		foreach (CollectableBase pickup in new CollectableBase[] { Story.Track<CollectableFrenzy>()[0], Story.Track<CollectableSpeed>()[0],
+			Story.Track<CollectableMagnet>()[0], Story.Track<CollectableSize>()[0], Story.Track<CollectableMultiplier>()[0] })
+		{
+			Story.Touch(pickup);
+			Story.Touch(pickup);
+		}
+		EngineHost.Seconds(10);
+		Assert.Equal(1f, motor.GetSpeedMultiplier());
+		Assert.False(motor.IsFrenzy());
+		EngineHost.Seconds(2);
+		Assert.False(motor.transform.Find("Magnet").GetComponent<SphereCollider>().enabled);
+		Assert.False(motor.IsBoostedSize());
+		EngineHost.Seconds(12);
+		Assert.Equal(1, motor.m_CoinMultiplier);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ATurnCrossedOffCentreTurnsTheRunnerJustPastItsNearestPoint()
+	{
+		Story.FirstLevel();
+		CustomCharacterMotor motor = Story.Motor;
+		Vector3 start = motor.transform.position;
+		TriggerTurn turn = new GameObject("Turn").AddComponent<TriggerTurn>();
+		turn.transform.position = start + new Vector3(1, 0, 2);   // one unit beside the runner's line
+		turn.m_Angle = 90;
+		turn.Init();
+		Story.Touch(turn);
+		foreach (float z in new[] { 1f, 2f, 2.5f })   // nearest at z 2, then moving away
+		{
+			motor.transform.position = start + new Vector3(0, 0, z);
+			EngineHost.Frame();
+		}
+		// The turn puts the runner on the trigger's centre and turns its way to the right.
+		Assert.Equal(turn.transform.position.x, motor.transform.position.x, 3);
+		Assert.Equal(1f, motor.m_MoveDirection.x, 3);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
