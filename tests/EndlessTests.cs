@@ -282,10 +282,7 @@ public class EndlessTests
 	{
 		BootUnlocked();
 		EngineHost.Seconds(25);
-		EngineHost.ApplicationPause(true);
-		typeof(Defaults).GetField("m_PausedTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.SetValue(TestGame.Get<Defaults>(), DateTime.Now.AddHours(-1));
-		EngineHost.ApplicationPause(false);
+		TestGame.Away(3600);
 		Assert.True(Host.RunUntil(() => AppIntroController.instance, 30 * 5));
 		EngineHost.Tap("UI/IntroSceneCanvas/ButtonPlay");
 		Assert.True(Host.RunUntil(Host.AppStarted, 60 * 30));
@@ -322,10 +319,7 @@ public class EndlessTests
 	{
 		BootUnlocked();
 		MapGenerator generator = TestGame.Get<LevelGeneration>().m_Generator;
-		MeshDrawing ground = new GameObject("Ground").AddComponent<MeshDrawing>();
-		ground.m_StartVertex.Add(new GameObject("Left").transform);
-		ground.m_StartVertex.Add(new GameObject("Right").transform);
-		generator.m_Meshes.Add(ground);
+		MeshDrawing ground = TestGame.AddGroundMesh(0);
 		Assert.True(TapRabbitHole());
 		EngineHost.Seconds(5);
 		RunAhead(400);

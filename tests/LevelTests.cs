@@ -401,12 +401,7 @@ public class LevelTests
 	public void TheTracksPathMeshLeavesNoObjectsBehind()
 	{
 		TestGame.BootOnMap();
-		// A road mesh on the generator, as the scene wires it: a cross-section of two vertices.
-		MeshDrawing road = new GameObject("Road").AddComponent<MeshDrawing>();
-		road.m_StartVertex.Add(new GameObject("Left").transform);
-		road.m_StartVertex.Add(new GameObject("Right").transform);
-		road.m_StartVertex[1].position = new Vector3(4, 0, 0);
-		TestGame.Get<LevelGeneration>().m_Generator.m_Meshes.Add(road);
+		MeshDrawing road = TestGame.AddGroundMesh(4);
 		Story.Play(1);
 		Assert.Equal(24, road.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
 		Assert.Null(EngineHost.FindNoCreate("1_0"));

@@ -1,5 +1,3 @@
-using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -29,11 +27,7 @@ public class LifecycleTests
 	public void AnHourInTheBackgroundRestartsTheApp(int secondsAway, bool restarts)
 	{
 		Story.FirstLevel();
-		EngineHost.ApplicationPause(true);
-		// The host has no clock to wind on: the pause is moved back by the time away.
-		FieldInfo paused = typeof(Defaults).GetField("m_PausedTime", BindingFlags.Instance | BindingFlags.NonPublic);
-		paused.SetValue(TestGame.Get<Defaults>(), DateTime.Now.AddSeconds(-secondsAway));
-		EngineHost.ApplicationPause(false);
+		TestGame.Away(secondsAway);
 		Host.RunUntil(() => AppIntroController.instance, 30 * 5);
 
 		Assert.Equal(restarts, (bool)AppIntroController.instance);

@@ -91,6 +91,27 @@ internal static class TestGame
 	}
 
 	public static string Text(string path) => EngineHost.FindNoCreate(path).GetComponent<Text>().text;
+
+	/// <summary>Leaves the app for secondsAway and comes back: the host has no clock to wind on, so the pause is
+	/// moved back by the time away.</summary>
+	public static void Away(double secondsAway)
+	{
+		EngineHost.ApplicationPause(true);
+		typeof(Defaults).GetField("m_PausedTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.SetValue(Get<Defaults>(), DateTime.Now.AddSeconds(-secondsAway));
+		EngineHost.ApplicationPause(false);
+	}
+
+	/// <summary>A ground mesh on the level generator, as the scene wires it: a cross-section of two vertices, width apart.</summary>
+	public static MeshDrawing AddGroundMesh(float width)
+	{
+		MeshDrawing ground = new GameObject("Ground").AddComponent<MeshDrawing>();
+		ground.m_StartVertex.Add(new GameObject("Left").transform);
+		ground.m_StartVertex.Add(new GameObject("Right").transform);
+		ground.m_StartVertex[1].position = new Vector3(width, 0, 0);
+		Get<LevelGeneration>().m_Generator.m_Meshes.Add(ground);
+		return ground;
+	}
 }
 
 /// <summary>Steps on a story level: a first start, a level played from the map, and the engine's trigger messages
