@@ -16,7 +16,7 @@ public class EndlessGeneration : GenerationBase
     public float m_GeneratedDistance;
     public float m_Addidtion;
     float m_ForwardDistance = 150;
-    float m_BakcwardDistance = 300;
+    float m_BackwardDistance = 300;
 
 
     public override void Init()
@@ -34,12 +34,12 @@ public class EndlessGeneration : GenerationBase
 
     public override void Generate()
     {
-        var rand = Random.Range(0, 5);
-        // Random.Range with ints excludes the upper bound, so rand is 0 to 4 and the type is
+        var kingdom = Random.Range(0, 5);
+        // Random.Range with ints excludes the upper bound, so kingdom is 0 to 4 and the type is
         // Kingdom1 to Kingdom5.
-        m_LevelType = "Kingdom" + (rand + 1);
-        m_Generator.AddBackground(m_LevelType, Get<Prefabs>().GetBackground(rand));
-        Get<Prefabs>().ApplySky(rand * 10);
+        m_LevelType = "Kingdom" + (kingdom + 1);
+        m_Generator.AddBackground(m_LevelType, Get<Prefabs>().GetBackground(kingdom));
+        Get<Prefabs>().ApplySky(kingdom * 10);
         m_Level = Get<Prefabs>().m_EndlessLevel;
         SetDifficulty(m_Level.m_Levels[m_DifficultyIndex].m_PlatformDificulty);
         SetTimeScale(m_Level.m_Levels[m_DifficultyIndex].m_PlaftformSpeed);
@@ -62,10 +62,10 @@ public class EndlessGeneration : GenerationBase
             m_Addidtion = m_Generator.GetPathDistance() - before;
         }
 
-        if (GetRunDistance() - m_BakcwardDistance > m_GeneratedDistance)
+        if (GetRunDistance() - m_BackwardDistance > m_GeneratedDistance)
         {
             // Example: run distance 500 and last part 20 set the marker to 220.
-            m_GeneratedDistance = GetRunDistance() - m_BakcwardDistance + m_Addidtion;
+            m_GeneratedDistance = GetRunDistance() - m_BackwardDistance + m_Addidtion;
             m_Generator.DeletePlatforms();
 
         }

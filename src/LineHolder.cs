@@ -11,8 +11,8 @@ public class LineHolder : MonoBehaviour {
 		GameObject go           = new GameObject ();
 		go.transform.parent     = gameObject.transform;
 		go.name                 = LineTypes.OBJECT.ToString();
-		BaseDrawing d           = go.AddComponent<BaseDrawing> ();
-		m_PartObjects.Add (d);
+		BaseDrawing drawing     = go.AddComponent<BaseDrawing> ();
+		m_PartObjects.Add (drawing);
 		// START is pushed only as a placeholder so SetType sees a different type and does the
 		// component swap; asking for START itself would leave the plain BaseDrawing.
 		m_PartTypes.Add (LineTypes.START);
@@ -45,13 +45,13 @@ public class LineHolder : MonoBehaviour {
 			GameObject go = m_PartObjects [i].gameObject;
 			// Keep the point list before the old component is destroyed; the new component gets it
 			// back through SetPoints.
-			List<Transform> t = m_PartObjects[i].m_Points;
+			List<Transform> points = m_PartObjects[i].m_Points;
 			DestroyImmediate (m_PartObjects[i]);
 			m_PartObjects[i] = (BaseDrawing)go.AddComponent (LineSysTypes.m_Types[(int)type]);
 			go.name = type.ToString();
 			m_PartObjects [i].m_Type = type;
 			m_PartObjects [i].Init();
-			m_PartObjects[i].SetPoints(t);
+			m_PartObjects[i].SetPoints(points);
 			// Object parts always take part 0 as their path; while part 0 is not a PathDrawing
 			// (for example this part itself) they get no path.
 			if(type == LineTypes.OBJECT){
@@ -60,12 +60,12 @@ public class LineHolder : MonoBehaviour {
 		}
 	}
 
-	public void SetObject(GameObject g, int i){
+	public void SetObject(GameObject source, int i){
 		// ObjectDrawingOffset derives from ObjectDrawing, so the cast below holds for both types.
 		if (m_PartObjects [i] is ObjectDrawing || m_PartObjects[i] is ObjectDrawingOffset) {
-			if(g != ((ObjectDrawing)m_PartObjects[i]).m_SourceObject){
-				((ObjectDrawing)m_PartObjects [i]).m_SourceObject = g;
-				m_PartObjects[i].gameObject.name = g.name;
+			if(source != ((ObjectDrawing)m_PartObjects[i]).m_SourceObject){
+				((ObjectDrawing)m_PartObjects [i]).m_SourceObject = source;
+				m_PartObjects[i].gameObject.name = source.name;
 			}
 		}
 	}
