@@ -67,33 +67,33 @@ public class ObjectDrawing : BaseDrawing {
 	}
 
 	/// <summary>
-	/// startindex limits which path segments are searched; startindex2 limits which points get
+	/// firstSegment limits which path segments are searched; firstPoint limits which points get
 	/// snapped.
 	/// </summary>
-	public virtual void Snap(int startindex = 0, int startindex2 = 0){
+	public virtual void Snap(int firstSegment = 0, int firstPoint = 0){
 		//Snap the m_Points; to PathDrawing m_Points
 		if(m_Path != null && m_Path.m_Points.Count > 1) {
-			for(int i = startindex2; i < m_Points.Count; i++) {
-				float dist = float.MaxValue;
-				int closest = startindex;
-				Vector3 closet_point = Vector3.zero;
+			for(int i = firstPoint; i < m_Points.Count; i++) {
+				float minDistance = float.MaxValue;
+				int closest = firstSegment;
+				Vector3 closestPoint = Vector3.zero;
 				// Segment i2 runs from path point i2 to i2+1, so the loop stops one before the
 				// end.
-				for(int i2 = startindex; i2 < m_Path.m_Points.Count - 1; i2++) {
+				for(int i2 = firstSegment; i2 < m_Path.m_Points.Count - 1; i2++) {
 					// Heights are dropped, so the match is made in the XZ plane and each point
 					// keeps its own y.
 					Vector3 p = new Vector3(m_Points[i].position.x, 0.0f, m_Points[i].position.z);
 					Vector3 p1 = new Vector3(m_Path.m_Points[i2].position.x, 0.0f, m_Path.m_Points[i2].position.z);
 					Vector3 p2 = new Vector3(m_Path.m_Points[i2 + 1].position.x, 0.0f, m_Path.m_Points[i2 + 1].position.z);
-					float dist1 = Vector3.Distance(p, GetClosetPoint(p1, p2, p, true));
+					float segmentDistance = Vector3.Distance(p, GetClosestPoint(p1, p2, p, true));
 					//if it is the shortest distance;
-					if(dist1 < dist) {
-						dist = dist1;
+					if(segmentDistance < minDistance) {
+						minDistance = segmentDistance;
 						closest = i2;
 					}
 				}
-				closet_point = GetClosetPoint(m_Path.m_Points[closest].position, m_Path.m_Points[closest + 1].position, m_Points[i].position, true);
-				m_Points[i].position = new Vector3(closet_point.x, m_Points[i].position.y, closet_point.z);
+				closestPoint = GetClosestPoint(m_Path.m_Points[closest].position, m_Path.m_Points[closest + 1].position, m_Points[i].position, true);
+				m_Points[i].position = new Vector3(closestPoint.x, m_Points[i].position.y, closestPoint.z);
 				m_Points[i].eulerAngles = new Vector3(0.0f, m_Path.m_Points[closest].eulerAngles.y, 0.0f);
 				if(m_Instances[i] != null) {
 					m_Instances[i].transform.position = m_Points[i].position;
@@ -172,7 +172,7 @@ public class ObjectDrawing : BaseDrawing {
 			DeletePoint(i);
 		}
 	}
-	private Vector3 GetClosetPoint(Vector3 A, Vector3 B, Vector3 P, bool segmentClamp){
+	private Vector3 GetClosestPoint(Vector3 A, Vector3 B, Vector3 P, bool segmentClamp){
 		Vector3 AP = P - A;       //Vector from A to P   
 		Vector3 AB = B - A;       //Vector from A to B
 
@@ -195,8 +195,7 @@ public class ObjectDrawing : BaseDrawing {
 				distance = 1;
 			}
 		}
-		Vector3 pointInDirection = A + AB * distance;
-		return pointInDirection;
+		return A + AB * distance;
 	}
 
 	private Vector3 RotateAroundPoint(Vector3 point, Vector3 pivot, Quaternion angle) {

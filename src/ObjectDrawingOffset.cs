@@ -11,9 +11,9 @@ public class ObjectDrawingOffset : ObjectDrawing {
 		m_Snap = false;
 	}
 
-	public override void Snap (int startindex, int startindex2)
+	public override void Snap (int firstSegment, int firstPoint)
 	{
-		for (int i = startindex2; i < m_Points.Count; i++) {
+		for (int i = firstPoint; i < m_Points.Count; i++) {
 			if(m_Instances[i] != null) {
 				m_Instances[i].transform.position = m_Points[i].position;
 				m_Instances[i].transform.eulerAngles = m_Points[i].eulerAngles;
