@@ -35,7 +35,7 @@ public class MapGenerator : MonoBehaviour
     /// </summary>
     int m_PathCount = 20;
     private int m_StartingIndex;
-    private int m_RandomIndex;
+    private int m_PlatformIndex;
     private int m_DeleteIndex;
     private int m_LastPathCountAdd;
     /// <summary>
@@ -73,16 +73,16 @@ public class MapGenerator : MonoBehaviour
         m_AvailableElements.Clear();
         m_Backgrounds.Clear();
         m_StartingIndex = 0;
-        m_RandomIndex = 0;
+        m_PlatformIndex = 0;
         m_DeleteIndex = 0;
         m_LastPathCountAdd = 0;
         m_PathCount = 20;
     }
 
     #region SETTERS AND GETTERS
-    public void SetLevelName(string lname)
+    public void SetLevelName(string levelName)
     {
-        m_LevelName = lname;
+        m_LevelName = levelName;
     }
     /// <summary>
     /// Expects integers separated by single spaces, e.g. "3 0 2" gives {3, 0, 2}. An empty token,
@@ -92,15 +92,13 @@ public class MapGenerator : MonoBehaviour
     {
         string[] nums = seq.Split(' ');
 
-        int[] newinSequence = new int[nums.Length];
-        string sequence = string.Empty;
+        int[] newSequence = new int[nums.Length];
 
-        for (int i = 0; i < newinSequence.Length; i++)
+        for (int i = 0; i < newSequence.Length; i++)
         {
-            newinSequence[i] = int.Parse(nums[i]);
-            sequence += newinSequence[i] + " ";
+            newSequence[i] = int.Parse(nums[i]);
         }
-        m_Sequence = newinSequence;
+        m_Sequence = newSequence;
     }
     public void SetSequence(int[] seq)
     {
@@ -221,13 +219,13 @@ public class MapGenerator : MonoBehaviour
     /// </summary>
     private void InitPartsFromKingdom()
     {
-        List<LineHolder> l = new List<LineHolder>();
+        List<LineHolder> holders = new List<LineHolder>();
 
         for (int i = 0; i < m_Kingdom.m_Levels.Length; ++i)
         {
             for (int j = 0; j < m_Kingdom.m_Levels[i].m_LevelPlatforms.Length; ++j)
             {
-                l.Add(m_Kingdom.m_Levels[i].m_LevelPlatforms[j]);
+                holders.Add(m_Kingdom.m_Levels[i].m_LevelPlatforms[j]);
             }
         }
         if (m_Backgrounds.Keys.Count > 0)
@@ -236,44 +234,44 @@ public class MapGenerator : MonoBehaviour
             // throws.
             for (int i = 0; i < m_Backgrounds[m_LevelType].Count; i++)
             {
-                l.Add(m_Backgrounds[m_LevelType][i]);
+                holders.Add(m_Backgrounds[m_LevelType][i]);
             }
         }
 
-        for (int i = 0; i < l.Count; ++i)
+        for (int i = 0; i < holders.Count; ++i)
         {
-            for (int j = 0; j < l[i].m_PartObjects.Count; ++j)
+            for (int j = 0; j < holders[i].m_PartObjects.Count; ++j)
             {
                 var name = string.Empty;
-                if (l[i].m_PartObjects[j] is PathDrawing)
+                if (holders[i].m_PartObjects[j] is PathDrawing)
                 {
                     name = "PATH";
                     // Only the first PathDrawing found creates the element and sets m_MainPath.
                     // Later path parts reuse it.
                     if (!m_AvailableElements.ContainsKey(name))
                     {
-                        var pathDrawing = AddGenerationPart(l[i].m_PartTypes[j], name);
+                        var pathDrawing = AddGenerationPart(holders[i].m_PartTypes[j], name);
                         m_AvailableElements.Add(name, pathDrawing);
                         m_MainPath = (PathDrawing)pathDrawing; //make the main path ref
                     }
                 }
-                else if (l[i].m_PartObjects[j] is ObjectDrawingOffset)
+                else if (holders[i].m_PartObjects[j] is ObjectDrawingOffset)
                 {
-                    GameObject g = m_Analogs.GetAnalog(((ObjectDrawing)l[i].m_PartObjects[j]).m_SourceObject, m_LevelType);
-                    name = "Offset_" + g.name;
+                    GameObject analog = m_Analogs.GetAnalog(((ObjectDrawing)holders[i].m_PartObjects[j]).m_SourceObject, m_LevelType);
+                    name = "Offset_" + analog.name;
                     if (!m_AvailableElements.ContainsKey(name))
                     {
-                        var objDrawing = AddGenerationPart(l[i].m_PartTypes[j], name, g);
+                        var objDrawing = AddGenerationPart(holders[i].m_PartTypes[j], name, analog);
                         m_AvailableElements.Add(name, objDrawing);
                     }
                 }
                 else
                 {
-                    GameObject g = m_Analogs.GetAnalog(((ObjectDrawing)l[i].m_PartObjects[j]).m_SourceObject, m_LevelType);
-                    name = "Line_" + g.name;
+                    GameObject analog = m_Analogs.GetAnalog(((ObjectDrawing)holders[i].m_PartObjects[j]).m_SourceObject, m_LevelType);
+                    name = "Line_" + analog.name;
                     if (!m_AvailableElements.ContainsKey(name))
                     {
-                        var objDrawing = AddGenerationPart(l[i].m_PartTypes[j], name, g);
+                        var objDrawing = AddGenerationPart(holders[i].m_PartTypes[j], name, analog);
                         m_AvailableElements.Add(name, objDrawing);
                     }
                 }
@@ -290,10 +288,10 @@ public class MapGenerator : MonoBehaviour
     /// The component type is picked from LineSysTypes by the enum value. Object elements take
     /// m_MainPath as it is at this moment, and their source object gets a pool.
     /// </summary>
-    private BaseDrawing AddGenerationPart(LineTypes type, string pname, GameObject source = null)
+    private BaseDrawing AddGenerationPart(LineTypes type, string partName, GameObject source = null)
     {
         GameObject go = new GameObject();
-        go.name = pname;
+        go.name = partName;
         go.transform.parent = gameObject.transform;
         var part = go.AddComponent(LineSysTypes.m_Types[(int)type]) as BaseDrawing;
 
@@ -313,8 +311,8 @@ public class MapGenerator : MonoBehaviour
     /// </summary>
     private void AddPlatform(int index = -1, int level = 0)
     {
-        m_RandomIndex = index == -1 ? Random.Range(0, m_Kingdom.m_Levels[level].m_LevelPlatforms.Length) : index;
-        LineHolder platform = m_Kingdom.m_Levels[level].m_LevelPlatforms[m_RandomIndex];
+        m_PlatformIndex = index == -1 ? Random.Range(0, m_Kingdom.m_Levels[level].m_LevelPlatforms.Length) : index;
+        LineHolder platform = m_Kingdom.m_Levels[level].m_LevelPlatforms[m_PlatformIndex];
         // A fly request takes two calls. The first sets m_TryGenerateFlyPlatform and still builds
         // the chosen platform. The next call swaps in the fly platform and clears the flag. If the
         // level has no fly platform, the flag stays set.
@@ -438,20 +436,19 @@ public class MapGenerator : MonoBehaviour
             {
                 name = "Line_" + m_Analogs.GetAnalog(((ObjectDrawing)platform.m_PartObjects[i]).m_SourceObject, m_LevelType).name;
             }
-            LineTypes lt = platform.m_PartTypes[i];
-            System.Type parttype = LineSysTypes.m_Types[(int)lt];
+            System.Type partType = LineSysTypes.m_Types[(int)platform.m_PartTypes[i]];
 
             // Names must match those built in InitPartsFromKingdom, otherwise the lookup throws.
             m_ActivePoints[name][m_ActivePoints[name].Count - 1] = platform.m_PartObjects[i].m_Points.Count;
-            if (parttype == typeof(PathDrawing))
+            if (partType == typeof(PathDrawing))
             {
                 AddPath((PathDrawing)platform.m_PartObjects[i]);
             }
-            else if (parttype == typeof(ObjectDrawing))
+            else if (partType == typeof(ObjectDrawing))
             {
                 AddObjects((ObjectDrawing)platform.m_PartObjects[i]);
             }
-            else if (parttype == typeof(ObjectDrawingOffset))
+            else if (partType == typeof(ObjectDrawingOffset))
             {
                 AddOffsetObjects((ObjectDrawingOffset)platform.m_PartObjects[i]);
             }
@@ -466,15 +463,14 @@ public class MapGenerator : MonoBehaviour
         for (int i = 1; i < bg.m_PartObjects.Count; ++i)
         {
             string name = "Offset_" + m_Analogs.GetAnalog(((ObjectDrawingOffset)bg.m_PartObjects[i]).m_SourceObject, m_LevelType).name;
-            LineTypes lt = bg.m_PartTypes[i];
-            System.Type parttype = LineSysTypes.m_Types[(int)lt];
+            System.Type partType = LineSysTypes.m_Types[(int)bg.m_PartTypes[i]];
 
             m_ActivePoints[name][m_ActivePoints[name].Count - 1] = bg.m_PartObjects[i].m_Points.Count;
-            if (parttype == typeof(ObjectDrawing))
+            if (partType == typeof(ObjectDrawing))
             {
                 AddObjects((ObjectDrawing)bg.m_PartObjects[i]);
             }
-            else if (parttype == typeof(ObjectDrawingOffset))
+            else if (partType == typeof(ObjectDrawingOffset))
             {
                 AddOffsetObjects((ObjectDrawingOffset)bg.m_PartObjects[i]);
             }
@@ -516,42 +512,41 @@ public class MapGenerator : MonoBehaviour
 
         if (mapBackgrounds.Count == 0)
             return null;
-        int rand = Random.Range(0, mapBackgrounds.Count);
-        return mapBackgrounds[rand];
+        return mapBackgrounds[Random.Range(0, mapBackgrounds.Count)];
     }
     /// <summary>
     /// The first platform is copied as is. Later ones skip their first point, are shifted onto the
     /// current last point and rotated by its yaw. Heights are flattened to 0. Example: 10 existing
     /// points plus an 8-point platform gives 17.
     /// </summary>
-    private void AddPath(PathDrawing p)
+    private void AddPath(PathDrawing platformPath)
     {
-        int ind = 0;
-        Quaternion quatForLast = Quaternion.identity;
+        int jointIndex = 0;
+        Quaternion jointRotation = Quaternion.identity;
         if (m_MainPath.m_Points.Count > 0)
         {
-            ind = m_MainPath.m_Points.Count - 1;
+            jointIndex = m_MainPath.m_Points.Count - 1;
             // The previous point's rotation is used; LookForward gives the last point the same
             // rotation. Only yaw is kept.
-            quatForLast = m_MainPath.m_Points[ind - 1].rotation;
-            quatForLast.eulerAngles = new Vector3(0, quatForLast.eulerAngles.y, 0);
+            jointRotation = m_MainPath.m_Points[jointIndex - 1].rotation;
+            jointRotation.eulerAngles = new Vector3(0, jointRotation.eulerAngles.y, 0);
         }
         // The full count, including the skipped point. Example: 17 minus 8 is 9, the joint index
         // used by Snap.
-        m_LastPathCountAdd = p.m_Points.Count;
-        for (int i = (ind == 0 ? 0 : 1); i < p.m_Points.Count; ++i)
+        m_LastPathCountAdd = platformPath.m_Points.Count;
+        for (int i = (jointIndex == 0 ? 0 : 1); i < platformPath.m_Points.Count; ++i)
         {
             var point = m_MainPath.AddPoint(null);
-            point.transform.position = new Vector3(p.m_Points[i].position.x, 0, p.m_Points[i].position.z) + gameObject.transform.position;
+            point.transform.position = new Vector3(platformPath.m_Points[i].position.x, 0, platformPath.m_Points[i].position.z) + gameObject.transform.position;
         }
 
-        if (m_MainPath.m_Points.Count > 0 && ind > 0)
+        if (m_MainPath.m_Points.Count > 0 && jointIndex > 0)
         {
-            for (int i = ind + 1; i < m_MainPath.m_Points.Count; i++)
+            for (int i = jointIndex + 1; i < m_MainPath.m_Points.Count; i++)
             {
                 Transform trans = m_MainPath.m_Points[i];
-                trans.position += new Vector3(m_MainPath.m_Points[ind].position.x, 0, m_MainPath.m_Points[ind].position.z);
-                m_MainPath.m_Points[i].RotateAroundPoint(m_MainPath.m_Points[ind], quatForLast);
+                trans.position += new Vector3(m_MainPath.m_Points[jointIndex].position.x, 0, m_MainPath.m_Points[jointIndex].position.z);
+                m_MainPath.m_Points[i].RotateAroundPoint(m_MainPath.m_Points[jointIndex], jointRotation);
             }
         }
         // Runs after all positions are final, since each point turns to face the next.
@@ -563,77 +558,77 @@ public class MapGenerator : MonoBehaviour
     /// and rotated by its yaw. The new points are then snapped starting at the joint. Component
     /// values are copied only in play mode.
     /// </summary>
-    private void AddObjects(ObjectDrawing o)
+    private void AddObjects(ObjectDrawing template)
     {
-        string name = "Line_" + m_Analogs.GetAnalog(o.m_SourceObject, m_LevelType).name;
-        ObjectDrawing obj = (ObjectDrawing)m_AvailableElements[name];
+        string name = "Line_" + m_Analogs.GetAnalog(template.m_SourceObject, m_LevelType).name;
+        ObjectDrawing element = (ObjectDrawing)m_AvailableElements[name];
 
         Quaternion rotationTarget = Quaternion.identity;
-        Transform path = m_MainPath.m_Points[m_StartingIndex];
-        rotationTarget.eulerAngles = new Vector3(0, path.eulerAngles.y, 0);
+        Transform joint = m_MainPath.m_Points[m_StartingIndex];
+        rotationTarget.eulerAngles = new Vector3(0, joint.eulerAngles.y, 0);
 
-        for (int i = 0; i < o.m_Points.Count; ++i)
+        for (int i = 0; i < template.m_Points.Count; ++i)
         {
-            var point = obj.AddPoint(null);
-            point.transform.position = o.m_Points[i].position + path.position;
-            point.transform.position = point.transform.position.RotateAroundPoint(path.position, rotationTarget);
+            var point = element.AddPoint(null);
+            point.transform.position = template.m_Points[i].position + joint.position;
+            point.transform.position = point.transform.position.RotateAroundPoint(joint.position, rotationTarget);
 
             if (Application.isPlaying)
-                ResendComponentValues(o, i, point);
+                ResendComponentValues(template, i, point);
         }
         // Arguments: the first path index of this platform and the index of the first newly added
         // object point.
-        obj.Snap(m_MainPath.m_Points.Count - m_LastPathCountAdd, obj.m_Points.Count - o.m_Points.Count);
+        element.Snap(m_MainPath.m_Points.Count - m_LastPathCountAdd, element.m_Points.Count - template.m_Points.Count);
     }
     /// <summary>
     /// Copies every public field of each GenerationObject on the template point onto the same
     /// component type on the new point's first child, then calls Init. Points without children are
     /// skipped.
     /// </summary>
-    private void ResendComponentValues(ObjectDrawing o, int i, GameObject point)
+    private void ResendComponentValues(ObjectDrawing template, int i, GameObject point)
     {
-        Component[] gos = o.m_Points[i].GetComponents<GenerationObject>();
-        for (int j = 0; j < gos.Length; j++)
+        Component[] components = template.m_Points[i].GetComponents<GenerationObject>();
+        for (int j = 0; j < components.Length; j++)
         {
-            System.Type t = gos[j].GetType();
-            System.Reflection.FieldInfo[] fields = t.GetFields();
+            System.Type type = components[j].GetType();
+            System.Reflection.FieldInfo[] fields = type.GetFields();
             foreach (var field in fields)
             {
-                object fValue = gos[j].GetField(field.Name);
+                object value = components[j].GetField(field.Name);
                 if (point.transform.childCount != 0)
-                    point.transform.GetChild(0).GetComponent(t).SetField(field.Name, fValue);
+                    point.transform.GetChild(0).GetComponent(type).SetField(field.Name, value);
             }
 
             if (point.transform.childCount != 0)
-                if (point.transform.GetChild(0).GetComponent(t) as GenerationObject)
-                    (point.transform.GetChild(0).GetComponent(t) as GenerationObject).Init();
+                if (point.transform.GetChild(0).GetComponent(type) as GenerationObject)
+                    (point.transform.GetChild(0).GetComponent(type) as GenerationObject).Init();
         }
     }
     /// <summary>
     /// Same as AddObjects, but also keeps each template point's rotation, added to the joint yaw,
     /// and its scale.
     /// </summary>
-    private void AddOffsetObjects(ObjectDrawingOffset o)
+    private void AddOffsetObjects(ObjectDrawingOffset template)
     {
-        string name = "Offset_" + m_Analogs.GetAnalog(o.m_SourceObject, m_LevelType).name;
-        ObjectDrawingOffset obj = (ObjectDrawingOffset)m_AvailableElements[name];
+        string name = "Offset_" + m_Analogs.GetAnalog(template.m_SourceObject, m_LevelType).name;
+        ObjectDrawingOffset element = (ObjectDrawingOffset)m_AvailableElements[name];
         Quaternion rotationTarget = Quaternion.identity;
-        Transform path = m_MainPath.m_Points[m_StartingIndex];
-        rotationTarget.eulerAngles = new Vector3(0, path.eulerAngles.y, 0);
-        for (int i = 0; i < o.m_Points.Count; ++i)
+        Transform joint = m_MainPath.m_Points[m_StartingIndex];
+        rotationTarget.eulerAngles = new Vector3(0, joint.eulerAngles.y, 0);
+        for (int i = 0; i < template.m_Points.Count; ++i)
         {
-            var point = obj.AddPoint(null);
-            if (o.m_Points[i] == null)
-                Debug.Log(o.gameObject.name);
-            point.transform.position = o.m_Points[i].position + path.position;
-            point.transform.position = point.transform.position.RotateAroundPoint(path.position, rotationTarget);
-            point.transform.eulerAngles = rotationTarget.eulerAngles + o.m_Points[i].eulerAngles;
-            point.transform.localScale = o.m_Points[i].localScale;
+            var point = element.AddPoint(null);
+            if (template.m_Points[i] == null)
+                Debug.Log(template.gameObject.name);
+            point.transform.position = template.m_Points[i].position + joint.position;
+            point.transform.position = point.transform.position.RotateAroundPoint(joint.position, rotationTarget);
+            point.transform.eulerAngles = rotationTarget.eulerAngles + template.m_Points[i].eulerAngles;
+            point.transform.localScale = template.m_Points[i].localScale;
 
             if (Application.isPlaying)
-                ResendComponentValues(o, i, point);
+                ResendComponentValues(template, i, point);
         }
-        obj.Snap(m_MainPath.m_Points.Count - m_LastPathCountAdd, obj.m_Points.Count - o.m_Points.Count);
+        element.Snap(m_MainPath.m_Points.Count - m_LastPathCountAdd, element.m_Points.Count - template.m_Points.Count);
     }
     #endregion
     #endregion
