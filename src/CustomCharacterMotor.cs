@@ -9,8 +9,8 @@ public class CustomCharacterMotor : MainComponent
 {
 	float m_TimeLastCoinTaken;
 	float m_TimeIntervalToWaitForOtherCoin = 0.5f;
-	float m_TotoalCoinsTaken;
-	float m_TotoalCoinsToTakeForGoal { get { return 4f; } }
+	float m_TotalCoinsTaken;
+	float m_TotalCoinsToTakeForGoal { get { return 4f; } }
 
 	public int m_CoinMultiplier = 1;
     public float m_Speed = 1.0f;
@@ -20,7 +20,7 @@ public class CustomCharacterMotor : MainComponent
 	bool m_TempSpeed;
 	bool m_BoostedCoinMultiplier;
 	bool m_BoostedMagnet;
-	bool m_DisabledControlls;
+	bool m_DisabledControls;
 	bool m_BoostedSize;
 	bool m_ChangedColor;
 	bool m_Frenzy;
@@ -35,7 +35,7 @@ public class CustomCharacterMotor : MainComponent
 	float m_SpeedTimer = 0;
 	float m_CoinMultiplierTimer = 0;
 	float m_MagnetTimer = 0;
-	float m_ControllsTimer = 0;
+	float m_ControlsTimer = 0;
 	float m_SizeTimer = 0;
 	float m_ColorTimer = 0;	
 	float m_FrenzyTimer = 0;
@@ -184,7 +184,7 @@ public class CustomCharacterMotor : MainComponent
 		m_Ready = ready;
 		if (!m_Ready)
 		{
-			enableMagnetObjects(false);
+			EnableMagnetObjects(false);
 			m_SuperCloth = false;
 		}
 	}
@@ -324,7 +324,7 @@ public class CustomCharacterMotor : MainComponent
 		m_SuperClothTimer = duration;
 	}
 
-	void enableMagnetObjects(bool value)
+	void EnableMagnetObjects(bool value)
 	{
 		Transform magnetObject = m_Model.transform.FindDeep("MagnetObject");
 		if (magnetObject != null)
@@ -340,7 +340,7 @@ public class CustomCharacterMotor : MainComponent
 
 	public void EnableMagnetEffect(float duration)
 	{
-		enableMagnetObjects(true);
+		EnableMagnetObjects(true);
 		m_MagnetEffects = true;
 		m_MagnetEffectsTimer = duration;
 	}
@@ -443,8 +443,8 @@ public class CustomCharacterMotor : MainComponent
 		
 	public void SetDisableControlls(bool enabled = false, float effectTime = 0)
 	{
-		m_DisabledControlls = enabled;
-		m_ControllsTimer = effectTime;
+		m_DisabledControls = enabled;
+		m_ControlsTimer = effectTime;
 	}
 	
 	public bool IsFailing()
@@ -530,11 +530,11 @@ public class CustomCharacterMotor : MainComponent
 
 			if (Time.timeSinceLevelLoad - m_TimeLastCoinTaken <= m_TimeIntervalToWaitForOtherCoin)
 			{
-				m_TotoalCoinsTaken++;
+				m_TotalCoinsTaken++;
 			}
-			else if (m_TotoalCoinsTaken < m_TotoalCoinsToTakeForGoal)
+			else if (m_TotalCoinsTaken < m_TotalCoinsToTakeForGoal)
 			{
-				m_TotoalCoinsTaken = 0;
+				m_TotalCoinsTaken = 0;
 			}
 
 			m_TimeLastCoinTaken = Time.timeSinceLevelLoad;
@@ -550,26 +550,26 @@ public class CustomCharacterMotor : MainComponent
 	/// </summary>
 	void CheckIfCoinsFinished()
 	{
-		if (m_TotoalCoinsTaken >= m_TotoalCoinsToTakeForGoal)
+		if (m_TotalCoinsTaken >= m_TotalCoinsToTakeForGoal)
 		{
 			if (!m_Grounded)
 			{
 				return;
 			}
-			m_TotoalCoinsTaken = 0;
+			m_TotalCoinsTaken = 0;
 
 			if ((Time.timeSinceLevelLoad - m_TimeLastCoinTaken) >= 2.0f)
 			{
 				return;
 			}
 
-			GameObject wow = (GameObject)Instantiate(Get<Prefabs>().m_TriggerWow, transform.position, transform.rotation);
+			GameObject wow = Instantiate(Get<Prefabs>().m_TriggerWow, transform.position, transform.rotation);
 			wow.GetComponent<TriggerWow>().enabledFromPrefab = true;
 			wow.GetComponent<TriggerWow>().OnEnable();
 			// Z of the reward label's UI anchor is forced to 0 so it sits on the canvas plane.
-			Vector3 tempS = wow.transform.GetChild(0).GetComponent<RectTransform>().anchoredPosition3D;
-			tempS.z = 0;
-			wow.transform.GetChild(0).GetComponent<RectTransform>().anchoredPosition3D = tempS;
+			Vector3 labelPosition = wow.transform.GetChild(0).GetComponent<RectTransform>().anchoredPosition3D;
+			labelPosition.z = 0;
+			wow.transform.GetChild(0).GetComponent<RectTransform>().anchoredPosition3D = labelPosition;
 		}
 	}
 
@@ -837,23 +837,23 @@ public class CustomCharacterMotor : MainComponent
 			return true;
 		}
 
-		GameObject[] respawnManyPoints = GameObject.FindGameObjectsWithTag("Respawn");
+		GameObject[] respawnPoints = GameObject.FindGameObjectsWithTag("Respawn");
 		GameObject forwardClosestRespawnPoint = null;
 		GameObject backClosestRespawnPoint = null;
 		float forwardClosestDistance = 0;
 		float backClosestDistance = 0;
-		foreach (GameObject respawnPoint in respawnManyPoints)
+		foreach (GameObject respawnPoint in respawnPoints)
 		{
 			if (m_LastRespawnPoint == respawnPoint)
 			{
 				continue;
 			}
 
-			Vector3 resy = respawnPoint.transform.position;
-			resy.y = 0;
-			Vector3 py = transform.position;
-			py.y = 0;
-			Vector3 targetDir = resy - py;
+			Vector3 respawnPosition = respawnPoint.transform.position;
+			respawnPosition.y = 0;
+			Vector3 playerPosition = transform.position;
+			playerPosition.y = 0;
+			Vector3 targetDir = respawnPosition - playerPosition;
 			// dot is the signed distance along m_MoveDirection, which is assumed to be unit
 			// length. Points less than 1 unit ahead count as behind.
 			float dot = Vector3.Dot(targetDir, m_MoveDirection);
@@ -900,20 +900,20 @@ public class CustomCharacterMotor : MainComponent
 
 	public void SetMainNameColor()
 	{
-		Transform tt = transform.FindChild("Label");
-		tt.GetComponent<TextMesh>().color = new Color(0.8901961f, 0.105882354f, 0.14901961f);
+		Transform label = transform.FindChild("Label");
+		label.GetComponent<TextMesh>().color = new Color(0.8901961f, 0.105882354f, 0.14901961f);
 	}
 	public void SetName(string name)
 	{
 
-		Transform tt = transform.FindChild("Label");
-		tt.gameObject.SetActive(true);
-		tt.GetComponent<TextMesh>().text = name;
+		Transform label = transform.FindChild("Label");
+		label.gameObject.SetActive(true);
+		label.GetComponent<TextMesh>().text = name;
 	}
 	public void DisableName()
 	{
-		Transform tt = transform.FindChild("Label");
-		tt.gameObject.SetActive(false);
+		Transform label = transform.FindChild("Label");
+		label.gameObject.SetActive(false);
 	}
 
     float m_TimeOut;
@@ -977,7 +977,7 @@ public class CustomCharacterMotor : MainComponent
         }
 
 		// timers	
-		CalcTimer(ref m_ControllsTimer, ref m_DisabledControlls, delegate {
+		CalcTimer(ref m_ControlsTimer, ref m_DisabledControls, delegate {
 			SetDisableControlls(false);
 		});
 
@@ -1049,7 +1049,7 @@ public class CustomCharacterMotor : MainComponent
 
 		CalcTimer(ref m_MagnetEffectsTimer, ref m_MagnetEffects, delegate {
 			m_MagnetEffects = false;
-			enableMagnetObjects(false);
+			EnableMagnetObjects(false);
 		});
 
 		CalcTimer(ref m_SuperClothTimer, ref m_SuperCloth, delegate {
@@ -1093,11 +1093,11 @@ public class CustomCharacterMotor : MainComponent
 		m_HasShield = true;
 		m_ShieldTimer = duration;
 
-		Transform t = transform.FindDeep("PowerShield");
-		if (t != null)
+		Transform shield = transform.FindDeep("PowerShield");
+		if (shield != null)
 		{
-			t.gameObject.SetActive(true);
-			t.gameObject.GetComponent<ParticleSystem>().Play();
+			shield.gameObject.SetActive(true);
+			shield.gameObject.GetComponent<ParticleSystem>().Play();
 		}
 	}
 
@@ -1112,10 +1112,10 @@ public class CustomCharacterMotor : MainComponent
 
 	void TurnOffPowerShield()
 	{
-		Transform t = transform.FindDeep("PowerShield");
-		if (t != null)
+		Transform shield = transform.FindDeep("PowerShield");
+		if (shield != null)
 		{
-			t.GetComponent<ParticleSystem>().Stop();
+			shield.GetComponent<ParticleSystem>().Stop();
 		}
 	}
 
@@ -1246,7 +1246,7 @@ public class CustomCharacterMotor : MainComponent
 		m_SuperCloth = false;
 		m_Model.transform.FindDeep("SuperCloth").gameObject.SetActive(false);
 		TurnOffPowerShield();
-		enableMagnetObjects(false);
+		EnableMagnetObjects(false);
 		m_MagnetEffects = false;
 		m_CustomGravity = false;
 	}
@@ -1268,7 +1268,7 @@ public class CustomCharacterMotor : MainComponent
 	/// </summary>
 	void FixedUpdate()
 	{
-		m_ObstacleInFront = IsObsticleInFront();
+		m_ObstacleInFront = IsObstacleInFront();
 		m_Grounded = IsGrounded();
 
 		// Previous and current positions drive SwingDirection in UpdateAnimator.
@@ -1345,13 +1345,13 @@ public class CustomCharacterMotor : MainComponent
 			Vector3 runDestNoY = new Vector3(m_RunToDest.x, 0, m_RunToDest.z);
 
 			float dist = Vector3.Distance(runStartNoY, positionNoY);
-			float treshold = 0.2f;
+			float threshold = 0.2f;
 
-			if (dist >= m_RunToDist - treshold)
+			if (dist >= m_RunToDist - threshold)
 			{
 				m_IsRunningTo = false;
 				float distNoY = Vector3.Distance(positionNoY, runDestNoY);
-				if (distNoY <= treshold)
+				if (distNoY <= threshold)
 				{
 					if (m_StopAfterRunTo)
 					{
@@ -1437,19 +1437,19 @@ public class CustomCharacterMotor : MainComponent
 	{
 		if (m_RigidBody.position.y > m_FlyingHeight + m_FlyingUpOffset)
 		{
-			Vector3 vel_ = m_RigidBody.velocity;
-			vel_.y = Mathf.Clamp(vel_.y, float.MinValue, 0f);
-			m_RigidBody.velocity = vel_;
+			Vector3 velocity = m_RigidBody.velocity;
+			velocity.y = Mathf.Clamp(velocity.y, float.MinValue, 0f);
+			m_RigidBody.velocity = velocity;
 		}
 
 		if (m_RigidBody.position.y < m_FlyingHeight - m_FlyingDownOffset)
 		{
-			Vector3 vel_ = m_RigidBody.velocity;
-			if (vel_.y < 0f)
+			Vector3 velocity = m_RigidBody.velocity;
+			if (velocity.y < 0f)
 			{
 				m_RigidBody.position = new Vector3(m_RigidBody.position.x, m_FlyingHeight - m_FlyingDownOffset, m_RigidBody.position.z);
-				vel_.y = Mathf.Clamp(vel_.y, 0.1f, float.MaxValue);
-				m_RigidBody.velocity = vel_;
+				velocity.y = Mathf.Clamp(velocity.y, 0.1f, float.MaxValue);
+				m_RigidBody.velocity = velocity;
 			}
 		}
 		UpdatePosition(2f);
@@ -1469,15 +1469,15 @@ public class CustomCharacterMotor : MainComponent
 			speed = speed * 3;
 		}
 
-		Vector3 currentPosition = Vector3.zero;
+		Vector3 velocity = Vector3.zero;
 		if (speed != 0)
 		{
 			// Example: m_RunSpeed 450, animation speed 1, m_Speed 1, fixedDeltaTime 0.02 gives 9
 			// units/s. Flying passes multiply 2, which gives 18.
-			currentPosition = m_MoveDirection * Time.fixedDeltaTime * speed * multiply;
+			velocity = m_MoveDirection * Time.fixedDeltaTime * speed * multiply;
 		}
-		currentPosition.y = m_RigidBody.velocity.y;
-		m_RigidBody.velocity = currentPosition;
+		velocity.y = m_RigidBody.velocity.y;
+		m_RigidBody.velocity = velocity;
 	}
 
 	void UpdateRotation()
@@ -1505,13 +1505,13 @@ public class CustomCharacterMotor : MainComponent
 		}
 
 		// Update Animation
-		Vector3 moveDirection = m_RigidBody.velocity;
-		m_Animator.SetFloat("DistanceToTarget", moveDirection.magnitude);
+		Vector3 velocity = m_RigidBody.velocity;
+		m_Animator.SetFloat("DistanceToTarget", velocity.magnitude);
 
 		m_Animator.SetBool("OnRope", m_IsOnRope);
 
 		float runSpeed = 0;
-		if (!IsObsticleInFront() && m_Ready)
+		if (!IsObstacleInFront() && m_Ready)
 		{
 			runSpeed = m_Speed;
 			m_CharacterNowRunning = true;
@@ -1592,9 +1592,9 @@ public class CustomCharacterMotor : MainComponent
 	{
 		// Unclamped projection, so a respawn point past either end of the segment still lands on
 		// the extended line.
-		Vector3 nearStartToFinish = FindClosestToPath(m_SnapStartPoint, m_SnapEndPoint, position, false);
-		nearStartToFinish.y = position.y;
-		return nearStartToFinish;
+		Vector3 closestPoint = FindClosestToPath(m_SnapStartPoint, m_SnapEndPoint, position, false);
+		closestPoint.y = position.y;
+		return closestPoint;
 	}
 
 	/// <summary>
@@ -1603,11 +1603,11 @@ public class CustomCharacterMotor : MainComponent
 	/// </summary>
 	void ProcessSnappingToPath(Vector3 A, Vector3 B, Vector3 P, bool segmentClamp)
 	{
-		Vector3 nearStartToFinish = FindClosestToPath(A, B, P, segmentClamp);
-		float dist = Vector3.Distance(new Vector3(P.x, 0, P.z), new Vector3(nearStartToFinish.x, 0, nearStartToFinish.z));
+		Vector3 closestPoint = FindClosestToPath(A, B, P, segmentClamp);
+		float dist = Vector3.Distance(new Vector3(P.x, 0, P.z), new Vector3(closestPoint.x, 0, closestPoint.z));
 		if (dist > 0.1f)
 		{
-			m_RigidBody.position = new Vector3(nearStartToFinish.x, m_RigidBody.position.y, nearStartToFinish.z);
+			m_RigidBody.position = new Vector3(closestPoint.x, m_RigidBody.position.y, closestPoint.z);
 		}
 	}
 
@@ -1731,7 +1731,7 @@ public class CustomCharacterMotor : MainComponent
 	/// </summary>
 	void UpdateFlyingJump()
 	{
-		if (m_DisabledControlls)
+		if (m_DisabledControls)
 		{
 			return;
 		}
@@ -1773,7 +1773,7 @@ public class CustomCharacterMotor : MainComponent
 	/// </summary>
 	void UpdateJump()
 	{
-		if (m_DisabledControlls)
+		if (m_DisabledControls)
 		{
 			return;
 		}
@@ -1874,7 +1874,7 @@ public class CustomCharacterMotor : MainComponent
 	/// </summary>
 	float GetSpeed()
 	{
-		if (IsObsticleInFront() || m_Stunned)
+		if (IsObstacleInFront() || m_Stunned)
 		{
 			return 0;
 		}
@@ -1999,7 +1999,7 @@ public class CustomCharacterMotor : MainComponent
 	/// A Platform-tagged collider within 1.25 ahead at chest height stops forward speed and enables
 	/// the wall jump.
 	/// </summary>
-	bool IsObsticleInFront()
+	bool IsObstacleInFront()
 	{
 		Ray front = new Ray(transform.position + new Vector3(0,1,0), transform.forward);
 
@@ -2032,7 +2032,7 @@ public class CustomCharacterMotor : MainComponent
 	/// </summary>
 	public bool UsePowerUp(float delay = 0)
 	{
-		bool ret = false;
+		bool used = false;
 
 		if (delay > float.Epsilon)
 		{
@@ -2043,20 +2043,20 @@ public class CustomCharacterMotor : MainComponent
 		{
 			if (!CanUsePowerUp())
 			{
-				return ret;
+				return used;
 			}
 
 			if (m_PowerUp != null)
 			{
 				m_PowerUp.Activate(this);
-				ret = true;
+				used = true;
 			}
 
 			m_PowerUp = null;
 			Get<HUD>().UpdatePowerUp();
 		}
 
-		return ret;
+		return used;
 	}
 
 	/// <summary>
@@ -2093,9 +2093,9 @@ public class CustomCharacterMotor : MainComponent
 	{
 		m_RopeCollider.GetComponent<TriggerRope>().DisableGrabbing();
 		m_SecondJump = true;
-		Vector3 v1 = transform.position;
+		Vector3 startPosition = transform.position;
 		yield return new WaitForSeconds(0.1f);
-		Vector3 v2 = transform.position;
+		Vector3 endPosition = transform.position;
 		transform.eulerAngles = Vector3.zero;
 		m_Model.transform.localEulerAngles = new Vector3(0, m_Model.transform.localEulerAngles.y, 0);
 		m_RigidBody.interpolation = RigidbodyInterpolation.Interpolate;
@@ -2104,7 +2104,7 @@ public class CustomCharacterMotor : MainComponent
 
 		m_OnRopeTimer = 0;
 		m_IsOnRope = false;
-		Jump((v2 - v1).normalized * Time.deltaTime * 2 + m_FirstJumpVelocity * 0.7f);
+		Jump((endPosition - startPosition).normalized * Time.deltaTime * 2 + m_FirstJumpVelocity * 0.7f);
 		m_FirstJump = true;
 
 		m_RopeCollider = null;
@@ -2144,7 +2144,7 @@ public class CustomCharacterMotor : MainComponent
 		m_Stunned = true;
 		m_StunTimer = duration;
 
-		enableMagnetObjects(false);
+		EnableMagnetObjects(false);
 		m_SuperCloth = false;
 
 		int playerId = Get<Prefabs>().GetPlayerId(gameObject);
@@ -2175,9 +2175,9 @@ public class CustomCharacterMotor : MainComponent
 				break;
 		}
 
-		GameObject g = Get<Prefabs>().SpawnEffect(PrefabEffect.Stars, transform.position, Quaternion.AngleAxis(-90, new Vector3(1, 0, 0)), duration);
-		g.transform.parent = transform;
-		g.transform.localPosition = characterOffset;
+		GameObject stars = Get<Prefabs>().SpawnEffect(PrefabEffect.Stars, transform.position, Quaternion.AngleAxis(-90, new Vector3(1, 0, 0)), duration);
+		stars.transform.parent = transform;
+		stars.transform.localPosition = characterOffset;
 
 		App.m_Instance.Get<Sounds>().PlaySoundAt(SoundClips.Stunned, transform.position);
 	}
@@ -2210,8 +2210,8 @@ public class CustomCharacterMotor : MainComponent
 	{
 		HUD hud = Get<HUD>();
 		Prefabs prefabs = Get<Prefabs>();
-		float dis1 = hud.GetPlayerDistance(prefabs.GetPlayerId(gameObject));
-		float dis2 = hud.GetPlayerDistance(prefabs.GetPlayerId(player));
-		return dis2 - dis1 > distance;
+		float ownDistance = hud.GetPlayerDistance(prefabs.GetPlayerId(gameObject));
+		float otherDistance = hud.GetPlayerDistance(prefabs.GetPlayerId(player));
+		return otherDistance - ownDistance > distance;
 	}
 }
