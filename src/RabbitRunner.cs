@@ -18,7 +18,7 @@ public class RabbitRunner : MonoBehaviour
     private bool m_FullGrounded = true;
 
     private bool m_FirstJump;
-    private bool m_SeconJump;
+    private bool m_SecondJump;
 
     public bool m_Ready;
 
@@ -87,8 +87,8 @@ public class RabbitRunner : MonoBehaviour
 
         UpdateRotation();
 
-        // custom snaping to path
-        ProcesSnapingOnPath(m_SnapStartPoint, m_SnapEndPoint, m_RigidBody.position, true);
+        // custom snapping to path
+        ProcessSnappingOnPath(m_SnapStartPoint, m_SnapEndPoint, m_RigidBody.position, true);
     }
 
     void Jump(Vector3 velocity)
@@ -107,13 +107,13 @@ public class RabbitRunner : MonoBehaviour
         }
     }
 
-    bool IsObsticleInFront()
+    bool IsObstacleInFront()
     {
         //height = 1
-        Ray vFowardRay = new Ray(transform.position + new Vector3(0, 1, 0), transform.forward);
+        Ray vForwardRay = new Ray(transform.position + new Vector3(0, 1, 0), transform.forward);
         RaycastHit hit;
 
-        if (Physics.Raycast(vFowardRay, out hit, 2.75f))
+        if (Physics.Raycast(vForwardRay, out hit, 2.75f))
         {
             if (hit.collider.CompareTag("Platform") || hit.collider.CompareTag("Enemy"))
             {
@@ -127,12 +127,12 @@ public class RabbitRunner : MonoBehaviour
     bool IsHoleInFront()
     {
         //height = 1
-        //forvard 1m
+        //forward 1m
 
-        Ray vFowardRay = new Ray(transform.position + new Vector3(0, 1, 0) + transform.forward * 1f, transform.up * -3f);
+        Ray vForwardRay = new Ray(transform.position + new Vector3(0, 1, 0) + transform.forward * 1f, transform.up * -3f);
         RaycastHit hit;
 
-        if (Physics.Raycast(vFowardRay, out hit, 30))
+        if (Physics.Raycast(vForwardRay, out hit, 30))
         {
             if (hit.collider.isTrigger == false || hit.collider.CompareTag("Platform") || hit.collider.CompareTag("Enemy"))
             {
@@ -165,7 +165,7 @@ public class RabbitRunner : MonoBehaviour
                     if (vCollider.isTrigger == false || vHit.collider.CompareTag("Platform"))
                     {
                         m_FirstJump = false;
-                        m_SeconJump = false;
+                        m_SecondJump = false;
                         vGrounded = true;
 
                         // Slopes under 18 degrees count as full ground; the last checker hit
@@ -199,9 +199,9 @@ public class RabbitRunner : MonoBehaviour
 
     private void UpdateJumping()
     {
-        bool vObsticleInFront = (IsObsticleInFront() || IsHoleInFront());
+        bool vObstacleInFront = (IsObstacleInFront() || IsHoleInFront());
 
-        if (vObsticleInFront)
+        if (vObstacleInFront)
         {
             if (m_FirstJump == false)
             {
@@ -212,11 +212,11 @@ public class RabbitRunner : MonoBehaviour
 
             // Second jump fires only once falling, and only while the obstacle or hole is still
             // ahead.
-            if (m_FirstJump && m_SeconJump == false)
+            if (m_FirstJump && m_SecondJump == false)
             {
                 if (m_RigidBody.velocity.y < 0)
                 {
-                    m_SeconJump = true;
+                    m_SecondJump = true;
 
                     Jump(new Vector3(0, 25f, 0f));
                 }
@@ -264,14 +264,14 @@ public class RabbitRunner : MonoBehaviour
 
             m_FirstJump = false;
             m_Speed = 1f;
-            m_SeconJump = false;
+            m_SecondJump = false;
             m_Ready = false;
 
             gameObject.SetActive(false);
         }
     }
 
-    private void ProcesSnapingOnPath(Vector3 A, Vector3 B, Vector3 P, bool segmentClamp)
+    private void ProcessSnappingOnPath(Vector3 A, Vector3 B, Vector3 P, bool segmentClamp)
     {
         Vector3 AP = P - A;       //Vector from A to P   
         Vector3 AB = B - A;       //Vector from A to B  
