@@ -62,52 +62,52 @@ public class LetterCollecting : MainComponent
 	/// The new pickup shows the next letter still missing, so it reads index
 	/// m_CollectedLetters.Count and needs fewer collected letters than the word has.
 	/// </summary>
-	public void AddTriggerEndless(CollectableLetter tl)
+	public void AddTriggerEndless(CollectableLetter pickup)
 	{
-		m_MapLetters.Add(tl);
-		int lastCollectedLetterId = m_CollectedLetters.Count;
+		m_MapLetters.Add(pickup);
+		int nextLetterId = m_CollectedLetters.Count;
 		// Once all but the last letter are collected, the pickup stays hidden because the flying
 		// pickup carries the final letter.
-		if (lastCollectedLetterId >= m_CollectingWord.Length - 1) 
+		if (nextLetterId >= m_CollectingWord.Length - 1) 
 		{
-			tl.gameObject.SetActive(false);
+			pickup.gameObject.SetActive(false);
 		}
 		char[] letters = m_CollectingWord.ToCharArray();
-		tl.ApplyLetter(letters[m_CollectedLetters.Count]);
+		pickup.ApplyLetter(letters[m_CollectedLetters.Count]);
 		Debug.Log("CREATED NEW LETTER: " + letters[m_CollectedLetters.Count] + " " + DateTime.Now.TimeOfDay);
 	}
-	public void AddTrigger(CollectableLetter tl)
+	public void AddTrigger(CollectableLetter pickup)
 	{
 		// With a 5-letter word only 4 map pickups are visible; from the fifth pickup on, each one
 		// is hidden.
 		if (m_MapLetters.Count >= m_CollectingWord.Length - 1) 
 		{
-			tl.gameObject.SetActive(false);
+			pickup.gameObject.SetActive(false);
 		}
-		m_MapLetters.Add(tl);
+		m_MapLetters.Add(pickup);
 
 		char[] letters = m_CollectingWord.ToCharArray();
-		int lastCollectedLetterId = m_CollectedLetters.Count;
-		m_MapLetters[m_MapLetters.Count - 1].ApplyLetter(letters[lastCollectedLetterId]);
+		int nextLetterId = m_CollectedLetters.Count;
+		m_MapLetters[m_MapLetters.Count - 1].ApplyLetter(letters[nextLetterId]);
 
-		Debug.Log("CREATED NEW LETTER: " + letters[lastCollectedLetterId] + " " + (m_LastLetter==null?"there is no fly and deactivate letter ":"activate letter ") +DateTime.Now.TimeOfDay);
+		Debug.Log("CREATED NEW LETTER: " + letters[nextLetterId] + " " + (m_LastLetter==null?"there is no fly and deactivate letter ":"activate letter ") +DateTime.Now.TimeOfDay);
 
 		// Until a flying pickup exists the map pickup stays hidden; AddLastTrigger shows them
 		// later.
 		if (m_LastLetter == null) 
 		{
-			tl.gameObject.SetActive(false);
+			pickup.gameObject.SetActive(false);
 		}
 
 	}
 
 	/// <summary>
-	/// Called when tl is picked up: sorts the remaining pickups by distance from the player, then
+	/// Called when pickup is collected: sorts the remaining pickups by distance from the player, then
 	/// relabels them in that order with the letters still missing.
 	/// </summary>
-	public void RemoveTrigger(CollectableLetter tl)
+	public void RemoveTrigger(CollectableLetter pickup)
 	{
-		int lastCollectedLetterId = m_CollectedLetters.Count;
+		int nextLetterId = m_CollectedLetters.Count;
 		char[] letters = m_CollectingWord.ToCharArray();
 		string oldLetters = string.Empty;
 		foreach(char l in m_CollectedLetters)
@@ -115,103 +115,99 @@ public class LetterCollecting : MainComponent
 			oldLetters += l;
 		}
 
-		// This is the same list as m_MapLetters, not a copy, so the sort below reorders
-		// m_MapLetters in place.
-		List<CollectableLetter> tempList = m_MapLetters;
 		Transform player = Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().transform;
 
-		for (int i = 0; i < tempList.Count; ++i) 
+		for (int i = 0; i < m_MapLetters.Count; ++i) 
 		{
-			GameObject tempObje = tempList[i].gameObject;
-			// Pickups already returned to the object pool, and tl itself, keep their place in the
+			GameObject currentObject = m_MapLetters[i].gameObject;
+			// Pickups already returned to the object pool, and pickup itself, keep their place in the
 			// sort.
-			if(tempList[i] && tempList[i] != tl &&  tempList[i].transform.parent.name!="ObjectPool")
+			if(m_MapLetters[i] && m_MapLetters[i] != pickup &&  m_MapLetters[i].transform.parent.name!="ObjectPool")
 			{
-				float minDist = Vector3.Distance(player.position, tempList[i].transform.position);
+				float minDist = Vector3.Distance(player.position, m_MapLetters[i].transform.position);
 				int sortId = i;
-				for(int z=i;z<tempList.Count;z++)
+				for(int z=i;z<m_MapLetters.Count;z++)
 				{
-					float distz = Vector3.Distance(player.position, tempList[z].transform.position);
-					if(distz < minDist)
+					float distance = Vector3.Distance(player.position, m_MapLetters[z].transform.position);
+					if(distance < minDist)
 					{
-						minDist = distz;
+						minDist = distance;
 						sortId = z;
 					}
 				}
-				tempList[i] = tempList[sortId];
-				tempList[sortId]= tempObje.GetComponent<CollectableLetter>();
+				m_MapLetters[i] = m_MapLetters[sortId];
+				m_MapLetters[sortId]= currentObject.GetComponent<CollectableLetter>();
 			}
 			
 		}
 
-		tl.gameObject.SetActive(false);
+		pickup.gameObject.SetActive(false);
 
-		for (int i = 0; i < tempList.Count; ++i) 
+		for (int i = 0; i < m_MapLetters.Count; ++i) 
 		{
 			// Pickups back in the object pool get no letter and stay inactive.
-			if(tempList[i] == tl || tempList[i].transform.parent.name=="ObjectPool")
+			if(m_MapLetters[i] == pickup || m_MapLetters[i].transform.parent.name=="ObjectPool")
 				continue;
 			 
 			// A pickup is hidden once all but the last letter are taken, or when it lies farther
 			// away than the flying pickup, so the final letter always comes last.
-			if(lastCollectedLetterId >= m_CollectingWord.Length - 1 || (m_LastLetter&&Vector3.Distance(player.position, tempList[i].transform.position) > Vector3.Distance(player.position, m_LastLetter.transform.position)))
+			if(nextLetterId >= m_CollectingWord.Length - 1 || (m_LastLetter&&Vector3.Distance(player.position, m_MapLetters[i].transform.position) > Vector3.Distance(player.position, m_LastLetter.transform.position)))
 			{
-				if(tempList[i] && tempList[i].gameObject)
+				if(m_MapLetters[i] && m_MapLetters[i].gameObject)
 				{
-					tempList[i].gameObject.SetActive(false);
+					m_MapLetters[i].gameObject.SetActive(false);
 				}
-				Debug.Log("Deactivate "+ tempList[i].GetLetter() + " lastCollectedLetterId: "+ lastCollectedLetterId+" "+DateTime.Now.TimeOfDay);
+				Debug.Log("Deactivate "+ m_MapLetters[i].GetLetter() + " lastCollectedLetterId: "+ nextLetterId+" "+DateTime.Now.TimeOfDay);
 
 			}
 			else
 			{
 				// Nearer pickups get consecutive missing letters, e.g. with 2 collected the
 				// closest gets letters[2] and the next letters[3].
-				Debug.Log("Rename "+ tempList[i].GetLetter() + " to: " +letters[lastCollectedLetterId] + " parentname: "+tempList[i].transform.parent.name+" "+DateTime.Now.TimeOfDay);
-				tempList[i].ApplyLetter(letters[lastCollectedLetterId]);
-				tempList[i].gameObject.SetActive(true);
-				Debug.Log("Distance is: " + Vector3.Distance(player.position, tempList[i].transform.position));
-				lastCollectedLetterId ++;
+				Debug.Log("Rename "+ m_MapLetters[i].GetLetter() + " to: " +letters[nextLetterId] + " parentname: "+m_MapLetters[i].transform.parent.name+" "+DateTime.Now.TimeOfDay);
+				m_MapLetters[i].ApplyLetter(letters[nextLetterId]);
+				m_MapLetters[i].gameObject.SetActive(true);
+				Debug.Log("Distance is: " + Vector3.Distance(player.position, m_MapLetters[i].transform.position));
+				nextLetterId ++;
 			}
 		}
 
 		if (m_LastLetter) 
 		{
 			// Clamped so the flying pickup never reads past the word's last letter.
-			if(lastCollectedLetterId >= m_CollectingWord.Length - 1)
+			if(nextLetterId >= m_CollectingWord.Length - 1)
 			{
-				lastCollectedLetterId = m_CollectingWord.Length - 1;
+				nextLetterId = m_CollectingWord.Length - 1;
 			}
-			Debug.Log("m_LastLetter.ApplyLetter id: "+ lastCollectedLetterId+" "+DateTime.Now.TimeOfDay);
-			m_LastLetter.ApplyLetter (letters [lastCollectedLetterId]);
+			Debug.Log("m_LastLetter.ApplyLetter id: "+ nextLetterId+" "+DateTime.Now.TimeOfDay);
+			m_LastLetter.ApplyLetter (letters [nextLetterId]);
 		}
 		else
 		{
 			Debug.Log("THERE IS NO m_LastLetter "+DateTime.Now.TimeOfDay);
 		}
 
-		tl.gameObject.SetActive(false);
-		bool result = m_MapLetters.Remove(tl);
+		pickup.gameObject.SetActive(false);
+		m_MapLetters.Remove(pickup);
 
-		for (int i = 0; i < tempList.Count; i++) 
+		for (int i = 0; i < m_MapLetters.Count; i++) 
 		{
-			Debug.Log(tempList[i].GetLetter());
+			Debug.Log(m_MapLetters[i].GetLetter());
 		}
-		m_MapLetters = tempList;
 	}
 
 	/// <summary>
 	/// Registers the flying pickup, which always carries the word's last letter; its first child is
 	/// hidden here.
 	/// </summary>
-	public void AddLastTrigger(CollectablesFlying cf)
+	public void AddLastTrigger(CollectablesFlying flyingPickup)
 	{
-		m_LastLetter = cf;
+		m_LastLetter = flyingPickup;
 		char[] letters = m_CollectingWord.ToCharArray ();
-		int lastCollectedLetterId = m_CollectingWord.Length-1;
+		int lastLetterId = m_CollectingWord.Length-1;
 
 		m_LastLetter.transform.GetChild (0).transform.gameObject.SetActive (false);
-		m_LastLetter.ApplyLetter (letters [lastCollectedLetterId]);
+		m_LastLetter.ApplyLetter (letters [lastLetterId]);
 
 		if (Get<Levels> ().IsPlayingEndless ()) 
 		{
@@ -457,7 +453,7 @@ public class LetterCollecting : MainComponent
 		m_LastLetter = null;
 	}
 
-	private void DeactivateDublicatedLetters()
+	private void DeactivateDuplicatedLetters()
 	{
 	}
 
