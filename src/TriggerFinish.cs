@@ -46,21 +46,21 @@ public class TriggerFinish : CollectableBase
 		PSDKWrapper.Instance.LogTimedEventEnd("TrackRaceScene",
 			"UserLevel",
 			(Levels.GetMaxUnlockedLevel()+1).ToString());
-		string track_name = string.Empty;
+		string trackName = string.Empty;
 		// Kingdoms not listed send an empty track name.
 		switch(App.m_Instance.Get<MultiplayerGeneration>().GetKingdom())
 		{
-		case 0: track_name = "FlowerKingdom";
+		case 0: trackName = "FlowerKingdom";
 			break;
-		case 1: track_name = "DarkForest";
+		case 1: trackName = "DarkForest";
 			break;
-		case 4: track_name = "ChessBoard";
+		case 4: trackName = "ChessBoard";
 			break;
 		}
 		
 		PSDKWrapper.Instance.LogNonTimedEvent("TrackCompletion",
 			"TrackName",
-			track_name);
+			trackName);
 	}
 
 	private IEnumerator StopPlayer(GameObject player)
@@ -100,8 +100,8 @@ public class TriggerFinish : CollectableBase
 		if(isMultiplayer && isMainPlayer)
 		{
 			// A 0.2 s wait lets near rivals record their times before the photo-finish check.
-			float diff = 0.2f;
-			yield return new WaitForSeconds(diff);
+			float photoFinishWait = 0.2f;
+			yield return new WaitForSeconds(photoFinishWait);
 			int place = prefabs.GetPlace(player);
 			bool isClose = false;
 			// A neighbour within 0.2 s, ahead or behind, makes the finish count as close and plays
@@ -137,7 +137,7 @@ public class TriggerFinish : CollectableBase
 				}	
 			}
 			// The total pause is still 0.5 s, matching the other branch.
-			yield return new WaitForSeconds(0.5f-diff);	
+			yield return new WaitForSeconds(0.5f-photoFinishWait);	
 		}
 		else
 		{
@@ -163,11 +163,11 @@ public class TriggerFinish : CollectableBase
 
 		if(isMainPlayer)
 		{
-			Dictionary<string, string> parm = new Dictionary<string, string>{
+			Dictionary<string, string> parameters = new Dictionary<string, string>{
 				{"Revives", App.m_Instance.Get<DialogFail>().GetNumbOfRevivesInLevel().ToString()},
 				{"Level_end", "Completed"}
 			};
-			PSDKWrapper.Instance.LogTimedEventEnd(App.m_Instance.Get<LevelGeneration>().GetLevelName(true)+"_Duration", parm);
+			PSDKWrapper.Instance.LogTimedEventEnd(App.m_Instance.Get<LevelGeneration>().GetLevelName(true)+"_Duration", parameters);
 			PSDKWrapper.Instance.LogNonTimedEvent("Level_Completed_"+App.m_Instance.Get<LevelGeneration>().GetLevelName(false), "Boxes",
 			                                      App.m_Instance.Get<DialogSurprizeBox>().GetCollectedBoxCount().ToString());
 		}
@@ -240,9 +240,9 @@ public class TriggerFinish : CollectableBase
 					QualitySettings.SetQualityLevel(0);
 					Light[] allLightSources = FindObjectsOfType(typeof(Light)) as Light[];
 					Debug.Log("disable shadows in trigger finish: " + allLightSources.Length);
-					foreach(Light lights in allLightSources)
+					foreach(Light lightSource in allLightSources)
 					{
-						lights.shadows = LightShadows.None;
+						lightSource.shadows = LightShadows.None;
 					}
 				}
 			}
@@ -286,9 +286,9 @@ public class TriggerFinish : CollectableBase
 						string characterName = player.name.Replace("(Clone)", string.Empty);
 						Debug.Log(characterName);
 						transform.Find("Table/"+characterName).gameObject.SetActive(false);
-						Transform nina = transform.Find("Table/Character_Alice");
-						nina.transform.position = transform.Find("Table/"+characterName.Replace("Character_", "AlicePosition_")).position;
-						nina.transform.eulerAngles = transform.Find("Table/"+characterName.Replace("Character_", "AlicePosition_")).eulerAngles;
+						Transform alice = transform.Find("Table/Character_Alice");
+						alice.transform.position = transform.Find("Table/"+characterName.Replace("Character_", "AlicePosition_")).position;
+						alice.transform.eulerAngles = transform.Find("Table/"+characterName.Replace("Character_", "AlicePosition_")).eulerAngles;
 						
 					}
 					else
@@ -302,7 +302,7 @@ public class TriggerFinish : CollectableBase
 			{
 				string characterName = prefabs.m_Players[i].name.Replace("(Clone)", string.Empty);
 				// Characters not in the race are shown only when onlyEnable is true.
-				transform.Find("Table/"+characterName).gameObject.SetActive(onlyEnable == true && true);
+				transform.Find("Table/"+characterName).gameObject.SetActive(onlyEnable);
 			}
 		}
 	}
