@@ -6,20 +6,20 @@ public class ActivateRandomChild : GenerationObject {
 
 	public override void Init()
 	{
-        var cc = transform.childCount;
+        var childCount = transform.childCount;
         int childIndex;
         // -1 means choose at random. Any other value is clamped into the child range.
         if (m_ChildIndex == -1)
         {
-            childIndex = Random.Range(0, cc);
+            childIndex = Random.Range(0, childCount);
         }
         else
         {
-            // With no children, cc - 1 is -1 and the loop below does nothing.
-            childIndex = Mathf.Clamp(m_ChildIndex, 0, cc -1);
+            // With no children, childCount - 1 is -1 and the loop below does nothing.
+            childIndex = Mathf.Clamp(m_ChildIndex, 0, childCount -1);
         }
 
-        for (int i = 0; i < cc; i++)
+        for (int i = 0; i < childCount; i++)
         {
             Transform child = transform.GetChild(i);
 

@@ -179,8 +179,7 @@ public class CameraFollow : MainComponent
         
         // Places the camera at once with no smoothing, facing target plus look offset.
         transform.position = m_Target.position + m_Offset + m_LookOffset;
-        Quaternion r = Quaternion.LookRotation(m_Target.position + m_LookOffset - transform.position);
-        transform.rotation = r;
+        transform.rotation = Quaternion.LookRotation(m_Target.position + m_LookOffset - transform.position);
 
         m_IsLockedOnPoint = false;
     }
@@ -207,9 +206,9 @@ public class CameraFollow : MainComponent
 		m_Offset*= (1 - (reduction / m_Offset.magnitude));
     }
 
-    public void ChangeLookOffset(Vector3 v)
+    public void ChangeLookOffset(Vector3 lookOffset)
     {
-        m_CurrentLookOffset = v;
+        m_CurrentLookOffset = lookOffset;
     }
 
     /// <summary>

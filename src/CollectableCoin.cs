@@ -71,10 +71,10 @@ public class CollectableCoin : CollectableBase
 		// Spin is turned off on low-memory devices.
 		if (SystemInfo.deviceModel.Contains("iPad2") || (Application.platform == RuntimePlatform.Android && SystemInfo.systemMemorySize <= 830))
 		{
-			Rotate rt = transform.GetChild(0).GetComponent<Rotate>();
-			if (rt)
+			Rotate rotate = transform.GetChild(0).GetComponent<Rotate>();
+			if (rotate)
 			{
-				rt.enabled = false;
+				rotate.enabled = false;
 			}
 		}
     }

@@ -189,10 +189,10 @@ public class EnemyBase : GenerationObject
 
             // The tween component is removed so a later TweenScale.Begin starts fresh and the
             // scale restored by Init is not overwritten.
-            TweenScale t = m_Model.GetComponent<TweenScale>();
-            if (t != null)
+            TweenScale tween = m_Model.GetComponent<TweenScale>();
+            if (tween != null)
             {
-                Destroy(t);
+                Destroy(tween);
             }
         };
     }
@@ -267,11 +267,11 @@ public class EnemyBase : GenerationObject
         }
     }
 
-    protected void RotateTowardsPosition(Vector3 v)
+    protected void RotateTowardsPosition(Vector3 direction)
     {
-        // Turns at most 10 rad/s toward the flat direction of v; the y component is ignored.
-        Vector3 vTarget2 = Vector3.RotateTowards(m_Model.forward, m_Model.forward + new Vector3(v.x, 0, v.z), Time.deltaTime * 10f, 0.1f);
-        m_Model.rotation = Quaternion.LookRotation(vTarget2);
+        // Turns at most 10 rad/s toward the flat part of direction; the y component is ignored.
+        Vector3 vTarget = Vector3.RotateTowards(m_Model.forward, m_Model.forward + new Vector3(direction.x, 0, direction.z), Time.deltaTime * 10f, 0.1f);
+        m_Model.rotation = Quaternion.LookRotation(vTarget);
     }
 
     protected virtual void WakeUp()

@@ -137,7 +137,7 @@ public class LevelTutorial : MonoBehaviour
 			{
 				if(m_Instance.transform.GetChild(index).name.Substring(0,4) == "Lvl" + levelId)
 				{
-					m_Instance.transform.GetChild(index).gameObject.SetActive((true && (levelId == 0 || levelId == 1)));
+					m_Instance.transform.GetChild(index).gameObject.SetActive((levelId == 0 || levelId == 1));
 					m_Instance.m_TapToJumpElements.Add(m_Instance.transform.GetChild(index));
 				}
 				else

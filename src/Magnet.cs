@@ -15,10 +15,10 @@ public class Magnet : MonoBehaviour
                     Destroy(c.GetComponent<MoveTowardsTransform>());
                 }
 
-                MoveTowardsTransform m = c.gameObject.AddComponent<MoveTowardsTransform>();
-                m.SetTarget(gameObject.transform);
+                MoveTowardsTransform mover = c.gameObject.AddComponent<MoveTowardsTransform>();
+                mover.SetTarget(gameObject.transform);
 
-                m.SetEndDelegate(delegate ()
+                mover.SetEndDelegate(delegate ()
                 {
                     ApplyEndDelegate(c.gameObject);
                     App.m_Instance.Get<HUD>().BlinkCoins();
@@ -27,10 +27,10 @@ public class Magnet : MonoBehaviour
                 // The flag keeps a coin that re-enters the trigger from paying twice.
                 if (!c.GetComponent<CollectableCoin>().m_Collected)
                 {
-                    CustomCharacterMotor player = GetComponentInParent<CustomCharacterMotor>();
-                    var multiplier = player.m_CoinMultiplier;
+                    CustomCharacterMotor motor = GetComponentInParent<CustomCharacterMotor>();
+                    var multiplier = motor.m_CoinMultiplier;
                     // One coin times the player's multiplier, e.g. multiplier 2 adds 2.
-                    player.AddCoins(1 * multiplier);
+                    motor.AddCoins(1 * multiplier);
                     c.GetComponent<CollectableCoin>().m_Collected = true;
                 }
             }

@@ -10,7 +10,7 @@ public class PunchPowerUp : PowerUp
     /// </summary>
     public override void Activate(CustomCharacterMotor motor)
     {
-		GameObject box = GameObject.Instantiate(App.m_Instance.Get<Prefabs>().m_TriggerPunch) as GameObject;
+		GameObject box = GameObject.Instantiate(App.m_Instance.Get<Prefabs>().m_TriggerPunch);
         Collider boxCollider = box.GetComponent<Collider>();
 
         // Don't hit the thing that fired it.

@@ -101,7 +101,7 @@ public class SpeedTrail : MonoBehaviour
 						? (time - s.Time - HighlightTime) / (duration - HighlightTime) 
 						: 1.0f - (time - s.Time) / HighlightTime;
 
-					Color cl = Color.Lerp(new Color(1.0f, 1.0f, 1.0f, fade), new Color(1.0f, 1.0f, 1.0f, 0.0f), ihighlight * fade);
+					Color color = Color.Lerp(new Color(1.0f, 1.0f, 1.0f, fade), new Color(1.0f, 1.0f, 1.0f, 0.0f), ihighlight * fade);
 					
 					// Positions are stored in world space and converted to local space every
 					// frame, so the trail stays behind as the object moves.
@@ -109,8 +109,8 @@ public class SpeedTrail : MonoBehaviour
 					vertices[i * 2 + 1] = worldToLocal.MultiplyPoint(s.Position + s.Up * s.Height);
 					uv[i * 2] = new Vector2(itime, 0.0f);
 					uv[i * 2 + 1] = new Vector2(itime, 1.0f);
-					colors[i * 2] = cl;
-					colors[i * 2 + 1] = cl;
+					colors[i * 2] = color;
+					colors[i * 2 + 1] = color;
 				}
 							
 				for (int i = 0; i < triangles.Length / 6; i++)

@@ -9,7 +9,7 @@ public class TrapPowerUp : PowerUp
     /// </summary>
     public override void Activate(CustomCharacterMotor motor)
     {
-		GameObject trap = GameObject.Instantiate(App.m_Instance.Get<Prefabs>().m_TriggerTrap) as GameObject;
+		GameObject trap = GameObject.Instantiate(App.m_Instance.Get<Prefabs>().m_TriggerTrap);
         Collider trapCollider = trap.GetComponent<Collider>();
         Prefabs prefabs = App.m_Instance.Get<Prefabs>();
 

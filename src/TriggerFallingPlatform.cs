@@ -17,10 +17,10 @@ public class TriggerFallingPlatform : CollectableBase
 		// grandchild.
 		if(transform.childCount == 1 && transform.GetChild(0).childCount == 1)
 		{
-			Animation nim = transform.GetChild(0).GetChild(0).GetComponent<Animation>();
-			if(nim != null)
+			Animation animation = transform.GetChild(0).GetChild(0).GetComponent<Animation>();
+			if(animation != null)
 			{
-				nim.Play("Idle");
+				animation.Play("Idle");
 			}
 		}
 	}
@@ -38,10 +38,10 @@ public class TriggerFallingPlatform : CollectableBase
 		m_RigidBody.isKinematic = false;
 		if(transform.childCount == 1 && transform.GetChild(0).childCount == 1)
 		{
-			Animation nim = transform.GetChild(0).GetChild(0).GetComponent<Animation>();
-			if(nim != null)
+			Animation animation = transform.GetChild(0).GetChild(0).GetComponent<Animation>();
+			if(animation != null)
 			{
-				nim.Play("Fall");
+				animation.Play("Fall");
 			}
 		}
 	}

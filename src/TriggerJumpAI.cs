@@ -24,7 +24,7 @@ public class TriggerJumpAI : CollectableBase
 		CustomCharacterMotor motor = player.GetComponent<CustomCharacterMotor>();
 		if(motor.IsAI())
 		{
-			StartCoroutine(jumpLoop(player));
+			StartCoroutine(JumpLoop(player));
 		}
 	}
 
@@ -32,13 +32,13 @@ public class TriggerJumpAI : CollectableBase
 	/// Keeps jumping every m_RepeatTime seconds while the AI stays inside the box, and stops when
 	/// it leaves or is destroyed.
 	/// </summary>
-	private IEnumerator jumpLoop(GameObject player)
+	private IEnumerator JumpLoop(GameObject player)
 	{
 		int count = 0;
 		while(player != null)
 		{
 			// From the fourth try on, the jump is forced, so an AI cannot stay stuck here.
-			jump(player, count > 2);
+			Jump(player, count > 2);
 
 			yield return new WaitForSeconds(m_RepeatTime);
 
@@ -51,7 +51,7 @@ public class TriggerJumpAI : CollectableBase
 		}
 	}
 
-	private void jump(GameObject player, bool isStrong)
+	private void Jump(GameObject player, bool isStrong)
 	{
 		CustomCharacterMotor motor = player.GetComponent<CustomCharacterMotor>();
 		if(isStrong)
@@ -60,13 +60,13 @@ public class TriggerJumpAI : CollectableBase
 		}
 		else
 		{
-			float rnd = Random.Range(0.0f, 1.0f);
+			float roll = Random.Range(0.0f, 1.0f);
 			// Normal tries skip the jump with chance m_FailChance and otherwise wait a random
 			// delay.
-			if(rnd >= m_FailChance)
+			if(roll >= m_FailChance)
 			{
-				float time = Random.Range(m_MinDelay, m_MaxDelay);
-				motor.DelayedJump(time);
+				float delay = Random.Range(m_MinDelay, m_MaxDelay);
+				motor.DelayedJump(delay);
 			}
 		}
 	}

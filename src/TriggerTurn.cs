@@ -9,7 +9,7 @@ public class TriggerTurn : CollectableBase
 	private GameObject m_Player;
 
 	private bool m_InTrigger;
-	private GameObject temp;
+	private GameObject m_StayingObject;
 	private Rigidbody m_RigidBody;
 
 	public Vector3 m_Size = Vector3.one;
@@ -107,7 +107,7 @@ public class TriggerTurn : CollectableBase
 			player.GetComponent<CustomCharacterMotor>().SetRestartPosition(restartPos);
 		}
 
-		temp = null;
+		m_StayingObject = null;
 		m_Turned = false;
 	}
 
@@ -120,7 +120,7 @@ public class TriggerTurn : CollectableBase
 		{
 			if (c.CompareTag("Player"))
 			{
-				temp = c.gameObject;
+				m_StayingObject = c.gameObject;
 				m_DelegateStay(c.gameObject);
 
 				if (m_NeedDeactivation)
@@ -133,7 +133,7 @@ public class TriggerTurn : CollectableBase
 		{
 			if (c.CompareTag("TriggerCheck") || c.CompareTag("Player"))
 			{
-				temp = c.gameObject;
+				m_StayingObject = c.gameObject;
 				m_DelegateStay(c.gameObject);
 
 				if (m_NeedDeactivation)

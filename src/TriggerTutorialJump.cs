@@ -63,10 +63,10 @@ public class TriggerTutorialJump : CollectableBase
 			}
 			else
 			{
-				CustomCharacterMotor charMotorPlayer = App.m_Instance.Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>();
+				CustomCharacterMotor mainPlayerMotor = App.m_Instance.Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>();
 				// Non slow-down zones just record whether the main player made its first jump
 				// while inside.
-				if (charMotorPlayer.m_FirstJump == true)
+				if (mainPlayerMotor.m_FirstJump == true)
 					m_JumpDoneInArea = true;
 			}
 		}

@@ -13,7 +13,7 @@ public class TriggerWow : CollectableBase
 
 	[HideInInspector]
 	public bool enabledFromPrefab = false;
-	bool m_nowIgnore = false;
+	bool m_AlreadyShown = false;
 
 	/// <summary>
 	/// Static, so the 1-second gap between popups holds across all instances.
@@ -42,7 +42,7 @@ public class TriggerWow : CollectableBase
 		m_MessageText = transform.GetChild(0).GetChild(0).GetComponent<Text>();
 		m_MessageText.gameObject.SetActive (false);
 
-		m_nowIgnore = false;
+		m_AlreadyShown = false;
 	}
 
 	/// <summary>
@@ -51,14 +51,14 @@ public class TriggerWow : CollectableBase
 	/// </summary>
 	protected override void ActionEnter(GameObject player)
 	{
-		if (player.tag != "Player" || LevelTutorial.IsTutorialEnabled(-1) || m_nowIgnore || App.m_Instance.Get<LevelGeneration>().GetLevelIndex() <= 1 || DateTime.Now.Subtract(m_TimeLastWowDone).TotalSeconds < 1.0)
+		if (player.tag != "Player" || LevelTutorial.IsTutorialEnabled(-1) || m_AlreadyShown || App.m_Instance.Get<LevelGeneration>().GetLevelIndex() <= 1 || DateTime.Now.Subtract(m_TimeLastWowDone).TotalSeconds < 1.0)
 		{
 			Destroy(gameObject);
 			return;
 		}	
 
 		m_TimeLastWowDone = DateTime.Now;
-		m_nowIgnore = true;
+		m_AlreadyShown = true;
 		StartCoroutine (MakeSoundAndText (player));
 	}
 
