@@ -145,10 +145,10 @@ public class CollectableBase : GenerationObject
     /// </summary>
     void OnDisable()
     {
-        MoveTowardsTransform mt = GetComponent<MoveTowardsTransform>();
-        if (mt != null)
+        MoveTowardsTransform mover = GetComponent<MoveTowardsTransform>();
+        if (mover != null)
         {
-            Destroy(mt);
+            Destroy(mover);
         }
     }
 

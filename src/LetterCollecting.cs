@@ -109,11 +109,6 @@ public class LetterCollecting : MainComponent
 	{
 		int nextLetterId = m_CollectedLetters.Count;
 		char[] letters = m_CollectingWord.ToCharArray();
-		string oldLetters = string.Empty;
-		foreach(char l in m_CollectedLetters)
-		{
-			oldLetters += l;
-		}
 
 		Transform player = Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().transform;
 
@@ -246,12 +241,12 @@ public class LetterCollecting : MainComponent
 	{
 		m_CollectedLetters.Add(letter);
 		char[] letters = m_CollectingWord.ToCharArray();
-		string oldLetters = string.Empty;
+		string collectedLetters = string.Empty;
 		foreach(char l in m_CollectedLetters)
 		{
-			oldLetters += l;
+			collectedLetters += l;
 		}
-		Debug.Log("Collected letters:  " + oldLetters + " " + DateTime.Now.TimeOfDay);
+		Debug.Log("Collected letters:  " + collectedLetters + " " + DateTime.Now.TimeOfDay);
 		for(int i = 0; i < letters.Length; i++)
 		{
 			// collect letter
