@@ -15,10 +15,10 @@ public class DailyTaskBase
     public int m_NeededTriggerCount;
     public int m_TriggerCount;
 
-    public DailyTaskBase(TaskAction ta, TaskCheckType tct)
+    public DailyTaskBase(TaskAction action, TaskCheckType checkType)
     {
-        m_ActionTrigger = ta;
-        m_CheckType = tct;
+        m_ActionTrigger = action;
+        m_CheckType = checkType;
         // Reward, name and needed count come from config for the action.
         DailyTaskConfigItem config = Defaults.GetDailyTask(m_ActionTrigger);
         this.m_TaskReward = config.reward.value;

@@ -96,11 +96,11 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
     /// Adds count to every task whose action matches; instant-check tasks are checked on every
     /// call, even when their action did not match.
     /// </summary>
-    public void Trigger( TaskAction ta, int count = 1)
+    public void Trigger( TaskAction action, int count = 1)
     {
         for (int i = 0; i < m_CurrentTasks.Count; i++)
         {
-            if(ta == m_CurrentTasks[i].m_ActionTrigger)
+            if(action == m_CurrentTasks[i].m_ActionTrigger)
                 m_CurrentTasks[i].Trigger(count);
 
             if (m_CurrentTasks[i].m_CheckType == TaskCheckType.InstantCheck)
@@ -112,14 +112,14 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
     }
 
     /// <summary>
-    /// Checks only the tasks whose check type matches tcs, so instant and finish tasks are
+    /// Checks only the tasks whose check type matches checkType, so instant and finish tasks are
     /// evaluated at different moments.
     /// </summary>
-    public void CheckForRewards(TaskCheckType tcs)
+    public void CheckForRewards(TaskCheckType checkType)
     {
         for (int i = 0; i < m_CurrentTasks.Count; i++)
         {
-            if(tcs == m_CurrentTasks[i].m_CheckType)
+            if(checkType == m_CurrentTasks[i].m_CheckType)
             {
                 m_CurrentTasks[i].CheckForReward();
             }
@@ -182,7 +182,7 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
         {
             // Copy of i so each click lambda keeps its own index instead of the loop variable's
             // final value.
-            int temp = i;
+            int index = i;
 
             if(callerParent != null) {
                 m_SuggesterTask = new TaskObject(parent.Find("Task" + (callerParent != null ? 0 : i).ToString()));
@@ -190,11 +190,11 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
                 m_TaskButtons[i] = new TaskObject(parent.Find("Task" + (callerParent != null ? 0 : i).ToString()));
             }
 
-            Button test = (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_ClaimState.GetComponent<Button>();
+            Button claimButton = (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_ClaimState.GetComponent<Button>();
             // Clears old listeners so calling this again does not claim the same reward twice per
             // click.
-            test.onClick.RemoveAllListeners();
-            test.onClick.AddListener(() => { ClaimReward(temp, callerParent); });
+            claimButton.onClick.RemoveAllListeners();
+            claimButton.onClick.AddListener(() => { ClaimReward(index, callerParent); });
         }
     }
 
@@ -231,7 +231,7 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
         for (int i = startIndex; i < taskCountToShow; i++)
         {
             (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_TaskName.text    = m_CurrentTasks[i].m_TaskName;
-            (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_TaskRewad.text   = "x" + m_CurrentTasks[i].m_TaskReward.ToString();
+            (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_TaskReward.text  = "x" + m_CurrentTasks[i].m_TaskReward.ToString();
             (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_StatusState.text = m_CurrentTasks[i].m_TriggerCount + " / " + m_CurrentTasks[i].m_NeededTriggerCount;
          
             (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_StatusState.gameObject.SetActive(m_CurrentTasks[i].m_TaskState == TaskCurrentState.ProgressState);
@@ -278,15 +278,12 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
     /// </summary>
     private void DiamondFlyAnimation(int i, Transform callerParent = null)
     {
-        var go = (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_Particle.GetComponent<TweenPosition>();
+        var flyTween = (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_Particle.GetComponent<TweenPosition>();
 
-        Vector3 initialPos = Vector3.zero;
-        initialPos                  = (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_DoneState.transform.position;
+        flyTween.from               = (callerParent ? m_SuggesterTask : m_TaskButtons[i]).m_DoneState.transform.position;
+        flyTween.to                 = Get<HUD>().GetDiamonPanel().transform.position + new Vector3(0, 0, -200);
 
-        go.from                     = initialPos;
-        go.to                       = Get<HUD>().GetDiamonPanel().transform.position + new Vector3(0, 0, -200);
-
-        go.gameObject.SetActive     ( true );
+        flyTween.gameObject.SetActive ( true );
     }
     
     // refresh current tasks and variables
@@ -303,16 +300,16 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
             {
                 List<int> values            = Get<Defaults>().GetDailyTasksValues(i);
      
-                TaskAction  ta              = (TaskAction)values[0];
+                TaskAction  action          = (TaskAction)values[0];
                 int triggerCount            = values[1];
                 TaskCurrentState state      = (TaskCurrentState)values[2];
                 TaskCheckType checkType     = (TaskCheckType)values[3];
 
-                DailyTaskBase dtb           = new DailyTaskBase( ta, checkType );
-                dtb.m_TaskState             = state;
-                dtb.m_TriggerCount          = triggerCount;
+                DailyTaskBase task          = new DailyTaskBase( action, checkType );
+                task.m_TaskState            = state;
+                task.m_TriggerCount         = triggerCount;
            
-                m_CurrentTasks.Add(dtb);
+                m_CurrentTasks.Add(task);
             }
         }   
         else 
@@ -321,14 +318,14 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
             // the template values.
             Debug.Log("DAILY TASKS: NewDay.IsNewDay()");
             // get random numbers
-            List<int> numbs         = GetRandomNumbers();
+            List<int> taskIds       = GetRandomNumbers();
 
             // refresh current tasks    
             m_CurrentTasks.Clear    ();
-            m_CurrentTasks.Add      ( m_AllTasks[numbs[0]].Clone() );
-            m_CurrentTasks.Add      ( m_AllTasks[numbs[1]].Clone() );
-            m_CurrentTasks.Add      ( m_AllTasks[numbs[2]].Clone() );
-            m_CurrentTasks.Add      ( m_AllTasks[numbs[3]].Clone() );
+            m_CurrentTasks.Add      ( m_AllTasks[taskIds[0]].Clone() );
+            m_CurrentTasks.Add      ( m_AllTasks[taskIds[1]].Clone() );
+            m_CurrentTasks.Add      ( m_AllTasks[taskIds[2]].Clone() );
+            m_CurrentTasks.Add      ( m_AllTasks[taskIds[3]].Clone() );
           
             // Stores the pick time before saving so the next launch on the same day takes the
             // restore branch.
@@ -362,27 +359,27 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
     private List<int> GetRandomNumbers()
     {
         List<int> numbers       = new List<int>(4);
-        int tempMinId           = 0;
+        int minId               = 0;
 
         if( !Get<Defaults>().IsRabbitHoleEnabled() )  {
             // Without the rabbit hole, indexes 0 and 1 (the endless-level tasks) are excluded.
-            tempMinId           = 2;
+            minId               = 2;
         }
 
         // Integer Random.Range excludes its upper bound: with 7 tasks and min 2 the range is 2..6,
         // five values, so four distinct picks exist and the redraw loop can end.
-        numbers.Add             ( Random.Range ( tempMinId, m_AllTasks.Count) );
+        numbers.Add             ( Random.Range ( minId, m_AllTasks.Count) );
 
         for (int i = 1; i < 4; i++)
         {
-            int b = Random.Range( tempMinId, m_AllTasks.Count );
+            int taskId = Random.Range( minId, m_AllTasks.Count );
 
-            while (numbers.Contains(b))
+            while (numbers.Contains(taskId))
             {
-                b = Random.Range( tempMinId, m_AllTasks.Count);
+                taskId = Random.Range( minId, m_AllTasks.Count);
             }
 
-            numbers.Add( b );            
+            numbers.Add( taskId );            
         }
 
         return numbers;       
@@ -422,7 +419,7 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
     private struct TaskObject {
         public Transform    m_Parent;
         public Text         m_TaskName;
-        public Text         m_TaskRewad;
+        public Text         m_TaskReward;
         public Text         m_StatusState;
         public GameObject   m_ClaimState;
         public GameObject   m_DoneState;
@@ -431,7 +428,7 @@ public class DialogDailyTasks : DialogSideTransitionComponentBase
         public TaskObject(Transform parent) {
             m_Parent        = parent;
             m_TaskName      = m_Parent.transform.Find("TaskName").GetComponent<Text>();
-            m_TaskRewad     = m_Parent.transform.Find("Reward").GetComponent<Text>();
+            m_TaskReward    = m_Parent.transform.Find("Reward").GetComponent<Text>();
             m_StatusState   = m_Parent.transform.Find("Status").GetComponent<Text>();
             m_ClaimState    = m_Parent.transform.Find("Claim").gameObject;
             m_DoneState     = m_Parent.transform.Find("Done").gameObject;
