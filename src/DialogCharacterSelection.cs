@@ -91,7 +91,7 @@ public class DialogCharacterSelection : DialogSideTransitionComponentBase
         {
             // Copied into a local so each listener captures its own index instead of the shared
             // loop variable.
-            int temp = i;
+            int index = i;
             // Children must be named "Character0" to "CharacterN-1", one for every entry in
             // m_Players, or Find returns null and this throws.
             Transform child = content.transform.Find("Character" + i);
@@ -107,10 +107,10 @@ public class DialogCharacterSelection : DialogSideTransitionComponentBase
             Button buyButton = csb.m_BuyButton.transform.Find("BuyButton").GetComponent<Button>();
             // Listeners are cleared first so calling this again does not stack duplicate handlers.
             buyButton.onClick.RemoveAllListeners();
-            buyButton.onClick.AddListener(() => { BuyCharacter(temp); });
+            buyButton.onClick.AddListener(() => { BuyCharacter(index); });
             Button selectButton = csb.m_SelectButton.GetComponent<Button>();
             selectButton.onClick.RemoveAllListeners();
-            selectButton.onClick.AddListener(() => { ChangeCharacter(temp); });
+            selectButton.onClick.AddListener(() => { ChangeCharacter(index); });
             m_Buttons.Add(csb);
         }
     }
@@ -120,11 +120,11 @@ public class DialogCharacterSelection : DialogSideTransitionComponentBase
         string key = GetKeyByID(id);
         bool isPurchased = Defaults.GetItemCount(key) > 0;
         bool inUse = Defaults.IsItemInUse(key);
-        int diamondPrice = Defaults.GetItemAlternativePrice(key);
+        int tokenPrice = Defaults.GetItemAlternativePrice(key);
         // The character index is cast straight to CurrencyTypes, so the order of m_Players must
         // match the currency enum: character 2 is paid in currency value 2.
-        int currPrice = Defaults.GetCurrencyCount((CurrencyTypes)id);
-        int price = Defaults.GetItemPrice(key);
+        int tokenCount = Defaults.GetCurrencyCount((CurrencyTypes)id);
+        int diamondPrice = Defaults.GetItemPrice(key);
 
         m_Buttons[id].m_ModelAnimator.SetBool("Wave", inUse);
 
@@ -137,19 +137,19 @@ public class DialogCharacterSelection : DialogSideTransitionComponentBase
             // When the character's token count is below the token price, the gem price is shown;
             // once enough tokens are held, an "Unlock" label replaces it. For example, 3 tokens
             // against a price of 10 shows a red "3 / 10" with the gem price.
-            m_Buttons[id].m_DiamondPriceText.gameObject.SetActive(currPrice < diamondPrice);
-            m_Buttons[id].m_DiamondIcon.gameObject.SetActive(currPrice < diamondPrice);
-            m_Buttons[id].m_UnlockText.gameObject.SetActive(currPrice >= diamondPrice);
-            m_Buttons[id].m_PriceText.text = (currPrice >= diamondPrice ? currPrice.ToString() : "<color=red>" + currPrice + "</color>") + " / " + (diamondPrice);
-            m_Buttons[id].m_DiamondPriceText.text = price.ToString();
-            m_Buttons[id].m_DiamondPriceText.color = Defaults.GetDiamondCount() >= price ? Color.white : Color.red;
-            m_Buttons[id].m_DiamondPriceText.GetComponent<Outline>().effectColor = (Defaults.GetDiamondCount() >= price ? new Color(0.0039215686274509803921568627451f, 0.3019607843137254901960784313725f, 0f) : new Color(0.3019607843137254901960784313725f, 1f, 0f));
+            m_Buttons[id].m_DiamondPriceText.gameObject.SetActive(tokenCount < tokenPrice);
+            m_Buttons[id].m_DiamondIcon.gameObject.SetActive(tokenCount < tokenPrice);
+            m_Buttons[id].m_UnlockText.gameObject.SetActive(tokenCount >= tokenPrice);
+            m_Buttons[id].m_PriceText.text = (tokenCount >= tokenPrice ? tokenCount.ToString() : "<color=red>" + tokenCount + "</color>") + " / " + (tokenPrice);
+            m_Buttons[id].m_DiamondPriceText.text = diamondPrice.ToString();
+            m_Buttons[id].m_DiamondPriceText.color = Defaults.GetDiamondCount() >= diamondPrice ? Color.white : Color.red;
+            m_Buttons[id].m_DiamondPriceText.GetComponent<Outline>().effectColor = (Defaults.GetDiamondCount() >= diamondPrice ? new Color(0.0039215686274509803921568627451f, 0.3019607843137254901960784313725f, 0f) : new Color(0.3019607843137254901960784313725f, 1f, 0f));
         }
     }
 
-    private void ShowEffect(int ID)
+    private void ShowEffect(int id)
     {
-        GameObject particle = m_Dialog.transform.Find("ScrollRect/Content/Character"+ ID + "/Particle").gameObject;
+        GameObject particle = m_Dialog.transform.Find("ScrollRect/Content/Character"+ id + "/Particle").gameObject;
         particle.SetActive(true);
 
         StartCoroutine(Get<Prefabs>().DeactivateAfterTime(particle, 2));
@@ -161,7 +161,7 @@ public class DialogCharacterSelection : DialogSideTransitionComponentBase
     {
         Get<Sounds>().PlaySound(SoundClips.ButtonClick);
 
-        int DiamondPrice = Defaults.GetItemPrice(GetKeyByID(id));
+        int diamondPrice = Defaults.GetItemPrice(GetKeyByID(id));
         int inGamePrice = Defaults.GetItemAlternativePrice(GetKeyByID(id));
 
         // Tokens are tried first; gems are only charged when ChangeCurrency refuses, so a player
@@ -183,7 +183,7 @@ public class DialogCharacterSelection : DialogSideTransitionComponentBase
             TabTale.Plugins.PSDK.PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "PurchasedBy", "Collectibles");
         }
         else 
-        if (Defaults.ChangeDiamonds(-DiamondPrice))
+        if (Defaults.ChangeDiamonds(-diamondPrice))
         {
             Defaults.IncreaseItemCount(GetKeyByID(id), 1);
             ChangeCharacter(id);

@@ -82,7 +82,7 @@ public class DialogCollections : DialogSideTransitionComponentBase
 
         // The end index is exclusive, so collections 0 to 4 are handled.
         int iteratorStartIndex = 0;
-        int iteratorEndIndex = 5;
+        int iteratorEndIndex = Constants.m_CollectionCount;
         if (callerParent)
         {
             parentCollection = callerParent;
@@ -97,7 +97,7 @@ public class DialogCollections : DialogSideTransitionComponentBase
         {
             // Per-iteration copies so the click lambdas capture this collection and slot, not the
             // final loop values.
-            int tempvalue1 = i;
+            int collectionId = i;
             PotionCollection pc = new PotionCollection();
             if (!callerParent)
             {
@@ -110,20 +110,20 @@ public class DialogCollections : DialogSideTransitionComponentBase
 
             if (!callerParent)
             {
-                Text mainSlotDisabledPrice = pc.m_PotionEnabled.transform.Find("Button/Price").GetComponent<Text>();
-
-                int itemPrice = Defaults.GetCollectionTradePrice(i);
-
-                mainSlotDisabledPrice.text = itemPrice.ToString();
-            }
-
-            if (!callerParent)
-            {
-                Text mainSlotEnabledPrice = pc.m_PotionDisabled.transform.Find("Price").GetComponent<Text>();
+                Text mainSlotEnabledPrice = pc.m_PotionEnabled.transform.Find("Button/Price").GetComponent<Text>();
 
                 int itemPrice = Defaults.GetCollectionTradePrice(i);
 
                 mainSlotEnabledPrice.text = itemPrice.ToString();
+            }
+
+            if (!callerParent)
+            {
+                Text mainSlotDisabledPrice = pc.m_PotionDisabled.transform.Find("Price").GetComponent<Text>();
+
+                int itemPrice = Defaults.GetCollectionTradePrice(i);
+
+                mainSlotDisabledPrice.text = itemPrice.ToString();
             }
             else
             {
@@ -131,23 +131,23 @@ public class DialogCollections : DialogSideTransitionComponentBase
 
                 
                 // The suggester layout shows a multiplier prefix instead of a plain number.
-                string arrow = " x ";
+                string prefix = " x ";
                 int itemPrice = Defaults.GetCollectionTradePrice(i);
 
-                mainSlotPrice.text = arrow + itemPrice.ToString();
+                mainSlotPrice.text = prefix + itemPrice.ToString();
             }
 
             Button b = pc.m_PotionEnabled.GetComponent<Button>();
             b.onClick.RemoveAllListeners();
             b.onClick.AddListener(() =>
             {
-                SellPotion(tempvalue1, callerParent);
+                SellPotion(collectionId, callerParent);
             });
 
             // Every collection has exactly four slots, named "Slot0" to "Slot3".
-            for (int j = 0; j < 4; j++)
+            for (int j = 0; j < Constants.m_CollectionItemCount; j++)
             {
-                int tempValue2 = j;
+                int slotId = j;
                 GameObject collectItem = parentCollection.Find("Collection" + i + "/Slot" + j).gameObject;
                 int itemPrice = Defaults.GetItemPrice("Collection_" + i + "_Item_" + j);
 
@@ -159,7 +159,7 @@ public class DialogCollections : DialogSideTransitionComponentBase
                 b.onClick.RemoveAllListeners();
                 b.onClick.AddListener(() =>
                 {
-                    BuyItem(tempvalue1, tempValue2, callerParent);
+                    BuyItem(collectionId, slotId, callerParent);
                 });
                 
             }
@@ -183,7 +183,7 @@ public class DialogCollections : DialogSideTransitionComponentBase
     /// </summary>
     public void ApplyData(bool workWithSuggesterItem = false, int itemId = -1)
     {
-        int iteratorEndIndex = 5;
+        int iteratorEndIndex = Constants.m_CollectionCount;
         int iteratorStartIndex = 0;
         if (workWithSuggesterItem) {
             iteratorStartIndex = itemId;
@@ -194,7 +194,7 @@ public class DialogCollections : DialogSideTransitionComponentBase
         {
             int totalPieces = 0;
             int min = int.MaxValue;
-            for (int j = 0; j < 4; j++)
+            for (int j = 0; j < Constants.m_CollectionItemCount; j++)
             {
                 int itemPrice = Defaults.GetItemPrice("Collection_" + i + "_Item_" + j);
                 // A slot's price turns red when the coin balance cannot cover it, even if the slot
@@ -213,7 +213,7 @@ public class DialogCollections : DialogSideTransitionComponentBase
 
                 if (min > itemCount) min = itemCount;
             }
-            (workWithSuggesterItem ? m_SuggesterCollectionItem : m_Collections[i]).SetFullCollection(totalPieces == 4 );
+            (workWithSuggesterItem ? m_SuggesterCollectionItem : m_Collections[i]).SetFullCollection(totalPieces == Constants.m_CollectionItemCount );
         }
     }
 
@@ -245,11 +245,11 @@ public class DialogCollections : DialogSideTransitionComponentBase
         Get<Sounds>().PlaySound(SoundClips.PlayerPickUp);
     }
 
-    void DiamondFlyAnimation(int i, Transform callerParent = null)
+    void DiamondFlyAnimation(int collectionID, Transform callerParent = null)
     {
-        TweenPosition flyGoTween = (callerParent != null ? m_SuggesterCollectionItem : m_Collections[i]).m_ParticleDiamonds.GetComponent<TweenPosition>();
-        Vector3 son = (callerParent != null ? m_SuggesterCollectionItem : m_Collections[i]).m_PotionEnabled.transform.position;
-        flyGoTween.from = son;
+        TweenPosition flyGoTween = (callerParent != null ? m_SuggesterCollectionItem : m_Collections[collectionID]).m_ParticleDiamonds.GetComponent<TweenPosition>();
+        Vector3 startPosition = (callerParent != null ? m_SuggesterCollectionItem : m_Collections[collectionID]).m_PotionEnabled.transform.position;
+        flyGoTween.from = startPosition;
         // The z offset of -200 keeps the flying gems in front of the panel in world space.
         flyGoTween.to = Get<HUD>().GetDiamonPanel().transform.position + new Vector3(0,0,-200);
         flyGoTween.gameObject.SetActive(true);

@@ -211,19 +211,19 @@ public class DialogSuggesterToBuy: DialogSideTransitionComponentBase
 								// Maps panel index to the id passed to ChangeCharacter: index 0
 								// stays 0 and the rest shift up by one (1→2, 2→3), and 3 would
 								// give 4, which is past names.Length, so it becomes 1.
-								int ID = i;
-								if (ID >= 1)
+								int characterId = i;
+								if (characterId >= 1)
 								{
-									ID ++;
+									characterId ++;
 								}
-								if (ID >= names.Length)
+								if (characterId >= names.Length)
 								{
-									ID = 1; 
+									characterId = 1; 
 								}
-								Get<DialogCharacterSelection>().ChangeCharacter (ID);
+								Get<DialogCharacterSelection>().ChangeCharacter (characterId);
 								StartCoroutine(this.HideDialog(1.5f));
 								buyBtn.gameObject.SetActive(false);
-								PSDKWrapper.Instance.LogNonTimedEvent("Game_Transaction", "ItemPurchase", "Character" + Get<DialogCharacterSelection>().GetKeyByID(ID));
+								PSDKWrapper.Instance.LogNonTimedEvent("Game_Transaction", "ItemPurchase", "Character" + Get<DialogCharacterSelection>().GetKeyByID(characterId));
 								PSDKWrapper.Instance.LogNonTimedEvent("Game_Transaction", "Level", (Levels.GetMaxUnlockedLevel() + 1).ToString());
 								PSDKWrapper.Instance.LogNonTimedEvent("Game_Transaction", "PurchasedBy", buyCharacterForAlternativeItems ? "Collectibles" : "Gems");
 							}
@@ -234,9 +234,9 @@ public class DialogSuggesterToBuy: DialogSideTransitionComponentBase
 		}
 	}
 
-	private void ShowCharacterEffect(int ID)
+	private void ShowCharacterEffect(int id)
 	{
-		var effect = this.m_CharactersPanel.transform.FindChild("Character" + ID + "/Particle").gameObject;
+		var effect = this.m_CharactersPanel.transform.FindChild("Character" + id + "/Particle").gameObject;
 		effect.SetActive(true);
 		StartCoroutine(this.Get<Prefabs>().DeactivateAfterTime(effect, 2f));
 		this.Get<Sounds>().PlaySound(SoundClips.PlayerPickUp);
@@ -259,7 +259,7 @@ public class DialogSuggesterToBuy: DialogSideTransitionComponentBase
 		// Stays -1 when none of the first five collections is full, and that -1 is then passed on
 		// as is.
 		int fullCollectionID = -1;
-		for(int id = 0, comlectionCount = 5; id < comlectionCount ; id++)
+		for(int id = 0; id < Constants.m_CollectionCount; id++)
 		{
 			if (Get<DialogCollections>().m_Collections[id].IsFullCollection())
 			{
