@@ -58,8 +58,8 @@ public class DialogFail : DialogSideTransitionComponentBase
         m_FailTimer             = m_WaitForClickOnRvDefaultValue;
 
         // disable surprize box if player is in endless mode
-        bool showSurpizeBox = !Get<Levels>().IsPlayingEndless() && Get<DialogSurprizeBox>().GetCollectedBoxCount() > 0;
-        m_Dialog.transform.Find("SurprizeBox").gameObject.SetActive(showSurpizeBox);
+        bool showSurprizeBox = !Get<Levels>().IsPlayingEndless() && Get<DialogSurprizeBox>().GetCollectedBoxCount() > 0;
+        m_Dialog.transform.Find("SurprizeBox").gameObject.SetActive(showSurprizeBox);
 
         ShowDialog( value );
 
@@ -96,7 +96,7 @@ public class DialogFail : DialogSideTransitionComponentBase
     }
 
     /// <summary>
-    /// Opening waits 3 s in OpenWihDelay; the continue button and pause state are set right away
+    /// Opening waits 3 s in OpenWithDelay; the continue button and pause state are set right away
     /// either way.
     /// </summary>
     public override void ShowDialog ( bool value )
@@ -104,7 +104,7 @@ public class DialogFail : DialogSideTransitionComponentBase
         m_FailTimer             = m_WaitForClickOnRvDefaultValue;
 
         if (value) {
-            StartCoroutine ( OpenWihDelay() );
+            StartCoroutine ( OpenWithDelay() );
         }
         else {
             Get<Sounds>().StopNarration(Narrations.Falling);
@@ -130,13 +130,13 @@ public class DialogFail : DialogSideTransitionComponentBase
        GameObject failAnimation = Get<Prefabs>().m_FailObject;
        failAnimation.SetActive(true);
 
-       Transform HitAnimation = failAnimation.transform.Find("fall");
+       Transform fallAnimation = failAnimation.transform.Find("fall");
 
        string characterId = Get<DialogCharacterSelection>().GetCurrentCharacterID();
 
        // Shows only the child named after the current character; children without "Character" in
        // the name are left alone.
-       foreach(Transform child in HitAnimation)
+       foreach(Transform child in fallAnimation)
        {
            if(child.name.Contains("Character") )
     	   {
@@ -276,15 +276,15 @@ public class DialogFail : DialogSideTransitionComponentBase
     /// </summary>
     private IEnumerator FadeInTimeScale()
     {
-        float curTime = Get<Levels>().IsPlayingEndless() ? Get<EndlessGeneration>().GetTimeScale() :
+        float targetScale = Get<Levels>().IsPlayingEndless() ? Get<EndlessGeneration>().GetTimeScale() :
                                                             Get<LevelGeneration>().GetTimeScale();
 
-        while (Time.timeScale < curTime)
+        while (Time.timeScale < targetScale)
         {
             Time.timeScale += 0.1f;
-            if (Time.timeScale > curTime)
+            if (Time.timeScale > targetScale)
             {
-                 Time.timeScale = curTime;
+                 Time.timeScale = targetScale;
             }
 
             yield return new WaitForSeconds(0.1f);
@@ -430,7 +430,7 @@ public class DialogFail : DialogSideTransitionComponentBase
         }
     }
 
-    IEnumerator OpenWihDelay()
+    IEnumerator OpenWithDelay()
     {
         yield return new WaitForSeconds(3.0f);
         TransitionWindow(true, true, true);

@@ -85,7 +85,7 @@ public class DialogFailed : DialogComponentBase
 		string charID = Get<DialogCharacterSelection>().GetCurrentCharacterID();
 		// Shows only the selected character. This needs at least four entries in m_Players, each
 		// with a matching child under "Characters".
-		for (int index = 0; index < 4; index++)
+		for (int index = 0; index < Constants.m_PlayerCount; index++)
 		{
 			Transform character = m_Dialog.transform.Find ("Characters/" + Get<Prefabs>().m_Players[index].name);
 			character.gameObject.SetActive (character.name == charID);
