@@ -167,7 +167,7 @@ public class DialogFinish : DialogComponentBase
 		}
 		
 		// Unlocks the next level only if it is still locked, so its saved progress is never reset.
-		if (level < 100 && Defaults.GetLevelData(level + 1).status == (int)MatchStatus.Locked)
+		if (level < Constants.m_LevelCount && Defaults.GetLevelData(level + 1).status == (int)MatchStatus.Locked)
 		{
 			Get<Defaults>().ChangeLevelData(level + 1, 0, 0, 
 			                                                 0, MatchStatus.Ready);
@@ -219,7 +219,7 @@ public class DialogFinish : DialogComponentBase
 		twn.method = UITweener.Method.EaseOut;
 	}
 	
-	IEnumerator AnimateFlyingCoins(int countCount)
+	IEnumerator AnimateFlyingCoins(int coinCount)
 	{
 		TweenPosition tap = m_FlyingCoinsParticles.GetComponent<TweenPosition>();
 		tap.from = m_Dialog.transform.Find ("CountEffectStart").position + new Vector3(0.0f, 0.0f, -200.0f);
@@ -346,9 +346,9 @@ public class DialogFinish : DialogComponentBase
 		);
 		
 		m_DoubleScore = m_Dialog.transform.Find ("Progress/DoubleScore").gameObject;
-		Button dobBtn = m_DoubleScore.GetComponent<Button>(); 
-		dobBtn.onClick.RemoveAllListeners();
-		dobBtn.onClick.AddListener(() =>
+		Button doubleBtn = m_DoubleScore.GetComponent<Button>(); 
+		doubleBtn.onClick.RemoveAllListeners();
+		doubleBtn.onClick.AddListener(() =>
 		                            {
 			                        DoubleScore();
 		                            }
@@ -425,7 +425,7 @@ public class DialogFinish : DialogComponentBase
 	{
 		m_PlayDialogSounds = false;
 		Get<Sounds>().PlaySound(SoundClips.ButtonClick);
-		if (level >= 100)
+		if (level >= Constants.m_LevelCount)
 		{
 			GoToMenu();
 			return;
