@@ -56,7 +56,7 @@ public class DialogCharacterSelection : DialogSideTransitionComponentBase
 
         if (value)
         {
-            Get<Notifications>().HideSign(0); // Character-based Notification
+            Get<Notifications>().HideSign((int)NavigationButton.Type.CHARACTER); // Character-based Notification
             m_CloseButton.gameObject.SetActive(true);
         }
         else

@@ -51,7 +51,7 @@ public class DialogCollections : DialogSideTransitionComponentBase
 
         if (value)
         {
-            Get<Notifications>().HideSign(2); // Collection-based Notification
+            Get<Notifications>().HideSign((int)NavigationButton.Type.COLLECTION); // Collection-based Notification
 
             m_CloseButton.gameObject.SetActive(true);
         }
@@ -281,7 +281,7 @@ public class DialogCollections : DialogSideTransitionComponentBase
         {
             m_SuggesterCollectionItem.m_PotionEnabled.SetActive(false);
             StartCoroutine(Get<DialogSuggesterToBuy>().HideDialog(1));
-            Get<Notifications>().HideSign(2);
+            Get<Notifications>().HideSign((int)NavigationButton.Type.COLLECTION);
         }
     }
 

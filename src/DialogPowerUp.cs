@@ -63,7 +63,7 @@ public class DialogPowerUp:DialogSideTransitionComponentBase
 
 		if(value == true)
 		{
-			this.Get<Notifications>().HideSign(1);
+			this.Get<Notifications>().HideSign((int)NavigationButton.Type.POWER_UP);
 			m_CloseButton.gameObject.SetActive(true);
 		}else
 		{
@@ -88,19 +88,19 @@ public class DialogPowerUp:DialogSideTransitionComponentBase
 		{
 			// Local copy so each lambda captures its own power-up instead of the shared loop
 			// variable.
-			PowerUps tempvalaue = i;
+			PowerUps powerUp = i;
 			m_PowerUpLevels[i] = new List<Image>();
 			
 			Transform levels = powers.transform.Find("Power" + i + "/Levels");
 			m_PowerUpLevels[i].AddRange(levels.Cast<Transform>().Select(t =>t.GetComponent<Image>()).ToArray());
 			
-			Button b1 = powers.transform.Find("Power" + i + "/BuyGold").GetComponent<Button>();
-			b1.onClick.RemoveAllListeners();
-			b1.onClick.AddListener(() => BuyWithGold(tempvalaue, null));
+			Button goldButton = powers.transform.Find("Power" + i + "/BuyGold").GetComponent<Button>();
+			goldButton.onClick.RemoveAllListeners();
+			goldButton.onClick.AddListener(() => BuyWithGold(powerUp, null));
 			
-			Button b2 = powers.transform.Find("Power" + i + "/BuyDiamonds").GetComponent<Button>();
-			b2.onClick.RemoveAllListeners();
-			b2.onClick.AddListener(() => BuyWithDiamonds(tempvalaue, null));
+			Button diamondButton = powers.transform.Find("Power" + i + "/BuyDiamonds").GetComponent<Button>();
+			diamondButton.onClick.RemoveAllListeners();
+			diamondButton.onClick.AddListener(() => BuyWithDiamonds(powerUp, null));
 		}
 	}
 
@@ -111,34 +111,34 @@ public class DialogPowerUp:DialogSideTransitionComponentBase
 	/// </summary>
 	public void SetPowerUpsColors(Transform useCustomParent = null)
 	{ 
-		Dictionary<PowerUps, List<Image>> levelsar = m_PowerUpLevels;
+		Dictionary<PowerUps, List<Image>> levelImages = m_PowerUpLevels;
 			if(useCustomParent)
 			{
-				levelsar = new Dictionary<PowerUps, List<Image>>();
+				levelImages = new Dictionary<PowerUps, List<Image>>();
 				
 				Transform powers = useCustomParent;
 				for(PowerUps i = PowerUps.Magnet; (int)i < 4; i++)
 				{
-					PowerUps tempvalaue = i;
-					levelsar.Add(i,new List<Image>());
+					PowerUps powerUp = i;
+					levelImages.Add(i,new List<Image>());
 					
 					Transform levels = powers.transform.Find("Power" + i + "/Levels");
-					levelsar[i].AddRange(levels.Cast<Transform>().Select(t =>t.GetComponent<Image>()).ToArray());
+					levelImages[i].AddRange(levels.Cast<Transform>().Select(t =>t.GetComponent<Image>()).ToArray());
 					
-					Button b1 = powers.transform.Find("Power" + i + "/BuyGold").GetComponent<Button>();
-					b1.onClick.RemoveAllListeners();
-					b1.onClick.AddListener(() => BuyWithGold(tempvalaue, useCustomParent));
+					Button goldButton = powers.transform.Find("Power" + i + "/BuyGold").GetComponent<Button>();
+					goldButton.onClick.RemoveAllListeners();
+					goldButton.onClick.AddListener(() => BuyWithGold(powerUp, useCustomParent));
 					
-					Button b2 = powers.transform.Find("Power" + i + "/BuyDiamonds").GetComponent<Button>();
-					b2.onClick.RemoveAllListeners();
-					b2.onClick.AddListener(() => BuyWithDiamonds(tempvalaue, useCustomParent));
+					Button diamondButton = powers.transform.Find("Power" + i + "/BuyDiamonds").GetComponent<Button>();
+					diamondButton.onClick.RemoveAllListeners();
+					diamondButton.onClick.AddListener(() => BuyWithDiamonds(powerUp, useCustomParent));
 				}
 			}
 		
-		Color c = Color.green;
+		Color filledColor = Color.green;
 		if(useCustomParent)
 		{
-			c = Color.red;
+			filledColor = Color.red;
 		}
 		
 		for(PowerUps i = PowerUps.Magnet; (int)i < 4; i++)
@@ -147,16 +147,16 @@ public class DialogPowerUp:DialogSideTransitionComponentBase
 
 			int currentPowerUpLevel = Defaults.GetCurrentPowerUpLevel(charID, i);
 			
-			for(int j = 0; j < levelsar[i].Count; j++)
+			for(int j = 0; j < levelImages[i].Count; j++)
 			{
 				// Levels are indexed from zero, so current level 2 fills pips 0, 1 and 2.
-				levelsar[i][j].color = j <= currentPowerUpLevel?c:Color.white;
+				levelImages[i][j].color = j <= currentPowerUpLevel?filledColor:Color.white;
 				
 				// In the popup, filled pips are red and the first unfilled pip right after them
 				// turns green to mark the next upgrade.
-				if(useCustomParent && j > 0 && levelsar[i][j-1].color == c && levelsar[i][j].color == Color.white)
+				if(useCustomParent && j > 0 && levelImages[i][j-1].color == filledColor && levelImages[i][j].color == Color.white)
 				{
-					levelsar[i][j].color = Color.green;
+					levelImages[i][j].color = Color.green;
 				}
 			}
 		}
@@ -292,7 +292,7 @@ public class DialogPowerUp:DialogSideTransitionComponentBase
 		}
 		// Clones the hidden particle template in place so the template itself stays reusable; the
 		// clone is removed after 2 seconds.
-		particles = (GameObject)(GameObject.Instantiate(particles, particles.transform.position, Quaternion.identity));
+		particles = GameObject.Instantiate(particles, particles.transform.position, Quaternion.identity);
 		particles.SetActive(true);
 		GameObject.Destroy(particles, 2);
 		
@@ -308,14 +308,14 @@ public class DialogPowerUp:DialogSideTransitionComponentBase
 	{
 		this.Get<Sounds>().PlaySound(SoundClips.ButtonClick);
 		
-		string characetID = this.Get<DialogCharacterSelection>().GetCurrentCharacterID();
-		int price = Defaults.GetUpgradePowerUpGoldPrice(characetID, powerupID);
+		string characterID = this.Get<DialogCharacterSelection>().GetCurrentCharacterID();
+		int price = Defaults.GetUpgradePowerUpGoldPrice(characterID, powerupID);
 
 		if(this.Get<Defaults>().ChangeCoins(-price))
 		{
 			// The level is raised before it is read so the analytics label carries the new level.
-			Defaults.IncreasePowerUpLevel(characetID, powerupID);		
-			int level = Defaults.GetCurrentPowerUpLevel(characetID, powerupID);
+			Defaults.IncreasePowerUpLevel(characterID, powerupID);		
+			int level = Defaults.GetCurrentPowerUpLevel(characterID, powerupID);
 			PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "ItemPurchase", "PowerUp" + m_PowerUpNames[(int)powerupID]+"_Lvl"+level);
 			PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction","Level",(Levels.GetMaxUnlockedLevel()+1).ToString());
 			PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction","PurchasedBy","Coins");
@@ -349,14 +349,14 @@ public class DialogPowerUp:DialogSideTransitionComponentBase
 	{
 		this.Get<Sounds>().PlaySound(SoundClips.ButtonClick);
 		
-		string characetID = this.Get<DialogCharacterSelection>().GetCurrentCharacterID();
-		int price = Defaults.GetUpgradePowerUpDiamondPrice(characetID, powerupID);
+		string characterID = this.Get<DialogCharacterSelection>().GetCurrentCharacterID();
+		int price = Defaults.GetUpgradePowerUpDiamondPrice(characterID, powerupID);
 
 		if(Defaults.ChangeDiamonds(-price))
 		{
-			Defaults.IncreasePowerUpLevel(characetID, powerupID);		
+			Defaults.IncreasePowerUpLevel(characterID, powerupID);		
 			
-			int level = Defaults.GetCurrentPowerUpLevel(characetID, powerupID);
+			int level = Defaults.GetCurrentPowerUpLevel(characterID, powerupID);
 			PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction", "ItemPurchase", "PowerUp" + m_PowerUpNames[(int)powerupID]+"_Lvl"+level);
 			PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction","Level",(Levels.GetMaxUnlockedLevel()+1).ToString());
 			PsdkSingleton<PSDKWrapper>.Instance.LogNonTimedEvent("Game_Transaction","PurchasedBy","Gems");
