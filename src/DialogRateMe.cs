@@ -35,9 +35,9 @@ public class DialogRateMe:DialogSideTransitionComponentBase
 	public void DebugShowForce()
 	{
 		PlayerPrefs.SetInt("RateDontAskAgain", 0);
-		var arraySomething = (m_ShowDialogBeforeLevels ?? new string[0]).ToList();
-		arraySomething.Add((this.Get<LevelGeneration>().GetLevelIndex() + 1).ToString());
-		m_ShowDialogBeforeLevels = arraySomething.ToArray();
+		var levels = (m_ShowDialogBeforeLevels ?? new string[0]).ToList();
+		levels.Add((this.Get<LevelGeneration>().GetLevelIndex() + 1).ToString());
+		m_ShowDialogBeforeLevels = levels.ToArray();
 		ShowDialog(true);
 	}
 
@@ -75,18 +75,17 @@ public class DialogRateMe:DialogSideTransitionComponentBase
 	/// </summary>
 	public bool ShouldShowRateDialog()
 	{
-		bool dialogShouldBeClosed = true; //Meant to be a truthy var (by default, bool vars are falsy).
-		dialogShouldBeClosed = PlayerPrefs.GetInt("RateDontAskAgain", 0) == 0;
-		if(dialogShouldBeClosed)
+		bool shouldShow = PlayerPrefs.GetInt("RateDontAskAgain", 0) == 0;
+		if(shouldShow)
 		{
 			if(m_ShowDialogBeforeLevels == null)
 			{
 				m_ShowDialogBeforeLevels = PSDKWrapper.GetGameLevelData("RateDialogAfterLevel");
 			}
-			dialogShouldBeClosed = m_ShowDialogBeforeLevels.Any(t => t == (this.Get<LevelGeneration>().GetLevelIndex() + 1).ToString());
+			shouldShow = m_ShowDialogBeforeLevels.Any(t => t == (this.Get<LevelGeneration>().GetLevelIndex() + 1).ToString());
 		}
 
-		return dialogShouldBeClosed;
+		return shouldShow;
 	}
 	
 	void FindUIElements()
