@@ -148,8 +148,6 @@ public class DialogWorldSelection : DialogComponentBase
 		Get<HUD>().EnableNavigation(false);
 		// The level is treated as 1-based here, so level 1 refreshes button 0.
 		ApplyLevelVisual(level - 1);
-		// Captured for the fade callbacks, which run later.
-		int tempLevel = level;
 
 		Get<GUIFader>().SetFadeToAlpha();
 
@@ -176,24 +174,24 @@ public class DialogWorldSelection : DialogComponentBase
 				Get<DialogSuggesterToBuy>().ShowDialog(true);
 				Get<DialogSuggesterToBuy>().SetActionAfterDialog(()=>
 				{
-					OpenMapForNextLevelMovePinToLevel(tempLevel);
+					OpenMapForNextLevelMovePinToLevel(level);
 				});
 			}
 			else
 			{
-				OpenMapForNextLevelMovePinToLevel(tempLevel);
+				OpenMapForNextLevelMovePinToLevel(level);
 			}
 		});
 	}
 
-	void OpenMapForNextLevelMovePinToLevel(int tempLevel)
+	void OpenMapForNextLevelMovePinToLevel(int level)
 	{
-		MovePinToLevel(tempLevel, ()=>
+		MovePinToLevel(level, ()=>
 		{
 			Get<GUIFader>().SetFadeToBlack();
 			Get<GUIFader>().SetFadeEndDelegate(()=>
 			{
-				m_App.ShowInterstitialAndLoadLevel(tempLevel);
+				m_App.ShowInterstitialAndLoadLevel(level);
 			});
 		});
 	}
@@ -225,7 +223,6 @@ public class DialogWorldSelection : DialogComponentBase
 	{
 		float dialogWidth = m_Dialog.GetComponent<RectTransform>().rect.size.x;
 		float contentWidth = m_Dialog.transform.Find("Content").GetComponent<RectTransform>().rect.width;
-		float onePointWidth = dialogWidth/2f;
 		float targetScroll = m_Buttons[m_LastPlayed].GetComponent<RectTransform>().anchoredPosition.x / contentWidth;
 		float targetLevelPosition = (targetScroll - (dialogWidth/2f - targetScroll*dialogWidth)/contentWidth);
 		
@@ -236,17 +233,16 @@ public class DialogWorldSelection : DialogComponentBase
 	{
 		float dialogWidth = m_Dialog.GetComponent<RectTransform>().rect.size.x;
 		float contentWidth = m_Dialog.transform.Find("Content").GetComponent<RectTransform>().rect.width;
-		float onePointWidth = dialogWidth/2f;
 		float targetScroll = m_Buttons[m_LastPlayed].GetComponent<RectTransform>().anchoredPosition.x / contentWidth;
 		float targetLevelPosition = (targetScroll - (dialogWidth/2f - targetScroll*dialogWidth)/contentWidth);
 		
-		float currentScrollNomalized = m_Dialog.GetComponent<ScrollRect>().horizontalNormalizedPosition;
+		float currentScrollNormalized = m_Dialog.GetComponent<ScrollRect>().horizontalNormalizedPosition;
 		// Moves by at most one third of the normalized range per second.
-		m_Dialog.GetComponent<ScrollRect>().horizontalNormalizedPosition = Mathf.MoveTowards(currentScrollNomalized, targetLevelPosition, Time.deltaTime/3f);
+		m_Dialog.GetComponent<ScrollRect>().horizontalNormalizedPosition = Mathf.MoveTowards(currentScrollNormalized, targetLevelPosition, Time.deltaTime/3f);
 
 		// Also stops once the view is clamped against either end, because an out-of-range target
 		// could never be reached.
-		if (Mathf.Abs(currentScrollNomalized - targetLevelPosition) < 0.005f || (currentScrollNomalized<=0 && targetLevelPosition<=0) || (currentScrollNomalized>=1 && targetLevelPosition>=1))
+		if (Mathf.Abs(currentScrollNormalized - targetLevelPosition) < 0.005f || (currentScrollNormalized<=0 && targetLevelPosition<=0) || (currentScrollNormalized>=1 && targetLevelPosition>=1))
 			m_MovingToMap = false;
 	}
 
@@ -267,11 +263,11 @@ public class DialogWorldSelection : DialogComponentBase
 
 	//---------------------------------------------------------------------------------------------------
 	// when pressed level - move pin below it
-	void MovePinToLevel(int lvl, UITweener.OnFinished del=null)
+	void MovePinToLevel(int level, UITweener.OnFinished del=null)
 	{
 		TweenAnchorPosition pinForwardTween = m_Pin.GetComponent<TweenAnchorPosition>();
 		pinForwardTween.from = m_Pin.anchoredPosition;
-		pinForwardTween.to = m_Buttons[lvl].GetComponent<RectTransform>().anchoredPosition + new Vector2(0, 150);
+		pinForwardTween.to = m_Buttons[level].GetComponent<RectTransform>().anchoredPosition + new Vector2(0, 150);
 
 
 		// The handler clears itself after one run, so a later tween without a callback does not
@@ -309,20 +305,20 @@ public class DialogWorldSelection : DialogComponentBase
 		m_Buttons[ m_LastPlayed ].GetComponent<RectTransform>().GetWorldCorners(selectedLVLWorldSpace);
 
 		// calculate the visibility of current selected pin, toggle visibility
-		bool pinVisibleCompletly = true;
+		bool pinVisibleCompletely = true;
 		float angle = 0;
-		foreach (var wordCorner in selectedLVLWorldSpace) 
+		foreach (var worldCorner in selectedLVLWorldSpace) 
 		{
 			// The level counts as visible only if all four corners lie inside the zone. The loop
 			// stops at the first corner outside it.
-			pinVisibleCompletly = safeZone.Contains(wordCorner);
-			if (!pinVisibleCompletly)
+			pinVisibleCompletely = safeZone.Contains(worldCorner);
+			if (!pinVisibleCompletely)
 				break;
 		}
 
 		TweenAnchorPosition pinParent = m_Pin.transform.Find("Parent").GetComponentInParent<TweenAnchorPosition>();
 		if (!pinParent) return;
-		if (!pinVisibleCompletly)
+		if (!pinVisibleCompletely)
 		{
 			// A bottom-left corner below x=200 means the level is off to the left, so the pin
 			// points left. Otherwise it points right.
@@ -347,18 +343,18 @@ public class DialogWorldSelection : DialogComponentBase
 		
 		// The pin can be tapped only as an edge arrow, and the tap starts scrolling back to the
 		// level.
-		m_Pin.GetComponent<CanvasGroup>().interactable = !pinVisibleCompletly;
-		m_Pin.GetComponent<CanvasGroup>().blocksRaycasts = !pinVisibleCompletly;
+		m_Pin.GetComponent<CanvasGroup>().interactable = !pinVisibleCompletely;
+		m_Pin.GetComponent<CanvasGroup>().blocksRaycasts = !pinVisibleCompletely;
 
 		// if not visible - move it in uppder position (like paralax)
-		if (!pinVisibleCompletly)
+		if (!pinVisibleCompletely)
 		{
-			float currentScrollNomalized = m_Dialog.GetComponent<ScrollRect>().horizontalNormalizedPosition;
+			float currentScrollNormalized = m_Dialog.GetComponent<ScrollRect>().horizontalNormalizedPosition;
 			// While the level is off screen, the pin stays pinned to the screen edge as the map
 			// scrolls. The value 1536 times the aspect ratio is the screen width in map units, for
 			// example 2048 when the aspect ratio is 4:3. The pin is inset 350 from the left edge
 			// or 145 from the right edge.
-			m_Pin.anchoredPosition = new Vector2((m_MapObject.rect.width - 1536f * Screen.width  / Screen.height) * currentScrollNomalized + (angle < 0 ? 350f : 1536f * Screen.width  / Screen.height - 145f), m_Pin.anchoredPosition.y);
+			m_Pin.anchoredPosition = new Vector2((m_MapObject.rect.width - 1536f * Screen.width  / Screen.height) * currentScrollNormalized + (angle < 0 ? 350f : 1536f * Screen.width  / Screen.height - 145f), m_Pin.anchoredPosition.y);
 		}
 		else // if visible - move it under base level
 		{
@@ -382,14 +378,13 @@ public class DialogWorldSelection : DialogComponentBase
 		m_Dialog = m_GUI.transform.Find("MAP").gameObject;
 
 		GameObject reference = m_Dialog.transform.Find("Content/LevelButtonReference").gameObject;
-		for (int i=0; i<100; i++)
+		for (int i=0; i<Constants.m_LevelCount; i++)
 		{
-			int temp = i;
 			Button lvlButton = GameObject.Instantiate(reference).GetComponent<Button>();
 			lvlButton.gameObject.SetActive(true);
 			lvlButton.transform.SetParent(m_Dialog.transform.Find("Content"), false);
 			lvlButton.name = "Level" + i;
-			lvlButton.GetComponent<RectTransform>().anchoredPosition = m_Dialog.transform.Find("Content/LevelButtons/LVL" + temp).GetComponent<RectTransform>().anchoredPosition;
+			lvlButton.GetComponent<RectTransform>().anchoredPosition = m_Dialog.transform.Find("Content/LevelButtons/LVL" + i).GetComponent<RectTransform>().anchoredPosition;
 			lvlButton.transform.Find("Text").GetComponent<Text>().text = (i+1).ToString();
 		}
 	}
@@ -404,12 +399,12 @@ public class DialogWorldSelection : DialogComponentBase
 		// running this again does not stack handlers.
 		for (int i=0; i<Get<Prefabs>().m_Levels.Length; i++)
 		{
-			int temp = i;
+			int levelIndex = i;
 			Button lvlButton = holder.Find("Level"+i).GetComponent<Button>();
 			lvlButton.onClick.RemoveAllListeners();
 			lvlButton.onClick.AddListener(()=>
 			{
-				PlayLevel(temp);
+				PlayLevel(levelIndex);
 			});
 			m_Buttons.Add(lvlButton.transform);
 			ApplyLevelVisual(i);
@@ -464,7 +459,7 @@ public class DialogWorldSelection : DialogComponentBase
 
 	//---------------------------------------------------------------------------------------------------
 	// apply level parameters parameters
-	void LevelLoading(GenerationItemsSO level, int levelindex, GenerationBase generator)  // can be used in multiplayer. its ok.
+	void LevelLoading(GenerationItemsSO level, int levelIndex, GenerationBase generator)  // can be used in multiplayer. its ok.
 	{
 		// Multiplayer uses the exact speed so tap timing stays consistent.
 		if (generator is MultiplayerGeneration)
@@ -474,7 +469,7 @@ public class DialogWorldSelection : DialogComponentBase
 
 		generator.SetDifficulty(level.m_Difficulty);
 		generator.SetLevel(level);
-		generator.SetLevelIndex(levelindex);
+		generator.SetLevelIndex(levelIndex);
 
 		generator.Generate();
 
