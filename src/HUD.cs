@@ -615,7 +615,7 @@ public class HUD : MainComponent
 				// are hidden after the loop rather than destroyed.
 				if (m_ProgressPins[i] == null)
 				{
-					m_ProgressPins[i] = (GameObject)Instantiate(m_OriginalPin);
+					m_ProgressPins[i] = Instantiate(m_OriginalPin);
 					m_ProgressPins[i].transform.parent = m_OriginalPin.transform.parent.transform;
 					m_ProgressPins[i].SetActive(true);
 				}
@@ -724,11 +724,11 @@ public class HUD : MainComponent
 
 		// SKIP INTRO BACK NAVIGATION
 		m_SkipIntro = m_GUI.transform.Find("HUD/SkipIntro").gameObject;
-		Button sib = m_SkipIntro.GetComponent<Button>();
+		Button skipIntroButton = m_SkipIntro.GetComponent<Button>();
 		// Listeners are cleared before adding so a repeated FindElements does not stack duplicate
 		// handlers.
-		sib.onClick.RemoveAllListeners();
-		sib.onClick.AddListener(SkipIntroOnLevelStart);
+		skipIntroButton.onClick.RemoveAllListeners();
+		skipIntroButton.onClick.AddListener(SkipIntroOnLevelStart);
 
 
 		// SURRPRIZE BOXES IN LEVEL BETWEEN ENDLESS LEVELS
@@ -750,9 +750,9 @@ public class HUD : MainComponent
 
 		// POWER UP IN CENTER OF LOWER UI AREA
 		m_PowerUpAction = m_GUI.transform.Find("HUD/UsePower").gameObject;
-		HoldButton hb1 = m_PowerUpAction.GetComponent<HoldButton>();
-		hb1.onDown.RemoveAllListeners();
-		hb1.onDown.AddListener(delegate () 
+		HoldButton powerUpButton = m_PowerUpAction.GetComponent<HoldButton>();
+		powerUpButton.onDown.RemoveAllListeners();
+		powerUpButton.onDown.AddListener(delegate () 
 		{
 			// Only a use that the motor accepts is counted toward the power-up statistic.
 			if (Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().UsePowerUp(0))
@@ -764,15 +764,15 @@ public class HUD : MainComponent
 
 		// RIGHT CENTER JUMP BUTTON
 		m_Jump = m_GUI.transform.Find("HUD/Jump").gameObject;
-		HoldButton hb2 = m_Jump.GetComponent<HoldButton>();
-		hb2.onDown.RemoveAllListeners();
-		hb2.onDown.AddListener(delegate () { Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().InputJump(false); });
+		HoldButton jumpButton = m_Jump.GetComponent<HoldButton>();
+		jumpButton.onDown.RemoveAllListeners();
+		jumpButton.onDown.AddListener(delegate () { Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().InputJump(false); });
 
 		// PUASE BUTTON
 		m_PauseButton = m_GUI.transform.Find("HUD/Pause").gameObject;
-		Button button3 = m_PauseButton.GetComponent<Button>();
-		button3.onClick.RemoveAllListeners();
-		button3.onClick.AddListener(delegate()
+		Button pauseButton = m_PauseButton.GetComponent<Button>();
+		pauseButton.onClick.RemoveAllListeners();
+		pauseButton.onClick.AddListener(delegate()
 		                            {
 			Get<Sounds>().PlaySound(SoundClips.ButtonClick);
 			Get<DialogPause>().ShowDialog(true);
@@ -780,9 +780,9 @@ public class HUD : MainComponent
 
 		// EXIT BUTTON WHICH ON RIGHT CENTER DURRING MULTIPLAYER GAMES
 		m_ExitButton = m_GUI.transform.Find("HUD/Exit").gameObject;
-		Button button2 = m_ExitButton.GetComponent<Button>();
-		button2.onClick.RemoveAllListeners();
-		button2.onClick.AddListener(delegate() 
+		Button exitButton = m_ExitButton.GetComponent<Button>();
+		exitButton.onClick.RemoveAllListeners();
+		exitButton.onClick.AddListener(delegate() 
 		{
 			Get<Sounds>().PlaySound(SoundClips.ButtonClick);
 			Get<Prefabs>().UnreadyPlayers();
@@ -843,9 +843,9 @@ public class HUD : MainComponent
 		m_HealthButton = m_HealthPanel.transform.Find("AddHealth").gameObject;
 
 		// THIS EVENT ENABLE EVEN WITH DISABLED HEALTH BUTTON (!!!!)
-		Button button = m_HealthButton.GetComponent<Button>();
-		button.onClick.RemoveAllListeners();
-		button.onClick.AddListener(delegate() 
+		Button healthButton = m_HealthButton.GetComponent<Button>();
+		healthButton.onClick.RemoveAllListeners();
+		healthButton.onClick.AddListener(delegate() 
 		{
 			Get<Sounds>().PlaySound(SoundClips.ButtonClick);
 			Get<DialogLives>().ShowDialog(true, true);
@@ -854,9 +854,9 @@ public class HUD : MainComponent
 
 		// MORE APPS BUTTON
 		m_MoreAppsButton = m_GUI.transform.Find("HUD/MoreApps").gameObject;
-		Button button4 = m_MoreAppsButton.GetComponent<Button>();
-		button4.onClick.RemoveAllListeners();
-		button4.onClick.AddListener( OpenMoreApps );
+		Button moreAppsButton = m_MoreAppsButton.GetComponent<Button>();
+		moreAppsButton.onClick.RemoveAllListeners();
+		moreAppsButton.onClick.AddListener( OpenMoreApps );
 	}
 
 	public void MoveInTopLeftCounters()
