@@ -34,9 +34,8 @@ public class GUIColliderAsButton : MonoBehaviour
 
 	public void OnMouseUp()
 	{
-		// Presses shorter than 0.1 s count as clicks. This is the same value as
-		// Constants.m_ButtonClickThreshold.
-		if (Time.time - m_TimerDown < 0.1f)
+		// Presses shorter than Constants.m_ButtonClickThreshold (0.1 s) count as clicks.
+		if (Time.time - m_TimerDown < Constants.m_ButtonClickThreshold)
 		{
 			if (m_MouseClick != null)
 				m_MouseClick(Input.mousePosition);

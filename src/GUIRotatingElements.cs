@@ -91,11 +91,10 @@ public class GUIRotatingElements : MonoBehaviour
 
 	public float NormalizeAngle(float angle)
 	{
-		float tempAngle = angle;
-		tempAngle %= 360;
-		if (tempAngle < 0)
-			tempAngle += 360;
-		return tempAngle;
+		angle %= 360;
+		if (angle < 0)
+			angle += 360;
+		return angle;
 	}
 
 	public void RotateInstant(float angle)
