@@ -214,7 +214,7 @@ public class DialogGemStore : DialogSideTransitionComponentBase
 		
 		if(value)
 		{
-			RecieveSurprizeBox();
+			ReceiveSurprizeBox();
 			
 			PSDKWrapper.Instance.LogNonTimedEvent("Game_Transaction", "ItemPurchase", "SurpiseBox");
 			PSDKWrapper.Instance.LogNonTimedEvent("Game_Transaction", "PurchasedBy", "RV");
@@ -237,7 +237,7 @@ public class DialogGemStore : DialogSideTransitionComponentBase
 
 	}
 	
-	private void	RecieveSurprizeBox()
+	private void	ReceiveSurprizeBox()
 	{
 		PSDKWrapper.Instance.LogNonTimedEvent("Game_Transaction", "Level", (Levels.GetMaxUnlockedLevel() + 1).ToString());
 
@@ -266,7 +266,7 @@ public class DialogGemStore : DialogSideTransitionComponentBase
 			// prompt is shown.
 			if(Defaults.ChangeDiamonds(-price))
 			{
-				RecieveSurprizeBox();
+				ReceiveSurprizeBox();
 				
 				SimpleShowDialog(false);
 				

@@ -87,7 +87,7 @@ public class DialogLevelSelect : DialogComponentBase
     {
         int max = 0;
         int maxId = 0;
-        bool draw = false;
+        bool hasLeader = false;
         
         for (int i = 0; i < _voteWords.Length; ++i)
         {
@@ -99,11 +99,11 @@ public class DialogLevelSelect : DialogComponentBase
                     count++;
             }
 
-            // Any match here sets draw, so no mark shows until a track has at least one vote, or a
+            // Any match here sets hasLeader, so no mark shows until a track has at least one vote, or a
             // zero-vote track equals _lastVote.
             if (count > max || (count == max && _lastVote == i))
             {
-                draw = true;
+                hasLeader = true;
                 max = count;
                 maxId = i;
             }
@@ -118,7 +118,7 @@ public class DialogLevelSelect : DialogComponentBase
 
         for (int i = 0; i < _marks.Length; ++i)
         {
-            _marks[i].SetActive(maxId == i && draw);
+            _marks[i].SetActive(maxId == i && hasLeader);
         }
     }
 

@@ -202,20 +202,20 @@ public class DialogMultiplayer : DialogComponentBase
 
 		// Holds the previous connected state: when a slot was already connected, the character is
 		// kept and only a new name is rolled.
-		var hasChanged = _isConnected[index];
+		var wasConnected = _isConnected[index];
 		_isConnected[index] = isConnected;
 		if (_isConnected[index])
 		{
 			_marks[index].SetActive(true);
-			if (!hasChanged)
+			if (!wasConnected)
 			{
 				var lastID = _characterIDs[index];
-				_characterIDs[index] = UnityEngine.Random.Range(0, 4);
+				_characterIDs[index] = UnityEngine.Random.Range(0, Constants.m_PlayerCount);
 				// Rerolls until the ID differs from both neighbouring slots and from this slot's
 				// last ID. Only four IDs exist, so at most three are excluded and the loop ends.
 				while (_characterIDs[index] == _characterIDs[index - 1] || index + 1 < _characterIDs.Length && _characterIDs[index] == _characterIDs[index + 1] || _characterIDs[index] == lastID)
 				{
-					_characterIDs[index] = UnityEngine.Random.Range(0, 4);
+					_characterIDs[index] = UnityEngine.Random.Range(0, Constants.m_PlayerCount);
 				}
 
 				_skins[index] = 0;

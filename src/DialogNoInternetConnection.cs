@@ -34,9 +34,9 @@ public class DialogNoInternetConnection : DialogSideTransitionComponentBase
 
 	private void FindUIElements()
 	{
-		Button btnResume = m_Dialog.transform.Find("ButtonQuitApp").GetComponent<Button>();
-		btnResume.onClick.RemoveAllListeners();
-		btnResume.onClick.AddListener(() =>
+		Button closeButton = m_Dialog.transform.Find("ButtonQuitApp").GetComponent<Button>();
+		closeButton.onClick.RemoveAllListeners();
+		closeButton.onClick.AddListener(() =>
 		{
 			Close();
 		});

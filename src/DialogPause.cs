@@ -28,14 +28,14 @@ public class DialogPause : DialogSideTransitionComponentBase
 	public void TryHideUIForTutorial()
 	{
 		int curLevelIndex = App.m_Instance.Get<LevelGeneration>().GetLevelIndex();
-		var tutorialButtons = m_Dialog.transform.Find("Menu").gameObject;
+		var menuObject = m_Dialog.transform.Find("Menu").gameObject;
 		if (LevelTutorial.IsTutorialEnabled(curLevelIndex) && curLevelIndex <= 1)
 		{
-			tutorialButtons.SetActive(false);
+			menuObject.SetActive(false);
 		}
 		else
 		{
-			tutorialButtons.SetActive(true);
+			menuObject.SetActive(true);
 		}
 	}
 
@@ -52,9 +52,9 @@ public class DialogPause : DialogSideTransitionComponentBase
 
 	private void FindButtons()
 	{
-		Button btnResume = m_Dialog.transform.Find("Menu").GetComponent<Button>();
-		btnResume.onClick.RemoveAllListeners();
-		btnResume.onClick.AddListener(() =>
+		Button menuButton = m_Dialog.transform.Find("Menu").GetComponent<Button>();
+		menuButton.onClick.RemoveAllListeners();
+		menuButton.onClick.AddListener(() =>
 		{
 			GoToMenu();
 		});

@@ -202,13 +202,13 @@ public class DialogSurprizeBox : DialogComponentBase
 	private void VisualBoxOpening(int i, SurprizeBoxContent type, int index = 0)
 	{
 		// The outcome child must be named exactly as the enum value.
-		GameObject prySurpriseBoxOutcome = m_BoxButtons[i].transform.Find(type.ToString()).gameObject;
+		GameObject outcome = m_BoxButtons[i].transform.Find(type.ToString()).gameObject;
 
-		prySurpriseBoxOutcome.GetComponents<TweenScale>()[0].Reset();
-		prySurpriseBoxOutcome.GetComponents<TweenScale>()[0].enabled = true;
+		outcome.GetComponents<TweenScale>()[0].Reset();
+		outcome.GetComponents<TweenScale>()[0].enabled = true;
 
-		prySurpriseBoxOutcome.GetComponent<TweenAnchorPosition>().Reset();
-		prySurpriseBoxOutcome.GetComponent<TweenAnchorPosition>().enabled = true;
+		outcome.GetComponent<TweenAnchorPosition>().Reset();
+		outcome.GetComponent<TweenAnchorPosition>().enabled = true;
 
         m_BoxButtons[i].transform.Find("SuprizeBox/Particle").gameObject.SetActive(true);
 		m_BoxButtons[i].transform.Find("SuprizeBox").GetComponent<Animation>().Play("Open" + Random.Range(1,3));
@@ -230,7 +230,7 @@ public class DialogSurprizeBox : DialogComponentBase
 			t.text = Defaults.GetSurprizeBoxCount(type).ToString();
 
 			Transform surpriseBoxOutcome =m_BoxButtons[i].transform.Find(type.ToString() + "/Coin01").parent.parent;
-			StartCoroutine(DisableMainBox(surpriseBoxOutcome.FindChild("SuprizeBox").gameObject, 1, prySurpriseBoxOutcome));
+			StartCoroutine(DisableMainBox(surpriseBoxOutcome.FindChild("SuprizeBox").gameObject, 1, outcome));
 		}
 		else // Something who has two surprise boxes (windows with the content)
 		{
