@@ -45,7 +45,7 @@ public class Defaults : MainComponent
 	{
 		get {
 			if (_configData == null)  // safety check - this case should not happen
-				TryParsePlist ();
+				ParseConfigData ();
 			return _configData;
 		}
 		set {
@@ -53,7 +53,7 @@ public class Defaults : MainComponent
 		}
 	}
 
-    private static void TryParsePlist()
+    private static void ParseConfigData()
     {
 		// Throws if level data is not loaded yet or lacks the "JsonConfigData" entry.
 		string data = PSDKWrapper.GameLevelData ["JsonConfigData"].ToString ();
@@ -65,7 +65,7 @@ public class Defaults : MainComponent
 	{
 		// Without level data the config cannot be parsed, so the Init scene is loaded instead.
 		if (_configData == null && PSDKWrapper.GameLevelData != null) // reset it after editing in the editor.
-			TryParsePlist ();
+			ParseConfigData ();
 		else if (PSDKWrapper.GameLevelData == null) {
 			Debug.Log ("Application.LoadLevel: Init" + (PSDKWrapper.GameLevelData == null));
 			Application.LoadLevel ("Init");
@@ -155,7 +155,7 @@ public class Defaults : MainComponent
 	public void SellCollectionPotion(int collectionID)
 	{
 		// A collection holds items 0 to 3, and selling takes one of each.
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < Constants.m_CollectionItemCount; i++)
 		{
 			DecreaseItemCount ("Collection_" + collectionID + "_Item_" + i, 1);
 		}
@@ -253,12 +253,12 @@ public class Defaults : MainComponent
 		}
 
 
-        ItemStateItems ItemStateDataItem = new ItemStateItems();
-        ItemStateDataItem.itemConfigId = key;
-        ItemStateDataItem.inUse = false;
-        ItemStateDataItem.quantity = amount;
+        ItemStateItems item = new ItemStateItems();
+        item.itemConfigId = key;
+        item.inUse = false;
+        item.quantity = amount;
 
-        m_StateData.Items.Add(ItemStateDataItem);
+        m_StateData.Items.Add(item);
 	}
 
 	/// <summary>
@@ -405,9 +405,9 @@ public class Defaults : MainComponent
 
     public static int GetMaximumPowerUpLevel(string charID, PowerUps powerupID)
     {
-        PowerUpConfigItems levelIndex = m_ConfigData.PowerUp.PowerUpItems.FirstOrDefault(x => x.id == charID + "_" + powerupID);
+        PowerUpConfigItems powerUpConfig = m_ConfigData.PowerUp.PowerUpItems.FirstOrDefault(x => x.id == charID + "_" + powerupID);
 
-        return levelIndex.PowerLevels[levelIndex.PowerLevels.Length - 1].Level;
+        return powerUpConfig.PowerLevels[powerUpConfig.PowerLevels.Length - 1].Level;
     }
 
     public static int GetUpgradePowerUpGoldPrice(string charID, PowerUps powerupID)
@@ -428,12 +428,12 @@ public class Defaults : MainComponent
 
     public static float GetLevelDuration(string charID, PowerUps powerupID, int level)
     {
-        PowerUpConfigItems levelIndex = m_ConfigData.PowerUp.PowerUpItems.FirstOrDefault(x => x.id == charID + "_" + powerupID);
+        PowerUpConfigItems powerUpConfig = m_ConfigData.PowerUp.PowerUpItems.FirstOrDefault(x => x.id == charID + "_" + powerupID);
 
         // Base duration plus the bonus of the entry whose Level matches, not the entry at that
         // index.
-        return levelIndex.BaseDuration +
-            levelIndex.PowerLevels.FirstOrDefault(x=>x.Level==level).DurationPlus;
+        return powerUpConfig.BaseDuration +
+            powerUpConfig.PowerLevels.FirstOrDefault(x=>x.Level==level).DurationPlus;
     }
 
 	public float GetCurrentLevelDuration(string charID, PowerUps powerupID)
@@ -495,9 +495,9 @@ public class Defaults : MainComponent
         return m_ConfigData.GoldStore.GoldStoreItems[id].DiamondsPrice;
     }
 
-    public static DailyTaskConfigItem GetDailyTask(TaskAction ta)
+    public static DailyTaskConfigItem GetDailyTask(TaskAction action)
     {
-        return m_ConfigData.DailyTasks.DailyTaskItems.FirstOrDefault(x => x.id == ta.ToString());
+        return m_ConfigData.DailyTasks.DailyTaskItems.FirstOrDefault(x => x.id == action.ToString());
     }
 
     public void SaveDailyTasksValues(int id, List<int> values)
@@ -633,7 +633,6 @@ public class Defaults : MainComponent
 
 	public void ChangeLevelData(int level, int stars, int coins, int locked, MatchStatus finished)
     {
-		Currency curr = new Currency("Gold", coins);
         LevelsStateData data = GetLevelData(level);
 
         // Flags the HUD effect only on the first win of the level just before the endless one.
@@ -648,23 +647,23 @@ public class Defaults : MainComponent
         // Score is set to the star count.
         data.score = stars;
         data.status = (int)finished;
-        data.currenciesEarned = curr;
+        data.currenciesEarned = new Currency("Gold", coins);
     }
 
     public string GetRandomWord(int customLevelId = -1)
     {
-    	int ind = App.m_Instance.Get<LevelGeneration>().GetLevelIndex();
+    	int levelIndex = App.m_Instance.Get<LevelGeneration>().GetLevelIndex();
 
 		if (customLevelId != -1)
 		{
-			ind = customLevelId;
+			levelIndex = customLevelId;
 		}
 
         int wordLength = 5;
 
         // Tens of the level index choose word length, e.g. index 7 gives 3 letters, 23 gives 4, 50
         // and above give 5.
-        switch (ind / 10)
+        switch (levelIndex / 10)
         {
             case 0:
                 wordLength = 3;
@@ -688,9 +687,9 @@ public class Defaults : MainComponent
 
         List<string> acceptableWords = m_ConfigData.LetterCollecting.Words.Where(t => t.Length == wordLength).ToList();
         // Throws when the config has no word of that length.
-        int randInd = UnityEngine.Random.Range(0, acceptableWords.Count);
+        int wordIndex = UnityEngine.Random.Range(0, acceptableWords.Count);
 
-        return acceptableWords [randInd];
+        return acceptableWords [wordIndex];
     }
 
     public bool IsNowAnyTutorialEnabled()
@@ -700,8 +699,7 @@ public class Defaults : MainComponent
 
     public static bool IsLvl1IntroFallToChairDone()
     {
-        // The value 5 is the RabbitHole entry of NavigationOrder, which the setter below uses.
-        return m_StateData.TutorialNavigationCompleted.Contains(5);
+        return m_StateData.TutorialNavigationCompleted.Contains((int)NavigationOrder.RabbitHole);
     }
 
     public static void SetLvl1IntroFallToChairDone(bool value)

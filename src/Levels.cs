@@ -24,8 +24,8 @@ public class Levels : MainComponent
 	public bool IsLevelLocked(int level)
 	{
 		if (level == 0) return false;
-		LevelsStateData l = Defaults.GetLevelData (level);
-		return !(l.status == (int)LevelMenuState.Available || l.status == (int)LevelMenuState.Finished);
+		LevelsStateData data = Defaults.GetLevelData (level);
+		return !(data.status == (int)LevelMenuState.Available || data.status == (int)LevelMenuState.Finished);
 	}
 
 	/// <summary>
@@ -34,22 +34,22 @@ public class Levels : MainComponent
 	/// </summary>
 	public static int GetMaxUnlockedLevel()
 	{
-		int l = 0;
+		int level = 0;
 		while(true)
 		{
-			LevelsStateData dat = Defaults.GetLevelData (l);
-			bool alwaysTrue = dat != null && (dat.status == (int)LevelMenuState.Available || dat.status == (int)LevelMenuState.Finished);
-			if(l==0)
-				alwaysTrue = true;
-			if(dat == null || !alwaysTrue)
+			LevelsStateData data = Defaults.GetLevelData (level);
+			bool isOpen = data != null && (data.status == (int)LevelMenuState.Available || data.status == (int)LevelMenuState.Finished);
+			if(level==0)
+				isOpen = true;
+			if(data == null || !isOpen)
 			{
-				l--;
+				level--;
 				break;
 			}
-			l++;
+			level++;
 
 		}
-		return l;
+		return level;
 	}
 
 	public bool IsLevelFinished(int level)
@@ -64,7 +64,6 @@ public class Levels : MainComponent
 	
 	public int GetHighScore(int level)
 	{
-		LevelsStateData lsd = Defaults.GetLevelData (level);
 		return Defaults.GetLevelData (level).currenciesEarned.value;
 	}
 }
