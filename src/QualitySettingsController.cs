@@ -19,13 +19,13 @@ public class QualitySettingsController : MainComponent
 	{
 		if(m_LogFps)
 		{
-			CalcAvarageFPS();
+			CalcAverageFPS();
 		}
 	}
 
 	int m_Tick = 0;
-	List<float> m_FPSList = new List<float>();
-	void CalcAvarageFPS()
+	List<float> m_FrameTimes = new List<float>();
+	void CalcAverageFPS()
 	{
 		m_Tick++;
 		const int checkTick = 15;
@@ -33,28 +33,28 @@ public class QualitySettingsController : MainComponent
 		// 16th frame.
 		if(m_Tick > checkTick) 
 		{
-			m_FPSList.Add(Time.deltaTime);
+			m_FrameTimes.Add(Time.deltaTime);
 			const int limit = 20;
 			// The average is taken from 21 samples, so it spans roughly 21 × 16 frames; it runs
 			// once and then clears m_LogFps.
-			if(m_FPSList.Count > limit)
+			if(m_FrameTimes.Count > limit)
 			{
 				float totalDT = 0;
-				for(int i = 0; i < m_FPSList.Count; i++)
+				for(int i = 0; i < m_FrameTimes.Count; i++)
 				{
-					totalDT += (m_FPSList[i]);
+					totalDT += (m_FrameTimes[i]);
 				}
 				// Sample count divided by summed seconds gives frames per second, e.g. 21 / 0.7 s
 				// = 30 fps.
-				float avarageFrameRate = ((float)m_FPSList.Count) / totalDT;
+				float averageFrameRate = m_FrameTimes.Count / totalDT;
 				
-				// The variable name is inverted: true means the average is below 28 fps, so
-				// shadows get switched off and "ShadowsDisabled" is stored as 1.
-				bool shadowsEnabled = avarageFrameRate < 28;
-				Debug.Log("avarage fps: "+avarageFrameRate);
-				PlayerPrefs.SetInt("ShadowsDisabled",shadowsEnabled?1:0);
+				// True when the average is below 28 fps, so shadows get switched off and
+				// "ShadowsDisabled" is stored as 1.
+				bool shadowsDisabled = averageFrameRate < 28;
+				Debug.Log("avarage fps: "+averageFrameRate);
+				PlayerPrefs.SetInt("ShadowsDisabled",shadowsDisabled?1:0);
 				m_LogFps = false;
-				if(shadowsEnabled)
+				if(shadowsDisabled)
 				{
 					var lights = FindObjectsOfType(typeof(Light)) as Light[];
 					Debug.Log("disable shadows in quality settings: "+lights.Length);
@@ -67,7 +67,7 @@ public class QualitySettingsController : MainComponent
 				{
 					QualitySettings.SetQualityLevel(2);
 				}
-				m_FPSList.Clear();
+				m_FrameTimes.Clear();
 			}
 			m_Tick = 0;
 		}

@@ -20,9 +20,9 @@ public class TestSpawn : MonoBehaviour
 			
 			if (Character != null)
 			{
-				var c = (GameObject)Instantiate(Character);
+				var runner = Instantiate(Character);
 				
-				var motor = c.GetComponent<CustomCharacterMotor>();
+				var motor = runner.GetComponent<CustomCharacterMotor>();
 								
 				// Setup order matters: the app reference and AI mode are set before Init, and
 				// SetReady comes only after activation.
@@ -41,12 +41,12 @@ public class TestSpawn : MonoBehaviour
 				
 				// The spawned runners pass through every object tagged Player. Each of those needs
 				// a Collider.
-				foreach (GameObject g in GameObject.FindGameObjectsWithTag("Player"))
+				foreach (GameObject player in GameObject.FindGameObjectsWithTag("Player"))
 				{
-					Physics.IgnoreCollision(c.GetComponent<Collider>(), g.GetComponent<Collider>());
+					Physics.IgnoreCollision(runner.GetComponent<Collider>(), player.GetComponent<Collider>());
 				}
 				
-				c.SetActive(true);
+				runner.SetActive(true);
 				
 				motor.SetReady(true);
 			}
