@@ -511,7 +511,7 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
     }
     #endregion
 
-    #region RewardedVideto
+    #region RewardedVideo
 
     //CODE:: PSDK RewardedAds
     public static bool TryShowRV(Action<bool> onFinished)
@@ -602,8 +602,8 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
         {
             // Goes straight to the location service, so unlike ShowLocation this neither stops
             // music nor reports the location.
-            long location = PSDKMgr.Instance.GetLocationManagerService().Show("moreApps");
-            switch (location)
+            long attributes = PSDKMgr.Instance.GetLocationManagerService().Show("moreApps");
+            switch (attributes)
             {
                 case (long)TabTale.Plugins.PSDK.LocationManagerAttribute.LOCATION_MGR_ATTR_NO_SOURCE:
                     Debug.Log("LOCATION_MGR_ATTR_NO_SOURCE");
@@ -773,7 +773,7 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
         // dereference it without a check.
         _sm = PSDKMgr.Instance;
         playMusicEvent += playBgMusic;
-        RegisterListners();
+        RegisterListeners();
         UnityEngine.Debug.Log("PSDKWrpper started !");
 
     }
@@ -781,7 +781,7 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
     protected override void OnDestroy()
     {
         playMusicEvent -= playBgMusic;
-        UnregisterListners();
+        UnregisterListeners();
         base.OnDestroy();
     }
 
@@ -832,7 +832,7 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
         }
     }
 
-    private void RegisterListners()
+    private void RegisterListeners()
     {
         Debug.Log(name + " RegisterListners");
         // Subscribe to psdk events
@@ -858,9 +858,9 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
 
         //YouTube
         PsdkEventSystem.Instance.onYouTubeLoad += youTubeOnLoad;
-        PsdkEventSystem.Instance.onYouTubeError += youtYubeOnError;
-        PsdkEventSystem.Instance.onYouTubeClose += youtYubeOnClose;
-        PsdkEventSystem.Instance.onYouTubeImageDownload += youtYubeOnImageDownload;
+        PsdkEventSystem.Instance.onYouTubeError += youTubeOnError;
+        PsdkEventSystem.Instance.onYouTubeClose += youTubeOnClose;
+        PsdkEventSystem.Instance.onYouTubeImageDownload += youTubeOnImageDownload;
 
         //Banners
         PsdkEventSystem.Instance.onBannerConfigurationUpdateEvent += onBannerConfigurationUpdateEvent;
@@ -879,10 +879,10 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
 
     /// <summary>
     /// Each group checks PsdkEventSystem.Instance again, because during teardown the event system
-    /// may already be destroyed. This also removes onBannerHiddenEvent, which RegisterListners
+    /// may already be destroyed. This also removes onBannerHiddenEvent, which RegisterListeners
     /// never adds; removing an absent handler is harmless.
     /// </summary>
-    private void UnregisterListners()
+    private void UnregisterListeners()
     {
         Debug.Log(name + " UnregisterListners");
         if (PsdkEventSystem.Instance != null)
@@ -920,9 +920,9 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
         if (PsdkEventSystem.Instance != null)
         {
             PsdkEventSystem.Instance.onYouTubeLoad -= youTubeOnLoad;
-            PsdkEventSystem.Instance.onYouTubeError -= youtYubeOnError;
-            PsdkEventSystem.Instance.onYouTubeClose -= youtYubeOnClose;
-            PsdkEventSystem.Instance.onYouTubeImageDownload -= youtYubeOnImageDownload;
+            PsdkEventSystem.Instance.onYouTubeError -= youTubeOnError;
+            PsdkEventSystem.Instance.onYouTubeClose -= youTubeOnClose;
+            PsdkEventSystem.Instance.onYouTubeImageDownload -= youTubeOnImageDownload;
         }
         //Banners
         if (PsdkEventSystem.Instance != null)
@@ -958,12 +958,12 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
     /// AppIsReady is reported on every resume; the session-start ad is shown only when a new
     /// session begins.
     /// </summary>
-    private void onPsdkResume(AppLifeCycleResumeState rs)
+    private void onPsdkResume(AppLifeCycleResumeState resumeState)
     {
-        DebugLog("psdk resumed with state: " + rs);
+        DebugLog("psdk resumed with state: " + resumeState);
         _sm.AppIsReady();
 
-        if (rs == AppLifeCycleResumeState.ALCRS_NEW_SESSION)
+        if (resumeState == AppLifeCycleResumeState.ALCRS_NEW_SESSION)
             NewSessionStarted();
     }
 
@@ -1212,26 +1212,26 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
         DebugLog("YouTube : OnLoad ");
     }
 
-    private void youtYubeOnError()
+    private void youTubeOnError()
     {
         DebugLog("YouTube : OnError ");
     }
 
-    private void youtYubeOnClose()
+    private void youTubeOnClose()
     {
         DebugLog("YouTube : OnClose ");
     }
 
-    private void youtYubeOnImageDownload(string srcPath, string dstPath, bool success)
+    private void youTubeOnImageDownload(string srcPath, string dstPath, bool success)
     {
         DebugLog("YouTube : OnImageDownload srcPath:" + srcPath + ", dstPath:" + dstPath + ",success:" + success);
     }
     #endregion
     #region app_shelf
 
-    private void appShelfOnPlaySound(AudioClip ac) {
+    private void appShelfOnPlaySound(AudioClip clip) {
         DebugLog("appShelfOnPlaySound");
-        AudioSource.PlayClipAtPoint(ac, Vector3.zero);
+        AudioSource.PlayClipAtPoint(clip, Vector3.zero);
     }
 
     private void appShelfOnStartAnimationEnded() {
