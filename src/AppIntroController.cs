@@ -117,12 +117,12 @@ public class AppIntroController : MonoBehaviour {
         // Guards against starting a second async load if this is invoked again.
         if (async == null)
         {
-            StartCoroutine(LoadLevel1());
+            StartCoroutine(LoadEditScene());
         }
 		
 	}
 
-	IEnumerator LoadLevel1() {
+	IEnumerator LoadEditScene() {
 		async = SceneManager.LoadSceneAsync("Edit", LoadSceneMode.Additive);
 		
 		while (!async.isDone)
@@ -153,7 +153,7 @@ public class AppIntroController : MonoBehaviour {
 			GameObject.Find ("AllScene").transform.GetChild (0).gameObject.SetActive (true);
 		} else {
 			// If the Edit scene is still loading, the middle loading bar is shown and the swap is
-			// deferred. LoadLevel1 calls back once loading is done.
+			// deferred. LoadEditScene calls back once loading is done.
 			m_LoadingCanvas.transform.FindChild ("LoadingMiddle").gameObject.SetActive (true);
 			m_LoadingLine = m_LoadingCanvas.transform.FindChild ("LoadingMiddle/LoadingLineMask/Line").GetComponent<Image> ();
 			m_LineScaleIndex=0.36f;
@@ -335,9 +335,9 @@ public class AppIntroController : MonoBehaviour {
     public void SetParamFor_AnimatorId(string paramNameAndId)
     {
         // parse param name and animator id
-        string[] a = paramNameAndId.Split('_');
-        int agentID = int.Parse(a[1]);
-        string param = a[0];
+        string[] parts = paramNameAndId.Split('_');
+        int agentID = int.Parse(parts[1]);
+        string param = parts[0];
 
         // Out-of-range ids are ignored. A negative id still indexes the array.
         if (m_UseAnimators.Length > agentID)
@@ -428,7 +428,7 @@ public class AppIntroController : MonoBehaviour {
 	{
 		// One toggle drives both music and sound settings and the global listener volume.
 		bool music = !Sounds.IsMusicEnabled ();
-		AudioListener.volume = (float)(music ? 1 : 0);
+		AudioListener.volume = music ? 1 : 0;
 		Defaults.m_StateData.LivesAndConfig.MusicEnabled = music;
 		Defaults.m_StateData.LivesAndConfig.SoundsEnabled = music;
 		if (music && !GetComponent<AudioSource> ().isPlaying) {
@@ -626,12 +626,12 @@ public class AppIntroController : MonoBehaviour {
 				ShowDialogGemStore(false);
 			});
 
-			Button m_btnSurpriseBox = m_DialogGems.transform.Find ("SurprizeBox").GetComponent<Button>();
-			m_btnSurpriseBox.onClick.RemoveAllListeners ();
-			m_btnSurpriseBox.onClick.AddListener (() => {
+			Button btnSurpriseBox = m_DialogGems.transform.Find ("SurprizeBox").GetComponent<Button>();
+			btnSurpriseBox.onClick.RemoveAllListeners ();
+			btnSurpriseBox.onClick.AddListener (() => {
 				BuySurprizeBox();
 			});
-			m_btnSurpriseBox.transform.Find ("PriceDiamonds/PriceCount").GetComponent<Text> ().text = Defaults.GetGemStorePrice (0).ToString();
+			btnSurpriseBox.transform.Find ("PriceDiamonds/PriceCount").GetComponent<Text> ().text = Defaults.GetGemStorePrice (0).ToString();
 
 			Button btnRemoveAds = m_DialogGems.transform.Find ("RemoveAds").GetComponent<Button> ();
 			btnRemoveAds.onClick.RemoveAllListeners ();
@@ -738,10 +738,10 @@ public class AppIntroController : MonoBehaviour {
 		}
 		m_UnopenedBoxCount = 0;
 		if (m_NavLocation && m_NavLocation.GetComponent<TweenAnchorPosition> () ) {
-			RectTransform rt1 = (m_NavLocation.GetComponent<RectTransform>() as RectTransform);
+			RectTransform navRect = m_NavLocation.GetComponent<RectTransform>();
 			// Parks the navigation off-screen at -220 so SlideInNavigation will animate it in
 			// again next time.
-			rt1.anchoredPosition = new Vector2(-220, rt1.anchoredPosition.y);
+			navRect.anchoredPosition = new Vector2(-220, navRect.anchoredPosition.y);
 		}
 		if (m_CoinsBarLocation) {
 			m_CoinsBarLocation.Find ("Score").GetComponent<TweenTextNumber> ().enabled = false;
@@ -812,8 +812,7 @@ public class AppIntroController : MonoBehaviour {
 		for (int i = 0; i < m_UnopenedBoxCount; i++) { // activate boxes
 			m_BoxButtons[i].anchoredPosition = new Vector2(0,0);
 			// Spreads the boxes 400 units apart, centred on zero. With 3 boxes, i = 0, 1, 2 gives
-			// x = -200, 200, 600 before the +200 shift, then 0 ... wait: (1.5 - 3 + i)*400 + 200
-			// gives -400, 0, 400.
+			// (1.5 - 3 + i)*400 + 200 = -400, 0, 400.
 			Vector3 to = new Vector3((m_UnopenedBoxCount/2f - m_UnopenedBoxCount + i/1f)*400+200,0f, -200);
 			m_BoxButtons[i].GetComponent<TweenAnchorPosition>().to = to;
 			// Staggers each box's entry by 0.1 s after a 0.5 s base delay. Box 3 starts at 0.7 s.
@@ -832,11 +831,11 @@ public class AppIntroController : MonoBehaviour {
 
 	private void VisualBoxOpening(int i, SurprizeBoxContent type, int index=0)
 	{		
-		GameObject go = m_BoxButtons[i].transform.Find(type.ToString()).gameObject;
-		go.GetComponents<TweenScale>()[0].Reset();
-		go.GetComponents<TweenScale>()[0].enabled=true;
-		go.GetComponent<TweenAnchorPosition>().Reset();
-		go.GetComponent<TweenAnchorPosition>().enabled=true;
+		GameObject outcome = m_BoxButtons[i].transform.Find(type.ToString()).gameObject;
+		outcome.GetComponents<TweenScale>()[0].Reset();
+		outcome.GetComponents<TweenScale>()[0].enabled=true;
+		outcome.GetComponent<TweenAnchorPosition>().Reset();
+		outcome.GetComponent<TweenAnchorPosition>().enabled=true;
 		m_BoxButtons[i].transform.Find ("SuprizeBox/Particle").gameObject.SetActive (true);
 		// Range(1, 3) returns 1 or 2, so this plays either the "Open1" or the "Open2" clip.
 		m_BoxButtons[i].transform.Find("SuprizeBox").GetComponent<Animation>().Play("Open"+UnityEngine.Random.Range(1,3));
@@ -855,11 +854,11 @@ public class AppIntroController : MonoBehaviour {
 			
 			
 			// Coin01's grandparent is the box root, the same Transform as m_BoxButtons[i].
-			Transform parentBoxCoinCount = m_BoxButtons[i].transform.Find(type.ToString () + "/Coin01").parent.parent;
+			Transform boxRoot = m_BoxButtons[i].transform.Find(type.ToString () + "/Coin01").parent.parent;
 			
 			// Gold and Diamonds show a counter rather than a card. The main box starts shrinking
 			// after 1 s, and its outcome object is the one that flies to its target.
-			StartCoroutine(DisableMainBox(parentBoxCoinCount.FindChild("SuprizeBox").gameObject, 1f, go));
+			StartCoroutine(DisableMainBox(boxRoot.FindChild("SuprizeBox").gameObject, 1f, outcome));
 		} else {
 			StartCoroutine(EnableBoxCard(m_BoxButtons[i].transform.Find(type.ToString()+"/Coin01"), index));
 		}
@@ -1018,19 +1017,19 @@ public class AppIntroController : MonoBehaviour {
 
 	SurprizeBoxContent GetRandomType()
 	{
-		int random = UnityEngine.Random.Range (1, 100);
+		int roll = UnityEngine.Random.Range (1, 100);
 
-		int ind = 0;
+		int bandStart = 0;
 
 		// This walks the enum from CollectionItem through Diamonds in declared order, so
 		// reordering SurprizeBoxContent changes which band each type gets.
 		for (SurprizeBoxContent type = SurprizeBoxContent.CollectionItem; type <= SurprizeBoxContent.Diamonds; type++) {
-			int prc = Defaults.GetSurprizeBoxProbability (type);
-			if(random <= prc + ind)
+			int probability = Defaults.GetSurprizeBoxProbability (type);
+			if(roll <= probability + bandStart)
 			{
 				return type;
 			}
-			ind += prc;
+			bandStart += probability;
 		}
 		// If the configured probabilities sum to less than the roll, the box falls back to Gold.
 		return SurprizeBoxContent.Gold;
@@ -1085,10 +1084,10 @@ public class AppIntroController : MonoBehaviour {
 				tap = m_NavLocation.gameObject.AddComponent<TweenAnchorPosition>();
 				tap.ignoreTimeScale = true;
 			}
-			RectTransform rt1 = (m_NavLocation.gameObject.GetComponent<RectTransform>());
-			Vector3 rectPos = rt1.anchoredPosition3D;
-			tap.from = new Vector3(-220, rt1.anchoredPosition.y, rectPos.z);
-			tap.to = new Vector3(0, rt1.anchoredPosition.y, rectPos.z);
+			RectTransform navRect = m_NavLocation.gameObject.GetComponent<RectTransform>();
+			Vector3 rectPos = navRect.anchoredPosition3D;
+			tap.from = new Vector3(-220, navRect.anchoredPosition.y, rectPos.z);
+			tap.to = new Vector3(0, navRect.anchoredPosition.y, rectPos.z);
 			tap.duration = 0.6f;
 			tap.ignoreTimeScale = true;
 			tap.enabled = true;
@@ -1134,15 +1133,16 @@ public class AppIntroController : MonoBehaviour {
 
 	private void OpenCollectionItem(int boxID)
 	{
-		int lvl = UnityEngine.Random.Range (0, 4);
-		int setId = UnityEngine.Random.Range (0, 3);
+		int collectionId = UnityEngine.Random.Range (0, 4);
+		int itemIndex = UnityEngine.Random.Range (0, 3);
 		int count = Defaults.GetSurprizeBoxCount (SurprizeBoxContent.CollectionItem);
 		for (int i = 0; i < count; i++) {
-			Defaults.IncreaseItemCount ("Collection_" + lvl + "_Item_" + setId, 1);
+			Defaults.IncreaseItemCount ("Collection_" + collectionId + "_Item_" + itemIndex, 1);
 		}					
-		// Picks the child index inside Coin01. It holds 4 entries per level, so lvl 2 and setId 1
-		// gives child 9. lvl runs 0..3 and setId 0..2, since the Range upper bound is exclusive.
-		VisualBoxOpening (boxID, SurprizeBoxContent.CollectionItem,lvl*4+setId);
+		// Picks the child index inside Coin01. It holds 4 entries per collection, so collectionId 2
+		// and itemIndex 1 gives child 9. collectionId runs 0..3 and itemIndex 0..2, since the Range
+		// upper bound is exclusive.
+		VisualBoxOpening (boxID, SurprizeBoxContent.CollectionItem,collectionId*4+itemIndex);
 	}
 
 	private void OpenCharacterCurrency(int boxID)
