@@ -7,7 +7,7 @@ using UnityEngine;
 public class Prefabs : MainComponent
 {
   private bool m_IntroPlaying;
-  private IEnumerator m_MyCoroutine_PlayIntroAnimation;
+  private IEnumerator m_IntroCoroutine;
   private bool m_IgnoreCharacterAnimator;
   private bool m_SkipIntro;
   public GameObject[] m_Players;
@@ -47,14 +47,14 @@ public class Prefabs : MainComponent
   public override void Init()
   {
     this.m_Environment.SetActive(false);
-    if (!(bool) this.m_Camera)
+    if (!this.m_Camera)
       this.m_Camera = this.Get<CameraFollow>();
     // The lowest quality level turns off shadows on every light found when Init runs.
     if (QualitySettings.GetQualityLevel() != 0)
       return;
-    Light[] objectsOfType = FindObjectsOfType(typeof (Light)) as Light[];
-    Debug.Log((object) ("disable shadows in prefabs: " + (object) objectsOfType.Length));
-    foreach (Light light in objectsOfType)
+    Light[] lights = FindObjectsOfType(typeof (Light)) as Light[];
+    Debug.Log("disable shadows in prefabs: " + lights.Length);
+    foreach (Light light in lights)
       light.shadows = LightShadows.None;
   }
 
@@ -74,7 +74,7 @@ public class Prefabs : MainComponent
   {
     GameObject mainPlayer = this.GetMainPlayer();
     // In multiplayer, losing focus before the main player has finished counts as a loss.
-    if (this.Get<Levels>().isPlayingMultiplayer() && (Object) mainPlayer != (Object) null && this.GetPlace(mainPlayer) == 0)
+    if (this.Get<Levels>().isPlayingMultiplayer() && mainPlayer != null && this.GetPlace(mainPlayer) == 0)
     {
       this.FailRace();
       return true;
@@ -87,12 +87,12 @@ public class Prefabs : MainComponent
     GameObject mainPlayer = this.GetMainPlayer();
     foreach (GameObject activePlayer in this.m_ActivePlayers)
     {
-      if ((Object) activePlayer != (Object) null)
+      if (activePlayer != null)
       {
         activePlayer.GetComponent<CustomCharacterMotor>().SetReady(false);
         // Players who have not finished are placed ahead of the main player, so the main player
         // takes the last place among them.
-        if ((Object) activePlayer != (Object) mainPlayer && this.GetPlace(activePlayer) == 0)
+        if (activePlayer != mainPlayer && this.GetPlace(activePlayer) == 0)
           this.AddPlace(activePlayer);
       }
     }
@@ -112,13 +112,13 @@ public class Prefabs : MainComponent
       this.m_Environment.transform.Find(this.m_Players[index].name).gameObject.SetActive(true);
   }
 
-  public void SetSkin(GameObject obj, string character, int index)
+  public void SetSkin(GameObject player, string character, int index)
   {
-    Renderer component = FindDeepTransform.FindDeep(obj.transform, "Body").transform.GetComponent<Renderer>();
+    Renderer body = FindDeepTransform.FindDeep(player.transform, "Body").transform.GetComponent<Renderer>();
     // Makes a per-instance material copy so that retexturing one racer does not change others that
     // share the material. An unknown character name sets the texture to null.
-    component.material = new Material(component.material);
-    Texture texture = (Texture) null;
+    body.material = new Material(body.material);
+    Texture texture = null;
     switch (character)
     {
       case "Character_Alice":
@@ -134,7 +134,7 @@ public class Prefabs : MainComponent
         texture = this.m_CatSkins[index % this.m_CatSkins.Length];
         break;
     }
-    component.material.mainTexture = texture;
+    body.material.mainTexture = texture;
   }
 
   public GameObject GetPlayer(int index)
@@ -152,9 +152,9 @@ public class Prefabs : MainComponent
     return 0;
   }
 
-  public void SetPlayer(int index, GameObject g)
+  public void SetPlayer(int index, GameObject player)
   {
-    this.m_ActivePlayers[index] = g;
+    this.m_ActivePlayers[index] = player;
   }
 
   public int GetPlayerId(GameObject player)
@@ -163,7 +163,7 @@ public class Prefabs : MainComponent
     // prefabs. A player that is not found returns id 0, which is the same as the main player.
     for (int index = 0; index < this.m_Players.Length; ++index)
     {
-      if ((Object) this.m_ActivePlayers[index] == (Object) player)
+      if (this.m_ActivePlayers[index] == player)
         return index;
     }
     return 0;
@@ -176,10 +176,10 @@ public class Prefabs : MainComponent
 
   public void DestroyPlayer(int index)
   {
-    if (!((Object) this.m_ActivePlayers[index] != (Object) null))
+    if (!(this.m_ActivePlayers[index] != null))
       return;
-    Object.Destroy((Object) this.m_ActivePlayers[index]);
-    this.m_ActivePlayers[index] = (GameObject) null;
+    Object.Destroy(this.m_ActivePlayers[index]);
+    this.m_ActivePlayers[index] = null;
   }
 
   public void DestroyPlayers()
@@ -198,28 +198,28 @@ public class Prefabs : MainComponent
     // to the prefab's own position.
     Vector3 finalStartPosition = this.m_ActivePlayers[index].transform.position + finalOffset;
     this.m_ActivePlayers[index].transform.position += offset;
-    for (int index1 = 0; index1 < this.m_ActivePlayers.Length; ++index1)
+    for (int other = 0; other < this.m_ActivePlayers.Length; ++other)
     {
       // Racers pass through each other; only the colliders of players already created are ignored,
       // so later spawns handle earlier ones.
-      if (index1 != index && (Object) this.m_ActivePlayers[index1] != (Object) null)
-        Physics.IgnoreCollision(this.m_ActivePlayers[index].GetComponent<Collider>(), this.m_ActivePlayers[index1].GetComponent<Collider>());
+      if (other != index && this.m_ActivePlayers[other] != null)
+        Physics.IgnoreCollision(this.m_ActivePlayers[index].GetComponent<Collider>(), this.m_ActivePlayers[other].GetComponent<Collider>());
     }
-    CustomCharacterMotor component = this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>();
-    component.m_Track = finalOffset.x;
-    component.m_FinalStartPosition = finalStartPosition;
-    component.SetCharacterId(this.Get<DialogCharacterSelection>().ConvertCharacterId(id));
+    CustomCharacterMotor motor = this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>();
+    motor.m_Track = finalOffset.x;
+    motor.m_FinalStartPosition = finalStartPosition;
+    motor.SetCharacterId(this.Get<DialogCharacterSelection>().ConvertCharacterId(id));
     // The character id must be set before the skin, because the skin is chosen from it; the skin
     // index wraps around the skin array length.
-    this.SetSkin(this.m_ActivePlayers[index], component.GetCharacterId(), skin);
-    component.SetApp(App.m_Instance);
-    component.DisableName();
-    component.Init();
+    this.SetSkin(this.m_ActivePlayers[index], motor.GetCharacterId(), skin);
+    motor.SetApp(App.m_Instance);
+    motor.DisableName();
+    motor.Init();
   }
 
   public void ActivatePlayer(int index)
   {
-    if (!((Object) this.m_ActivePlayers[index] != (Object) null) || this.m_ActivePlayers[index].activeSelf)
+    if (!(this.m_ActivePlayers[index] != null) || this.m_ActivePlayers[index].activeSelf)
       return;
     this.m_ActivePlayers[index].SetActive(true);
   }
@@ -227,13 +227,13 @@ public class Prefabs : MainComponent
   public void SitPlayer(int index)
   {
     GameObject activePlayer = this.m_ActivePlayers[index];
-    if ((Object) activePlayer == (Object) null)
+    if (activePlayer == null)
       return;
-    CustomCharacterMotor component = activePlayer.GetComponent<CustomCharacterMotor>();
-    if ((Object) component == (Object) null)
+    CustomCharacterMotor motor = activePlayer.GetComponent<CustomCharacterMotor>();
+    if (motor == null)
       return;
-    Animator animator = component.GetAnimator();
-    if ((Object) animator == (Object) null)
+    Animator animator = motor.GetAnimator();
+    if (animator == null)
       return;
     animator.SetBool("Sitting", true);
     if (Defaults.IsLvl1IntroFallToChairDone())
@@ -244,13 +244,13 @@ public class Prefabs : MainComponent
   public void StartRunPlayer(int index)
   {
     GameObject activePlayer = this.m_ActivePlayers[index];
-    if ((Object) activePlayer == (Object) null)
+    if (activePlayer == null)
       return;
-    CustomCharacterMotor component = activePlayer.GetComponent<CustomCharacterMotor>();
-    if ((Object) component == (Object) null)
+    CustomCharacterMotor motor = activePlayer.GetComponent<CustomCharacterMotor>();
+    if (motor == null)
       return;
-    Animator animator = component.GetAnimator();
-    if ((Object) animator == (Object) null)
+    Animator animator = motor.GetAnimator();
+    if (animator == null)
       return;
     animator.SetBool("StartRun", true);
     animator.SetBool("Sitting", false);
@@ -261,7 +261,7 @@ public class Prefabs : MainComponent
   {
     for (int index = 0; index < this.m_ActivePlayers.Length; ++index)
     {
-      if ((Object) this.m_ActivePlayers[index] != (Object) null && this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().IsReady())
+      if (this.m_ActivePlayers[index] != null && this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().IsReady())
         return true;
     }
     return false;
@@ -271,7 +271,7 @@ public class Prefabs : MainComponent
   {
     for (int index = 0; index < this.m_ActivePlayers.Length; ++index)
     {
-      if ((Object) this.m_ActivePlayers[index] != (Object) null && this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().IsFailing())
+      if (this.m_ActivePlayers[index] != null && this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().IsFailing())
         return true;
     }
     return false;
@@ -281,7 +281,7 @@ public class Prefabs : MainComponent
   {
     for (int index = 0; index < this.m_Places.Length; ++index)
     {
-      this.m_Places[index] = (GameObject) null;
+      this.m_Places[index] = null;
       this.m_Times[index] = 0.0f;
     }
   }
@@ -290,7 +290,7 @@ public class Prefabs : MainComponent
   {
     // Places are 1-based. A place counts as taken only when its recorded time is over one second,
     // so a player added at race start with time near zero does not count.
-    return (double) this.m_Times[place - 1] > 1.0;
+    return this.m_Times[place - 1] > 1.0;
   }
 
   public float GetTime(int place)
@@ -302,7 +302,7 @@ public class Prefabs : MainComponent
   {
     for (int index = 0; index < this.m_Places.Length; ++index)
     {
-      if ((Object) this.m_Places[index] == (Object) null)
+      if (this.m_Places[index] == null)
       {
         // Uses unscaled time so that pausing or slow motion does not change finishing times;
         // m_RaceStart is set when the intro hands over control.
@@ -319,7 +319,7 @@ public class Prefabs : MainComponent
   {
     for (int index = 0; index < this.m_Places.Length; ++index)
     {
-      if ((Object) this.m_Places[index] == (Object) player)
+      if (this.m_Places[index] == player)
         return index + 1;
     }
     // Zero means the player has not finished; callers use this to find players still racing.
@@ -330,7 +330,7 @@ public class Prefabs : MainComponent
   {
     foreach (GameObject activePlayer in this.m_ActivePlayers)
     {
-      if ((Object) activePlayer != (Object) null && (this.GetPlace(activePlayer) == 0 || activePlayer.GetComponent<CustomCharacterMotor>().IsRunningTo()))
+      if (activePlayer != null && (this.GetPlace(activePlayer) == 0 || activePlayer.GetComponent<CustomCharacterMotor>().IsRunningTo()))
         return false;
     }
     return true;
@@ -342,8 +342,8 @@ public class Prefabs : MainComponent
     CustomCharacterMotor motor = player.GetComponent<CustomCharacterMotor>();
     Renderer renderer = player.GetComponentInChildren<Renderer>();
     EnemyBase killer = motor.GetKiller();
-    Collider killerCollider = (Collider) null;
-    if ((Object) killer != (Object) null)
+    Collider killerCollider = null;
+    if (killer != null)
       killerCollider = killer.GetModel().GetComponent<Collider>();
     motor.SetRespawning();
     // Respawn lifts the player one unit above the point so the player does not spawn inside the
@@ -352,51 +352,51 @@ public class Prefabs : MainComponent
     // The player stays hidden for 0.7 s in total; the effect is placed 0.6 below the ground so it
     // rises around the feet.
     renderer.enabled = false;
-    yield return (object) new WaitForSeconds(0.4f);
+    yield return new WaitForSeconds(0.4f);
     this.SpawnEffect(PrefabEffect.Resurrection, motor.GetGroundBelow(position) - new Vector3(0.0f, 0.6f, 0.0f), 1.5f);
     motor.SetWhite(0.8f);
-    yield return (object) new WaitForSeconds(0.3f);
+    yield return new WaitForSeconds(0.3f);
     renderer.enabled = true;
     motor.BackToRestartPosition(false);
     motor.Stun(delay);
     // The killer's collider is captured before the delays so the player cannot collide again with
     // the enemy that caused the death.
-    if ((Object) killerCollider != (Object) null)
+    if (killerCollider != null)
       Physics.IgnoreCollision(this.GetPlayer(index).GetComponent<Collider>(), killerCollider);
   }
 
-  public void RespawnPlayerObject(GameObject gameObject, bool stun = true)
+  public void RespawnPlayerObject(GameObject player, bool stun = true)
   {
     for (int index = 0; index < this.m_ActivePlayers.Length; ++index)
     {
-      if ((Object) this.m_ActivePlayers[index] == (Object) gameObject)
+      if (this.m_ActivePlayers[index] == player)
       {
-        CustomCharacterMotor component = gameObject.GetComponent<CustomCharacterMotor>();
+        CustomCharacterMotor motor = player.GetComponent<CustomCharacterMotor>();
         Vector3 pos = new Vector3(0.0f, 0.0f, 0.0f);
-        if (component.findClosestRespawnPoint(ref pos))
+        if (motor.findClosestRespawnPoint(ref pos))
         {
-          switch (component.GetCharacterId())
+          switch (motor.GetCharacterId())
           {
             case "Character_Alice":
-              this.Get<Sounds>().PlaySoundAt(SoundClips.Alice_Fall, gameObject.transform.position, 0.0f);
+              this.Get<Sounds>().PlaySoundAt(SoundClips.Alice_Fall, player.transform.position, 0.0f);
               break;
             case "Character_Cat":
-              this.Get<Sounds>().PlaySoundAt(SoundClips.Cat_Fall, gameObject.transform.position, 0.0f);
+              this.Get<Sounds>().PlaySoundAt(SoundClips.Cat_Fall, player.transform.position, 0.0f);
               break;
             case "Character_MadHatter":
-              this.Get<Sounds>().PlaySoundAt(SoundClips.Hatter_Fall, gameObject.transform.position, 0.0f);
+              this.Get<Sounds>().PlaySoundAt(SoundClips.Hatter_Fall, player.transform.position, 0.0f);
               break;
             case "Character_Queen":
-              this.Get<Sounds>().PlaySoundAt(SoundClips.Queen_Fall, gameObject.transform.position, 0.0f);
+              this.Get<Sounds>().PlaySoundAt(SoundClips.Queen_Fall, player.transform.position, 0.0f);
               break;
           }
-          this.SpawnEffect(PrefabEffect.Respawn, gameObject.transform.position, 2f);
+          this.SpawnEffect(PrefabEffect.Respawn, player.transform.position, 2f);
           // Stunning respawns freeze the player for 3.5 s; otherwise for 0.5 s. With no respawn
           // point the player snaps back without effects.
           this.StartCoroutine(this.respawnSequence(index, pos, stun ? 3.5f : 0.5f));
         }
         else
-          component.BackToRestartPosition(false);
+          motor.BackToRestartPosition(false);
         break;
       }
     }
@@ -404,7 +404,7 @@ public class Prefabs : MainComponent
 
   public void ReadyPlayer(int index)
   {
-    if ((Object) this.m_ActivePlayers[index] == (Object) null)
+    if (this.m_ActivePlayers[index] == null)
       return;
     this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().SetReady(true);
   }
@@ -413,21 +413,21 @@ public class Prefabs : MainComponent
   {
     for (int index = 0; index < this.m_ActivePlayers.Length; ++index)
     {
-      if (!((Object) this.m_ActivePlayers[index] == (Object) null))
+      if (!(this.m_ActivePlayers[index] == null))
         this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().SetReady(false);
     }
   }
 
   public void DisablePlayerControls(int index, float time)
   {
-    if ((Object) this.m_ActivePlayers[index] == (Object) null)
+    if (this.m_ActivePlayers[index] == null)
       return;
     this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().SetDisableControlls(true, time);
   }
 
   public void StandPlayer(int index)
   {
-    if ((Object) this.m_ActivePlayers[index] == (Object) null)
+    if (this.m_ActivePlayers[index] == null)
       return;
     Animator animator = this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().GetAnimator();
     animator.SetBool("Sitting", false);
@@ -439,7 +439,7 @@ public class Prefabs : MainComponent
   {
     for (int index = 0; index < this.m_ActivePlayers.Length; ++index)
     {
-      if ((Object) this.m_ActivePlayers[index] != (Object) null)
+      if (this.m_ActivePlayers[index] != null)
         this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().GetAnimator().enabled = false;
     }
   }
@@ -448,27 +448,27 @@ public class Prefabs : MainComponent
   {
     for (int index = 0; index < this.m_ActivePlayers.Length; ++index)
     {
-      if ((Object) this.m_ActivePlayers[index] != (Object) null)
+      if (this.m_ActivePlayers[index] != null)
         this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().BackToRestartPosition(true);
     }
   }
 
   public void SetPlayerIsAI(int index, bool value)
   {
-    if ((Object) this.m_ActivePlayers[index] == (Object) null)
+    if (this.m_ActivePlayers[index] == null)
       return;
     this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().SetAI(value);
   }
 
   public void EnableBiggerCoins(bool value)
   {
-    CollectableCoin[] objectsOfType = Object.FindObjectsOfType<CollectableCoin>();
-    for (int index = 0; index < objectsOfType.Length; ++index)
+    CollectableCoin[] coins = Object.FindObjectsOfType<CollectableCoin>();
+    for (int index = 0; index < coins.Length; ++index)
     {
       if (value)
-        objectsOfType[index].ScaleUp();
+        coins[index].ScaleUp();
       else
-        objectsOfType[index].ScaleDown();
+        coins[index].ScaleDown();
     }
   }
 
@@ -504,22 +504,21 @@ public class Prefabs : MainComponent
       index = 3;
     RenderSettings.skybox = this.m_Sky[index].m_SkyMaterial;
     RenderSettings.fogColor = this.m_Sky[index].m_FogColor;
-    RenderSettings.fogStartDistance = (float) this.m_Sky[index].m_Start;
-    RenderSettings.fogEndDistance = (float) this.m_Sky[index].m_End;
-    CameraBlur component = this.Get<CameraFollow>().GetComponent<CameraBlur>();
-    bool useIosPostEffects = component.m_UseIOSPostEffects;
+    RenderSettings.fogStartDistance = this.m_Sky[index].m_Start;
+    RenderSettings.fogEndDistance = this.m_Sky[index].m_End;
+    CameraBlur blur = this.Get<CameraFollow>().GetComponent<CameraBlur>();
     if (this.m_Sky[index].m_Blurred)
     {
       // If post effects are already on, they are left unchanged and blur is not re-initialised.
-      if (useIosPostEffects)
+      if (blur.m_UseIOSPostEffects)
         return;
-      component.m_UseIOSPostEffects = false;
-      component.Init();
+      blur.m_UseIOSPostEffects = false;
+      blur.Init();
     }
     else
     {
-      component.m_UseIOSPostEffects = false;
-      component.Reset();
+      blur.m_UseIOSPostEffects = false;
+      blur.Reset();
     }
   }
 
@@ -530,7 +529,7 @@ public class Prefabs : MainComponent
 
   public void SpawnEffect(PrefabEffect effect, Vector3 pos, float destroyDelay)
   {
-    Object.Destroy((Object) this.CreateEffect(effect, pos), destroyDelay);
+    Object.Destroy(this.CreateEffect(effect, pos), destroyDelay);
   }
 
   public GameObject CreateEffect(PrefabEffect effect, Vector3 pos, Quaternion orientation)
@@ -540,27 +539,27 @@ public class Prefabs : MainComponent
 
   public GameObject SpawnEffect(PrefabEffect effect, Vector3 pos, Quaternion orientation, float destroyDelay)
   {
-    GameObject gameObject = this.CreateEffect(effect, pos, orientation);
-    Object.Destroy((Object) gameObject, destroyDelay);
-    return gameObject;
+    GameObject effectObject = this.CreateEffect(effect, pos, orientation);
+    Object.Destroy(effectObject, destroyDelay);
+    return effectObject;
   }
 
   public IEnumerator DeactivateAfterTime(GameObject g, float delay)
   {
-    yield return (object) new WaitForSeconds(delay);
+    yield return new WaitForSeconds(delay);
     g.SetActive(false);
   }
 
   public void PlayIntroOnLevelStart()
   {
     // The running coroutine is stored so it can be stopped by a cancel request.
-    this.m_MyCoroutine_PlayIntroAnimation = this.Get<Levels>().isPlayingMultiplayer() ? this.PlayMultiplayerIntro() : this.PlayIntroAnimation();
-    this.StartCoroutine(this.m_MyCoroutine_PlayIntroAnimation);
+    this.m_IntroCoroutine = this.Get<Levels>().isPlayingMultiplayer() ? this.PlayMultiplayerIntro() : this.PlayIntroAnimation();
+    this.StartCoroutine(this.m_IntroCoroutine);
   }
 
   public bool IsLevelIntroPlayed()
   {
-    Debug.Log((object) ("IsLevelIntroPlayed: " + (object) this.m_IntroPlaying));
+    Debug.Log("IsLevelIntroPlayed: " + this.m_IntroPlaying);
     return this.m_IntroPlaying;
   }
 
@@ -571,11 +570,11 @@ public class Prefabs : MainComponent
     hud.EnableStartCounter(true);
     // Splits the total into three equal steps shown as 2, 1, 0; with 2.8 s each step lasts about
     // 0.93 s.
-    yield return (object) new WaitForSeconds(total / 3f);
+    yield return new WaitForSeconds(total / 3f);
     hud.UpdateStartCounter(1);
-    yield return (object) new WaitForSeconds(total / 3f);
+    yield return new WaitForSeconds(total / 3f);
     hud.UpdateStartCounter(0);
-    yield return (object) new WaitForSeconds(total / 3f);
+    yield return new WaitForSeconds(total / 3f);
     hud.EnableStartCounter(false);
   }
 
@@ -587,16 +586,16 @@ public class Prefabs : MainComponent
       if (!this.isActiveCharacter(this.m_Players[index].name))
         this.m_Environment.transform.Find(this.m_Players[index].name).GetComponent<Animator>().SetTrigger("Action");
     }
-    yield return (object) new WaitForSeconds(0.5f);
+    yield return new WaitForSeconds(0.5f);
     this.Get<CameraFollow>().StartMultiplayerStart();
-    yield return (object) new WaitForSeconds(0.6f);
+    yield return new WaitForSeconds(0.6f);
     if (!this.m_IgnoreCharacterAnimator)
     {
       for (int index = 0; index < this.m_ActivePlayers.Length; ++index)
         this.StandPlayer(index);
     }
     this.m_IgnoreCharacterAnimator = false;
-    yield return (object) new WaitForSeconds(0.1f);
+    yield return new WaitForSeconds(0.1f);
     // The race clock starts here, 1.2 s into the multiplayer intro, when the players are released.
     this.m_RaceStart = Time.unscaledTime;
     this.m_IntroPlaying = false;
@@ -607,13 +606,13 @@ public class Prefabs : MainComponent
       // start positions.
       this.DisablePlayerControls(i, 1.1f);
       GameObject player = this.GetPlayer(i);
-      if ((Object) player != (Object) null)
+      if (player != null)
       {
-        CustomCharacterMotor component = this.GetPlayer(i).GetComponent<CustomCharacterMotor>();
-        if ((Object) component != (Object) null)
+        CustomCharacterMotor motor = this.GetPlayer(i).GetComponent<CustomCharacterMotor>();
+        if (motor != null)
         {
-          component.EnablePowerUpUse(true);
-          component.RunTo(component.m_FinalStartPosition, false);
+          motor.EnablePowerUpUse(true);
+          motor.RunTo(motor.m_FinalStartPosition, false);
         }
       }
     }
@@ -644,7 +643,7 @@ public class Prefabs : MainComponent
         if (!this.isActiveCharacter(this.m_Players[index].name))
           this.m_Environment.transform.Find(this.m_Players[index].name).GetComponent<Animator>().SetTrigger("Action");
       }
-      yield return (object) new WaitForSeconds(1.1f);
+      yield return new WaitForSeconds(1.1f);
       if (!isEndless)
         this.Get<Sounds>().PlayNarration(Narrations.LevelStart, this.Get<DialogCharacterSelection>().GetCurrentCharacterID(), 0.5f);
       if (!this.m_IgnoreCharacterAnimator)
@@ -653,24 +652,24 @@ public class Prefabs : MainComponent
           this.StandPlayer(index);
       }
       this.m_IgnoreCharacterAnimator = false;
-      yield return (object) new WaitForSeconds(0.4f);
+      yield return new WaitForSeconds(0.4f);
       this.m_Environment.transform.Find("Table/tabble_end_rigged").GetComponent<Animator>().SetTrigger("RunOut");
       if (this.Get<Levels>().isPlayingMultiplayer())
         this.Get<CameraFollow>().StartMultiplayerStart();
-      yield return (object) new WaitForSeconds(1f);
+      yield return new WaitForSeconds(1f);
       this.m_IntroPlaying = false;
       for (int index = 0; index < this.m_ActivePlayers.Length; ++index)
       {
         this.ReadyPlayer(index);
         this.DisablePlayerControls(index, 1.1f);
       }
-      yield return (object) new WaitForSeconds(1f);
+      yield return new WaitForSeconds(1f);
       this.Get<CameraFollow>().m_Target = this.GetMainPlayer().GetComponent<CustomCharacterMotor>().transform.Find("LookTarget");
       this.Get<HUD>().EnableSkipIntro(false);
-      Transform transform = this.m_Environment.transform.Find("Rabit");
+      Transform rabbit = this.m_Environment.transform.Find("Rabit");
       if (isEndless)
-        App.m_Instance.Get<Prefabs>().SpawnEffect(PrefabEffect.Default, transform.GetChild(0).position, 1f);
-      transform.gameObject.SetActive(false);
+        App.m_Instance.Get<Prefabs>().SpawnEffect(PrefabEffect.Default, rabbit.GetChild(0).position, 1f);
+      rabbit.gameObject.SetActive(false);
       PsdkSingleton<PSDKWrapper>.Instance.AddBreadCrumb(this.Get<LevelGeneration>().GetLevelName(false) + "_Start -> LevelIntro");
     }
   }
@@ -679,7 +678,7 @@ public class Prefabs : MainComponent
   {
     foreach (GameObject activePlayer in this.m_ActivePlayers)
     {
-      if ((Object) activePlayer != (Object) null && activePlayer.name.Contains(name))
+      if (activePlayer != null && activePlayer.name.Contains(name))
         return true;
     }
     return false;
@@ -694,14 +693,14 @@ public class Prefabs : MainComponent
   {
     // If no intro is running yet and force is not set, the skip is deferred: PlayIntroAnimation
     // checks m_SkipIntro and cancels itself.
-    if (this.m_MyCoroutine_PlayIntroAnimation != null || force)
+    if (this.m_IntroCoroutine != null || force)
     {
-      if (this.m_MyCoroutine_PlayIntroAnimation != null)
+      if (this.m_IntroCoroutine != null)
       {
         // Stops the intro's own StandPlayer calls from also running once the intro is stopped
         // midway.
         this.m_IgnoreCharacterAnimator = true;
-        this.StopCoroutine(this.m_MyCoroutine_PlayIntroAnimation);
+        this.StopCoroutine(this.m_IntroCoroutine);
       }
       for (int index = 0; index < this.m_Players.Length; ++index)
       {
@@ -713,21 +712,21 @@ public class Prefabs : MainComponent
       this.Get<CameraFollow>().m_Target = this.GetMainPlayer().GetComponent<CustomCharacterMotor>().transform.Find("LookTarget");
       if (this.Get<Levels>().isPlayingMultiplayer())
         this.Get<CameraFollow>().StopMultiplayerStart();
-      yield return (object) new WaitForSeconds(0.7f);
+      yield return new WaitForSeconds(0.7f);
       if (QualitySettings.GetQualityLevel() == 0)
       {
         Light[] lightArray = FindObjectsOfType(typeof (Light)) as Light[];
-        Debug.Log((object) ("disable shadows in prefabs: " + (object) lightArray.Length));
+        Debug.Log("disable shadows in prefabs: " + lightArray.Length);
         foreach (Light light in lightArray)
           light.shadows = LightShadows.None;
       }
       this.m_IntroPlaying = false;
       for (int index = 0; index < this.m_ActivePlayers.Length; ++index)
         this.ReadyPlayer(index);
-      Transform transform = this.m_Environment.transform.Find("Rabit");
-      transform.gameObject.SetActive(false);
-      App.m_Instance.Get<Prefabs>().SpawnEffect(PrefabEffect.Default, transform.GetChild(0).position, 1f);
-      yield return (object) new WaitForSeconds(1.1f);
+      Transform rabbit = this.m_Environment.transform.Find("Rabit");
+      rabbit.gameObject.SetActive(false);
+      App.m_Instance.Get<Prefabs>().SpawnEffect(PrefabEffect.Default, rabbit.GetChild(0).position, 1f);
+      yield return new WaitForSeconds(1.1f);
     }
     else
       this.m_SkipIntro = true;
@@ -741,7 +740,7 @@ public class Prefabs : MainComponent
 
   public bool IsPlayerReady(int index)
   {
-    if ((Object) this.m_ActivePlayers[index] == (Object) null)
+    if (this.m_ActivePlayers[index] == null)
       return false;
     return this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().IsReady();
   }
@@ -750,7 +749,7 @@ public class Prefabs : MainComponent
   {
     for (int index = 0; index < this.m_ActivePlayers.Length; ++index)
     {
-      if ((UnityEngine.Object) this.m_ActivePlayers[index] != (UnityEngine.Object) null && this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().IsBoostedSize())
+      if (this.m_ActivePlayers[index] != null && this.m_ActivePlayers[index].GetComponent<CustomCharacterMotor>().IsBoostedSize())
         return true;
     }
     return false;
@@ -762,25 +761,25 @@ public class Prefabs : MainComponent
     this.StartCoroutine(this.PlayIntroFallDownEffects());
     this.m_Environment.SetActive(true);
     bool multiplayer = this.Get<Levels>().isPlayingMultiplayer();
-    for (int index1 = 0; index1 < this.m_Players.Length; ++index1)
+    for (int prefabIndex = 0; prefabIndex < this.m_Players.Length; ++prefabIndex)
     {
-      for (int index2 = 0; index2 < this.m_ActivePlayers.Length; ++index2)
+      for (int playerIndex = 0; playerIndex < this.m_ActivePlayers.Length; ++playerIndex)
       {
-        GameObject activePlayer = this.m_ActivePlayers[index2];
-        if (!((Object) activePlayer == (Object) null) && activePlayer.name.Contains(this.m_Players[index1].name))
+        GameObject activePlayer = this.m_ActivePlayers[playerIndex];
+        if (!(activePlayer == null) && activePlayer.name.Contains(this.m_Players[prefabIndex].name))
         {
           // Scene characters are named like the prefabs without the Unity "(Clone)" suffix, so the
           // matching scene copy is hidden while the racer stands in for it.
           string name = activePlayer.name.Replace("(Clone)", string.Empty);
-          GameObject gameObject = this.m_Environment.transform.Find(name).gameObject;
-          gameObject.SetActive(false);
+          GameObject sceneCharacter = this.m_Environment.transform.Find(name).gameObject;
+          sceneCharacter.SetActive(false);
           // In single player, when the racer is not the first prefab, the scene's Alice takes that
           // character's seat so the table stays full.
-          if (index1 > 0 && !multiplayer)
+          if (prefabIndex > 0 && !multiplayer)
           {
-            Transform child = this.m_Environment.transform.Find("Character_Alice");
-            child.transform.position = this.m_Environment.transform.Find(name.Replace("Character_", "AlicePosition_")).position;
-            child.transform.eulerAngles = this.m_Environment.transform.Find(name.Replace("Character_", "AlicePosition_")).eulerAngles;
+            Transform alice = this.m_Environment.transform.Find("Character_Alice");
+            alice.transform.position = this.m_Environment.transform.Find(name.Replace("Character_", "AlicePosition_")).position;
+            alice.transform.eulerAngles = this.m_Environment.transform.Find(name.Replace("Character_", "AlicePosition_")).eulerAngles;
           }
         }
       }
@@ -812,22 +811,22 @@ public class Prefabs : MainComponent
     if (isEndless)
       this.GetMainPlayer().GetComponent<CustomCharacterMotor>().transform.localPosition += this.m_CharacterInHoleZOffset;
     this.Get<CameraFollow>().GetComponent<TweenPosition>().enabled = isLevel1Intro;
-    yield return (object) new WaitForSeconds(0.7f);
+    yield return new WaitForSeconds(0.7f);
     if (isLevel1Intro)
       this.Get<Sounds>().PlaySound(SoundClips.IntroEnd);
     if (!Defaults.IsLvl1IntroFallToChairDone())
       PsdkSingleton<PSDKWrapper>.Instance.AddBreadCrumb("App_1st_Launch -> AppIntroController:1stLevelStarted");
     this.m_Environment.transform.Find("Table/IntroFallParticle").gameObject.SetActive(!Defaults.IsLvl1IntroFallToChairDone());
     this.m_Environment.transform.Find("Table/OnTableGroup").GetComponent<TweenPosition>().enabled = !Defaults.IsLvl1IntroFallToChairDone();
-    yield return (object) new WaitForSeconds(0.5f);
+    yield return new WaitForSeconds(0.5f);
     if (QualitySettings.GetQualityLevel() == 0)
     {
       Light[] lightArray = FindObjectsOfType(typeof (Light)) as Light[];
-      Debug.Log((object) ("disable shadows in prefabs: " + (object) lightArray.Length));
+      Debug.Log("disable shadows in prefabs: " + lightArray.Length);
       foreach (Light light in lightArray)
         light.shadows = LightShadows.None;
     }
-    yield return (object) new WaitForSeconds(4.5f);
+    yield return new WaitForSeconds(4.5f);
     this.m_Camera.GetComponent<Camera>().nearClipPlane = 3.5f;
     if (!Defaults.IsLvl1IntroFallToChairDone())
       PsdkSingleton<PSDKWrapper>.Instance.ClearAllBreradCrumbs();
@@ -838,7 +837,7 @@ public class Prefabs : MainComponent
       // off.
       if (levelIndex == 0 || levelIndex == 1 || (levelIndex == 2 || levelIndex == 3))
       {
-        yield return (object) new WaitForSeconds(1f);
+        yield return new WaitForSeconds(1f);
         QualitySettingsController.StartLog();
       }
     }
@@ -846,23 +845,23 @@ public class Prefabs : MainComponent
 
   public void ShrinkCameras(bool value, bool andShowBannerBg = true)
   {
-    Debug.Log((object) ("ShrinkCameras: " + (object) value + " : " + (object) andShowBannerBg));
+    Debug.Log("ShrinkCameras: " + value + " : " + andShowBannerBg);
     Camera[] cameraArray = new Camera[2];
     GameObject mainCameraObject = GameObject.Find("MainCamera");
     GameObject guiCameraObject = GameObject.Find("GUICamera");
-    if (!(bool) ((Object) mainCameraObject) || !(bool) ((Object) guiCameraObject))
+    if (!mainCameraObject || !guiCameraObject)
       return;
     cameraArray[1] = mainCameraObject.GetComponent<Camera>();
     cameraArray[0] = guiCameraObject.GetComponent<Camera>();
     Rect rect = this.m_GUI.GetComponent<RectTransform>().rect;
     // Converts device pixels to the GUI canvas scale, assuming a 1536-unit reference height; e.g.
     // on a 768-pixel-high screen scale is 2, so a 50 px banner counts as 100 units.
-    float scale = 1536f / (float) Screen.height;
+    float scale = 1536f / Screen.height;
     float bannerHeight;
     if (PSDKMgr.Instance != null && PSDKMgr.Instance.GetBannersService() != null)
     {
       bannerHeight = PSDKMgr.Instance.GetBannersService().GetAdHeight();
-      Debug.Log((object) ("bannerHeight1: " + (object) bannerHeight));
+      Debug.Log("bannerHeight1: " + bannerHeight);
     }
     else
       bannerHeight = 100f;
@@ -870,7 +869,7 @@ public class Prefabs : MainComponent
     // (pix * dpi / 160), then to canvas units; at 320 dpi a 50-point banner is 100 px, and at
     // scale 2 it becomes 200 units.
     bannerHeight = this.GetBannerHeight(bannerHeight) * scale;
-    Debug.Log((object) ("bannerHeight2: " + (object) bannerHeight));
+    Debug.Log("bannerHeight2: " + bannerHeight);
     foreach (Transform transform in this.m_GUI.transform)
     {
       if (transform.name != "FADER" && transform.name != "BANNER")
