@@ -958,12 +958,12 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
     /// AppIsReady is reported on every resume; the session-start ad is shown only when a new
     /// session begins.
     /// </summary>
-    private void onPsdkResume(AppLifeCycleResumeState resumeState)
+    private void onPsdkResume(AppLifeCycleResumeState rs)
     {
-        DebugLog("psdk resumed with state: " + resumeState);
+        DebugLog("psdk resumed with state: " + rs);
         _sm.AppIsReady();
 
-        if (resumeState == AppLifeCycleResumeState.ALCRS_NEW_SESSION)
+        if (rs == AppLifeCycleResumeState.ALCRS_NEW_SESSION)
             NewSessionStarted();
     }
 
@@ -1229,9 +1229,9 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
     #endregion
     #region app_shelf
 
-    private void appShelfOnPlaySound(AudioClip clip) {
+    private void appShelfOnPlaySound(AudioClip ac) {
         DebugLog("appShelfOnPlaySound");
-        AudioSource.PlayClipAtPoint(clip, Vector3.zero);
+        AudioSource.PlayClipAtPoint(ac, Vector3.zero);
     }
 
     private void appShelfOnStartAnimationEnded() {

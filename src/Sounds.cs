@@ -204,9 +204,9 @@ public class Sounds : MainComponent
             return;
         }
 
-        AudioClip audioClip = Get<Prefabs>().m_SoundClips[(int) clip];
+        AudioClip cclip = Get<Prefabs>().m_SoundClips[(int) clip];
 
-        if (audioClip != null)
+        if (cclip != null)
         {
 
             float customVolume = m_Volume;            
@@ -226,12 +226,12 @@ public class Sounds : MainComponent
             // Delays of 0.05 s or less play immediately instead of starting a coroutine.
             if (delay > 0.05f)
             {
-                StartCoroutine(delayedPlay(audioClip, calcOffset(position), customVolume, delay));
+                StartCoroutine(delayedPlay(cclip, calcOffset(position), customVolume, delay));
             
             }
             else
             {
-                AudioSource.PlayClipAtPoint(audioClip, calcOffset(position), customVolume);
+                AudioSource.PlayClipAtPoint(cclip, calcOffset(position), customVolume);
             }
         }
 
@@ -255,9 +255,9 @@ public class Sounds : MainComponent
         {
             return;
         }
-        AudioClip audioClip = Get<Prefabs>().m_SoundClips[(int) clip];
+        AudioClip cclip = Get<Prefabs>().m_SoundClips[(int) clip];
 
-        if (audioClip != null)
+        if (cclip != null)
         {
 
             float customVolume = m_Volume;
@@ -273,7 +273,7 @@ public class Sounds : MainComponent
                 customVolume =  m_Volume * 3.0f;
             }
 
-            AudioSource.PlayClipAtPoint(audioClip, Vector3.zero, customVolume);
+            AudioSource.PlayClipAtPoint(cclip, Vector3.zero, customVolume);
         }
     }
     
@@ -327,13 +327,13 @@ public class Sounds : MainComponent
         {
             return null;
         }
-        AudioClip audioClip = Get<Prefabs>().m_SoundClips[(int) sound];
+        AudioClip cclip = Get<Prefabs>().m_SoundClips[(int) sound];
 
-        if (audioClip != null)
+        if (cclip != null)
         {
             AudioSource shot = Get<Prefabs>().m_AudioShot.Spawn().GetComponent<AudioSource>();
            
-            shot.clip = audioClip;
+            shot.clip = cclip;
             if (loop)
             {
                 shot.loop = true;
@@ -385,9 +385,9 @@ public class Sounds : MainComponent
 				return;
 		}
 
-        AudioClip audioClip = Get<Prefabs>().m_SoundClips[defaultMultiplier ? (int)SoundClips.PlayerCollect : (int)SoundClips.DoubleCoinSound];
+        AudioClip cclip = Get<Prefabs>().m_SoundClips[defaultMultiplier ? (int)SoundClips.PlayerCollect : (int)SoundClips.DoubleCoinSound];
 
-        if (audioClip != null)
+        if (cclip != null)
         {
 
             // Quick successive pickups raise the pitch by 0.05 each, up to about 1.5. Update
@@ -399,11 +399,11 @@ public class Sounds : MainComponent
 
             AudioSource shot = Get<Prefabs>().m_AudioShot.Spawn().GetComponent<AudioSource>();          
 
-            shot.clip = audioClip;
+            shot.clip = cclip;
             shot.pitch = m_Pitch;
             shot.Play();
             // The pooled shot is returned to the pool after the clip's length.
-            StartCoroutine(RecycleDelay(shot.gameObject, audioClip.length));
+            StartCoroutine(RecycleDelay(shot.gameObject, cclip.length));
             m_PitchTimer = 0.5f;
         }
 
@@ -421,25 +421,25 @@ public class Sounds : MainComponent
         {
             return;
         }
-        int clipIndex = 0;
+        int idx = 0;
         if (Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().IsBoostedSize())
         {
             // Range(x, x+1) always gives x, so only one heavy-step clip is used.
-            clipIndex = UnityEngine.Random.Range((int)SoundClips.PlayerBigStep1, (int)SoundClips.PlayerBigStep1+1);
+            idx = UnityEngine.Random.Range((int)SoundClips.PlayerBigStep1, (int)SoundClips.PlayerBigStep1+1);
         }
         else
         {
             // Picks one of the seven step clips starting at PlaterStep1, which must be consecutive in
             // the enum.
-            clipIndex = UnityEngine.Random.Range((int)SoundClips.PlaterStep1, (int)SoundClips.PlaterStep1+7);
+            idx = UnityEngine.Random.Range((int)SoundClips.PlaterStep1, (int)SoundClips.PlaterStep1+7);
         }
 
-        AudioClip audioClip = Get<Prefabs>().m_SoundClips[clipIndex];
+        AudioClip cclip = Get<Prefabs>().m_SoundClips[idx];
 
         // A new step is ignored while the previous one is still playing.
-        if (audioClip != null && !m_StepsSource.isPlaying)
+        if (cclip != null && !m_StepsSource.isPlaying)
         {
-            m_StepsSource.clip = audioClip;
+            m_StepsSource.clip = cclip;
             m_StepsSource.Play();
         }
     }
@@ -468,17 +468,17 @@ public class Sounds : MainComponent
         {
             return;
         }
-        AudioClip audioClip = Get<Prefabs>().m_MusicClips[(int)clip];
+        AudioClip cclip = Get<Prefabs>().m_MusicClips[(int)clip];
 
         // A clip that is already on either source is not restarted.
-        if (audioClip != null && m_MusicSource.clip != audioClip && m_MusicSource2.clip != audioClip)
+        if (cclip != null && m_MusicSource.clip != cclip && m_MusicSource2.clip != cclip)
         {
 
             // The empty source takes the new clip and the other fades to 0. Reaching 0 clears its
             // clip, which frees it for the next swap.
             if (m_MusicSource.clip == null)
             {
-                m_MusicSource.clip = audioClip;
+                m_MusicSource.clip = cclip;
 
                 if(m_MusicSilenced)
                 {
@@ -494,7 +494,7 @@ public class Sounds : MainComponent
 				// Failed and finish music play once instead of on the source's own clip loop.
 				if(clip == MusicClips.FailedMusic || clip == MusicClips.FinishMusic)
 				{
-					m_MusicSource.PlayOneShot(audioClip);
+					m_MusicSource.PlayOneShot(cclip);
 				}
 				else
 				{
@@ -503,7 +503,7 @@ public class Sounds : MainComponent
 			}
 			else
 			{
-				m_MusicSource2.clip = audioClip;
+				m_MusicSource2.clip = cclip;
 				
 				if(m_MusicSilenced)
 				{
@@ -517,7 +517,7 @@ public class Sounds : MainComponent
 				
 				if(clip == MusicClips.FailedMusic || clip == MusicClips.FinishMusic)
 				{
-					m_MusicSource2.PlayOneShot(audioClip);
+					m_MusicSource2.PlayOneShot(cclip);
 				}
 				else
 				{
