@@ -249,7 +249,7 @@ public class App : MonoBehaviour {
         Get<Prefabs>().DestroyPlayers();
         Get<Prefabs>().ResetPlaces();
 
-        float multiplayer = 1.0f;
+        float startSpacing = 1.0f;
 
         float laneOffset = 0.5f;
         float weaveOffset = 0.5f;
@@ -258,7 +258,7 @@ public class App : MonoBehaviour {
         // (-1.6,1.5). Finish x = 0.75 - 0.5i and z = 0.5i + 3 run from (0.75,3) to (-0.75,4.5).
         var posStart = new Vector3[4];
         for (int i = 0; i < 4; i++)
-            posStart[i] = new Vector3(multiplayer * 1.4f - multiplayer * i, 0, weaveOffset * i);
+            posStart[i] = new Vector3(startSpacing * 1.4f - startSpacing * i, 0, weaveOffset * i);
 
         var posFinish = new Vector3[4];
         for (int i = 0; i < 4; i++)

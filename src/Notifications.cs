@@ -157,8 +157,7 @@ public class Notifications : MainComponent
 	public bool IsNewCollectionAvailable()
 	{
 		// Checks the first five collections and flags the first full one.
-		int COLLECTION_COUNT = 5;
-		for(int i = 0; i < COLLECTION_COUNT; ++i)
+		for(int i = 0; i < Constants.m_CollectionCount; ++i)
 		{
 			if(Get<DialogCollections>().m_Collections[i].IsFullCollection())
 			{

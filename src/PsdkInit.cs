@@ -27,12 +27,12 @@ public class PsdkInit : MonoBehaviour {
 	        {
 	            PlayerPrefs.SetInt("ShadowsDisabled", 1);
                 QualitySettings.SetQualityLevel( 0 );
-                Light[] lites = Light.FindObjectsOfType(typeof(Light)) as Light[];
+                Light[] lights = Light.FindObjectsOfType(typeof(Light)) as Light[];
 
-                Debug.Log("disable shadows in psdkinit51: " + lites.Length);
+                Debug.Log("disable shadows in psdkinit51: " + lights.Length);
 
-                foreach (Light l in lites)
-                    l.shadows = LightShadows.None;
+                foreach (Light light in lights)
+                    light.shadows = LightShadows.None;
 	        }
 	    }
 
