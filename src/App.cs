@@ -79,10 +79,10 @@ public class App : MonoBehaviour {
 
         // Three separate passes: every component gets the GUI before any Init, and all Init calls
         // finish before any LateInit.
-        foreach (var c in m_Components.Keys)
-            m_Components[c].SetGUI(m_GUI);
-        foreach (var c in m_Components.Keys)
-            m_Components[c].Init();
+        foreach (var type in m_Components.Keys)
+            m_Components[type].SetGUI(m_GUI);
+        foreach (var type in m_Components.Keys)
+            m_Components[type].Init();
         for (int i = 0; i < m_Components.Count; i++)
             m_Components.ElementAt(i).Value.LateInit();
 
@@ -167,8 +167,8 @@ public class App : MonoBehaviour {
 		Time.timeScale = 1;
 
 
-		foreach (var c in m_Components.Keys)
-            m_Components[c].Reset();
+		foreach (var type in m_Components.Keys)
+            m_Components[type].Reset();
 
         Get<Sounds>().PlayMusic(MusicClips.MenuMusic);
         
@@ -215,8 +215,8 @@ public class App : MonoBehaviour {
         Time.timeScale = 1;
 
         Get<LevelGeneration>().SetLevelIndex(level);
-        foreach (var c in m_Components.Keys)
-            m_Components[c].Reset();
+        foreach (var type in m_Components.Keys)
+            m_Components[type].Reset();
 
         Get<Sounds>().PlayMusic(MusicClips.GameMusic);
 
@@ -240,8 +240,8 @@ public class App : MonoBehaviour {
 
         LevelTutorial.EnableOnLevel();
 
-        foreach (var c in m_Components.Keys) {
-            m_Components[c].LevelLoaded();
+        foreach (var type in m_Components.Keys) {
+            m_Components[type].LevelLoaded();
         }
     }
 
@@ -288,8 +288,8 @@ public class App : MonoBehaviour {
 
         Time.timeScale = 1;        
 
-        foreach (var c in m_Components.Keys)
-            m_Components[c].Reset();
+        foreach (var type in m_Components.Keys)
+            m_Components[type].Reset();
 
         Get<Sounds>().PlayMusic(MusicClips.GameMusic);
 
@@ -322,9 +322,9 @@ public class App : MonoBehaviour {
 
         LevelTutorial.EnableOnLevel(100); // Multiplayer counts as "Endless" inside tutorial
 
-        foreach (var c in m_Components.Keys)
+        foreach (var type in m_Components.Keys)
         {
-            m_Components[c].LevelLoaded();
+            m_Components[type].LevelLoaded();
 
         }
     }
@@ -341,8 +341,8 @@ public class App : MonoBehaviour {
 
         // Endless uses 100 as its word level id, matching the 100 passed to EnableOnLevel below.
         Get<LetterCollecting>().SetCustomLevelIdForWord(100);
-        foreach (var c in m_Components.Keys)
-            m_Components[c].Reset();
+        foreach (var type in m_Components.Keys)
+            m_Components[type].Reset();
 
         Get<Sounds>().PlayMusic(MusicClips.GameMusic);
 
@@ -363,8 +363,8 @@ public class App : MonoBehaviour {
 
         LevelTutorial.EnableOnLevel(100);
 
-        foreach (var c in m_Components.Keys) {
-            m_Components[c].LevelLoaded();
+        foreach (var type in m_Components.Keys) {
+            m_Components[type].LevelLoaded();
         }
             
     }

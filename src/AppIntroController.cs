@@ -335,9 +335,9 @@ public class AppIntroController : MonoBehaviour {
     public void SetParamFor_AnimatorId(string paramNameAndId)
     {
         // parse param name and animator id
-        string[] a = paramNameAndId.Split('_');
-        int agentID = int.Parse(a[1]);
-        string param = a[0];
+        string[] parts = paramNameAndId.Split('_');
+        int agentID = int.Parse(parts[1]);
+        string param = parts[0];
 
         // Out-of-range ids are ignored. A negative id still indexes the array.
         if (m_UseAnimators.Length > agentID)

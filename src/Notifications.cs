@@ -138,15 +138,15 @@ public class Notifications : MainComponent
 	{
 		// Checks every power-up from Magnet to Size for the current character; one that can be
 		// paid in gold or diamonds and is below its maximum level counts.
-		for(PowerUps p = PowerUps.Magnet; p <= PowerUps.Size; p++)
+		for(PowerUps powerUp = PowerUps.Magnet; powerUp <= PowerUps.Size; powerUp++)
 		{
 			string characterId = Get<DialogCharacterSelection>().GetCurrentCharacterID();
-			if(Defaults.GetUpgradePowerUpGoldPrice(characterId, p) <= Defaults.GetCoinCount() || 
-			   Defaults.GetUpgradePowerUpDiamondPrice(characterId, p) <= Defaults.GetDiamondCount())
+			if(Defaults.GetUpgradePowerUpGoldPrice(characterId, powerUp) <= Defaults.GetCoinCount() || 
+			   Defaults.GetUpgradePowerUpDiamondPrice(characterId, powerUp) <= Defaults.GetDiamondCount())
 			{
-				if(Defaults.GetMaximumPowerUpLevel(characterId, p) > Defaults.GetCurrentPowerUpLevel(characterId, p))
+				if(Defaults.GetMaximumPowerUpLevel(characterId, powerUp) > Defaults.GetCurrentPowerUpLevel(characterId, powerUp))
 				{
-					Get<DialogPowerUp>().SetNotificationEnabled(true, (int)p);
+					Get<DialogPowerUp>().SetNotificationEnabled(true, (int)powerUp);
 					return true;
 				}
 			}

@@ -958,12 +958,12 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
     /// AppIsReady is reported on every resume; the session-start ad is shown only when a new
     /// session begins.
     /// </summary>
-    private void onPsdkResume(AppLifeCycleResumeState rs)
+    private void onPsdkResume(AppLifeCycleResumeState resumeState)
     {
-        DebugLog("psdk resumed with state: " + rs);
+        DebugLog("psdk resumed with state: " + resumeState);
         _sm.AppIsReady();
 
-        if (rs == AppLifeCycleResumeState.ALCRS_NEW_SESSION)
+        if (resumeState == AppLifeCycleResumeState.ALCRS_NEW_SESSION)
             NewSessionStarted();
     }
 
@@ -1229,9 +1229,9 @@ public class PSDKWrapper : PsdkSingleton<PSDKWrapper>
     #endregion
     #region app_shelf
 
-    private void appShelfOnPlaySound(AudioClip ac) {
+    private void appShelfOnPlaySound(AudioClip clip) {
         DebugLog("appShelfOnPlaySound");
-        AudioSource.PlayClipAtPoint(ac, Vector3.zero);
+        AudioSource.PlayClipAtPoint(clip, Vector3.zero);
     }
 
     private void appShelfOnStartAnimationEnded() {

@@ -52,9 +52,9 @@ public class Prefabs : MainComponent
     // The lowest quality level turns off shadows on every light found when Init runs.
     if (QualitySettings.GetQualityLevel() != 0)
       return;
-    Light[] objectsOfType = FindObjectsOfType(typeof (Light)) as Light[];
-    Debug.Log("disable shadows in prefabs: " + objectsOfType.Length);
-    foreach (Light light in objectsOfType)
+    Light[] lights = FindObjectsOfType(typeof (Light)) as Light[];
+    Debug.Log("disable shadows in prefabs: " + lights.Length);
+    foreach (Light light in lights)
       light.shadows = LightShadows.None;
   }
 
@@ -112,12 +112,12 @@ public class Prefabs : MainComponent
       this.m_Environment.transform.Find(this.m_Players[index].name).gameObject.SetActive(true);
   }
 
-  public void SetSkin(GameObject obj, string character, int index)
+  public void SetSkin(GameObject player, string character, int index)
   {
-    Renderer component = FindDeepTransform.FindDeep(obj.transform, "Body").transform.GetComponent<Renderer>();
+    Renderer body = FindDeepTransform.FindDeep(player.transform, "Body").transform.GetComponent<Renderer>();
     // Makes a per-instance material copy so that retexturing one racer does not change others that
     // share the material. An unknown character name sets the texture to null.
-    component.material = new Material(component.material);
+    body.material = new Material(body.material);
     Texture texture = null;
     switch (character)
     {
@@ -134,7 +134,7 @@ public class Prefabs : MainComponent
         texture = this.m_CatSkins[index % this.m_CatSkins.Length];
         break;
     }
-    component.material.mainTexture = texture;
+    body.material.mainTexture = texture;
   }
 
   public GameObject GetPlayer(int index)
@@ -152,9 +152,9 @@ public class Prefabs : MainComponent
     return 0;
   }
 
-  public void SetPlayer(int index, GameObject g)
+  public void SetPlayer(int index, GameObject player)
   {
-    this.m_ActivePlayers[index] = g;
+    this.m_ActivePlayers[index] = player;
   }
 
   public int GetPlayerId(GameObject player)
@@ -462,13 +462,13 @@ public class Prefabs : MainComponent
 
   public void EnableBiggerCoins(bool value)
   {
-    CollectableCoin[] objectsOfType = Object.FindObjectsOfType<CollectableCoin>();
-    for (int index = 0; index < objectsOfType.Length; ++index)
+    CollectableCoin[] coins = Object.FindObjectsOfType<CollectableCoin>();
+    for (int index = 0; index < coins.Length; ++index)
     {
       if (value)
-        objectsOfType[index].ScaleUp();
+        coins[index].ScaleUp();
       else
-        objectsOfType[index].ScaleDown();
+        coins[index].ScaleDown();
     }
   }
 

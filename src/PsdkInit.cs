@@ -93,19 +93,19 @@ public class PsdkInit : MonoBehaviour {
 		LogProgress(async.progress); 
   	}
 
- 	private bool LogProgress(float val) { 
-		if(val != progressBefore)
+ 	private bool LogProgress(float progress) { 
+		if(progress != progressBefore)
 		{
             if (loadingLine)
             {
                 // Maps load progress 0..1 onto 0.32..0.70 of the bar, so 0 gives 0.32, 0.5 gives
                 // 0.51 and 1 gives 0.70.
-                loadingLine.fillAmount = 0.32f + val * 0.38f;
+                loadingLine.fillAmount = 0.32f + progress * 0.38f;
             }
 			else
 				Debug.Log("NO LOADING LINE");
 		}
-		progressBefore = val;
+		progressBefore = progress;
 		return false;
 	}
 
@@ -115,8 +115,8 @@ public class PsdkInit : MonoBehaviour {
 		PsdkEventSystem.Instance.onResumeEvent -= onPsdkResumeEvent;
 	}
 
-	void onPsdkResumeEvent(AppLifeCycleResumeState rs){
+	void onPsdkResumeEvent(AppLifeCycleResumeState resumeState){
 		PsdkEventSystem.Instance.onResumeEvent -= onPsdkResumeEvent;
-		Debug.Log("PSDK resumed with state: " + rs);
+		Debug.Log("PSDK resumed with state: " + resumeState);
 	}
 }

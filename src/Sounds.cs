@@ -204,9 +204,9 @@ public class Sounds : MainComponent
             return;
         }
 
-        AudioClip cclip = Get<Prefabs>().m_SoundClips[(int) clip];
+        AudioClip audioClip = Get<Prefabs>().m_SoundClips[(int) clip];
 
-        if (cclip != null)
+        if (audioClip != null)
         {
 
             float customVolume = m_Volume;            
@@ -226,12 +226,12 @@ public class Sounds : MainComponent
             // Delays of 0.05 s or less play immediately instead of starting a coroutine.
             if (delay > 0.05f)
             {
-                StartCoroutine(delayedPlay(cclip, calcOffset(position), customVolume, delay));
+                StartCoroutine(delayedPlay(audioClip, calcOffset(position), customVolume, delay));
             
             }
             else
             {
-                AudioSource.PlayClipAtPoint(cclip, calcOffset(position), customVolume);
+                AudioSource.PlayClipAtPoint(audioClip, calcOffset(position), customVolume);
             }
         }
 
@@ -255,9 +255,9 @@ public class Sounds : MainComponent
         {
             return;
         }
-        AudioClip cclip = Get<Prefabs>().m_SoundClips[(int) clip];
+        AudioClip audioClip = Get<Prefabs>().m_SoundClips[(int) clip];
 
-        if (cclip != null)
+        if (audioClip != null)
         {
 
             float customVolume = m_Volume;
@@ -273,7 +273,7 @@ public class Sounds : MainComponent
                 customVolume =  m_Volume * 3.0f;
             }
 
-            AudioSource.PlayClipAtPoint(cclip, Vector3.zero, customVolume);
+            AudioSource.PlayClipAtPoint(audioClip, Vector3.zero, customVolume);
         }
     }
     
@@ -327,13 +327,13 @@ public class Sounds : MainComponent
         {
             return null;
         }
-        AudioClip cclip = Get<Prefabs>().m_SoundClips[(int) sound];
+        AudioClip audioClip = Get<Prefabs>().m_SoundClips[(int) sound];
 
-        if (cclip != null)
+        if (audioClip != null)
         {
             AudioSource shot = Get<Prefabs>().m_AudioShot.Spawn().GetComponent<AudioSource>();
            
-            shot.clip = cclip;
+            shot.clip = audioClip;
             if (loop)
             {
                 shot.loop = true;
@@ -385,9 +385,9 @@ public class Sounds : MainComponent
 				return;
 		}
 
-        AudioClip cclip = Get<Prefabs>().m_SoundClips[defaultMultiplier ? (int)SoundClips.PlayerCollect : (int)SoundClips.DoubleCoinSound];
+        AudioClip audioClip = Get<Prefabs>().m_SoundClips[defaultMultiplier ? (int)SoundClips.PlayerCollect : (int)SoundClips.DoubleCoinSound];
 
-        if (cclip != null)
+        if (audioClip != null)
         {
 
             // Quick successive pickups raise the pitch by 0.05 each, up to about 1.5. Update
@@ -399,11 +399,11 @@ public class Sounds : MainComponent
 
             AudioSource shot = Get<Prefabs>().m_AudioShot.Spawn().GetComponent<AudioSource>();          
 
-            shot.clip = cclip;
+            shot.clip = audioClip;
             shot.pitch = m_Pitch;
             shot.Play();
             // The pooled shot is returned to the pool after the clip's length.
-            StartCoroutine(RecycleDelay(shot.gameObject, cclip.length));
+            StartCoroutine(RecycleDelay(shot.gameObject, audioClip.length));
             m_PitchTimer = 0.5f;
         }
 
@@ -421,25 +421,25 @@ public class Sounds : MainComponent
         {
             return;
         }
-        int idx = 0;
+        int clipIndex = 0;
         if (Get<Prefabs>().GetMainPlayer().GetComponent<CustomCharacterMotor>().IsBoostedSize())
         {
             // Range(x, x+1) always gives x, so only one heavy-step clip is used.
-            idx = UnityEngine.Random.Range((int)SoundClips.PlayerBigStep1, (int)SoundClips.PlayerBigStep1+1);
+            clipIndex = UnityEngine.Random.Range((int)SoundClips.PlayerBigStep1, (int)SoundClips.PlayerBigStep1+1);
         }
         else
         {
             // Picks one of the seven step clips starting at PlaterStep1, which must be consecutive in
             // the enum.
-            idx = UnityEngine.Random.Range((int)SoundClips.PlaterStep1, (int)SoundClips.PlaterStep1+7);
+            clipIndex = UnityEngine.Random.Range((int)SoundClips.PlaterStep1, (int)SoundClips.PlaterStep1+7);
         }
 
-        AudioClip cclip = Get<Prefabs>().m_SoundClips[idx];
+        AudioClip audioClip = Get<Prefabs>().m_SoundClips[clipIndex];
 
         // A new step is ignored while the previous one is still playing.
-        if (cclip != null && !m_StepsSource.isPlaying)
+        if (audioClip != null && !m_StepsSource.isPlaying)
         {
-            m_StepsSource.clip = cclip;
+            m_StepsSource.clip = audioClip;
             m_StepsSource.Play();
         }
     }
@@ -468,17 +468,17 @@ public class Sounds : MainComponent
         {
             return;
         }
-        AudioClip cclip = Get<Prefabs>().m_MusicClips[(int)clip];
+        AudioClip audioClip = Get<Prefabs>().m_MusicClips[(int)clip];
 
         // A clip that is already on either source is not restarted.
-        if (cclip != null && m_MusicSource.clip != cclip && m_MusicSource2.clip != cclip)
+        if (audioClip != null && m_MusicSource.clip != audioClip && m_MusicSource2.clip != audioClip)
         {
 
             // The empty source takes the new clip and the other fades to 0. Reaching 0 clears its
             // clip, which frees it for the next swap.
             if (m_MusicSource.clip == null)
             {
-                m_MusicSource.clip = cclip;
+                m_MusicSource.clip = audioClip;
 
                 if(m_MusicSilenced)
                 {
@@ -494,7 +494,7 @@ public class Sounds : MainComponent
 				// Failed and finish music play once instead of on the source's own clip loop.
 				if(clip == MusicClips.FailedMusic || clip == MusicClips.FinishMusic)
 				{
-					m_MusicSource.PlayOneShot(cclip);
+					m_MusicSource.PlayOneShot(audioClip);
 				}
 				else
 				{
@@ -503,7 +503,7 @@ public class Sounds : MainComponent
 			}
 			else
 			{
-				m_MusicSource2.clip = cclip;
+				m_MusicSource2.clip = audioClip;
 				
 				if(m_MusicSilenced)
 				{
@@ -517,7 +517,7 @@ public class Sounds : MainComponent
 				
 				if(clip == MusicClips.FailedMusic || clip == MusicClips.FinishMusic)
 				{
-					m_MusicSource2.PlayOneShot(cclip);
+					m_MusicSource2.PlayOneShot(audioClip);
 				}
 				else
 				{
