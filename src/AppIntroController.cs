@@ -314,21 +314,21 @@ public class AppIntroController : MonoBehaviour {
 		yield return null;
 	}
 
-    private bool LogProgress(float val)
+    private bool LogProgress(float progress)
     {
         // The fill is written only when progress changes. The last value is kept for
         // TryUnloadIntroScene.
-        if (val != m_ProgressBefore)
+        if (progress != m_ProgressBefore)
         {
 			if (m_LoadingLine) {
 				// The bottom bar maps progress 0..1 onto fill 0.5..0.7 by default. After the
 				// switch to the middle bar the range becomes 0.32..0.68.
-				m_LoadingLine.fillAmount = m_ScaleLineStart + val * m_LineScaleIndex;
+				m_LoadingLine.fillAmount = m_ScaleLineStart + progress * m_LineScaleIndex;
 			} else {
 				Debug.Log("NO LOADING LINE");
 			}
         }
-        m_ProgressBefore = val;
+        m_ProgressBefore = progress;
         return false;
     }
 

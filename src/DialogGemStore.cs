@@ -140,10 +140,10 @@ public class DialogGemStore : DialogSideTransitionComponentBase
 		// must be the gem packs in button order.
 		for(int i = 1; i <= 4; ++i)
 		{
-			int temp = i;
+			int pack = i;
 			btn = m_Dialog.transform.Find("Diamonds" + i).GetComponent<Button>();
 			btn.onClick.RemoveAllListeners();
-			btn.onClick.AddListener(delegate{BuyDiamonds(temp);});
+			btn.onClick.AddListener(delegate{BuyDiamonds(pack);});
 			
 			string price = StoreService.GetInstance().GetProductPrice((StoreService.AvailableProduct)i);
 			
@@ -155,8 +155,8 @@ public class DialogGemStore : DialogSideTransitionComponentBase
 			
 			btn.transform.Find("DiamondCount").GetComponent<Text>().text = "x" + Defaults.GetGemStoreDiamondCount(i).ToString();
 			
-			AddRibbon(temp, Defaults.GetGemStoreRibbonType(i));
-			AddStar(temp, Defaults.GetGemStoreDiscountType(i));
+			AddRibbon(pack, Defaults.GetGemStoreRibbonType(i));
+			AddStar(pack, Defaults.GetGemStoreDiscountType(i));
 		}
 	}
 	

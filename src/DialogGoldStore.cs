@@ -65,10 +65,10 @@ public class DialogGoldStore : DialogSideTransitionComponentBase
 		// Five packs, Gold0 to Gold4, indexed from zero unlike the gem packs.
 		for(int i = 0; i <= 4; ++i)
 		{
-			int temp = i;
+			int pack = i;
 			Button btn = m_Dialog.transform.Find("Gold" + i).GetComponent<Button>();
 			btn.onClick.RemoveAllListeners();
-			btn.onClick.AddListener(delegate{BuyGold(temp);});
+			btn.onClick.AddListener(delegate{BuyGold(pack);});
 			btn.transform.Find("GoldCount").GetComponent<Text>().text = Defaults.GetGoldStoreCoinCount(i).ToString();
 			btn.transform.Find("PriceCount").GetComponent<Text>().text = Defaults.GetGoldStorePrice(i).ToString();
 		}

@@ -566,17 +566,17 @@ public class HUD : MainComponent
 
 			DialogMultiplayer dm = Get<DialogMultiplayer>();
 			Prefabs prf = Get<Prefabs>();
-			int g = 0;
-			// g counts present players only, so pins fill slots 0..g-1 even when player slots have
+			int present = 0;
+			// present counts the players found, so pins fill slots 0..present-1 even when player slots have
 			// gaps; id maps each sorted slot back to its player index.
 			for (int j = 0; j < prf.GetMaxPlayers(); j++)
 			{
 				GameObject player = prf.GetPlayer(j);
 				if (player != null)
 				{
-					id[g] = j;
+					id[present] = j;
 
-					character[g] = dm.GetPlayerCharacter(j);
+					character[present] = dm.GetPlayerCharacter(j);
 					CalcPlayerDistance(j);
 					float dist = GetDistancePercent(j);
 					float speed = Time.unscaledDeltaTime * 5;
@@ -585,15 +585,15 @@ public class HUD : MainComponent
 					// frame; at 60 fps the step is about 0.083, and the factor is capped at 1 so a
 					// long frame snaps straight to the target instead of overshooting.
 					m_ShowDistance[j] += (dist - m_ShowDistance[j]) * speed;
-					count[g++] = m_ShowDistance[j];
+					count[present++] = m_ShowDistance[j];
 				}
 			}
 
 			// Sorts the gathered players by shown distance, highest first, swapping character and
 			// id alongside so the three arrays stay aligned; with up to four entries a simple
 			// exchange sort is enough.
-			for (int i = 0; i < g - 1; i++)
-				for (int j = i + 1; j < g; j++)
+			for (int i = 0; i < present - 1; i++)
+				for (int j = i + 1; j < present; j++)
 					if(count[i] < count[j])
 					{
 						float tf = count[i];
@@ -609,7 +609,7 @@ public class HUD : MainComponent
 						id[j] = ti;
 					}
 			
-			for (int i = 0; i < g; i++)
+			for (int i = 0; i < present; i++)
 			{
 				// Pins are cloned lazily from the hidden template and kept for reuse; surplus pins
 				// are hidden after the loop rather than destroyed.
@@ -634,16 +634,16 @@ public class HUD : MainComponent
 					// other pins are dimmed grey.
 					m_ProgressPins[i].transform.SetAsLastSibling();
 					
-					int k = prf.GetPlace(prf.GetPlayer(id[i]));
+					int place = prf.GetPlace(prf.GetPlayer(id[i]));
 					// A place of 0 from the prefab list falls back to the sorted slot index; any
 					// other value is treated as one-based. Values outside 0..3 leave the place
 					// text unchanged.
-					if (k == 0) k = i; else k--;
+					if (place == 0) place = i; else place--;
 
-					if (k == 0) m_Place.GetComponent<Text>().text = "1st";
-					if (k == 1) m_Place.GetComponent<Text>().text = "2nd";
-					if (k == 2) m_Place.GetComponent<Text>().text = "3rd";
-					if (k == 3) m_Place.GetComponent<Text>().text = "4th";
+					if (place == 0) m_Place.GetComponent<Text>().text = "1st";
+					if (place == 1) m_Place.GetComponent<Text>().text = "2nd";
+					if (place == 2) m_Place.GetComponent<Text>().text = "3rd";
+					if (place == 3) m_Place.GetComponent<Text>().text = "4th";
 				}
 				else
 				{
@@ -696,7 +696,7 @@ public class HUD : MainComponent
 				m_ProgressPins[i].transform.localScale = new Vector3(0.5f, 0.5f, 1.0f);
 			}
 
-			for (int i = g; i < m_ProgressPins.Length; i++)
+			for (int i = present; i < m_ProgressPins.Length; i++)
 				if (m_ProgressPins[i] != null)
 					m_ProgressPins[i].SetActive(false);
 		}
@@ -1154,18 +1154,18 @@ public class HUD : MainComponent
 	public int GetPlayerPlace(int id)
 	{
 		float count = GetPlayerDistance(id);
-		int c = 0;
+		int ahead = 0;
 		// Place is one plus the number of present players strictly ahead; equal distances share a
 		// place. This also advances their distance tracking.
 		for (int j = 0; j < 4; j++)
 		{
 			if (j != id && App.m_Instance.Get<Prefabs>().GetPlayer(j) != null)
 			{
-				float c2 = GetPlayerDistance(j);
-				if (c2 > count) c++;
+				float distance = GetPlayerDistance(j);
+				if (distance > count) ahead++;
 			}
 		}
-		return c + 1;
+		return ahead + 1;
 	}
 	
 	public float GetPlayerDistance(int id)
